@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds one help row's icon, title and duration; it has no behaviour.
+/// </summary>
+public class StatusEffectsHelpItem : MonoBehaviour
+{
+    public SpriteSwapper icon;
+    public Text title;
+    public Text duration;
+
+    // Use this for initialization
+    void Start()
+    {
+        
+    }
+    
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
