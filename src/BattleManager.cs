@@ -4,12 +4,10 @@ using ServerObjects;
 using UnityEngine;
 using I2.Loc;
 using System.Collections;
-using Com.BrinoRa.Obrario;
 using DB;
 using Core;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DM.Battle.UI;
 
 public class BattleManager : MonoBehaviour
 {
@@ -1166,11 +1164,11 @@ public class BattleManager : MonoBehaviour
         // The target is both caster and target of the weather. Caster effects are processed before
         // the skill's own effects.
         Skill skill = Skill.FromStaticSkill(weatherStaticSkill, target.character);
-        EffectProcessor casterProcessor = new EffectProcessor(skill.SpawnCasterEffects(target, target), cleanupAfter:true);
-        EffectProcessor processor = new EffectProcessor(skill.SpawnEffects(target, target), cleanupAfter:true);
+        EffectProcessor casterProcessor = new EffectProcessor(skill.SpawnCasterEffects(target, target), passive:true);
+        EffectProcessor processor = new EffectProcessor(skill.SpawnEffects(target, target), passive:true);
 
-        casterProcessor.processEverything(target, target, quickFire: true);
-        processor.processEverything(target, target, quickFire: true);
+        casterProcessor.processEverything(target, target, canDeliverHit: true);
+        processor.processEverything(target, target, canDeliverHit: true);
     }
 
     IEnumerator initNextCharTurn()

@@ -6,7 +6,6 @@ using System.Linq;
 using Core;
 using DB;
 
-using BattleInitChar;
 
 using UnityEngine;
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Core;
-using Core.Json;
 using System.Linq;
 using System;
-using Blitz;
 using System.Reflection;
 
 

@@ -84,7 +84,7 @@ public class GSSkill : GSStaticData<GSSkill>
 	/// Returns null for an unknown skillID and a list otherwise. A null skillID makes the
 	/// ContainsKey call throw.
 	/// </summary>
-	public static List<GSSkill> BySkillID(string skillID, bool overriden)
+	public static List<GSSkill> BySkillID(string skillID, bool overriden = false)
 	{
 		if (idsBySkillID == null)
 		{
@@ -358,15 +358,15 @@ public class GSSkill : GSStaticData<GSSkill>
 	{
 		if (!Core.Str.IsEmpty(displayName))
 		{
-			localizedDisplayName = Core.LocUtil.Localize(displayName);
+			localizedDisplayName = LocUtil.Localize(displayName);
 		}
 		if (!Core.Str.IsEmpty (upgradeDescription))
 		{
-			localizedUpgradeDescription = Core.LocUtil.Localize(upgradeDescription);
+			localizedUpgradeDescription = LocUtil.Localize(upgradeDescription);
 		}
 		if (!Core.Str.IsEmpty(description))
 		{
-			localizedDescription = Core.LocUtil.Localize(description);
+			localizedDescription = LocUtil.Localize(description);
 		}
 	}
 }

@@ -1,6 +1,3 @@
-using Blitz;
-using Blitz.CharacterSystem;
-using Blitz.QuickLootSystem;
 
 using System.Collections;
 using System.Collections.Generic;
@@ -64,7 +61,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				continue;
 			}
 
-			TutorialStep step = TutorialData.Instance.steps[stepId];
+			TutorialStepData step = TutorialData.Instance.steps[stepId];
 
 			yield return DoTutorialStep(step);
 

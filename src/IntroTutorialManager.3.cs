@@ -1,29 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.Remoting;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.Events;
-using Com.Amazon.Whispersync.Model;
-using UnityEngine.Analytics;
 using DB;
 using UnityEngine.UI;
-using AP.Animations;
-using Amazon.CognitoIdentity;
 using Core;
-using BestHTTP;
 using System;
-using Probability;
-using UnityEngine.Analytics.Attributes;
-using UnityEngine.Scripting;
-using PatternMatching;
-using ArabicSupport;
-using Core.Serialization;
-using UTT;
 using UnityEngine.EventSystems;
-using AP;
-using AP.Story;
-using BestHTTP.Authentication;
 
 public partial class IntroTutorialManager : MonoBehaviour
 {
@@ -287,9 +271,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 			VillageManager.Instance.m_TrackingBadgeList.SetReadyToTrack();
 		}
 		// Listeners run only after every UI part is enabled again.
-		if (this.OnTutorialEnd != null)
+		if (OnTutorialEnd != null)
 		{
-			this.OnTutorialEnd();
+			OnTutorialEnd();
 		}
 	}
 

@@ -2,14 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Blitz;
-using Blitz.Combat;
 using Core;
 using DB;
 using I2.Loc;
 using Spine.Unity;
-using GarsaRenLMS;
-using I2.Loc.Attributes;
 using UnityEngine;
 
 public partial class IntroTutorialManager : MonoBehaviour
@@ -311,9 +307,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 						bool nmyTap = false;
 						// characterTapped is reassigned here. The first delegate was already
 						// removed after the first tap, so only this one is left to remove below.
-						characterTapped = delegate(bool enemyTap)
+						characterTapped = delegate(BattleCharacter target)
 						{
-							nmyTap = enemyTap;
+							nmyTap = !target.isHeroTeam;
 						};
 						BattleManager.onCharacterTapped += characterTapped;
 						// Skill 0 is disabled so the player has to use skill 1. It is switched
@@ -723,7 +719,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					background.gameObject.SetActive(false);
 					BattleInitData.map = MapDB.getMap(step.mapID);
 					BattleInitData.SetBattleID(step.battleID);
-					DB.BattleData battle = DB.BattleDB.GetAllBattles()[step.battleID];
+					DB.BattleDB.BattleDBItem battle = DB.BattleDB.GetAllBattles()[step.battleID];
 					BattleInitData.levelName = battle.localizedDisplayName;
 					BattleInitData.areaName = DB.BattleDB.s_BattleZones[battle.zoneID].localizedName;
 					// Every story queued by queue_battle_speech is bound to this battle.

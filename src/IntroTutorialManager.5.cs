@@ -1,7 +1,6 @@
 using I2.Loc;
 using Newtonsoft.Json;
 using ServerObjects;
-using Tutorial_TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

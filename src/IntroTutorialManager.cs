@@ -196,7 +196,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				Debug.LogError("IntroTutorialManager.Start: Invalid step id \"" + item + "\".");
 				continue;
 			}
-			TutorialStep value = TutorialData.Instance.steps[item];
+			TutorialStepData value = TutorialData.Instance.steps[item];
 			// Cleared per step, so only UI states gathered during this step are turned off after
 			// it.
 			stepUIStatesToDisable.Clear();
@@ -326,7 +326,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	private IEnumerator LoadIntroBattle()
 	{
-		TutorialStep battleStep = TutorialData.Instance.steps[TutorialData.Instance.firstBattleStep];
+		TutorialStepData battleStep = TutorialData.Instance.steps[TutorialData.Instance.firstBattleStep];
 		BattleInitData.map = DB.MapDB.getMap(battleStep.mapID);
 		BattleInitData.SetBattleID(battleStep.battleID);
 		BattleInitData.heroes = new List<Character>

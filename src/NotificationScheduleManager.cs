@@ -1,5 +1,4 @@
 using DB;
-using IDS;
 using System;
 using System.Collections.Generic;
 using System.Linq;

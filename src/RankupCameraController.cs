@@ -1,5 +1,4 @@
 using System;
-using Blitz;
 using DarkTonic.MasterAudio;
 using DB;
 using DG.Tweening;
@@ -7,7 +6,6 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using TALDAVIOCommon;
 using UnityEngine.Purchasing;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using Newtonsoft.Json;
-using IDS;
 
 /// <summary>
 /// Caches each ResetType's last reset timestamp in PlayerPrefs under "RESETPREF_" plus the enum

@@ -1,4 +1,3 @@
-using IDS;
 
 /// <summary>
 /// Declares no members, so nothing can be called on it.

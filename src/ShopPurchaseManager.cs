@@ -1,12 +1,10 @@
 using System;
-using Blitz;
 using Core;
 using DB;
 using ServerObjects;
 using VALBEVIK;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using TALDAVIOCommon;
 
 /// <summary>
 /// Runs shop purchases, either paid through IAP or crafted with game currency, and reports each one

@@ -7,7 +7,6 @@ using Core;
 
 using DG.Tweening;
 
-using Stores;
 
 public class StartSceneManager : MonoBehaviour
 {

@@ -221,7 +221,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
 
             if (first)
             {
-                rewardList.GetItem(i).GetComponent<listItem_DailyRewards>().SetDisplayValues(true);
+                rewardList.GetItem(i).GetComponent<listItem_DailyRewards>().SetDisplayValues(true, claimed);
                 first = false;
             }
         }

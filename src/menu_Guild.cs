@@ -1,4 +1,3 @@
-using ArabicSupport;
 using DB;
 using I2.Loc;
 using System;
@@ -504,7 +503,7 @@ public class menu_Guild : GameMenu, IGameMenu
                 titanLoaded = true;
                 if ((bool)go)
                 {
-                    Util.SetLayer(go, LayerMask.NameToLayer("character layer"), true);
+                    Core.Util.SetLayer(go, LayerMask.NameToLayer("character layer"), true);
                     currentTitanGO = go;
                     go.transform.localScale = new Vector3(scale, scale, scale);
                 }
@@ -1189,7 +1188,7 @@ public class menu_Guild : GameMenu, IGameMenu
 		{
 			// The kicked member's cached rank is lowered one step locally, while analytics records
 			// the new rank as 0.
-			GuildRank demotionRank = global::DB.Guild.GetNextLowerRank(member.MemberRank);
+			GuildRank demotionRank = global::Guild.GetNextLowerRank(member.MemberRank);
 
 			if (member.MemberRank >= demotingMember.MemberRank)
 			{
@@ -1423,7 +1422,7 @@ public class menu_Guild : GameMenu, IGameMenu
             return;
         }
 
-        List<GSSkill> skillToUse = GSSkill.BySkillID(itemToUse.skillID);
+        List<GSSkill> skillToUse = GSSkill.BySkillID(itemToUse.skillID, false);
         if (skillToUse == null)
         {
             global::UnityEngine.Debug.LogError("Missing skillID: " + itemToUse.skillID + " for TitanID: " + titanID + " level:" + level);

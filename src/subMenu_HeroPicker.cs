@@ -3,7 +3,6 @@ using Core.UI;
 using DB;
 using I2.Loc;
 using ServerObjects;
-using Stores.Internal;
 using System;
 using System.Collections.Generic;
 using System.Linq;

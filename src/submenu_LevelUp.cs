@@ -120,23 +120,23 @@ public class submenu_LevelUp : GameMenu, IGameMenu {
         yield return null;
         yield return null;
         
-        title.text = ScriptLocalization.Get("EXPERIENCE_LEVEL_UP");
+        title.text = I2.Loc.ScriptLocalization.Get("EXPERIENCE_LEVEL_UP");
         heroNameText.text =
-            "<b>" + CharacterDetailMenu.GetName(character.id) + "</b> (" + ScriptLocalization.Get("POWER_RANK_NAME") +
+            "<b>" + CharacterDetailMenu.GetName(character.id) + "</b> (" + I2.Loc.ScriptLocalization.Get("POWER_RANK_NAME") +
             " " + character.rank + ")";
-        heroClassText.text = "<b>" + ScriptLocalization.Get("HEROES_LEVEL_NAME") + " " + character.level + "</b> " +
-                             ScriptLocalization.Get("EXPERIENCE_CLASS_NAME") + " " + ClassDataLoader.Load()
+        heroClassText.text = "<b>" + I2.Loc.ScriptLocalization.Get("HEROES_LEVEL_NAME") + " " + character.level + "</b> " +
+                             I2.Loc.ScriptLocalization.Get("EXPERIENCE_CLASS_NAME") + " " + ClassDataLoader.Load()
                                  .Get(character.classID)
                                  .getClassName();
 
         // Stats start from the new value minus the level. Power subtracts level × 70 instead, so a
         // level 10 hero with 2000 power starts at 1300.
-        hp.SetStatAmount(character.maxHp - character.level, character.maxHp);
-        attack.SetStatAmount(character.maxAttack - character.level, character.maxAttack);
-        defense.SetStatAmount(character.maxDefense - character.level, character.maxDefense);
-        skill.SetStatAmount(character.maxSkill - character.level, character.maxSkill);
-        speed.SetStatAmount(character.maxSpeed - character.level, character.maxSpeed);
-        power.SetStatAmount(character.maxPower - character.level * 70, character.maxPower);
+        hp.SetStatAmount(character.maxHP - character.level, character.maxHP);
+        attack.SetStatAmount(character.attackPower - character.level, character.attackPower);
+        defense.SetStatAmount(character.Defense - character.level, character.Defense);
+        skill.SetStatAmount(character.skillPower - character.level, character.skillPower);
+        speed.SetStatAmount(character.Speed - character.level, character.Speed);
+        power.SetStatAmount(character.displayPower - character.level * 70, character.displayPower);
 
         // Read the level before any awaits so the level visuals get the value from the start of
         // the animation.
@@ -239,10 +239,10 @@ public class submenu_LevelUp : GameMenu, IGameMenu {
         // Waits the full slide time so the items are off screen before the popup banner appears.
         yield return new WaitForSeconds(itemSlideDuration);
         
-        Singleton<GenericPopupController>.Instance.InitializeTopBanner(ScriptLocalization.Get("PANEL_RECEIVED"),
-            ScriptLocalization.Get("MINOR_ASSIGNMENT_COMPLETE"),
-            ScriptLocalization.Get("LEVEL_UP_POP_UP_SUB_T_1"),
-            ScriptLocalization.Get("LEVEL_UP_POP_UP_DESC_T_1"),
+        Singleton<GenericPopupController>.Instance.InitializeTopBanner(I2.Loc.ScriptLocalization.Get("PANEL_RECEIVED"),
+            I2.Loc.ScriptLocalization.Get("MINOR_ASSIGNMENT_COMPLETE"),
+            I2.Loc.ScriptLocalization.Get("LEVEL_UP_POP_UP_SUB_T_1"),
+            I2.Loc.ScriptLocalization.Get("LEVEL_UP_POP_UP_DESC_T_1"),
             TopBannerPopUp.PopUpType.SUCCESSFUL_ASSIGNMENT,
             PVPManager.Instance.UnitEmoteDefeatSprite.packedSprite,
             false);

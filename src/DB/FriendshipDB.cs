@@ -1,0 +1,13 @@
+namespace DB
+{
+    /// <summary>
+    /// Hero friendships. The data lives in the GSStaticData tables; this class keeps no cache of its own, so
+    /// Reset has nothing to clear.
+    /// </summary>
+    public static class FriendshipDB
+    {
+        public static void Reset()
+        {
+        }
+    }
+}

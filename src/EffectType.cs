@@ -1,0 +1,40 @@
+/// <summary>
+/// What an effect does. Effect.FromStaticEffect picks the Effect subclass from it, and
+/// BattleCharacter visits a unit's effects type by type in this order.
+/// </summary>
+public enum EffectType
+{
+    Buff,
+    ChargeUp,
+    Chill,
+    Damage,
+    Deathless,
+    Debuff,
+    Evasion,
+    Freeze,
+    FullTeamCombo,
+    GoFirst,
+    Heal,
+    LastGasp,
+    Mark,
+    ReflectDetrimentalEffects,
+    ReuseLastSkill,
+    Revive,
+    ReviveBlock,
+    Shield,
+    Silence,
+    SkillLockout,
+    StealBuff,
+    StealToken,
+    Stun,
+    Tangle,
+    Taunt,
+    Threshold,
+    TriggerOnStackCount,
+    TrueStrike,
+    Utilize,
+    UtilizeEffects,
+    UtilizePercentHealthMissing,
+    Wound,
+    WyldShield,
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// One battle of a challenge event: its place in the event and the item its first win gives.
+/// </summary>
+[System.Serializable]
+public class GSChallengeEventBattle : GSStaticData<GSChallengeEventBattle>
+{
+    public int battleID;
+    public int battleIndex;
+    public int rewardItemID;
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The kind of battle being played.
+/// </summary>
+public enum GameMode
+{
+    Campaign,
+    PVP,
+    DraftDungeon,
+    Tournament
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Where the game is: starting up, in the village or in a battle.
+/// </summary>
+public enum GameState
+{
+    None,
+    Village,
+    Battle
+}

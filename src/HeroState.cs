@@ -1,0 +1,9 @@
+/// <summary>
+/// A hero's promotional state from GSCharacterStatus.
+/// </summary>
+public enum HeroState
+{
+    None,
+    New,
+    LimitedTime,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A menu that sets up the village's top bar when it opens.
+/// </summary>
+public interface IGameMenu
+{
+    void ChangeTopConfig();
+}

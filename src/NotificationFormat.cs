@@ -1,0 +1,9 @@
+/// <summary>
+/// How a device notification is laid out.
+/// </summary>
+public enum NotificationFormat
+{
+    Default,
+    BigText,
+    BigPicture
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Who a skill may target.
+/// </summary>
+public enum SkillTargetType
+{
+    Enemies,
+    Allies,
+    Caster,
+}

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A scheduled tournament. currentState holds the player's standing in the running tournament,
+/// as the tournament menu last received it from the server.
+/// </summary>
+public class TournamentEvent : GSTournamentEvent, ISchedulable
+{
+    public class State
+    {
+        public int personalTrophies;
+    }
+
+    public static State currentState;
+
+    public GSSchedule schedule { get; set; }
+
+    public static TournamentEvent currentEvent
+    {
+        get { return GSSchedule.GetPhase<TournamentEvent>(ScheduleState.MainPhase); }
+    }
+
+    public static TournamentEvent FromStatic(string id, GSSchedule schedule)
+    {
+        // A JSON round trip keeps the static row untouched when the schedule is set.
+        string json = Newtonsoft.Json.JsonConvert.SerializeObject(GSStaticData<GSTournamentEvent>.ByID(id));
+        TournamentEvent tournament = Newtonsoft.Json.JsonConvert.DeserializeObject<TournamentEvent>(json);
+        tournament.schedule = schedule;
+        return tournament;
+    }
+
+    /// <summary>
+    /// Carries the skill cooldowns of the tournament's earlier battles over to both teams.
+    /// </summary>
+    public void ApplyCooldowns(Dictionary<int, BattleCharacter> heroes, Dictionary<int, Dictionary<int, BattleCharacter>> enemies)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void BadgeClicked()
+    {
+    }
+
+    public bool BadgeVisible()
+    {
+        return schedule != null && schedule.state == ScheduleState.MainPhase;
+    }
+
+    public void UpdateNotifications()
+    {
+    }
+
+    public void MarkSeen()
+    {
+    }
+
+    string ISchedulable.Title { get { return Title; } }
+    string ISchedulable.Desc { get { return Desc; } }
+    string ISchedulable.MainBackgroundImage { get { return MainBackgroundImage; } }
+    string ISchedulable.ActionButtonImage { get { return ActionButtonImage; } }
+    string ISchedulable.InfoTooltipID { get { return InfoTooltipID; } }
+    string ISchedulable.RulesTitleText { get { return RulesTitleText; } }
+    string ISchedulable.RulesTooltipHeaderText { get { return RulesTooltipHeaderText; } }
+    string ISchedulable.RulesTooltipInfoText { get { return RulesTooltipInfoText; } }
+}

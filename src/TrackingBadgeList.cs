@@ -1,0 +1,27 @@
+/*
+ * The village's column of event tracker badges. It tracks nothing until the tutorial has ended
+ * (SetReadyToTrack); UpdateBadges then reloads the schedulables whose badges are visible now.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TrackingBadgeList : MonoBehaviour
+{
+    private bool m_ReadyToTrack;
+    private List<ISchedulable> m_Tracked = new List<ISchedulable>();
+
+    public void SetReadyToTrack()
+    {
+        m_ReadyToTrack = true;
+        UpdateBadges();
+    }
+
+    public void UpdateBadges()
+    {
+        if (!m_ReadyToTrack)
+        {
+            return;
+        }
+        m_Tracked = GSSchedule.GetSchedulablesForTrackerBadges();
+    }
+}

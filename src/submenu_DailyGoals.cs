@@ -1,0 +1,24 @@
+/*
+ * The daily goals tab of menu_DailyGoalsAndAchievements: the quests it lists and whether it shows.
+ */
+using UnityEngine;
+
+public class submenu_DailyGoals : MonoBehaviour
+{
+    private ActiveQuest[] m_Quests = new ActiveQuest[0];
+
+    public void Setup(ActiveQuest[] quests)
+    {
+        m_Quests = quests;
+    }
+
+    public void Activate()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public void Deactivate()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,99 @@
+// Stand-in for the I2 Localization plug-in: the manager of the loaded language sources.
+using System.Collections.Generic;
+
+namespace I2.Loc
+{
+    public static class LocalizationManager
+    {
+        public static List<LanguageSource> Sources = new List<LanguageSource>();
+
+        // The game's own addition: set once the main language source from the bundle is loaded.
+        public static bool postIntroSourceLoaded;
+
+        private static string s_CurrentLanguage;
+
+        /// <summary>
+        /// The language the translations are read in. Until one is set it is the first language of
+        /// the loaded sources. It lives for the whole process, so it outlasts a game restart.
+        /// </summary>
+        public static string CurrentLanguage
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(s_CurrentLanguage) || !HasLanguage(s_CurrentLanguage))
+                {
+                    List<string> languages = GetAllLanguages();
+                    return languages.Count > 0 ? languages[0] : s_CurrentLanguage;
+                }
+                return s_CurrentLanguage;
+            }
+            set
+            {
+                s_CurrentLanguage = value;
+            }
+        }
+
+        public static void AddSource(LanguageSource source)
+        {
+            if (source != null && !Sources.Contains(source))
+            {
+                Sources.Add(source);
+            }
+        }
+
+        public static void RemoveSource(LanguageSource source)
+        {
+            Sources.Remove(source);
+        }
+
+        /// <summary>
+        /// Drops the sources whose objects were destroyed.
+        /// </summary>
+        public static void UpdateSources()
+        {
+            Sources.RemoveAll(source => source == null);
+        }
+
+        /// <summary>
+        /// The term's text in the current language from the first source that has it, else null.
+        /// </summary>
+        public static string GetTranslation(string term)
+        {
+            string language = CurrentLanguage;
+            foreach (LanguageSource source in Sources)
+            {
+                string translation = source != null ? source.GetTranslation(term, language) : null;
+                if (translation != null)
+                {
+                    return translation;
+                }
+            }
+            return null;
+        }
+
+        public static List<string> GetAllLanguages()
+        {
+            List<string> languages = new List<string>();
+            foreach (LanguageSource source in Sources)
+            {
+                if (source == null)
+                {
+                    continue;
+                }
+                foreach (LanguageData language in source.mLanguages)
+                {
+                    if (!languages.Contains(language.Name))
+                    {
+                        languages.Add(language.Name);
+                    }
+                }
+            }
+            return languages;
+        }
+
+        private static bool HasLanguage(string language)
+        {
+            return GetAllLanguages().Contains(language);
+        }
+    }
+}

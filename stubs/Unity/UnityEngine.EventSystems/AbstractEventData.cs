@@ -1,0 +1,23 @@
+// Stand-in for the Unity engine: UnityEngine.EventSystems.AbstractEventData, an event that a handler can mark as used.
+namespace UnityEngine.EventSystems
+{
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+
+        public virtual bool used
+        {
+            get { return m_Used; }
+        }
+
+        public virtual void Reset()
+        {
+            m_Used = false;
+        }
+
+        public virtual void Use()
+        {
+            m_Used = true;
+        }
+    }
+}

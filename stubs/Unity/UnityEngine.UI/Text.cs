@@ -1,0 +1,52 @@
+// Stand-in for the Unity engine: UnityEngine.UI.Text, a UI label (text held, nothing drawn).
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField]
+        protected string m_Text = "";
+
+        [SerializeField]
+        private int m_FontSize = 14;
+
+        private TextGenerator m_TextCache;
+
+        public virtual string text
+        {
+            get { return m_Text; }
+            set { m_Text = value ?? ""; }
+        }
+
+        public int fontSize
+        {
+            get { return m_FontSize; }
+            set { m_FontSize = value; }
+        }
+
+        public bool supportRichText { get; set; } = true;
+        public bool resizeTextForBestFit { get; set; }
+
+        public TextGenerator cachedTextGenerator
+        {
+            get
+            {
+                if (m_TextCache == null)
+                {
+                    m_TextCache = new TextGenerator(() => m_Text);
+                }
+                return m_TextCache;
+            }
+        }
+
+        // A rough measure without a font: half the font size per character, one line.
+        public virtual float preferredWidth
+        {
+            get { return m_Text.Length * m_FontSize * 0.5f; }
+        }
+
+        public virtual float preferredHeight
+        {
+            get { return m_FontSize * 1.2f * (m_Text.Split('\n').Length); }
+        }
+    }
+}

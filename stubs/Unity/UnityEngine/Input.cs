@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine: UnityEngine.Input, the mouse and touches. The state is set by the host (no device here).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        private static readonly bool[] s_Held = new bool[3];
+        private static readonly bool[] s_Down = new bool[3];
+        private static readonly bool[] s_Up = new bool[3];
+
+        public static Vector3 mousePosition { get; set; }
+        public static int touchCount { get; set; }
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static bool GetMouseButton(int button)
+        {
+            return IsSet(s_Held, button);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return IsSet(s_Down, button);
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return IsSet(s_Up, button);
+        }
+
+        // Sets a mouse button's state for the current frame.
+        internal static void SetMouseButton(int button, bool held, bool down, bool up)
+        {
+            s_Held[button] = held;
+            s_Down[button] = down;
+            s_Up[button] = up;
+        }
+
+        private static bool IsSet(bool[] flags, int button)
+        {
+            return button >= 0 && button < flags.Length && flags[button];
+        }
+    }
+}

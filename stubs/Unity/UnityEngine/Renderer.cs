@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine: UnityEngine.Renderer, what draws a mesh (materials held, nothing drawn).
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        private Material[] m_Materials = new Material[0];
+
+        public bool enabled { get; set; } = true;
+
+        public Material[] materials
+        {
+            get { return m_Materials; }
+            set { m_Materials = value ?? new Material[0]; }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return m_Materials; }
+            set { materials = value; }
+        }
+
+        public Material material
+        {
+            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+            set { m_Materials = new Material[] { value }; }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return material; }
+            set { material = value; }
+        }
+    }
+}
