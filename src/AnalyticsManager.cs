@@ -3,7 +3,7 @@ using UnityEngine.Purchasing;
 
 /// <summary>
 /// Records the game's analytics events: session, loading, tutorial, battles, purchases and guild
-/// actions. The events are kept in memory; nothing leaves this machine.
+/// actions. The events are kept in memory and written to the log; nothing leaves this machine.
 /// </summary>
 public class AnalyticsManager : Singleton<AnalyticsManager>
 {
@@ -17,7 +17,9 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
     private void Record(string name, params object[] values)
     {
-        m_Events.Add(name + " " + string.Join(",", values) + " @" + area);
+        string line = name + (values.Length > 0 ? " " + string.Join(",", values) : "") + (string.IsNullOrEmpty(area) ? "" : " @" + area);
+        m_Events.Add(line);
+        UnityEngine.Debug.Log("AnalyticsManager: " + line);
     }
 
     public void SetUrl(string url)

@@ -1,12 +1,17 @@
 using System;
 using System.Collections;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// Asks the endpoints service where the game's servers are, and hands the answer to a callback with
-/// the service's address.
+/// the service's address. The service's address is the GAME_ENDPOINTS_URL setting.
 /// </summary>
 public class EndpointManager
 {
+    public const string URL_SETTING = "GAME_ENDPOINTS_URL";
+
     private static EndpointManager s_Instance;
 
     public static EndpointManager Instance
@@ -22,11 +27,42 @@ public class EndpointManager
     }
 
     /// <summary>
-    /// Coroutine: requests the endpoints and calls onEndpoints(url, endpoints) with the reply.
+    /// Coroutine: requests the endpoints and calls onEndpoints(url, endpoints) with the reply. When
+    /// the request or the reply fails the error is logged and onEndpoints is not called, so the
+    /// caller finds no server address.
     /// </summary>
     public IEnumerator Initialize(Action<string, EndpointsObject> onEndpoints)
     {
-        yield return null;
-        throw new NotImplementedException();
+        string url = Environment.GetEnvironmentVariable(URL_SETTING);
+        if (string.IsNullOrEmpty(url))
+        {
+            Debug.LogError("EndpointManager.Initialize: " + URL_SETTING + " is not set");
+            yield break;
+        }
+
+        UnityWebRequest request = UnityWebRequest.Get(url);
+        yield return request.SendWebRequest();
+        EndpointsObject endpoints = null;
+        if (request.result == UnityWebRequest.Result.Success)
+        {
+            try
+            {
+                endpoints = JsonConvert.DeserializeObject<EndpointsObject>(request.downloadHandler.text);
+            }
+            catch (JsonException e)
+            {
+                Debug.LogError("EndpointManager.Initialize: bad reply from " + url + ": " + e.Message);
+            }
+        }
+        else
+        {
+            Debug.LogError("EndpointManager.Initialize: " + url + " failed: " + request.error);
+        }
+        request.Dispose();
+
+        if (endpoints != null && onEndpoints != null)
+        {
+            onEndpoints(url, endpoints);
+        }
     }
 }

@@ -9,6 +9,8 @@ using Newtonsoft.Json.Linq;
 /// </summary>
 public abstract class GSStaticData
 {
+    public const string BINDATA_BUNDLE = "bindata";
+
     [JsonProperty("id")]
     public string id;
 
@@ -60,12 +62,30 @@ public abstract class GSStaticData
 /// </summary>
 public class GSStaticData<T> : GSStaticData
 {
+    private static Dictionary<string, T> s_Data;
+
     /// <summary>
-    /// The rows keyed by id, in the order of the text. Null until the table is loaded.
+    /// The rows keyed by id, in the order of the text. Read first, the table loads from the bindata
+    /// bundle; null while that bundle is not loaded.
     /// </summary>
-    public static Dictionary<string, T> data;
+    public static Dictionary<string, T> data
+    {
+        get
+        {
+            EnsureLoadedFromBinary();
+            return s_Data;
+        }
+    }
 
     private static readonly Action s_Clear = Clear;
+
+    /// <summary>
+    /// True once the table is loaded; reading it does not load it.
+    /// </summary>
+    public static bool IsLoaded
+    {
+        get { return s_Data != null; }
+    }
 
     public static string tableName
     {
@@ -75,7 +95,7 @@ public class GSStaticData<T> : GSStaticData
     public static T ByID(string id)
     {
         T row;
-        if (data == null || id == null || !data.TryGetValue(id, out row))
+        if (id == null || data == null || !data.TryGetValue(id, out row))
         {
             return default(T);
         }
@@ -84,18 +104,33 @@ public class GSStaticData<T> : GSStaticData
 
     public static bool IDExists(string id)
     {
-        return data != null && id != null && data.ContainsKey(id);
+        return id != null && data != null && data.ContainsKey(id);
     }
 
     /// <summary>
-    /// Makes sure the table is loaded. In the game its text comes from the bindata asset bundle.
+    /// Makes sure the table is loaded. Its text is the TextAsset named tableName in the bindata
+    /// bundle. While that bundle is not loaded the table stays unloaded; a table the bundle lacks
+    /// loads empty, with a warning.
     /// </summary>
     public static void EnsureLoadedFromBinary()
     {
-        if (data == null)
+        if (s_Data != null)
         {
-            throw new NotImplementedException();
+            return;
         }
+        UnityEngine.AssetBundle bindata = Core.ABMs.GetLoadedBundle(BINDATA_BUNDLE);
+        if (bindata == null)
+        {
+            return;
+        }
+        UnityEngine.TextAsset text = bindata.Contains(tableName) ? bindata.LoadAsset(tableName, typeof(UnityEngine.TextAsset)) as UnityEngine.TextAsset : null;
+        if (text == null)
+        {
+            UnityEngine.Debug.LogWarning("GSStaticData: the " + BINDATA_BUNDLE + " bundle has no table " + tableName + "; it is empty");
+            LoadFromText("[]");
+            return;
+        }
+        LoadFromText(text.text);
     }
 
     /// <summary>
@@ -104,7 +139,7 @@ public class GSStaticData<T> : GSStaticData
     /// </summary>
     public static void LoadFromText(string json)
     {
-        if (data != null)
+        if (s_Data != null)
         {
             Clear();
         }
@@ -133,7 +168,7 @@ public class GSStaticData<T> : GSStaticData
             }
         }
 
-        data = rows;
+        s_Data = rows;
         RegisterTable(s_Clear);
         foreach (T row in rows.Values)
         {
@@ -148,6 +183,6 @@ public class GSStaticData<T> : GSStaticData
     {
         GSStaticData row = (GSStaticData)Activator.CreateInstance(typeof(T), true);
         row.ClearStaticCache();
-        data = null;
+        s_Data = null;
     }
 }

@@ -368,7 +368,7 @@ public class LoginManager : MonoBehaviour
 
                 var name = logObj.userData.username;
 
-                BlitzHelper.currentUser = new LocalUser(BlitzPlayerPrefs.GetInt("userID", 0), name, BlitzPlayerPrefs.GetString("pass", null), userExp,
+                BlitzHelper.currentUser = new LocalUser(BlitzPlayerPrefs.GetInt("userID", 0), name, BlitzPlayerPrefs.GetString("userPass", null), userExp,
                     currencies, items, units, keys, activeStamina, pets, pvpDefenders, numTrophies, pvpKills, pvpChestCooldownTimeStamp, activeQuests,
                     dailyHeroData, dailyHeroPieces, dailyHeroPiecesNew, userABTestGroups, creationTimeStamp, logObj.allProgressionEventProgress,
                     guildInfo, logObj.guild_chat_update_time, logObj.guild_activity_log_update_time, statsObj, tieredGachaProgress, logObj.gGifts);

@@ -1,27 +1,19 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// Shows the game's popups: okay and confirmation dialogs, and the story dialogue. The open dialog
-/// is kept as a Popup; a press on one of its buttons closes it and runs that button's action.
+/// Shows the game's popups: okay and confirmation dialogs, and the story dialogue. A dialog is a
+/// "Popup" object under this object's canvas with a Title and a Description text and one button per
+/// choice ("Button1", "Button2", each with a Text); a press closes the dialog and runs that button's
+/// action. Kept across scene loads; made on first use when no scene has one.
 /// </summary>
 public class PopupManager : MonoBehaviour
 {
-    /// <summary>
-    /// An open dialog: its texts, and per button its text, colour and action.
-    /// </summary>
-    public class Popup
-    {
-        public string title;
-        public string description;
-        public string[] buttonTexts;
-        public Color[] buttonColors;
-        public Action[] buttonActions;
-    }
-
     private static PopupManager s_Instance;
 
-    private Popup m_Popup;
+    private readonly List<GameObject> m_Popups = new List<GameObject>();
     private DB.StoryDB.BattleStory m_Story;
     private Action m_OnStoryComplete;
 
@@ -30,18 +22,20 @@ public class PopupManager : MonoBehaviour
         if (s_Instance == null)
         {
             s_Instance = FindObjectOfType<PopupManager>();
+            if (s_Instance == null)
+            {
+                GameObject go = new GameObject("PopupManager", typeof(RectTransform), typeof(Canvas));
+                s_Instance = go.AddComponent<PopupManager>();
+                DontDestroyOnLoad(go);
+            }
         }
         return s_Instance;
     }
 
-    public Popup currentPopup
-    {
-        get { return m_Popup; }
-    }
-
     public bool IsPopupActive()
     {
-        return m_Popup != null || m_Story != null;
+        m_Popups.RemoveAll(p => p == null);
+        return m_Popups.Count > 0 || m_Story != null;
     }
 
     public void NewOkayPopup(string title, string description, Action onOkay = null)
@@ -66,19 +60,6 @@ public class PopupManager : MonoBehaviour
             () => { if (onAnswer != null) onAnswer(true); },
             () => { if (onAnswer != null) onAnswer(false); },
             ColorConstants.buttonGreen, ColorConstants.buttonRed);
-    }
-
-    /// <summary>
-    /// Closes the open dialog and runs the action of its button at index.
-    /// </summary>
-    public void PressButton(int index)
-    {
-        Popup popup = m_Popup;
-        m_Popup = null;
-        if (popup != null && popup.buttonActions[index] != null)
-        {
-            popup.buttonActions[index]();
-        }
     }
 
     /// <summary>
@@ -110,13 +91,43 @@ public class PopupManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Builds the dialog on top of any open one (named "Popup2", "Popup3"... while others are open).
+    /// </summary>
     private void Open(string title, string description, string[] buttonTexts, Color[] buttonColors, Action[] buttonActions)
     {
-        m_Popup = new Popup();
-        m_Popup.title = title;
-        m_Popup.description = description;
-        m_Popup.buttonTexts = buttonTexts;
-        m_Popup.buttonColors = buttonColors;
-        m_Popup.buttonActions = buttonActions;
+        m_Popups.RemoveAll(p => p == null);
+        string popupName = "Popup";
+        for (int n = 2; m_Popups.Exists(p => p.name == popupName); n++)
+        {
+            popupName = "Popup" + n;
+        }
+        GameObject popup = NewChild(transform, popupName, typeof(Image));
+        m_Popups.Add(popup);
+        NewChild(popup.transform, "Title", typeof(Text)).GetComponent<Text>().text = title;
+        NewChild(popup.transform, "Description", typeof(Text)).GetComponent<Text>().text = description;
+        for (int i = 0; i < buttonTexts.Length; i++)
+        {
+            GameObject buttonGO = NewChild(popup.transform, "Button" + (i + 1), typeof(Image), typeof(Button));
+            buttonGO.GetComponent<Image>().color = buttonColors[i];
+            NewChild(buttonGO.transform, "Text", typeof(Text)).GetComponent<Text>().text = buttonTexts[i];
+            Action action = buttonActions[i];
+            buttonGO.GetComponent<Button>().onClick.AddListener(() =>
+            {
+                m_Popups.Remove(popup);
+                Destroy(popup);
+                if (action != null)
+                {
+                    action();
+                }
+            });
+        }
+    }
+
+    private static GameObject NewChild(Transform parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components);
+        go.transform.SetParent(parent, false);
+        return go;
     }
 }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using ServerObjects;
+using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// Builds the game's messages to the server and hands their replies back. Every message is a JSON
@@ -62,7 +65,35 @@ public class ServerManager : Singleton<ServerManager>
     public void SendWWWMessage(string type, string json, string tag, Action<string> callback)
     {
         m_MessagesSent++;
-        throw new NotImplementedException();
+        StartCoroutine(Send(json, tag, callback));
+    }
+
+    private IEnumerator Send(string json, string tag, Action<string> callback)
+    {
+        string reply = null;
+        if (string.IsNullOrEmpty(Settings.serverAddress))
+        {
+            Debug.LogError("ServerManager." + tag + ": no server address");
+            yield return null;
+        }
+        else
+        {
+            UnityWebRequest request = UnityWebRequest.Post(Settings.serverAddress, json);
+            yield return request.SendWebRequest();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                reply = request.downloadHandler.text;
+            }
+            else
+            {
+                Debug.LogError("ServerManager." + tag + " failed: " + request.error);
+            }
+            request.Dispose();
+        }
+        if (callback != null)
+        {
+            callback(reply);
+        }
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Core
 {
     /// <summary>
-    /// A request to load several bundles; done when all are loaded.
+    /// A request to load several bundles; done when each is loaded or failed.
     /// </summary>
     public class BundleListHandle
     {
@@ -20,7 +20,7 @@ namespace Core
         {
             foreach (string bundle in m_Bundles)
             {
-                if (!m_Manager.IsAssetBundleLoaded(bundle))
+                if (!m_Manager.IsAssetBundleLoaded(bundle) && !m_Manager.IsAssetBundleFailed(bundle))
                 {
                     return false;
                 }

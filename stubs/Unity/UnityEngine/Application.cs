@@ -58,6 +58,13 @@ namespace UnityEngine
             Debug.Log("Application.OpenURL: " + url);
         }
 
+        // Reads the setting again at the next use and forgets Quit (Engine.Reset).
+        internal static void Reset()
+        {
+            s_PersistentDataPath = null;
+            quitRequested = false;
+        }
+
         public static void Quit()
         {
             quitRequested = true;

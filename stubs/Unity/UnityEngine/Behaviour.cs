@@ -6,11 +6,23 @@ namespace UnityEngine
         [SerializeField]
         private bool m_Enabled = true;
 
-        // OnEnable/OnDisable are the frame loop's business (a later issue); this only stores the state.
+        // A script gets OnEnable/OnDisable when this changes while its object is active.
         public bool enabled
         {
             get { return m_Enabled; }
-            set { m_Enabled = value; }
+            set
+            {
+                if (m_Enabled == value)
+                {
+                    return;
+                }
+                m_Enabled = value;
+                MonoBehaviour mb = this as MonoBehaviour;
+                if (mb != null)
+                {
+                    PlayerLoop.UpdateState(mb);
+                }
+            }
         }
 
         public bool isActiveAndEnabled

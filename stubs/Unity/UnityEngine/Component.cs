@@ -12,6 +12,9 @@ namespace UnityEngine
 
         private GameObject m_GameObject;
 
+        // True once its null serialized fields got their placeholders.
+        internal bool m_Filled;
+
         public Component()
         {
             m_GameObject = s_Constructing;
@@ -92,6 +95,14 @@ namespace UnityEngine
             {
                 Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                 return;
+            }
+            if (isDestroyed)
+            {
+                return;
+            }
+            if (this is MonoBehaviour)
+            {
+                PlayerLoop.Destroying((MonoBehaviour)this);
             }
             if (!ReferenceEquals(m_GameObject, null))
             {

@@ -1,15 +1,23 @@
 // Stand-in for the Unity engine: UnityEngine.Coroutine, a routine started by MonoBehaviour.StartCoroutine.
-// It holds the routine and its owner; the frame loop (a later issue) steps it.
+// The player loop steps it: m_Stack holds the routine and the IEnumerators it yielded, m_Wait what it waits for.
 using System.Collections;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public sealed class Coroutine : YieldInstruction
     {
+        internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+        internal object m_Wait;
+        internal int m_WaitFrame;
+        internal int m_EndFrame;
+        internal float m_ResumeTime;
+
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             this.routine = routine;
+            m_Stack.Push(routine);
         }
 
         internal MonoBehaviour owner { get; private set; }
@@ -22,6 +30,7 @@ namespace UnityEngine
         internal void Stop()
         {
             isDone = true;
+            m_Stack.Clear();
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.GameObject, a named holder of components in a Transform hierarchy.
 using System;
 using System.Collections.Generic;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -14,6 +15,11 @@ namespace UnityEngine
         private string m_Tag = "Untagged";
         private int m_Layer;
 
+        // The scene of a root object (null: a prefab, in no scene); a child is in its root's scene.
+        internal SceneData m_Scene;
+        // Set while the object is being destroyed.
+        internal bool m_Dying;
+
         public GameObject() : this("New Game Object")
         {
         }
@@ -21,6 +27,7 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
+            m_Scene = PlayerLoop.s_PrefabDepth > 0 ? null : SceneManager.SceneForNewObject();
             m_Transform = (Transform)CreateComponent(typeof(Transform));
             m_Components.Add(m_Transform);
             s_All.Add(this);
@@ -70,13 +77,42 @@ namespace UnityEngine
             set { m_Layer = value; }
         }
 
-        // Set by DontDestroyOnLoad on a root object: a scene load keeps it.
-        internal bool keptOnLoad { get; set; }
+        public Scene scene
+        {
+            get { return new Scene(m_Transform.root.gameObject.m_Scene); }
+        }
 
-        // OnEnable/OnDisable are the frame loop's business (a later issue); this only stores the state.
+        // In a loaded scene (not a prefab) and not destroyed or being destroyed: the player loop runs its scripts.
+        internal bool inWorld
+        {
+            get
+            {
+                Transform t = m_Transform;
+                while (true)
+                {
+                    GameObject go = t.gameObject;
+                    if (go.m_Dying || go.isDestroyed)
+                    {
+                        return false;
+                    }
+                    if (ReferenceEquals(t.parent, null))
+                    {
+                        return go.m_Scene != null && go.m_Scene.loaded;
+                    }
+                    t = t.parent;
+                }
+            }
+        }
+
+        // Scripts below get Awake/OnEnable or OnDisable when this changes whether they are active.
         public void SetActive(bool value)
         {
+            if (m_ActiveSelf == value)
+            {
+                return;
+            }
             m_ActiveSelf = value;
+            PlayerLoop.Refresh(this);
         }
 
         public bool CompareTag(string tag)
@@ -121,6 +157,16 @@ namespace UnityEngine
             }
             Component c = CreateComponent(componentType);
             m_Components.Add(c);
+            MonoBehaviour mb = c as MonoBehaviour;
+            if (mb != null)
+            {
+                PlayerLoop.Register(mb);
+            }
+            if (PlayerLoop.FillsNow(this))
+            {
+                PlayerLoop.FillTree(this);
+            }
+            PlayerLoop.Refresh(this);
             return c;
         }
 
@@ -350,10 +396,16 @@ namespace UnityEngine
 
         // ---- finding ----
 
-        // Every GameObject that exists and is not destroyed.
+        // Every GameObject that exists and is not destroyed, prefabs too.
         internal static List<GameObject> AllGameObjects()
         {
             return new List<GameObject>(s_All);
+        }
+
+        // The root objects of a scene, in the order they were made.
+        internal static List<GameObject> RootsIn(SceneData scene)
+        {
+            return s_All.FindAll(go => go.m_Scene == scene && ReferenceEquals(go.m_Transform.parent, null));
         }
 
         // By name, or by a path "a/b/c" from a root object; active objects only, as in Unity.
@@ -370,7 +422,7 @@ namespace UnityEngine
                 string rootName = slash < 0 ? path : path.Substring(0, slash);
                 foreach (GameObject go in s_All)
                 {
-                    if (!ReferenceEquals(go.m_Transform.parent, null) || go.name != rootName || !go.activeInHierarchy)
+                    if (!ReferenceEquals(go.m_Transform.parent, null) || go.name != rootName || !go.activeInHierarchy || !go.inWorld)
                     {
                         continue;
                     }
@@ -384,7 +436,7 @@ namespace UnityEngine
             }
             foreach (GameObject go in s_All)
             {
-                if (go.name == name && go.activeInHierarchy)
+                if (go.name == name && go.activeInHierarchy && go.inWorld)
                 {
                     return go;
                 }
@@ -396,7 +448,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_All)
             {
-                if (go.m_Tag == tag && go.activeInHierarchy)
+                if (go.m_Tag == tag && go.activeInHierarchy && go.inWorld)
                 {
                     return go;
                 }
@@ -406,22 +458,29 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        // Children first, then the components, then this object, which leaves its parent.
+        // Children first, then the components (scripts get OnDisable and OnDestroy), then this object, which
+        // leaves its parent.
         internal override void DestroyNow()
         {
-            if (isDestroyed)
+            if (isDestroyed || m_Dying)
             {
                 return;
             }
+            m_Dying = true;
             foreach (Transform child in m_Transform.ChildList())
             {
                 child.gameObject.DestroyNow();
             }
             for (int i = m_Components.Count - 1; i >= 0; i--)
             {
-                if (!(m_Components[i] is Transform))
+                if (i < m_Components.Count && !(m_Components[i] is Transform))
                 {
-                    m_Components[i].MarkDestroyed();
+                    Component c = m_Components[i];
+                    if (c is MonoBehaviour)
+                    {
+                        PlayerLoop.Destroying((MonoBehaviour)c);
+                    }
+                    c.MarkDestroyed();
                 }
             }
             m_Transform.DetachFromParent();

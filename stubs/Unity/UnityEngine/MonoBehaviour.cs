@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine: UnityEngine.MonoBehaviour, base of the game's scripts.
-// Unity's messages (Awake, Start, Update, OnEnable, ...) are not declared here: the engine finds them by reflection.
+// Unity's messages (Awake, Start, Update, OnEnable, ...) are not declared here: the player loop finds them by reflection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -10,15 +11,27 @@ namespace UnityEngine
     {
         private readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-        // The coroutine is recorded here; stepping it through its yields is the frame loop's business (a later issue).
+        // Where the script is in its life: Awake called, OnEnable called (and OnDisable not since), Start called.
+        internal bool m_Awoken;
+        internal bool m_EnableCalled;
+        internal bool m_Started;
+
+        // The routine runs at once up to its first yield; the player loop resumes it. As in Unity, an inactive
+        // object can't start one.
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)
             {
                 throw new NullReferenceException("routine is null");
             }
+            if (!PlayerLoop.CanRunCoroutines(this))
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
             Coroutine c = new Coroutine(this, routine);
             m_Coroutines.Add(c);
+            PlayerLoop.Started(c);
             return c;
         }
 
@@ -29,15 +42,19 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            System.Reflection.MethodInfo m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
             object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-            Coroutine c = StartCoroutine((IEnumerator)m.Invoke(this, args));
-            c.methodName = methodName;
+            IEnumerator routine = (IEnumerator)m.Invoke(this, args);
+            Coroutine c = StartCoroutine(routine);
+            if (c != null)
+            {
+                c.methodName = methodName;
+            }
             return c;
         }
 
@@ -68,7 +85,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines()
         {
-            foreach (Coroutine c in m_Coroutines)
+            foreach (Coroutine c in m_Coroutines.ToArray())
             {
                 c.Stop();
             }

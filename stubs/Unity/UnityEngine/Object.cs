@@ -158,8 +158,8 @@ namespace UnityEngine
 
         // A GameObject (or a component's GameObject) is copied with its whole hierarchy: every
         // component is created anew and gets the serialized fields of the original, references
-        // inside the copied hierarchy pointing at the copies. Other objects are copied field by field.
-        // Awake/OnEnable are the frame loop's business (a later issue).
+        // inside the copied hierarchy pointing at the copies; fields still null get new placeholders.
+        // Other objects are copied field by field. The copy's scripts then get Awake/OnEnable.
         private static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(original, null))
@@ -182,20 +182,48 @@ namespace UnityEngine
             }
 
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject cloneGo = CloneHierarchy(srcGo, map);
-            foreach (KeyValuePair<Object, Object> pair in map)
+            GameObject cloneGo;
+            PlayerLoop.s_Deferred++;
+            try
             {
-                Component from = pair.Key as Component;
-                if (from != null && !(from is Transform))
+                PlayerLoop.s_NoFill++;
+                PlayerLoop.s_PrefabDepth++;
+                try
                 {
-                    SerializedFields.Copy(from, (Component)pair.Value, map);
+                    cloneGo = CloneHierarchy(srcGo, map);
+                    foreach (KeyValuePair<Object, Object> pair in map)
+                    {
+                        Component from = pair.Key as Component;
+                        if (from != null && !(from is Transform))
+                        {
+                            SerializedFields.Copy(from, (Component)pair.Value, map);
+                        }
+                    }
+                }
+                finally
+                {
+                    PlayerLoop.s_NoFill--;
+                    PlayerLoop.s_PrefabDepth--;
+                }
+                cloneGo.name = srcGo.name + "(Clone)";
+                if (parent != null)
+                {
+                    cloneGo.transform.SetParent(parent, worldPositionStays);
+                }
+                else
+                {
+                    cloneGo.m_Scene = PlayerLoop.s_PrefabDepth > 0 ? null : UnityEngine.SceneManagement.SceneManager.SceneForNewObject();
                 }
             }
-            cloneGo.name = srcGo.name + "(Clone)";
-            if (parent != null)
+            finally
             {
-                cloneGo.transform.SetParent(parent, worldPositionStays);
+                PlayerLoop.s_Deferred--;
             }
+            if (PlayerLoop.FillsNow(cloneGo))
+            {
+                PlayerLoop.FillTree(cloneGo);
+            }
+            PlayerLoop.Refresh(cloneGo);
             return !ReferenceEquals(srcComponent, null) ? map[srcComponent] : cloneGo;
         }
 
@@ -260,7 +288,12 @@ namespace UnityEngine
             DestroyImmediate(obj);
         }
 
-        // Destroys every pending object whose time has come. Called by the frame loop at the end of a frame.
+        internal static void ClearPendingDestroys()
+        {
+            s_PendingDestroys.Clear();
+        }
+
+        // Destroys every pending object whose time has come. Called by the player loop at the end of a frame.
         internal static void DestroyPending()
         {
             float now = Time.time;
@@ -293,7 +326,11 @@ namespace UnityEngine
             {
                 Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
             }
-            go.transform.root.gameObject.keptOnLoad = true;
+            GameObject root = go.transform.root.gameObject;
+            if (root.m_Scene != null)
+            {
+                root.m_Scene = UnityEngine.SceneManagement.SceneManager.dontDestroyOnLoadScene;
+            }
         }
 
         // ---- Find ----
@@ -317,13 +354,13 @@ namespace UnityEngine
             return result;
         }
 
-        // Objects of active GameObjects in the loaded scenes, as Unity finds them.
+        // Objects of active GameObjects in the loaded scenes (DontDestroyOnLoad ones too), as Unity finds them.
         public static Object[] FindObjectsOfType(Type type)
         {
             List<Object> found = new List<Object>();
             foreach (GameObject go in GameObject.AllGameObjects())
             {
-                if (!go.activeInHierarchy)
+                if (!go.activeInHierarchy || !go.inWorld)
                 {
                     continue;
                 }

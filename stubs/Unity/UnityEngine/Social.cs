@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UnityEngine.Social, the platform's social service (nobody is signed in).
+// Stand-in for the Unity engine: UnityEngine.Social, the platform's social service: signs in the identity that the
+// PLATFORM_USER_ID setting names, else nobody.
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -18,13 +19,14 @@ namespace UnityEngine
 
         private sealed class LocalPlayer : ILocalUser
         {
-            public string id { get { return ""; } }
-            public string userName { get { return ""; } }
-            public bool authenticated { get { return false; } }
+            public string id { get { return authenticated ? System.Environment.GetEnvironmentVariable("PLATFORM_USER_ID") : ""; } }
+            public string userName { get { return id; } }
+            public bool authenticated { get; private set; }
 
             public void Authenticate(System.Action<bool> callback)
             {
-                callback(false);
+                authenticated = !string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("PLATFORM_USER_ID"));
+                callback(authenticated);
             }
         }
     }

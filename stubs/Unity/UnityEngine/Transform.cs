@@ -62,6 +62,11 @@ namespace UnityEngine
             if (!ReferenceEquals(m_Parent, null))
             {
                 m_Parent.m_Children.Remove(this);
+                if (ReferenceEquals(p, null))
+                {
+                    // A new root stays in the scene it was in.
+                    gameObject.m_Scene = m_Parent.root.gameObject.m_Scene;
+                }
             }
             m_Parent = p;
             if (!ReferenceEquals(p, null))
@@ -75,6 +80,7 @@ namespace UnityEngine
                 Vector3 parentScale = !ReferenceEquals(p, null) ? p.lossyScale : Vector3.one;
                 m_LocalScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
             }
+            PlayerLoop.Refresh(gameObject);
         }
 
         public Transform GetChild(int index)

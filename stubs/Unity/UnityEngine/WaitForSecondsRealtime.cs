@@ -20,7 +20,7 @@ namespace UnityEngine
                 {
                     m_WaitUntilTime = Time.realtimeSinceStartup + waitTime;
                 }
-                bool wait = Time.realtimeSinceStartup < m_WaitUntilTime;
+                bool wait = Time.realtimeSinceStartup < m_WaitUntilTime - 1e-4f;
                 if (!wait)
                 {
                     m_WaitUntilTime = -1f;

@@ -1,0 +1,18 @@
+// Stand-in for the Unity engine: UnityEngine.AssetBundleRequest, an asset loaded from a bundle (done at once here).
+namespace UnityEngine
+{
+    public class AssetBundleRequest : AsyncOperation
+    {
+        internal AssetBundleRequest(Object asset)
+        {
+            this.asset = asset;
+        }
+
+        public Object asset { get; private set; }
+
+        public Object[] allAssets
+        {
+            get { return asset != null ? new Object[] { asset } : new Object[0]; }
+        }
+    }
+}
