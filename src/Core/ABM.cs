@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -29,11 +30,24 @@ namespace Core
         private readonly List<BundleLevelHandle> m_SceneLoads = new List<BundleLevelHandle>();
         // Bytes of the current run of downloads: finished ones, and the size of the finished ones.
         private long m_BytesDone;
+        // The size of each bundle, from the manifest the manager asks for when it is created.
+        private readonly Dictionary<string, long> m_BundleSizes = new Dictionary<string, long>();
+        private UnityWebRequest m_ManifestRequest;
 
         protected ABM(string name, string url)
         {
             m_Name = name;
             m_Url = url;
+            m_ManifestRequest = UnityWebRequest.Get(url + "manifest");
+            m_ManifestRequest.SendWebRequest();
+        }
+
+        /// <summary>
+        /// True once the manifest of bundle sizes has arrived (or failed).
+        /// </summary>
+        public bool IsInitialized()
+        {
+            return m_ManifestRequest == null;
         }
 
         public string name
@@ -261,13 +275,24 @@ namespace Core
         {
             downloaded += m_BytesDone;
             total += m_BytesDone;
-            foreach (UnityWebRequest request in m_Downloads.Values)
+            foreach (KeyValuePair<string, UnityWebRequest> download in m_Downloads)
             {
-                long bytes = (long)request.downloadedBytes;
-                float progress = request.downloadProgress;
-                downloaded += bytes;
-                total += progress > 0f && progress <= 1f ? (long)(bytes / progress) : bytes;
+                downloaded += (long)download.Value.downloadedBytes;
+                total += BundleSize(download.Key);
             }
+            foreach (string bundle in m_LoadRequests)
+            {
+                if (!m_Downloads.ContainsKey(bundle))
+                {
+                    total += BundleSize(bundle);
+                }
+            }
+        }
+
+        private long BundleSize(string bundle)
+        {
+            long size;
+            return m_BundleSizes.TryGetValue(bundle, out size) ? size : 0;
         }
 
         /// <summary>
@@ -276,6 +301,20 @@ namespace Core
         /// </summary>
         public void Update(bool backgroundAllowed)
         {
+            if (m_ManifestRequest != null && m_ManifestRequest.isDone)
+            {
+                if (m_ManifestRequest.result == UnityWebRequest.Result.Success)
+                {
+                    JsonConvert.PopulateObject(m_ManifestRequest.downloadHandler.text, m_BundleSizes);
+                }
+                else
+                {
+                    Debug.LogError("ABM " + m_Name + ": no bundle manifest: " + m_ManifestRequest.error);
+                }
+                m_ManifestRequest.Dispose();
+                m_ManifestRequest = null;
+            }
+
             List<string> finished = new List<string>();
             foreach (KeyValuePair<string, UnityWebRequest> download in m_Downloads)
             {

@@ -43,6 +43,13 @@ namespace Core
 
         public static bool Initialized()
         {
+            foreach (ABM manager in s_Managers.Values)
+            {
+                if (!manager.IsInitialized())
+                {
+                    return false;
+                }
+            }
             return s_Managers.Count > 0;
         }
 

@@ -68,6 +68,16 @@ namespace GameServer
             {
                 return listing;
             }
+            if (name == "manifest")
+            {
+                // The size in bytes of every bundle, read by the game's bundle managers when they start.
+                JObject sizes = new JObject();
+                foreach (KeyValuePair<string, string> bundle in m_Bundles)
+                {
+                    sizes[bundle.Key] = System.Text.Encoding.UTF8.GetByteCount(bundle.Value);
+                }
+                return sizes.ToString(Formatting.None);
+            }
             if (!Regex.IsMatch(name, "^[A-Za-z0-9_.-]+$"))
             {
                 throw new ArgumentException("bad bundle name " + name);
