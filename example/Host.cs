@@ -126,7 +126,17 @@ public static class Host
         }
         if (button == null)
         {
-            output.AppendLine("press: no active, interactable Button at " + path);
+            // A Toggle flips, as a press on it does.
+            foreach (GameObject go in FindAll(path))
+            {
+                Toggle toggle = go.GetComponent<Toggle>();
+                if (toggle != null && toggle.IsActive() && toggle.IsInteractable())
+                {
+                    toggle.isOn = !toggle.isOn;
+                    return;
+                }
+            }
+            output.AppendLine("press: no active, interactable Button or Toggle at " + path);
             return;
         }
         button.onClick.Invoke();
@@ -146,7 +156,25 @@ public static class Host
         }
         if (field == null)
         {
-            output.AppendLine("type: no active InputField at " + path);
+            // A Dropdown takes the option whose text is TEXT, else the first that contains it, else the option
+            // at that index.
+            foreach (GameObject go in FindAll(path))
+            {
+                Dropdown dropdown = go.GetComponent<Dropdown>();
+                if (dropdown != null && dropdown.IsActive() && dropdown.IsInteractable())
+                {
+                    int index = dropdown.options.FindIndex(o => string.Equals(o.text, text, StringComparison.OrdinalIgnoreCase));
+                    index = index >= 0 ? index : dropdown.options.FindIndex(o => o.text != null && o.text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+                    if (index < 0 && !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
+                    {
+                        output.AppendLine("type: no option " + text + " at " + path);
+                        return;
+                    }
+                    dropdown.value = index;
+                    return;
+                }
+            }
+            output.AppendLine("type: no active InputField or Dropdown at " + path);
             return;
         }
         field.ActivateInputField();
@@ -154,8 +182,9 @@ public static class Host
         field.DeactivateInputField();
     }
 
-    // A public method of the active component of that type (FindObjectOfType), else a public static method of the
-    // type; the arguments are converted to the parameters' types. A result is printed.
+    // A public method of the active component of that type (FindObjectOfType, or the singleton's Instance), else a
+    // public static method of the type; the arguments are converted to the parameters' types (a GameObject or component is given by its path).
+    // A result is printed.
     private static void Call(List<string> words, StringBuilder output)
     {
         if (words.Count < 2)
@@ -171,6 +200,12 @@ public static class Host
         }
         List<string> args = words.GetRange(2, words.Count - 2);
         Object target = typeof(Object).IsAssignableFrom(type) ? Object.FindObjectOfType(type) : null;
+        PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+        if (target == null && instance != null && instance.PropertyType == type)
+        {
+            // A singleton is made on first use, as the game's own callers reach it.
+            target = (Object)instance.GetValue(null);
+        }
         BindingFlags flags = target != null ? BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static : BindingFlags.Public | BindingFlags.Static;
         foreach (MethodInfo m in type.GetMethods(flags))
         {
@@ -277,6 +312,20 @@ public static class Host
                 if (t == typeof(string))
                 {
                     values[i] = args[i];
+                }
+                else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+                {
+                    // The GameObject at that path (an active one first), or its component of that type.
+                    List<GameObject> found = FindAll(args[i]);
+                    if (found.Count == 0)
+                    {
+                        return false;
+                    }
+                    values[i] = t == typeof(GameObject) ? (object)found[0] : found[0].GetComponent(t);
+                    if (values[i] == null)
+                    {
+                        return false;
+                    }
                 }
                 else if (t.IsEnum)
                 {

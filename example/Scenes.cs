@@ -9,6 +9,14 @@ public static class Scenes
 {
     public static void Register()
     {
+        // The least the transition to the village starts (its managers); VillageScenes registers the village over
+        // these.
+        Scene("Village", () => Root<VillageManager>("VillageManager"));
+        foreach (string name in new[] { "VillageMenus", "VillageMenus_Tutorial" })
+        {
+            Scene(name, () => Root<MenuManager>("MenuManager", typeof(RectTransform), typeof(Canvas)));
+        }
+        VillageScenes.Register();
         GameObject loadingManagerPrefab = LoadingManagerPrefab();
         GameObject introTutorialPrefab = IntroTutorialPrefab();
 
@@ -49,7 +57,9 @@ public static class Scenes
             Scene(name, () =>
             {
                 MainCamera();
-                Root<LoginManager>("LoginManager");
+                LoginManager manager = Root<LoginManager>("LoginManager");
+                GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+                ButtonTo(canvas, "DevStart", manager.DevStart);
             });
         }
 
@@ -62,6 +72,166 @@ public static class Scenes
             ButtonTo(canvas, "TestBattle", manager.testBattlePressed);
             ButtonTo(canvas, "English", () => manager.setLanguage("EN"));
         });
+
+        // The battle tester, reached from the settings and login scenes (TestBattleSetup) and after a test
+        // battle (BattleTester): one slot a dropdown, the area and battle dropdowns, the full AI toggle.
+        foreach (string name in new[] { "TestBattleSetup", "BattleTester" })
+        {
+            Scene(name, () => BattleTester(loadingManagerPrefab));
+        }
+
+        // The empty scenes between the village and a battle.
+        Scene("PreBattleClear", () => { });
+        Scene("PostBattleClear", () => { });
+
+        // The battle scene of the scene_battle bundle.
+        Scene("Battle", Battle);
+    }
+
+    private static void BattleTester(GameObject loadingManagerPrefab)
+    {
+        MainCamera();
+        GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+        menu_BattleTester menu = Child<menu_BattleTester>(canvas, "BattleTester");
+        listItem_BattleTesterHeroSelect[] slots = new listItem_BattleTesterHeroSelect[9];
+        for (int i = 0; i < slots.Length; i++)
+        {
+            slots[i] = Child<listItem_BattleTesterHeroSelect>(menu.gameObject, i < 4 ? "Hero" + (i + 1) : "Enemy" + (i - 3));
+            slots[i].dropdown = DropdownOn(slots[i].gameObject);
+        }
+        menu.playerTeam1 = slots[0];
+        menu.playerTeam2 = slots[1];
+        menu.playerTeam3 = slots[2];
+        menu.playerTeam4 = slots[3];
+        menu.enemyTeam1 = slots[4];
+        menu.enemyTeam2 = slots[5];
+        menu.enemyTeam3 = slots[6];
+        menu.enemyTeam4 = slots[7];
+        menu.enemyTeam5 = slots[8];
+        menu.areaDropdown = DropdownOn(new GameObject("Area", typeof(RectTransform)), menu.gameObject);
+        menu.battleDropdown = DropdownOn(new GameObject("Battle", typeof(RectTransform)), menu.gameObject);
+        menu.fullAIToggle = Child<Toggle>(menu.gameObject, "FullAI");
+        Label(menu.fullAIToggle.gameObject, "Full AI");
+        menu.heroInfo = Child<submenu_BattleTesterHeroInfo>(menu.gameObject, "HeroInfo");
+        menu.heroInfo.m_NameText = Child<Text>(menu.heroInfo.gameObject, "Name");
+        menu.heroInfo.m_StatsText = Child<Text>(menu.heroInfo.gameObject, "Stats");
+        menu.heroInfo.gameObject.SetActive(false);
+        ButtonTo(menu.gameObject, "Fight", menu.FightPressed);
+        ButtonTo(menu.gameObject, "SortAlphabetically", menu.SortAlphabetically);
+        ButtonTo(menu.gameObject, "SortInDataOrder", menu.SortInDataOrder);
+        ButtonTo(menu.gameObject, "DevStart", menu.DevStartButton);
+        menu.gameObject.SetActive(false);
+
+        BattleTesterSceneManager manager = Root<BattleTesterSceneManager>("BattleTesterSceneManager");
+        manager.menu = menu;
+        manager.loadingManagerPrefab = loadingManagerPrefab;
+    }
+
+    /// <summary>
+    /// The battle: its manager with the turn manager and reticles, the battle UI (skill panel with four
+    /// buttons, wave banner, skill banner, options, battle-over panel), the boss intro, the camera.
+    /// </summary>
+    private static void Battle()
+    {
+        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(PostEffectBehaviour));
+        camera.tag = "MainCamera";
+        Root<CameraMovementController>("CameraMovementController");
+        Root<IntroManager>("IntroManager");
+        Root<DialogueManager>("DialogueManager");
+
+        BattleManager manager = Root<BattleManager>("BattleManager");
+        manager.characterTurnManager = Child<CharTurnManager>(manager.gameObject, "CharTurnManager");
+        CharIndicatorManager indicators = manager.characterTurnManager.gameObject.AddComponent<CharIndicatorManager>();
+        manager.characterTurnManager.indicatorManager = indicators;
+        indicators.indicatorPrefab = Engine.Prefab("CharIndicator", typeof(CharIndicator), typeof(Billboard));
+
+        GameObject canvas = new GameObject("BattleUI", typeof(RectTransform), typeof(Canvas));
+        BattleUIManager ui = canvas.AddComponent<BattleUIManager>();
+        SetField(manager, "battleUIManager", ui);
+
+        SkillSelectionPanelBehaviour skills = Child<SkillSelectionPanelBehaviour>(canvas, "SkillSelectionPanel", typeof(CanvasGroup));
+        ui.skillSelectionPanel = skills;
+        skills.mSelectionIndicatorPrefab = Engine.Prefab("SelectedSkill", typeof(RectTransform), typeof(SelectedSkillBehaviour));
+        SelectedSkillBehaviour selected = skills.mSelectionIndicatorPrefab.GetComponent<SelectedSkillBehaviour>();
+        selected.mRectTransform = selected.GetComponent<RectTransform>();
+        for (int i = 0; i < skills.mSkillButtons.Length; i++)
+        {
+            SkillButtonBehaviour button = Child<SkillButtonBehaviour>(skills.gameObject, "Skill" + (i + 1), typeof(Image), typeof(Button));
+            button.mRectTransform = button.GetComponent<RectTransform>();
+            button.mTurnsUntilUseableText = Child<Text>(button.gameObject, "TurnsUntilUseable");
+            button.GetComponent<Button>().onClick.AddListener(() => button.Press(0f));
+            skills.mSkillButtons[i] = button;
+        }
+        skills.gameObject.SetActive(false);
+
+        WaveIndicatorPanelBehaviour wave = Child<WaveIndicatorPanelBehaviour>(canvas, "WaveIndicatorPanel");
+        ui.waveIndicatorPanel = wave;
+        wave.area = Child<Core.UI.UISizeFromText>(wave.gameObject, "Area");
+        wave.areaText = wave.area.m_Text = wave.area.gameObject.AddComponent<Text>();
+        wave.wave = Child<Core.UI.UISizeFromText>(wave.gameObject, "Wave");
+        wave.waveText = wave.wave.m_Text = wave.wave.gameObject.AddComponent<Text>();
+        wave.sequence = wave.gameObject.AddComponent<UIAnimationSequence>();
+
+        ui.skillActivationPanel = Child<CanvasGroup>(canvas, "SkillActivationPanel");
+        ui.skillActivationText = Child<Text>(ui.skillActivationPanel.gameObject, "SkillName");
+        ui.skillActivationPanel.gameObject.SetActive(false);
+
+        ui.battleOptionsMenu = Child<menu_BattleOptions>(canvas, "BattleOptions");
+        ButtonTo(ui.battleOptionsMenu.gameObject, "AutoBattle", () => menu_BattleOptions.ToggleAutoBattle(!menu_BattleOptions.IsAutoBattleOn()));
+        ButtonTo(ui.battleOptionsMenu.gameObject, "GameSpeed", () => ui.battleOptionsMenu.ChangeGameSpeed((ui.battleOptionsMenu.GetGameSpeed() + 1) % ui.battleOptionsMenu.m_GameSpeeds.Length));
+        ButtonTo(ui.battleOptionsMenu.gameObject, "Flee", ui.battleOptionsMenu.FleeNoQuestionsAsked);
+
+        ui.battleOverPanel = new GameObject("BattleOverPanel", typeof(RectTransform));
+        ui.battleOverPanel.transform.SetParent(canvas.transform, false);
+        ui.battleOverText = Child<Text>(ui.battleOverPanel, "Result");
+        ButtonTo(ui.battleOverPanel, "Continue", ui.ContinuePressed);
+        ui.battleOverPanel.SetActive(false);
+
+        ui.draftDungeonMenu = Child<BattleUIManager.DraftDungeonBattleMenu>(canvas, "DraftDungeonMenu");
+        ui.draftDungeonMenu.gameObject.SetActive(false);
+        ui.draftDungeonPostBattle = Child<BattleUIManager.DraftDungeonPostBattlePanel>(canvas, "DraftDungeonPostBattle");
+        ButtonTo(ui.draftDungeonPostBattle.gameObject, "Continue", ui.draftDungeonPostBattle.Continue);
+        ui.draftDungeonPostBattle.gameObject.SetActive(false);
+
+        StatusEffectsHelpPopup help = Child<StatusEffectsHelpPopup>(canvas, "StatusEffectsHelpPopup", typeof(CanvasGroup));
+        help.closeButton = Child<Button>(help.gameObject, "Close", typeof(Image));
+        help.gameObject.SetActive(false);
+    }
+
+    private static T Child<T>(GameObject parent, string name, params System.Type[] others) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        foreach (System.Type t in others)
+        {
+            go.AddComponent(t);
+        }
+        return go.AddComponent<T>();
+    }
+
+    // A private [SerializeField] field, as the scene file sets it.
+    private static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    // A Dropdown on the object (put under the parent, if given) with its caption as the child "Label".
+    private static Dropdown DropdownOn(GameObject go, GameObject parent = null)
+    {
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+        }
+        Dropdown dropdown = go.AddComponent<Dropdown>();
+        dropdown.captionText = Label(go, "");
+        return dropdown;
+    }
+
+    private static Text Label(GameObject go, string text)
+    {
+        Text label = Child<Text>(go, "Label");
+        label.text = text;
+        return label;
     }
 
     /// <summary>

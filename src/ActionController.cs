@@ -46,6 +46,18 @@ public class ActionController : MonoBehaviour
         public ActionController overrideActionController;
     }
 
+    // A target's name and hp after the hits ("char blob E0.1 62/100 HP", "... dead").
+    private static string Result(GameObject target)
+    {
+        BattleCharacter battleCharacter = target != null ? target.GetComponent<BattleCharacter>() : null;
+        if (battleCharacter == null)
+        {
+            return "?";
+        }
+        Character c = battleCharacter.character;
+        return battleCharacter.name + " " + Mathf.RoundToInt(c.hp) + "/" + Mathf.RoundToInt(c.maxHP) + " HP" + (c.isDead ? " dead" : "");
+    }
+
     private void Start()
     {
         if (autoStart)
@@ -71,6 +83,11 @@ public class ActionController : MonoBehaviour
                     yield return processors[index].processActionQueue(caster, target, true);
                 }
             }
+        }
+
+        if (caster != null)
+        {
+            Debug.Log("Action of " + caster.name + " resolved: " + string.Join(", ", targetChars.ConvertAll(Result)));
         }
 
         if (acOverride != null && acOverride.overrideActionController != null)

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's sounds and music through MasterAudio, and keeps the player's sound and music
-/// switches in PlayerPrefs.
+/// switches in PlayerPrefs. The music is the playlist named after the game state, while music is on.
 /// </summary>
 public class AudioManager : Singleton<AudioManager>
 {
@@ -47,11 +47,25 @@ public class AudioManager : Singleton<AudioManager>
     public void SetMusicEnabled(bool enabled)
     {
         PlayerPrefs.SetInt(MUSIC_ENABLED_KEY, enabled ? 1 : 0);
+        PlayMusic();
     }
 
     public void SetGameState(GameState state, string introStep = null, bool stepSkipped = false)
     {
         m_GameState = state;
+        PlayMusic();
+    }
+
+    private void PlayMusic()
+    {
+        if (IsMusicEnabled())
+        {
+            MasterAudio.StartPlaylist(m_GameState.ToString());
+        }
+        else
+        {
+            MasterAudio.StopAllPlaylists();
+        }
     }
 
     public void PlayButtonSound(ButtonType type)

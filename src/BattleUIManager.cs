@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The battle screen's UI: the skill menu, the skill activation banner, the wave banner, the
@@ -16,9 +17,22 @@ public class BattleUIManager : MonoBehaviour
     public Behaviour skillActivationPanel;
     public SkillSelectionPanelBehaviour skillSelectionPanel;
     public WaveIndicatorPanelBehaviour waveIndicatorPanel;
+    public Text skillActivationText;
+    public GameObject battleOverPanel;
+    public Text battleOverText;
+    public float skillActivationDuration = 1.0f;
+    public float waveIndicatorDuration = 1.5f;
+    /// <summary>
+    /// How long a test battle's result shows before going back to the tester.
+    /// </summary>
+    public float testBattleResultDuration = 2.0f;
 
     private List<DMCharacterUIHandler> m_CharacterUIHandlers = new List<DMCharacterUIHandler>();
     private Character m_MenuCharacter;
+    private List<Skill> m_MenuSkills;
+    // The selected skill's last valid target.
+    private BattleCharacter m_Target;
+    private bool m_Leaving;
 
     public static BattleUIManager Instance()
     {
@@ -30,12 +44,26 @@ public class BattleUIManager : MonoBehaviour
         s_Instance = this;
     }
 
+    private void Start()
+    {
+        if (skillSelectionPanel != null)
+        {
+            skillSelectionPanel.onSkillSelected += SkillSelected;
+        }
+        BattleManager.onBattleOver += BattleOver;
+    }
+
     private void OnDestroy()
     {
         if (s_Instance == this)
         {
             s_Instance = null;
         }
+        if (skillSelectionPanel != null)
+        {
+            skillSelectionPanel.onSkillSelected -= SkillSelected;
+        }
+        BattleManager.onBattleOver -= BattleOver;
     }
 
     /// <summary>
@@ -45,11 +73,45 @@ public class BattleUIManager : MonoBehaviour
     public void initSkillMenu(List<Skill> skills, Character character)
     {
         m_MenuCharacter = character;
+        m_MenuSkills = skills;
+        Debug.Log("Player turn: " + character.id + ", skills: " + string.Join(", ", skills.ConvertAll(x => x.displayName + (x.IsUseable() ? "" : " (not usable)"))));
         if (skillSelectionPanel != null)
         {
             skillSelectionPanel.gameObject.SetActive(true);
             skillSelectionPanel.init(skills);
         }
+    }
+
+    /// <summary>
+    /// A skill picked on the panel (or by init) becomes the active hero's selected skill. The target
+    /// stays when the skill can reach it, else it moves to the skill's first possible target, and
+    /// the reticles show the skill's targets.
+    /// </summary>
+    private void SkillSelected(int index, bool userInitiated)
+    {
+        BattleManager battleManager = BattleManager.Instance();
+        BattleCharacter active = BattleManager.GetActiveCharacter();
+        if (battleManager == null || active == null || m_MenuSkills == null || index < 0 || index >= m_MenuSkills.Count
+            || BattleManager.GetCurrentState() != BattleManager.BattleState.PLAYER_SKILL_SELECTION || !m_MenuSkills[index].IsUseable())
+        {
+            return;
+        }
+        Skill skill = m_MenuSkills[index];
+        active.selectedSkill = skill;
+        List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(active, skill));
+        if (targets.Count == 0)
+        {
+            return;
+        }
+        BattleCharacter target = battleManager.skillManager.m_TargetedCharacter;
+        if (target == null || !targets.Contains(target))
+        {
+            target = targets[0];
+        }
+        battleManager.skillManager.m_TargetedCharacter = target;
+        m_Target = target;
+        battleManager.setupTargetIndicators(active.character, skill);
+        Debug.Log("Selected " + skill.displayName + " of " + active.character.id + ", target " + target.name + " (targets: " + string.Join(", ", targets.ConvertAll(x => x.name)) + ")");
     }
 
     /// <summary>
@@ -65,8 +127,10 @@ public class BattleUIManager : MonoBehaviour
 
     public void hideSkillMenu()
     {
-        if (skillSelectionPanel != null)
+        m_MenuSkills = null;
+        if (skillSelectionPanel != null && skillSelectionPanel.gameObject.activeSelf)
         {
+            skillSelectionPanel.dismissTooltip();
             skillSelectionPanel.hide();
         }
     }
@@ -83,35 +147,159 @@ public class BattleUIManager : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// A wave has started: each of its units gets an overhead panel.
+    /// </summary>
     public void updateProgressText(int wave)
     {
+        List<BattleCharacter> units = BattleManager.GetAllCurrentCharacters();
+        if (units == null)
+        {
+            return;
+        }
+        foreach (BattleCharacter unit in units)
+        {
+            if (unit != null && FindCharacterUIHandler(unit) == null)
+            {
+                GameObject panel = new GameObject("Overhead " + unit.name, typeof(RectTransform));
+                panel.transform.SetParent(transform, false);
+                DMCharacterUIHandler handler = panel.AddComponent<DMCharacterUIHandler>();
+                handler.SetBattleCharacter(unit);
+                m_CharacterUIHandlers.Add(handler);
+            }
+        }
     }
 
+    /// <summary>
+    /// Shows the wave banner for waveIndicatorDuration, then hides it.
+    /// </summary>
     public IEnumerator ShowWaveIndicator(string areaName, string levelName, int wave, int maxWaves)
     {
-        if (waveIndicatorPanel != null)
+        Debug.Log("Wave " + wave + "/" + maxWaves + " of " + areaName + " - " + levelName);
+        if (waveIndicatorPanel == null)
         {
-            waveIndicatorPanel.ShowWaveMessage(areaName, levelName, wave, maxWaves);
+            yield break;
         }
-        yield break;
+        waveIndicatorPanel.gameObject.SetActive(true);
+        waveIndicatorPanel.ShowWaveMessage(areaName, levelName, wave, maxWaves);
+        yield return new WaitForSeconds(waveIndicatorDuration);
+        waveIndicatorPanel.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// The map's rule as a tooltip.
+    /// </summary>
     public IEnumerator DisplayMapRule(DB.MapDB.MapItem map)
     {
-        yield break;
+        Debug.Log("Map rule: " + map.rule);
+        Tooltip.Get().OpenTooltip(map.rule, waveIndicatorDuration);
+        yield return new WaitForSeconds(waveIndicatorDuration);
     }
 
+    /// <summary>
+    /// The skill's name on the activation banner for skillActivationDuration.
+    /// </summary>
     public void ShowSkillActivation(GSSkill skill)
     {
+        Debug.Log("Skill activation: " + skill.displayName);
+        if (skillActivationPanel == null)
+        {
+            return;
+        }
+        if (skillActivationText != null)
+        {
+            skillActivationText.text = skill.localizedDisplayName;
+        }
+        skillActivationPanel.gameObject.SetActive(true);
+        StartCoroutine(HideSkillActivation());
     }
 
+    private IEnumerator HideSkillActivation()
+    {
+        yield return new WaitForSeconds(skillActivationDuration);
+        skillActivationPanel.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// Moves the skill's target and its reticles. A unit the selected skill can't reach is no
+    /// target: the last valid one stays.
+    /// </summary>
     public void SetTarget(BattleCharacter target)
     {
         BattleManager battleManager = BattleManager.Instance();
-        if (battleManager != null && battleManager.skillManager != null)
+        if (battleManager == null || battleManager.skillManager == null)
         {
-            battleManager.skillManager.m_TargetedCharacter = target;
+            return;
         }
+        BattleCharacter active = BattleManager.GetActiveCharacter();
+        bool choosing = active != null && active.selectedSkill != null && BattleManager.GetCurrentState() == BattleManager.BattleState.PLAYER_SKILL_SELECTION;
+        if (choosing && !target.isValidTarget && m_Target != null)
+        {
+            Debug.Log(target.name + " is no target of " + active.selectedSkill.displayName);
+            target = m_Target;
+        }
+        battleManager.skillManager.m_TargetedCharacter = target;
+        m_Target = target;
+        if (choosing)
+        {
+            battleManager.setupTargetIndicators(active.character, active.selectedSkill);
+            Debug.Log("Target " + target.name + " (tap again to confirm)");
+        }
+    }
+
+    /// <summary>
+    /// The battle's end: the result shows; a test battle goes back to the tester after
+    /// testBattleResultDuration. Any other battle reports the result to the server, hands its
+    /// answer to BattleManager.RewardsReceived and waits for Continue.
+    /// </summary>
+    private void BattleOver(bool playerWin, List<BattleCharacter> usedHeroes, List<BattleCharacter> defeatedEnemies)
+    {
+        hideSkillMenu();
+        BattleInitData.lastBattleWon = playerWin;
+        Debug.Log("Battle over: " + (playerWin ? "won" : "lost") + ", heroes: " + string.Join(", ", usedHeroes.ConvertAll(x => x.character.id + " " + Mathf.RoundToInt(x.character.hp) + "/" + Mathf.RoundToInt(x.character.maxHP)))
+            + ", enemies defeated: " + defeatedEnemies.Count);
+        if (battleOverPanel != null)
+        {
+            battleOverPanel.SetActive(true);
+        }
+        if (battleOverText != null)
+        {
+            battleOverText.text = playerWin ? "Victory" : "Defeat";
+        }
+        if (BattleInitData.isBattleTest)
+        {
+            StartCoroutine(ContinueAfter(testBattleResultDuration));
+            return;
+        }
+        int wave = BattleManager.Instance() != null ? BattleManager.Instance().currentWave : 0;
+        ServerManager.Instance.SendMSG_battleOver(playerWin, new ServerObjects.FriendshipObj[0], null, null, wave, delegate (ServerObjects.ServerObj_Response response)
+        {
+            BattleOverData.AddItemsFromResponse(response);
+            if (response.curAdded != null)
+            {
+                BattleOverData.currencyGained = response.curAdded;
+            }
+            BattleManager.RewardsReceived(response, playerWin);
+        });
+    }
+
+    private IEnumerator ContinueAfter(float seconds)
+    {
+        yield return new WaitForSeconds(seconds);
+        ContinuePressed();
+    }
+
+    /// <summary>
+    /// Leaves the battle (the battle-over panel's button).
+    /// </summary>
+    public void ContinuePressed()
+    {
+        if (m_Leaving || !BattleManager.IsBattleOver())
+        {
+            return;
+        }
+        m_Leaving = true;
+        Singleton<PostBattleClearManager>.Instance.EnterVillage();
     }
 
     public DMCharacterUIHandler FindCharacterUIHandler(BattleCharacter battleCharacter)
@@ -120,29 +308,77 @@ public class BattleUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The draft dungeon's pick panel shown in battle.
+    /// The draft dungeon's pick panel shown in battle: open until Pick (or, for a replacement,
+    /// Skip).
     /// </summary>
     public class DraftDungeonBattleMenu : MonoBehaviour
     {
+        private List<Character> m_Drafted;
+        private List<Character> m_Pool;
+        private BattleCharacter m_DeadCharacter;
+
         public void DraftForCharacterSetup(List<Character> drafted, List<Character> pool)
         {
-            throw new System.NotImplementedException();
+            Open(drafted, pool, null);
         }
 
         public void ReplaceDeadCharacter(BattleCharacter deadCharacter, List<Character> pool)
         {
-            throw new System.NotImplementedException();
+            Open(null, pool, deadCharacter);
+        }
+
+        private void Open(List<Character> drafted, List<Character> pool, BattleCharacter deadCharacter)
+        {
+            m_Drafted = drafted;
+            m_Pool = pool;
+            m_DeadCharacter = deadCharacter;
+            Debug.Log((deadCharacter != null ? "Replace " + deadCharacter.character.id : "Draft a hero") + ": " + string.Join(", ", pool.ConvertAll(x => x.id)));
+            gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// Takes the pool's hero at index: into the team, or in the dead hero's place.
+        /// </summary>
+        public void Pick(int index)
+        {
+            if (m_Pool == null || index < 0 || index >= m_Pool.Count)
+            {
+                return;
+            }
+            Character picked = m_Pool[index];
+            m_Pool.RemoveAt(index);
+            if (m_DeadCharacter != null)
+            {
+                BattleManager.Instance().SwapCharacter(picked, m_DeadCharacter);
+            }
+            else
+            {
+                m_Drafted.Add(picked);
+            }
+            Skip();
+        }
+
+        public void Skip()
+        {
+            m_Pool = null;
+            gameObject.SetActive(false);
         }
     }
 
     /// <summary>
-    /// The draft dungeon's panel after a won battle.
+    /// The draft dungeon's panel after a won battle: open until Continue.
     /// </summary>
     public class DraftDungeonPostBattlePanel : MonoBehaviour
     {
         public void Initialize()
         {
-            throw new System.NotImplementedException();
+            Debug.Log("Draft dungeon battle " + Singleton<DraftDungeonManager>.Instance.GetBattleIndex() + " won");
+            gameObject.SetActive(true);
+        }
+
+        public void Continue()
+        {
+            gameObject.SetActive(false);
         }
     }
 }

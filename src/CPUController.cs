@@ -28,8 +28,10 @@ public class CPUController : MonoBehaviour
             List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(unit, skill));
             if (targets.Count > 0)
             {
+                BattleCharacter target = targets[Random.Range(0, targets.Count)];
                 unit.selectedSkill = skill;
-                battleManager.UseSkill(unit, targets[Random.Range(0, targets.Count)], skill);
+                Debug.Log("CPU turn: " + unit.name + " uses " + skill.displayName + " on " + target.name);
+                battleManager.UseSkill(unit, target, skill);
                 return;
             }
         }

@@ -68,7 +68,7 @@ public class CharManager
             }
             try
             {
-                BattleCharacter enemy = cs.CreateBattleCharacter(characters[index], map != null ? map.GetEnemyPosition(group, index) : null, false, index);
+                BattleCharacter enemy = cs.CreateBattleCharacter(characters[index], map != null ? map.GetEnemyPosition(group, index) : null, false, index, group);
                 // Later groups wait inactive until their wave starts.
                 enemy.gameObject.SetActive(group == 0);
                 groupChars[index] = enemy;

@@ -19,16 +19,26 @@ public static class CurrencyManager
     private static readonly Dictionary<int, long> s_Currencies = new Dictionary<int, long>();
 
     /// <summary>
-    /// Takes the currencies as now held, and reports the change of crowns and coins.
+    /// Takes the currencies as now held (the signed-in user's balance becomes them): the village header
+    /// shows them, and the change of crowns and coins is reported.
     /// </summary>
     public static void updateCurrency(Dictionary<int, long> currencies, string source)
     {
-        long crownChange = Get(currencies, (int)CurrencyType.crowns) - Get(s_Currencies, (int)CurrencyType.crowns);
-        long coinChange = Get(currencies, (int)CurrencyType.coins) - Get(s_Currencies, (int)CurrencyType.coins);
+        Dictionary<int, long> before = CurrentCurrencies();
+        long crownChange = Get(currencies, (int)CurrencyType.crowns) - Get(before, (int)CurrencyType.crowns);
+        long coinChange = Get(currencies, (int)CurrencyType.coins) - Get(before, (int)CurrencyType.coins);
         s_Currencies.Clear();
         foreach (KeyValuePair<int, long> currency in currencies)
         {
             s_Currencies[currency.Key] = currency.Value;
+        }
+        if (BlitzHelper.currentUser != null)
+        {
+            BlitzHelper.currentUser.currency = currencies;
+        }
+        if (VillageManager.Instance != null && VillageManager.Instance.m_villageMain != null)
+        {
+            VillageManager.Instance.m_villageMain.CurrencyUpdated(Get(currencies, (int)CurrencyType.crowns), Get(currencies, (int)CurrencyType.coins));
         }
         if (OnCurrencyUpdate != null)
         {

@@ -2,24 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Schedules the device's local notifications from the GSNotifications rows. Nothing is shown before
-/// the player has granted permission.
+/// Schedules the device's local notifications from the GSNotifications rows, and schedules them all
+/// when the player leaves the game (pause or quit). Each notification type and subtype has its own
+/// notification id, so scheduling one again replaces it.
 /// </summary>
 public class DeviceNotificationManager : Singleton<DeviceNotificationManager>
 {
-    /// <summary>
-    /// One scheduled notification.
-    /// </summary>
-    public class ScheduledNotification
-    {
-        public GSNotificationType type;
-        public int delaySeconds;
-        public bool cancelOnLogin;
-        public int subtypeIndex;
-        public int repeatLimit;
-    }
+    private const string CHANNEL = "Dark Moon";
 
-    private static readonly List<ScheduledNotification> s_Scheduled = new List<ScheduledNotification>();
     private static bool s_PermissionRequested;
 
     public void RequestPermission()
@@ -27,31 +17,39 @@ public class DeviceNotificationManager : Singleton<DeviceNotificationManager>
         s_PermissionRequested = true;
     }
 
+    private void OnApplicationPause(bool paused)
+    {
+        if (paused && BlitzHelper.currentUser != null)
+        {
+            NotificationScheduleManager.ScheduleAllNotifications();
+        }
+    }
+
+    private void OnApplicationQuit()
+    {
+        OnApplicationPause(true);
+    }
+
     /// <summary>
-    /// Schedules a notification of the type after delaySeconds. A delay of 0 takes the row's own delay.
-    /// A notification of the same type and subtype scheduled earlier is replaced.
+    /// Schedules the row of the type and subtype after delaySeconds; a delay of 0 takes the row's own
+    /// delay. Nothing is scheduled before permission was asked, or for a type without a row.
+    /// repeatLimit is kept by the callers (NotificationScheduleManager's prefs).
     /// </summary>
     public static void ScheduleNotification(GSNotificationType type, int delaySeconds, bool cancelOnLogin, int subtypeIndex, int repeatLimit)
     {
-        if (type == GSNotificationType.None)
+        if (type == GSNotificationType.None || !s_PermissionRequested)
+        {
+            return;
+        }
+        GSNotifications row = GSNotifications.ByTypeAndSubtypeIndex(type, subtypeIndex);
+        if (row == null)
         {
             return;
         }
         if (delaySeconds == 0)
         {
-            GSNotifications row = GSNotifications.ByTypeAndSubtypeIndex(type, subtypeIndex);
-            if (row != null)
-            {
-                delaySeconds = row.delaySeconds;
-            }
+            delaySeconds = row.delaySeconds;
         }
-        s_Scheduled.RemoveAll(x => x.type == type && x.subtypeIndex == subtypeIndex);
-        ScheduledNotification notification = new ScheduledNotification();
-        notification.type = type;
-        notification.delaySeconds = delaySeconds;
-        notification.cancelOnLogin = cancelOnLogin;
-        notification.subtypeIndex = subtypeIndex;
-        notification.repeatLimit = repeatLimit;
-        s_Scheduled.Add(notification);
+        LocalNotification.SendNotification((int)type * 100 + subtypeIndex, delaySeconds * 1000L, row.localizedHeaderText, row.localizedDisplayText, ColorConstants.androidNotificationColor, CHANNEL);
     }
 }

@@ -7,9 +7,9 @@ using Newtonsoft.Json;
 
 /// <summary>
 /// One effect instance in battle: a copy of its GSEffect row bound to a skill, a caster and a
-/// target. FromStaticEffect builds the subclass that the row's EffectType names. Apply deals the
-/// damage or heal, or puts the effect on the target's effect list for its duration; subclasses
-/// change parts of that through the virtual members.
+/// target. FromStaticEffect builds the subclass that the row's EffectType names. Apply puts the
+/// effect on the target's effect list for its duration, where the battle code reads it; subclasses
+/// (DamageEffect, HealEffect, ...) change that through the virtual members.
 /// </summary>
 public class Effect : GSEffect
 {
@@ -121,20 +121,45 @@ public class Effect : GSEffect
 				return typeof(StatChangeEffect);
 			case EffectType.ChargeUp:
 				return typeof(ChargeUpEffect);
+			case EffectType.Chill:
+				return typeof(ChillEffect);
+			case EffectType.Damage:
+				return typeof(DamageEffect);
 			case EffectType.Deathless:
 				return typeof(DeathlessEffect);
 			case EffectType.Evasion:
 				return typeof(EvasionEffect);
+			case EffectType.Freeze:
+				return typeof(FreezeEffect);
 			case EffectType.FullTeamCombo:
 				return typeof(FullTeamComboEffect);
+			case EffectType.GoFirst:
+				return typeof(GoFirstEffect);
+			case EffectType.Heal:
+				return typeof(HealEffect);
 			case EffectType.LastGasp:
 				return typeof(LastGaspEffect);
+			case EffectType.Mark:
+				return typeof(MarkEffect);
+			case EffectType.ReflectDetrimentalEffects:
+				return typeof(ReflectDetrimentalEffectsEffect);
+			case EffectType.ReuseLastSkill:
+				return typeof(ReuseLastSkillEffect);
+			case EffectType.Revive:
+				return typeof(ReviveEffect);
+			case EffectType.ReviveBlock:
+				return typeof(ReviveBlockEffect);
+			case EffectType.Shield:
+				return typeof(ShieldEffect);
+			case EffectType.Silence:
+				return typeof(SilenceEffect);
+			case EffectType.SkillLockout:
+				return typeof(SkillLockoutEffect);
 			case EffectType.StealBuff:
 				return typeof(StealBuffEffect);
 			case EffectType.StealToken:
 				return typeof(StealTokenEffect);
 			case EffectType.Stun:
-			case EffectType.Freeze:
 				return typeof(StunEffect);
 			case EffectType.Tangle:
 				return typeof(TangleEffect);
@@ -244,10 +269,13 @@ public class Effect : GSEffect
 		}
 	}
 
+	/// <summary>
+	/// True when setAmount holds the effect's amount (shields, flat stat changes).
+	/// </summary>
 	[JsonIgnore]
 	public virtual bool storesAmount
 	{
-		get { return type == EffectType.Shield; }
+		get { return false; }
 	}
 
 	[JsonIgnore]
@@ -256,10 +284,14 @@ public class Effect : GSEffect
 		get { return false; }
 	}
 
+	/// <summary>
+	/// True when the effect does not go on its target's effect list. A steal token acts only
+	/// through the server and its ApplySpecial.
+	/// </summary>
 	[JsonIgnore]
 	public virtual bool hasNoDirectEffect
 	{
-		get { return false; }
+		get { return type == EffectType.StealToken; }
 	}
 
 	[JsonIgnore]
@@ -278,7 +310,8 @@ public class Effect : GSEffect
 	}
 
 	/// <summary>
-	/// Scales the amount of effects that act each turn.
+	/// The share of its amount that a lasting hp effect deals each turn (WaitForEndOfTurnAction);
+	/// all of it by default.
 	/// </summary>
 	[JsonIgnore]
 	protected virtual float durationFactor
@@ -289,13 +322,13 @@ public class Effect : GSEffect
 	[JsonIgnore]
 	public virtual string tooltipTitle
 	{
-		get { return effectType != null ? effectType.localizedDisplayName : Core.Str.EMPTY; }
+		get { return effectType != null && effectType.localizedDisplayName != null ? effectType.localizedDisplayName : Core.Str.EMPTY; }
 	}
 
 	[JsonIgnore]
 	public virtual string tooltipDescription
 	{
-		get { return effectType != null ? effectType.localizedDescription : Core.Str.EMPTY; }
+		get { return effectType != null && effectType.localizedDescription != null ? effectType.localizedDescription : Core.Str.EMPTY; }
 	}
 
 	/// <summary>
@@ -312,6 +345,7 @@ public class Effect : GSEffect
 				if (_sequenceEffect != null)
 				{
 					_sequenceEffect.m_ChainHead = m_ChainHead != null ? m_ChainHead : this;
+					_sequenceEffect.m_OnCaster = m_OnCaster;
 				}
 			}
 			return _sequenceEffect;
@@ -348,7 +382,7 @@ public class Effect : GSEffect
 	[JsonIgnore]
 	public float damagePreviewWithoutSequence
 	{
-		get { return type == EffectType.Damage && caster != null && target != null ? CalculateDamage(false) : 0f; }
+		get { return type == EffectType.Damage && caster != null && applyTo != null ? CalculateDamage(false) : 0f; }
 	}
 
 	protected virtual GSEffectType LookupEffectType()
@@ -410,29 +444,38 @@ public class Effect : GSEffect
 	}
 
 	/// <summary>
-	/// Source amount, scaled by race and affinity modifiers and the target's defense, and on a
-	/// crit by the caster's crit damage.
+	/// Source amount times the caster's damage multiplier, scaled by race and affinity modifiers
+	/// and the target's defense, and on a crit by the caster's crit damage.
 	/// </summary>
 	protected float CalculateDamage(bool rollCrit)
 	{
-		float damage = SourceAmount() * durationFactor;
+		bool crit;
+		return CalculateDamage(rollCrit, out crit);
+	}
+
+	protected float CalculateDamage(bool rollCrit, out bool crit)
+	{
+		crit = false;
+		float damage = SourceAmount() * durationFactor * caster.character.damageMultiplier;
 		breakdown = Core.Str.Build("source amount: ", damage.ToString(), "\n");
-		float modifier = 1f + caster.RaceBonusAgainst(target) + caster.AffinityBonusAgainst(target)
-			- target.RaceDefenseAgainst(caster) - target.AffinityDefenseAgainst(caster);
+		float modifier = 1f + caster.RaceBonusAgainst(applyTo) + caster.AffinityBonusAgainst(applyTo)
+			- applyTo.RaceDefenseAgainst(caster) - applyTo.AffinityDefenseAgainst(caster);
 		damage *= Mathf.Max(0f, modifier);
-		damage *= Mathf.Clamp01(1f - target.character.Defense);
+		damage *= Mathf.Clamp01(1f - applyTo.character.Defense);
 		breakdown += Core.Str.Build("after modifiers and defense: ", damage.ToString(), "\n");
 		if (rollCrit && effectType != null && effectType.canCrit && !caster.tutorialCantCrit
 			&& UnityEngine.Random.Range(0f, 1f) < caster.character.Crit)
 		{
-			damage *= 1f + caster.character.CritDamage;
+			crit = true;
+			damage *= caster.character.CritDamage;
 			breakdown += Core.Str.Build("crit: ", damage.ToString(), "\n");
 		}
 		return Mathf.Max(0f, damage);
 	}
 
 	/// <summary>
-	/// Deals damage, heals, revives or puts the effect on its target, then runs ApplySpecial.
+	/// Puts the effect on its target (unless it has no direct effect or the target is dead), then
+	/// runs ApplySpecial. Damage, heal and revive override this.
 	/// </summary>
 	public virtual IEnumerator Apply(int hitNumber = -1)
 	{
@@ -441,65 +484,37 @@ public class Effect : GSEffect
 			yield break;
 		}
 
-		float result = 0f;
-		switch (type)
+		if (!hasNoDirectEffect && !applyTo.character.isDead)
 		{
-			case EffectType.Damage:
-				result = CalculateDamage(true);
-				result = AbsorbWithShields(result);
-				applyTo.ApplyDamage(caster, result, true, breakdown);
-				foreach (Effect effect in applyTo.character.GetAllEffects(true).ToList())
-				{
-					effect.OnDamageEffectApplied(caster, result, hitNumber);
-				}
-				if (applyTo.character.isDead)
-				{
-					applyTo.Killed();
-				}
-				break;
-
-			case EffectType.Heal:
-				if (!applyTo.character.HasEffectWhere(x => x.preventsHealing))
-				{
-					result = SourceAmount();
-					applyTo.ApplyHeal(result, true, Core.Str.Build("heal amount: ", result.ToString(), "\n"));
-				}
-				break;
-
-			case EffectType.Revive:
-				if (applyTo.character.isDead && !applyTo.character.HasEffect(EffectType.ReviveBlock))
-				{
-					result = SourceAmount();
-					applyTo.Revive(result);
-					applyTo.ShowReviveTextTargetingThis(hitNumber);
-				}
-				break;
-
-			default:
-				if (!hasNoDirectEffect && !applyTo.character.isDead)
-				{
-					InitializeBuffOrDebuff();
-					ApplyBuffOrDebuff(hitNumber);
-					result = setAmount;
-				}
-				break;
-		}
-
-		// The next effect of the chain can scale from this one.
-		if (sequenceEffect != null && !(sequenceEffect.previousAmount > 0f))
-		{
-			sequenceEffect.previousAmount = result;
+			InitializeBuffOrDebuff();
+			ApplyBuffOrDebuff(hitNumber);
+			PassAmountOn(setAmount);
 		}
 
 		yield return ApplySpecial(hitNumber);
 	}
 
 	/// <summary>
-	/// Shields on the unit soak damage first; returns what is left.
+	/// The next effect of the chain can scale from this one's result (statSource "result"),
+	/// unless it already has an amount.
+	/// </summary>
+	protected void PassAmountOn(float result)
+	{
+		if (sequenceEffect != null && !(sequenceEffect.previousAmount > 0f))
+		{
+			sequenceEffect.previousAmount = result;
+		}
+	}
+
+	/// <summary>
+	/// Shields on the unit soak damage first, oldest first; a used-up shield is removed. Returns
+	/// what is left.
 	/// </summary>
 	protected float AbsorbWithShields(float damage)
 	{
-		foreach (Effect shield in applyTo.character.GetEffectsOfType(EffectType.Shield))
+		List<Effect> shields = applyTo.character.GetEffectsOfType(EffectType.Shield);
+		shields.AddRange(applyTo.character.GetEffectsOfType(EffectType.WyldShield));
+		foreach (Effect shield in shields)
 		{
 			if (damage <= 0f)
 			{
@@ -508,12 +523,25 @@ public class Effect : GSEffect
 			float absorbed = Mathf.Min(shield.setAmount, damage);
 			shield.setAmount -= absorbed;
 			damage -= absorbed;
+			breakdown += Core.Str.Build("shield absorbed: ", absorbed.ToString(), "\n");
 			if (shield.setAmount <= 0f)
 			{
 				applyTo.character.RemoveEffect(shield);
 			}
 		}
 		return damage;
+	}
+
+	/// <summary>
+	/// Queues a number over the target for this hit.
+	/// </summary>
+	protected void PlayNumberText(string style, float value, int hitNumber)
+	{
+		if (applyTo.battleChar == null)
+		{
+			return;
+		}
+		BattleTextManager.QueueWorldText(applyTo.battleChar.GetFixedMidPoint(), style, Mathf.Round(value).ToString(), applyTo.GetBattleTextQueueID(hitNumber), hitNumber);
 	}
 
 	/// <summary>
@@ -600,45 +628,45 @@ public class Effect : GSEffect
 	}
 
 	/// <summary>
-	/// Previews the effect's result on its target: damage, heal, shield or the effect itself.
+	/// Previews the effect on its target; damage, heal, revive and shield override this.
 	/// </summary>
 	public virtual void PreviewEffect(List<BattleCharacter> possibleTargets, BattleCharacter primaryTarget)
 	{
-		if (applyTo == null || applyTo.character == null)
+		if (applyTo == null || applyTo.character == null || hasNoDirectEffect)
 		{
 			return;
 		}
 		isPreview = true;
-		switch (type)
-		{
-			case EffectType.Damage:
-				applyTo.character.ApplyDamagePreview(CalculateDamage(false));
-				break;
-			case EffectType.Heal:
-				applyTo.character.ApplyHealPreview(SourceAmount());
-				break;
-			case EffectType.Revive:
-				applyTo.character.ApplyHealPreview(SourceAmount(), true);
-				break;
-			case EffectType.Shield:
-				applyTo.character.AddPreviewShield(SourceAmount());
-				break;
-			default:
-				if (!hasNoDirectEffect)
-				{
-					InitializeBuffOrDebuff();
-					applyTo.character.AddPreviewEffect(this);
-				}
-				break;
-		}
+		InitializeBuffOrDebuff();
+		applyTo.character.AddPreviewEffect(this);
 	}
 
 	/// <summary>
-	/// Seconds to wait for the effect's end-of-turn action; none by default.
+	/// A lasting effect on hp acts at the end of each of its unit's turns, its amount spread over
+	/// its duration (durationFactor): damage when detrimental, else a heal. Returns the seconds to
+	/// wait for it to show.
 	/// </summary>
 	public virtual float WaitForEndOfTurnAction(BattleCharacter activeCharacter)
 	{
-		return 0f;
+		if (statAffected != StatType.hp || isPermanent || activeCharacter != applyTo || applyTo.character.isDead)
+		{
+			return 0f;
+		}
+
+		if (isDetrimental)
+		{
+			float damage = AbsorbWithShields(CalculateDamage(false));
+			applyTo.ApplyDamage(caster, damage, true, breakdown);
+			PlayNumberText("damage", damage, -1);
+		}
+		else if (!applyTo.character.HasEffectWhere(x => x.preventsHealing))
+		{
+			float heal = SourceAmount() * durationFactor;
+			applyTo.ApplyHeal(heal, true, Core.Str.Build("heal over time: ", heal.ToString(), "\n"));
+			PlayNumberText("heal", heal, -1);
+		}
+		BattleTextManager.TriggerQueue(applyTo.GetBattleTextQueueID(-1));
+		return 0.5f;
 	}
 
 	/// <summary>
@@ -655,11 +683,11 @@ public class Effect : GSEffect
 	}
 
 	/// <summary>
-	/// A skill lockout locks every skill but the basic attack.
+	/// True for the skills that the effect locks (SkillLockoutEffect); none by default.
 	/// </summary>
 	public virtual bool LocksSkill(Skill skill)
 	{
-		return type == EffectType.SkillLockout && skill != null && skill.skillIndex != 0;
+		return false;
 	}
 
 	/// <summary>

@@ -5,6 +5,11 @@
 public class FullTeamComboEffect : Effect
 {
     /// <summary>
+    /// The combo controllers deal the hits; the effect itself stays off the target.
+    /// </summary>
+    public override bool hasNoDirectEffect => true;
+
+    /// <summary>
     /// A living, able ally of the caster, other than the caster, joins the combo.
     /// </summary>
     public static bool MeetsRequirements(Effect effect, BattleCharacter character)

@@ -35,6 +35,10 @@ public class GameMenu : MonoBehaviour
 
     public virtual void CloseMenu()
     {
+        if (VillageManager.Instance != null)
+        {
+            VillageManager.Instance.MenuClosed(this);
+        }
         OnMenuClose();
         if (m_DestroyOnClose)
         {

@@ -34,6 +34,7 @@ public static class NotificationScheduleManager
         // Occurrence-based notifications
         ScheduleLeaveAppWithSummonKeys();
         ScheduleLeaveAppWithUnclaimedGoals();
+        ScheduleDailyGoalExpireWarning();
         ScheduleMysteryLetter();
         ScheduleQuestComplete();
         ScheduleBrawlEnding();

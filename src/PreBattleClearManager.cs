@@ -20,7 +20,7 @@ public class PreBattleClearManager : Singleton<PreBattleClearManager>
 
     public void EnterBattle()
     {
-        Debug.Log("PreBattleClearManager.EnterVillage() Transition requested");
+        Debug.Log("PreBattleClearManager.EnterBattle() Transition requested");
         m_EnterBattle = true;
         m_Done = false;
     }

@@ -3,6 +3,7 @@
  * the damage dealt to enemies in the current battle, by attacking class, for damage goals.
  */
 using System.Collections.Generic;
+using System.Linq;
 
 public class QuestManager
 {
@@ -23,11 +24,20 @@ public class QuestManager
     private readonly Dictionary<int, int> m_DamageByClassID = new Dictionary<int, int>();
 
     /// <summary>
-    /// Called after login; starts from no battle damage.
+    /// Called after login; starts from no battle damage. Each goal and achievement the user has
+    /// shows as new until its tab is seen.
     /// </summary>
     public void Init()
     {
         m_DamageByClassID.Clear();
+        foreach (ActiveQuest quest in GetVisibleQuests())
+        {
+            InGameNotificationManager.Notify(quest.questID, InGameNotificationManager.NotificationType.New, InGameNotificationManager.NotificationCategory.DailyGoal);
+        }
+        foreach (ActiveQuest quest in GetVisibleAchievements())
+        {
+            InGameNotificationManager.Notify(quest.questID, InGameNotificationManager.NotificationType.New, InGameNotificationManager.NotificationCategory.Achievement);
+        }
     }
 
     public void ClearDamageData()
@@ -52,23 +62,29 @@ public class QuestManager
     /// </summary>
     public void OnGuildJoinedOrCreated()
     {
-        throw new System.NotImplementedException("QuestManager.OnGuildJoinedOrCreated");
+        UnityEngine.Debug.Log("QuestManager.OnGuildJoinedOrCreated() guild goals come with the next login");
     }
 
     /// <summary>
-    /// The daily goals to show, from the quest table.
+    /// The daily goals to show: the user's quests that expire and have not yet expired.
     /// </summary>
     public IEnumerable<ActiveQuest> GetVisibleQuests()
     {
-        throw new System.NotImplementedException("QuestManager.GetVisibleQuests");
+        long now = DBTimeHelper.GetCurrentDBTimestamp();
+        return UserQuests().Where(q => q.expireTs > 0 && q.expireTs > now);
     }
 
     /// <summary>
-    /// The achievements to show, from the quest table.
+    /// The achievements to show: the user's quests that never expire.
     /// </summary>
     public IEnumerable<ActiveQuest> GetVisibleAchievements()
     {
-        throw new System.NotImplementedException("QuestManager.GetVisibleAchievements");
+        return UserQuests().Where(q => q.expireTs <= 0);
+    }
+
+    private static IEnumerable<ActiveQuest> UserQuests()
+    {
+        return BlitzHelper.currentUser != null && BlitzHelper.currentUser.activeQuests != null ? BlitzHelper.currentUser.activeQuests : new ActiveQuest[0];
     }
 
     public void MarkQuestsSeen()
@@ -82,6 +98,9 @@ public class QuestManager
     /// </summary>
     public void MarkQuestsSeen(InGameNotificationManager.NotificationCategory category)
     {
-        throw new System.NotImplementedException("QuestManager.MarkQuestsSeen");
+        foreach (ActiveQuest quest in category == InGameNotificationManager.NotificationCategory.Achievement ? GetVisibleAchievements() : GetVisibleQuests())
+        {
+            InGameNotificationManager.Unnotify(quest.questID, InGameNotificationManager.NotificationType.New, category);
+        }
     }
 }

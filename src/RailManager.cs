@@ -32,13 +32,35 @@ public class RailManager : MonoBehaviour
         return group == 0 ? 0f : m_MovementTime;
     }
 
+    /// <summary>
+    /// A wave listed in m_BossWaves, or one whose enemies include a boss.
+    /// </summary>
     public bool IsBossWave(int wave)
     {
-        return m_BossWaves.Contains(wave);
+        return m_BossWaves.Contains(wave)
+            || (BattleInitData.enemies != null && wave >= 0 && wave < BattleInitData.enemies.Count
+                && System.Array.Exists(BattleInitData.enemies[wave], x => x != null && x.bossType == BossType.Boss));
     }
 
+    /// <summary>
+    /// Plays the boss intro of the current wave's boss.
+    /// </summary>
     public void SetupBossIntro()
     {
+        BattleManager battleManager = BattleManager.Instance();
+        IntroManager intro = IntroManager.Get();
+        if (battleManager == null || intro == null || !battleManager.characterManager.enemies.ContainsKey(battleManager.currentWave))
+        {
+            return;
+        }
+        foreach (BattleCharacter enemy in battleManager.characterManager.enemies[battleManager.currentWave].Values)
+        {
+            if (enemy != null && enemy.character.bossType == BossType.Boss)
+            {
+                intro.PlayBossIntro(enemy);
+                return;
+            }
+        }
     }
 
     /// <summary>

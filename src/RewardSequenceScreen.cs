@@ -3,6 +3,7 @@
  * screen closes the caller's callback runs and OnRewardSquenceCompleted is raised.
  */
 using System;
+using UnityEngine;
 
 public class RewardSequenceScreen : GameMenu
 {
@@ -19,6 +20,8 @@ public class RewardSequenceScreen : GameMenu
     public delegate void RewardSquenceCompleted();
 
     public static event RewardSquenceCompleted OnRewardSquenceCompleted;
+
+    [SerializeField] private ScrollBox m_Rewards;
 
     private ServerObjects.ServerObj_Response m_Response;
     private Skintype m_Skin;
@@ -37,6 +40,29 @@ public class RewardSequenceScreen : GameMenu
         m_Response = response;
         m_Skin = skin;
         m_OnComplete = onComplete;
+        m_Rewards.Clear();
+        if (response.itemsAdded != null)
+        {
+            foreach (ServerObjects.itemsAddedObj item in response.itemsAdded)
+            {
+                m_Rewards.AddItem(listItem_GenericItem.InstantiateAsItem(item.itemID, item.quantity, true).GetComponent<RectTransform>());
+            }
+        }
+        if (response.curAdded != null)
+        {
+            foreach (ServerObjects.currAddedObj currency in response.curAdded)
+            {
+                m_Rewards.AddItem(listItem_GenericItem.InstantiateAsCurrency(currency.currencyType, currency.amount, true, true).GetComponent<RectTransform>());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The chest is tapped away: the screen closes.
+    /// </summary>
+    public void ButtonContinue()
+    {
+        CloseMenu();
     }
 
     public override void OnMenuClose()

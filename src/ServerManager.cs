@@ -137,11 +137,41 @@ public class ServerManager : Singleton<ServerManager>
     {
         SendWWWMessage("json", BuildMessage(cmd, fields), cmd, (string text) =>
         {
+            ServerObj_Response response = ParseResponse(text);
+            ApplyBalances(response, cmd);
             if (callback != null)
             {
-                callback(ParseResponse(text));
+                callback(response);
             }
         });
+    }
+
+    /// <summary>
+    /// A successful reply that carries balances (the whole currency, the new stamina amounts) updates
+    /// the signed-in user before the caller reads it.
+    /// </summary>
+    private static void ApplyBalances(ServerObj_Response response, string source)
+    {
+        if (response == null || !response.success || BlitzHelper.currentUser == null)
+        {
+            return;
+        }
+        if (response.currency != null)
+        {
+            CurrencyManager.updateCurrency(response.currency, source);
+        }
+        if (response.stamina >= 0f)
+        {
+            Singleton<StaminaManager>.Instance.SetStamina(response.stamina);
+        }
+        if (response.quickLootStamina >= 0f)
+        {
+            Singleton<QuickLootStaminaManager>.Instance.SetQuickLootStamina(response.quickLootStamina);
+            if (VillageManager.Instance != null && VillageManager.Instance.m_villageMain != null)
+            {
+                VillageManager.Instance.m_villageMain.QuicklootStaminaUpdated(response.quickLootStamina, source);
+            }
+        }
     }
 
     private static Dictionary<string, object> Fields(params object[] namesAndValues)
@@ -205,7 +235,7 @@ public class ServerManager : Singleton<ServerManager>
 
     public void SendMSG_getDailyReward(bool claim)
     {
-        SendMSG("getDailyReward", Fields("claim", claim), null);
+        SendMSG("getDailyReward", Fields("claim", claim), menu_DailyRewards.SetDailyRewardsResponse);
     }
 
     public void SendMSG_battleStart(int battleID, List<int> unitIDs, Action<ServerObj_Response> callback)

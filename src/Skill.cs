@@ -29,7 +29,7 @@ public class Skill : GSSkill
     {
         get
         {
-            return 0;
+            return _currentCooldown;
         }
         set
         {

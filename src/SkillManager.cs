@@ -12,6 +12,7 @@ public class SkillManager : MonoBehaviour
     /// <summary>
     /// character currently targeted
     /// </summary>
+    [System.NonSerialized]
     public BattleCharacter m_TargetedCharacter;
 
     /// <summary>
@@ -364,6 +365,9 @@ public class SkillManager : MonoBehaviour
     private void SetupReuseLastSkill(BattleCharacter target, ActionController actionController)
     {
         actionController.acOverride = SpecialMoveStarter.CreateReuseLastSkillController(target, actionController);
-        actionController.acOverride.playComboText = false;
+        if (actionController.acOverride != null)
+        {
+            actionController.acOverride.playComboText = false;
+        }
     }
 }

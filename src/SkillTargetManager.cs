@@ -3,7 +3,7 @@ using System.Linq;
 
 /// <summary>
 /// Works out which units a skill may target: living enemies (a Taunt among them narrows the
-/// choice to the taunting units), living allies, or the caster.
+/// choice to the taunting units), living allies (fallen ones for a revive), or the caster.
 /// </summary>
 public static class SkillTargetManager
 {
@@ -61,17 +61,19 @@ public static class SkillTargetManager
             return targets;
         }
 
-        List<BattleCharacter> living = candidates.Where(x => x != null && x.character != null && !x.character.isDead).ToList();
+        // A skill that revives reaches the fallen allies, any other the living.
+        bool revives = skill.targetType == SkillTargetType.Allies && skill.staticEffects.Any(x => x != null && x.type == EffectType.Revive);
+        List<BattleCharacter> reachable = candidates.Where(x => x != null && x.character != null && x.character.isDead == revives).ToList();
         if (skill.targetType == SkillTargetType.Enemies && skill.numTargets == 1)
         {
-            List<BattleCharacter> taunting = living.Where(x => x.character.HasEffect(EffectType.Taunt)).ToList();
+            List<BattleCharacter> taunting = reachable.Where(x => x.character.HasEffect(EffectType.Taunt)).ToList();
             if (taunting.Count > 0)
             {
-                living = taunting;
+                reachable = taunting;
             }
         }
 
-        targets.AddRange(living.Select(x => new SkillTarget(x)));
+        targets.AddRange(reachable.Select(x => new SkillTarget(x)));
         return targets;
     }
 }

@@ -34,7 +34,44 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
     /// </summary>
     public void ApplyCooldowns(Dictionary<int, BattleCharacter> heroes, Dictionary<int, Dictionary<int, BattleCharacter>> enemies)
     {
-        throw new System.NotImplementedException();
+        List<BattleCharacter> units = new List<BattleCharacter>(heroes.Values);
+        foreach (Dictionary<int, BattleCharacter> group in enemies.Values)
+        {
+            units.AddRange(group.Values);
+        }
+        foreach (BattleCharacter unit in units)
+        {
+            List<int> cooldowns;
+            if (unit != null && s_Cooldowns.TryGetValue(CooldownKey(unit), out cooldowns))
+            {
+                for (int i = 0; i < unit.activeSkills.Count && i < cooldowns.Count; i++)
+                {
+                    unit.activeSkills[i].currentCooldown = cooldowns[i];
+                }
+            }
+        }
+        // This battle's end keeps both teams' cooldowns for the next one.
+        BattleManager.onBattleOver += (win, usedHeroes, defeated) =>
+        {
+            foreach (BattleCharacter unit in units)
+            {
+                if (unit != null)
+                {
+                    s_Cooldowns[CooldownKey(unit)] = unit.activeSkills.ConvertAll(x => x.currentCooldown);
+                }
+            }
+        };
+    }
+
+    /// <summary>
+    /// Skill cooldowns at the end of the tournament's last battle, by team and unitID, in
+    /// activeSkills order.
+    /// </summary>
+    private static Dictionary<string, List<int>> s_Cooldowns = new Dictionary<string, List<int>>();
+
+    private static string CooldownKey(BattleCharacter unit)
+    {
+        return (unit.isHeroTeam ? "hero " : "enemy ") + unit.character.unitID;
     }
 
     public void BadgeClicked()

@@ -19,6 +19,8 @@ public class VillageManager : MonoBehaviour
     {
         NONE,
         Menu_AccountName,
+        Menu_Challenge,
+        Menu_DailyGoalsAndAchievements,
         Menu_DailyRewards,
         Menu_DraftDungeon,
         Menu_EventLeaderboardRewards,
@@ -34,8 +36,12 @@ public class VillageManager : MonoBehaviour
         Menu_HeroInfo,
         Menu_HeroSummoner,
         Menu_Map,
+        Menu_Mine,
+        Menu_Options,
         Menu_OutOfCoins,
         Menu_OutOfCrowns,
+        Menu_OutOfKitsuneChips,
+        Menu_OutOfPVEStamina,
         Menu_Pvp,
         Menu_PvpLeaderboard,
         Menu_Resupply,
@@ -138,6 +144,7 @@ public class VillageManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        CurrencyManager.OnCurrencyUpdate -= OnCurrencyUpdate;
         if (Instance == this)
         {
             Instance = null;
@@ -160,10 +167,47 @@ public class VillageManager : MonoBehaviour
         }
         MenuManager.Get().Initialize();
         m_IsReady = true;
+        SetTopVisible(true);
         if (m_villageMain != null)
         {
             m_villageMain.VillageLoadingDone();
+            OnCurrencyUpdate(0, 0, null);
+            m_villageMain.StaminaUpdated(Singleton<StaminaManager>.Instance.GetStamina(), Singleton<StaminaManager>.Instance.GetStaminaMax());
         }
+        CurrencyManager.OnCurrencyUpdate += OnCurrencyUpdate;
+        Singleton<LoadingManager>.Instance.HideBigLoad();
+    }
+
+    // The header shows the balances held after every change.
+    private void OnCurrencyUpdate(long crownChange, long coinChange, string source)
+    {
+        if (m_villageMain != null)
+        {
+            m_villageMain.CurrencyUpdated(CurrencyManager.getCurrency(CurrencyManager.CurrencyType.crowns), CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
+        }
+    }
+
+    /// <summary>
+    /// The village buttons that open a menu with its setup (wired to the buttons in the scene).
+    /// </summary>
+    public void ButtonDailyGoals()
+    {
+        OpenMenu<menu_DailyGoalsAndAchievements>(MenuType.Menu_DailyGoalsAndAchievements, menu => menu.Setup());
+    }
+
+    public void ButtonChallenge()
+    {
+        OpenMenu<menu_Challenge>(MenuType.Menu_Challenge, menu => menu.Setup());
+    }
+
+    public void ButtonMine()
+    {
+        OpenMenu(MenuType.Menu_Mine);
+    }
+
+    public void ButtonOptions()
+    {
+        OpenMenu(MenuType.Menu_Options);
     }
 
     public bool IsReady()
@@ -267,29 +311,26 @@ public class VillageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes the menu of that type if it is open: OnMenuClose runs, then the menu is hidden, or
-    /// destroyed when it is destroyed on close.
+    /// Closes the menu of that type if it is open, through the menu's own CloseMenu (OnMenuClose
+    /// runs, then the menu is hidden, or destroyed when it is destroyed on close).
     /// </summary>
     public void CloseMenu(MenuType menuType)
     {
         for (int i = m_OpenMenus.Count - 1; i >= 0; i--)
         {
-            if (m_OpenMenus[i].Key != menuType)
+            if (i < m_OpenMenus.Count && m_OpenMenus[i].Key == menuType)
             {
-                continue;
-            }
-            GameMenu menu = m_OpenMenus[i].Value;
-            m_OpenMenus.RemoveAt(i);
-            menu.OnMenuClose();
-            if (menu.DestroyOnClose())
-            {
-                Destroy(menu.gameObject);
-            }
-            else
-            {
-                menu.gameObject.SetActive(false);
+                m_OpenMenus[i].Value.CloseMenu();
             }
         }
+    }
+
+    /// <summary>
+    /// Forgets a menu that is closing (GameMenu.CloseMenu tells it).
+    /// </summary>
+    public void MenuClosed(GameMenu menu)
+    {
+        m_OpenMenus.RemoveAll(open => open.Value == menu);
     }
 
     /// <summary>
@@ -379,10 +420,11 @@ public class VillageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows another player's profile, which is fetched from the server.
+    /// Shows a player's profile. The profile popup is not among the game's files, so the request is
+    /// only logged.
     /// </summary>
     public void OpenPlayerProfile(int userID)
     {
-        throw new NotImplementedException("VillageManager.OpenPlayerProfile");
+        Debug.Log("VillageManager.OpenPlayerProfile() " + userID);
     }
 }

@@ -23,9 +23,12 @@ public class menu_BattleOptions : MonoBehaviour
         s_Instance = this;
     }
 
+    /// <summary>
+    /// A test battle with full AI is always on auto.
+    /// </summary>
     public static bool IsAutoBattleOn()
     {
-        return PlayerPrefs.GetInt(GAME_AUTOBATTLE_KEY, 0) != 0;
+        return BattleInitData.fullAIOverride || PlayerPrefs.GetInt(GAME_AUTOBATTLE_KEY, 0) != 0;
     }
 
     public static void ToggleAutoBattle(bool on)
@@ -58,14 +61,34 @@ public class menu_BattleOptions : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the battle at once, as lost.
+    /// The battle's speed ends with the battle.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (s_Instance == this)
+        {
+            s_Instance = null;
+            Core.TimeScaleManager.SetBaseTimeScale(1f);
+        }
+    }
+
+    /// <summary>
+    /// Leaves the battle at once, as lost: the server hears of the loss (not for a test battle)
+    /// and the battle goes back to the village, or to the tester.
     /// </summary>
     public void FleeNoQuestionsAsked()
     {
         Time.timeScale = 1f;
-        if (BattleManager.Instance() != null)
+        BattleManager battleManager = BattleManager.Instance();
+        if (battleManager != null)
         {
-            BattleManager.Instance().EndBattle(false);
+            battleManager.EndBattle(false);
+            if (!BattleInitData.isBattleTest)
+            {
+                ServerManager.Instance.SendMSG_battleOver(false, new ServerObjects.FriendshipObj[0], null, null, battleManager.currentWave, null);
+            }
         }
+        Debug.Log("Fled the battle");
+        Singleton<PostBattleClearManager>.Instance.EnterVillage();
     }
 }

@@ -405,7 +405,7 @@ public class menu_Options02 : GameMenu, IGameMenu
 
         string description = string.Format(ScriptLocalization.TXT_SCRIPTS_AccountConflict_Description, decodedusername, level, myname, mylevel);
 
-        PopupManager.Instance().NewConfirmationPopup(ScriptLocalization.TXT_UI_AccountConflict_AccountFound, description, ScriptLocalization.TXT_UI_Generic_Cancel, ScriptLocalization.TXT_UI_Generic_Yes, AcceptConflict, DeclineConflict, ColorConstants.buttonYellow, ColorConstants.buttonRed);
+        PopupManager.Instance().NewConfirmationPopup(ScriptLocalization.TXT_UI_AccountConflict_AccountFound, description, ScriptLocalization.TXT_UI_Generic_Yes, ScriptLocalization.TXT_UI_Generic_Cancel, AcceptConflict, DeclineConflict, ColorConstants.buttonYellow, ColorConstants.buttonRed);
         languageDropdown.transform.parent.gameObject.SetActive(false);
         m_IDConflictPopup.SetActive(false);
     }

@@ -66,6 +66,8 @@ public class menu_OutOfKitsuneChips : GameMenu, IGameMenu
 
     void Update()
     {
+        // The shortfall is the chips required less those held (kitsune chips are quick-loot energy).
+        m_MissingKitsuneChips = m_RequiredKitsuneChips - Mathf.FloorToInt(Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina());
         m_MessageText.text = I2.Loc.ScriptLocalization.TXT_SCRIPTS_OutOfCurrency_KitsuneMessage;
         // Rounds up, e.g. 3 chips at 1.5 crowns each is 4.5, charged as 5.
         m_CrownCost = Mathf.CeilToInt(m_MissingKitsuneChips * GSProperties.ByIdAsFloat(EXCHANGE_RATE_PROPERTY_ID));

@@ -82,6 +82,8 @@ namespace ServerObjects
         public List<Pet> petAdded;
         public float stamina = -1f;
         public float quickLootStamina = -1f;
+        /// <summary>The user's whole balance after a purchase; null when the reply does not carry it.</summary>
+        public Dictionary<int, long> currency;
 
         // Daily reward
         public int remainingSecsUntilNextDay;

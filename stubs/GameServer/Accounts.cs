@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    internal class Accounts
+    internal partial class Accounts
     {
         private class User
         {
@@ -81,6 +81,9 @@ namespace GameServer
                 { "LinkFB", LinkFB },
                 { "OverrideFB", OverrideFB },
             };
+            AddBattleMessages();
+            AddShopMessages();
+            AddVillageMessages();
         }
 
         public string Handle(string body)

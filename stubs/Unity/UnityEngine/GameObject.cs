@@ -284,12 +284,9 @@ namespace UnityEngine
             return GetComponentInChildren(type, false);
         }
 
+        // The object itself is always searched (as in Unity); its children only while active, unless includeInactive.
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return null;
-            }
             Component c = GetComponent(type);
             if (c != null)
             {
@@ -297,6 +294,10 @@ namespace UnityEngine
             }
             foreach (Transform child in m_Transform.ChildList())
             {
+                if (!includeInactive && !child.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
                 c = child.gameObject.GetComponentInChildren(type, includeInactive);
                 if (c != null)
                 {

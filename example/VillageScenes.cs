@@ -1,0 +1,151 @@
+// The host's scene table for the village: the village scenes and their menus. Village holds the camera and
+// VillageManager with the header (menu_VillageMain), the top bar (menu_VillageTop) and the village buttons;
+// VillageMenus and VillageMenus_Tutorial hold MenuManager with one inactive child per village menu type, named
+// after its MenuType and carrying its menu component. The event menus are not here: MenuManager loads them
+// from the menu_events bundle.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static class VillageScenes
+{
+    // The menu component of each village menu type in the menus scene.
+    private static readonly Dictionary<VillageManager.MenuType, string> s_MenuComponents = new Dictionary<VillageManager.MenuType, string>
+    {
+        { VillageManager.MenuType.Menu_AccountName, "menu_AccountName" },
+        { VillageManager.MenuType.Menu_Challenge, "menu_Challenge" },
+        { VillageManager.MenuType.Menu_DailyGoalsAndAchievements, "menu_DailyGoalsAndAchievements" },
+        { VillageManager.MenuType.Menu_DailyRewards, "menu_DailyRewards" },
+        { VillageManager.MenuType.Menu_DraftDungeon, "menu_DraftDungeon" },
+        { VillageManager.MenuType.Menu_Guild, "menu_Guild" },
+        { VillageManager.MenuType.Menu_GuildGifts, "menu_GuildGifts" },
+        { VillageManager.MenuType.Menu_GuildGods, "menu_GuildGods" },
+        { VillageManager.MenuType.Menu_GuildHub, "menu_GuildHub" },
+        { VillageManager.MenuType.Menu_GuildMembers, "menu_GuildMembers" },
+        { VillageManager.MenuType.Menu_HeroCollection, "menu_HeroCollections" },
+        { VillageManager.MenuType.Menu_HeroInfo, "Menu_HeroInfo" },
+        { VillageManager.MenuType.Menu_HeroSummoner, "menu_HeroSummoner" },
+        { VillageManager.MenuType.Menu_Map, "menu_Map" },
+        { VillageManager.MenuType.Menu_Mine, "menu_Mine" },
+        { VillageManager.MenuType.Menu_Options, "menu_Options02" },
+        { VillageManager.MenuType.Menu_OutOfCoins, "menu_OutOfCoins" },
+        { VillageManager.MenuType.Menu_OutOfCrowns, "menu_OutOfCrowns" },
+        { VillageManager.MenuType.Menu_OutOfKitsuneChips, "menu_OutOfKitsuneChips" },
+        { VillageManager.MenuType.Menu_OutOfPVEStamina, "menu_OutOfPVEStamina" },
+        { VillageManager.MenuType.Menu_Pvp, "menu_Pvp" },
+        { VillageManager.MenuType.Menu_PvpLeaderboard, "menu_PvpLeaderboard" },
+        { VillageManager.MenuType.Menu_Resupply, "Menu_Resupply" },
+        { VillageManager.MenuType.Menu_RewardSequence, "RewardSequenceScreen" },
+        { VillageManager.MenuType.Menu_Shop, "menu_Shop" },
+        { VillageManager.MenuType.Menu_ShopPackPreview, "menu_ShopPackPreview" },
+        { VillageManager.MenuType.Menu_SideQuests, "menu_SideQuests" },
+        { VillageManager.MenuType.Menu_UserLevelPopup, "menu_UserLevelPopup" },
+    };
+
+    public static void Register()
+    {
+        // The list items and the avatar that the village's code loads from Resources.
+        Engine.RegisterResource(ResourcePaths.LISTITEM_DAILYREWARDS_RESOURCES_PATH, typeof(RectTransform), typeof(listItem_DailyRewards));
+        Engine.RegisterResource("UI/listItem_GenericItem", typeof(RectTransform), typeof(listItem_GenericItem));
+        Engine.RegisterResource("UI/listItem_HorizontalReward", typeof(RectTransform), typeof(listItem_HorizontalReward));
+        Engine.RegisterResource("UI/PlayerAvatar", typeof(RectTransform), typeof(PlayerAvatar));
+        Engine.RegisterScene("Village", Village);
+        Engine.RegisterScene("VillageMenus", () => Menus("VillageMenus"));
+        Engine.RegisterScene("VillageMenus_Tutorial", () => Menus("VillageMenus_Tutorial"));
+    }
+
+    private static void Village()
+    {
+        Debug.Log("Scene Village");
+        GameObject camera = new GameObject("Main Camera", typeof(Camera));
+        camera.tag = "MainCamera";
+
+        GameObject root = new GameObject("VillageManager", typeof(RectTransform), typeof(Canvas));
+        VillageManager village = root.AddComponent<VillageManager>();
+        GameObject header = new GameObject("VillageMain", typeof(RectTransform));
+        header.transform.SetParent(root.transform, false);
+        menu_VillageMain main = village.m_villageMain = header.AddComponent<menu_VillageMain>();
+        ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
+        ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
+        ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
+
+        // The bottom bar's buttons open the menus that have no opener in the code.
+        GameObject bottom = new GameObject("Bottom", typeof(RectTransform));
+        bottom.transform.SetParent(root.transform, false);
+        Field(village, "m_VillageBottom").SetValue(village, bottom);
+        ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
+        ButtonTo(bottom, "ButtonMine", village.ButtonMine);
+        ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
+        ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
+    }
+
+    private static void Menus(string sceneName)
+    {
+        Debug.Log("Scene " + sceneName);
+        GameObject root = new GameObject("MenuManager", typeof(RectTransform), typeof(Canvas));
+        root.AddComponent<MenuManager>();
+        foreach (KeyValuePair<VillageManager.MenuType, string> menu in s_MenuComponents)
+        {
+            // Inactive as in the scene file, so a menu wakes when it first opens.
+            GameObject go = new GameObject(menu.Key.ToString(), typeof(RectTransform));
+            go.SetActive(false);
+            go.transform.SetParent(root.transform, false);
+            Component component = go.AddComponent(typeof(MenuManager).Assembly.GetType(menu.Value, true));
+            if (component is menu_DailyGoalsAndAchievements goals)
+            {
+                // The tab buttons carry the image that the tabs tint.
+                foreach (string tab in new[] { "m_DailyGoalsTabButton", "m_AchievementsTabButton" })
+                {
+                    GameObject button = new GameObject(tab, typeof(RectTransform), typeof(Image), typeof(Button));
+                    button.transform.SetParent(go.transform, false);
+                    Field(goals, tab).SetValue(goals, button.GetComponent<Button>());
+                }
+            }
+            UnityEngine.Events.UnityAction close;
+            if ((close = CloseButton(component)) != null)
+            {
+                ButtonTo(go, "Close", close);
+            }
+        }
+    }
+
+    // The close (continue, ok) button of the menus that the code gives one.
+    private static UnityEngine.Events.UnityAction CloseButton(Component menu)
+    {
+        if (menu is menu_DailyRewards daily)
+        {
+            return daily.ButtonClose;
+        }
+        if (menu is menu_UserLevelPopup level)
+        {
+            return level.ButtonOkAnim;
+        }
+        if (menu is RewardSequenceScreen rewards)
+        {
+            return rewards.ButtonContinue;
+        }
+        if (menu is menu_Mine || menu is menu_Challenge)
+        {
+            return ((GameMenu)menu).CloseMenu;
+        }
+        return null;
+    }
+
+    private static FieldInfo Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+    }
+
+    private static void ButtonTo(GameObject parent, string name, UnityEngine.Events.UnityAction action)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
+        go.transform.SetParent(parent.transform, false);
+        go.GetComponent<Button>().onClick.AddListener(action);
+        GameObject label = new GameObject("Text", typeof(RectTransform), typeof(Text));
+        label.transform.SetParent(go.transform, false);
+        label.GetComponent<Text>().text = name;
+    }
+}
