@@ -76,10 +76,34 @@ public static class VillageScenes
         GameObject bottom = new GameObject("Bottom", typeof(RectTransform));
         bottom.transform.SetParent(root.transform, false);
         Field(village, "m_VillageBottom").SetValue(village, bottom);
-        ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
+        GameObject goals = ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
         ButtonTo(bottom, "ButtonMine", village.ButtonMine);
         ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
         ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
+
+        // The badges: the manager's two badge prefabs carry the Text that shows the count; the goals
+        // button's badge counts the new daily goals and achievements.
+        GameObject badges = new GameObject("InGameNotificationManager", typeof(RectTransform));
+        InGameNotificationManager notifications = badges.AddComponent<InGameNotificationManager>();
+        notifications.m_NewNotificationPrefab = Badge(badges, "NewBadge");
+        notifications.m_ActionAvailableNotificationPrefab = Badge(badges, "ActionAvailableBadge");
+        NotificationHandler handler = goals.AddComponent<NotificationHandler>();
+        // No custom badges: an unset reference, a destroyed object (it compares equal to null and gets
+        // no placeholder), so the handler makes its badges from the prefabs.
+        GameObject none = new GameObject("None");
+        UnityEngine.Object.DestroyImmediate(none);
+        Field(handler, "m_CustomNewNotification").SetValue(handler, none);
+        Field(handler, "m_CustomActionAvailableNotification").SetValue(handler, none);
+        Field(handler, "m_AssociatedCategories").SetValue(handler, new[] { InGameNotificationManager.NotificationCategory.DailyGoal, InGameNotificationManager.NotificationCategory.Achievement });
+    }
+
+    // An inactive badge prefab whose Text shows the count.
+    private static GameObject Badge(GameObject parent, string name)
+    {
+        GameObject badge = new GameObject(name, typeof(RectTransform), typeof(Text));
+        badge.SetActive(false);
+        badge.transform.SetParent(parent.transform, false);
+        return badge;
     }
 
     private static void Menus(string sceneName)
@@ -102,6 +126,36 @@ public static class VillageScenes
                     GameObject button = new GameObject(tab, typeof(RectTransform), typeof(Image), typeof(Button));
                     button.transform.SetParent(go.transform, false);
                     Field(goals, tab).SetValue(goals, button.GetComponent<Button>());
+                }
+            }
+            if (component is menu_Options02 options)
+            {
+                // The language dropdown sits on its own panel, which the Facebook popups hide; the
+                // success popup starts hidden.
+                GameObject panel = new GameObject("LanguagePanel", typeof(RectTransform));
+                panel.transform.SetParent(go.transform, false);
+                GameObject dropdown = new GameObject("languageDropdown", typeof(RectTransform), typeof(Dropdown));
+                dropdown.transform.SetParent(panel.transform, false);
+                options.languageDropdown = dropdown.GetComponent<Dropdown>();
+                GameObject success = new GameObject("m_SuccessPopup", typeof(RectTransform));
+                success.SetActive(false);
+                success.transform.SetParent(go.transform, false);
+                Field(options, "m_SuccessPopup").SetValue(options, success);
+            }
+            if (component is menu_DailyRewards daily)
+            {
+                // Each layout's panel holds its reward list and its hero window's place.
+                foreach (string layout in new[] { "Standard", "FirstTime" })
+                {
+                    GameObject panel = new GameObject("panel" + layout, typeof(RectTransform));
+                    panel.transform.SetParent(go.transform, false);
+                    GameObject list = new GameObject("rewardList" + layout, typeof(RectTransform), typeof(ScrollBox));
+                    list.transform.SetParent(panel.transform, false);
+                    GameObject heroWindow = new GameObject("heroWindow" + layout, typeof(RectTransform));
+                    heroWindow.transform.SetParent(panel.transform, false);
+                    Field(daily, "panel" + layout).SetValue(daily, panel);
+                    Field(daily, "rewardList" + layout).SetValue(daily, list.GetComponent<ScrollBox>());
+                    Field(daily, "heroWindow" + layout).SetValue(daily, heroWindow.GetComponent<RectTransform>());
                 }
             }
             UnityEngine.Events.UnityAction close;
@@ -139,7 +193,7 @@ public static class VillageScenes
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
     }
 
-    private static void ButtonTo(GameObject parent, string name, UnityEngine.Events.UnityAction action)
+    private static GameObject ButtonTo(GameObject parent, string name, UnityEngine.Events.UnityAction action)
     {
         GameObject go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
         go.transform.SetParent(parent.transform, false);
@@ -147,5 +201,6 @@ public static class VillageScenes
         GameObject label = new GameObject("Text", typeof(RectTransform), typeof(Text));
         label.transform.SetParent(go.transform, false);
         label.GetComponent<Text>().text = name;
+        return go;
     }
 }

@@ -31,13 +31,16 @@ public class CharTurnManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts the turn of the unit at index; index 0 begins a new round.
+    /// Starts the turn of the unit at index; index 0 begins a new round, in an order sorted again so
+    /// that speed changes and GoFirst gained in the last round count (the fallen go last).
     /// </summary>
     public void StartTurn(int index)
     {
         if (index == 0)
         {
             currentRound++;
+            sortedCharacters.RemoveAll(x => x == null);
+            sortedCharacters.Sort((a, b) => a.character.isDead != b.character.isDead ? a.character.isDead.CompareTo(b.character.isDead) : a.CompareTo(b));
         }
         activeCharacterIndex = index;
         activeCharacter = sortedCharacters[index];

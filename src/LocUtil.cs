@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Localized texts from I2: a term's translation in the current language, with {0}-style
-/// arguments filled in. A term without translation reads as the term itself.
+/// arguments filled in. A term without translation reads as the term itself, its arguments after it
+/// when it has no places for them.
 /// </summary>
 public static class LocUtil
 {
@@ -13,10 +14,15 @@ public static class LocUtil
         {
             return term;
         }
-        string text = ScriptLocalization.Get(term);
+        string text = LocalizationManager.GetTranslation(term);
         if (string.IsNullOrEmpty(text))
         {
+            // Untranslated: the term, with its arguments in its places, else after it, so that no value is lost.
             text = term;
+            if (args != null && args.Length > 0 && !term.Contains("{0}"))
+            {
+                return term + " " + string.Join(" ", args);
+            }
         }
         return args != null && args.Length > 0 ? string.Format(text, args) : text;
     }

@@ -18,7 +18,7 @@ public class ShopPurchaseManager : Singleton<ShopPurchaseManager>
     public void BuyIAP(GSStoreItems selectedStoreObj, Action<bool> onComplete = null)
     {
         Debug.Log("ShopPurchaseManager.BuyIAP: Starting iap of \"" + selectedStoreObj.name + "\"\n timestamp " + Time.realtimeSinceStartup);
-        BuyIAPAndroid(StoreDB.GetAndroidIAP(selectedStoreObj.ID).productID, selectedStoreObj, onComplete);
+        BuyIAPAndroid(StoreDB.GetAndroidIAP(selectedStoreObj.IAPID).productID, selectedStoreObj, onComplete);
     }
 
     public void BuyGSIAPDataIOS(string productID, GSStoreItems selectedStoreObj, Action<bool> onComplete = null)

@@ -9,6 +9,10 @@ public class menu_HeroSummoner : GameMenu
     /// Set by the tutorial's second key drag, which summons the centaur.
     /// </summary>
     public bool isTutorialCentuar;
+    /// <summary>
+    /// The summon keys the player holds, as last read by ForceCheckKeys.
+    /// </summary>
+    public int summonKeyCount;
 
     /// <summary>
     /// Starts the tutorial key drag; isDoingTutorialDrag stays set until the key is dropped.
@@ -31,6 +35,6 @@ public class menu_HeroSummoner : GameMenu
     /// </summary>
     public void ForceCheckKeys()
     {
-        throw new System.NotImplementedException("menu_HeroSummoner.ForceCheckKeys");
+        summonKeyCount = BlitzHelper.currentUser.GetItemCategoryCount(GSItem.Item_Type.SummonKeys);
     }
 }

@@ -45,8 +45,9 @@ namespace DB
 
         public class CraftCosts
         {
-            /// <summary>The recipe's first currency cost; null when it costs no currency.</summary>
-            public CurrencyCost firstCurrencyCost;
+            /// <summary>The recipe's first currency cost; type 0 and amount 0 when it costs no currency
+            /// (ShopPurchaseManager reads it for every recipe).</summary>
+            public CurrencyCost firstCurrencyCost = new CurrencyCost();
             public List<CurrencyCost> currencyCosts = new List<CurrencyCost>();
             /// <summary>Item ID to quantity.</summary>
             public Dictionary<int, int> itemCosts = new Dictionary<int, int>();

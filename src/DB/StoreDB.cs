@@ -51,9 +51,22 @@ namespace DB
                 && (item.hideKey <= 0 || !user.keys.ContainsKey(item.hideKey));
         }
 
+        /// <summary>
+        /// An in-app purchase opens its pack preview; any other item opens the shop at its tab.
+        /// </summary>
         public static void OpenStoreMenu(GSStoreItems item)
         {
-            throw new System.NotImplementedException();
+            if (item.IAPID > 0)
+            {
+                VillageManager.Instance.OpenMenu<menu_ShopPackPreview>(VillageManager.MenuType.Menu_ShopPackPreview, (menu_ShopPackPreview menu) => menu.Setup(item));
+            }
+            else
+            {
+                VillageManager.Instance.OpenMenu<menu_Shop>(VillageManager.MenuType.Menu_Shop, (menu_Shop menu) =>
+                {
+                    menu.Setup((menu_Shop.StoreCategory)item.tabID, false, false, LocalUser.UserResoureType.none);
+                });
+            }
         }
 
         /// <summary>
@@ -99,7 +112,7 @@ namespace DB
                     costs.itemCosts[requirement.reqKey] = quantity + requirement.reqVal;
                 }
             }
-            costs.firstCurrencyCost = costs.currencyCosts.Count > 0 ? costs.currencyCosts[0] : null;
+            costs.firstCurrencyCost = costs.currencyCosts.Count > 0 ? costs.currencyCosts[0] : costs.firstCurrencyCost;
             return costs;
         }
 
@@ -139,8 +152,8 @@ namespace DB
         public static void DisplayCost(CraftingDB.CraftCosts costs, SpriteSwapper currencyIcon, Text costText)
         {
             CraftingDB.CurrencyCost cost = costs.firstCurrencyCost;
-            costText.text = cost != null ? cost.amount.ToString() : "0";
-            if (currencyIcon != null && cost != null)
+            costText.text = cost.amount.ToString();
+            if (currencyIcon != null && cost.type > 0)
             {
                 currencyIcon.SetSprite(cost.type == CURRENCY_CROWNS ? "UI_Eco_Crown" : "UI_Eco_Coin");
             }

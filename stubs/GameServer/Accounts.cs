@@ -84,6 +84,7 @@ namespace GameServer
             AddBattleMessages();
             AddShopMessages();
             AddVillageMessages();
+            AddStoreMessages();
         }
 
         public string Handle(string body)

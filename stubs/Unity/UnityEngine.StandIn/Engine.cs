@@ -87,6 +87,10 @@ namespace UnityEngine.StandIn
             return roots;
         }
 
+        // The billing stand-in charges nothing and declines every purchase; a test alone may set this so that purchases are
+        // paid (Engine.Reset clears it). A field, so that the host's `call` (methods only) cannot reach it.
+        public static bool PurchasesPaid;
+
         // Destroys everything (without messages) and forgets the scene table, the loaded scenes, resources, asset
         // bundles, requests in flight, time and the PlayerPrefs read (the next use reads the file again).
         public static void Reset()
@@ -99,6 +103,7 @@ namespace UnityEngine.StandIn
             Time.Reset();
             Application.Reset();
             PlayerPrefs.ClearCache();
+            PurchasesPaid = false;
         }
     }
 }
