@@ -193,6 +193,11 @@ public static class Scenes
         ButtonTo(ui.draftDungeonPostBattle.gameObject, "Continue", ui.draftDungeonPostBattle.Continue);
         ui.draftDungeonPostBattle.gameObject.SetActive(false);
 
+        // The targeted unit's info panel: its name, stats and skills (one TeamPanelSkill row each).
+        ui.teamPanel = Child<TeamPanel>(canvas, "TeamPanel");
+        ui.teamPanel.skillPrefab = Engine.Prefab("TeamPanelSkill", typeof(RectTransform), typeof(TeamPanelSkill));
+        ui.teamPanel.skillPrefab.GetComponent<TeamPanelSkill>().description.gameObject.AddComponent<ContextualTooltip>();
+
         StatusEffectsHelpPopup help = Child<StatusEffectsHelpPopup>(canvas, "StatusEffectsHelpPopup", typeof(CanvasGroup));
         help.closeButton = Child<Button>(help.gameObject, "Close", typeof(Image));
         help.gameObject.SetActive(false);

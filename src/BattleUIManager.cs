@@ -15,6 +15,7 @@ public class BattleUIManager : MonoBehaviour
     public DraftDungeonPostBattlePanel draftDungeonPostBattle;
     public menu_BattleOptions battleOptionsMenu;
     public Behaviour skillActivationPanel;
+    public TeamPanel teamPanel;
     public SkillSelectionPanelBehaviour skillSelectionPanel;
     public WaveIndicatorPanelBehaviour waveIndicatorPanel;
     public Text skillActivationText;
@@ -240,6 +241,11 @@ public class BattleUIManager : MonoBehaviour
         }
         battleManager.skillManager.m_TargetedCharacter = target;
         m_Target = target;
+        if (teamPanel != null)
+        {
+            // The targeted unit's info panel: its stats and skills.
+            teamPanel.Select(target);
+        }
         if (choosing)
         {
             battleManager.setupTargetIndicators(active.character, active.selectedSkill);

@@ -292,7 +292,7 @@ public class BattleFlowTests : GameTest
     }
 
     [Fact]
-    public void J24_BattleInfoPanels_TurnAndTargetReticles_FollowTheTurnAndTheTarget_HelpPopupHides()
+    public void J24_BattleInfoPanels_TurnAndTargetReticles_AndTheTeamPanel_FollowTheTurnAndTheTarget_HelpPopupHides()
     {
         StartTester();
         Fight("107", "Old Forest", false, "barbarian");
@@ -309,6 +309,10 @@ public class BattleFlowTests : GameTest
         CharIndicator selected = Object.FindObjectsOfType<CharIndicator>().Single(i => i.gameObject.activeInHierarchy && i.name == "Target Indicator (" + other.name + ")");
         Assert.True(selected.m_EnemySelected.activeSelf);
         Assert.Equal(other.transform.position, selected.transform.position);
+        TeamPanel team = Object.FindObjectOfType<TeamPanel>();
+        Assert.Same(other, team.battleCharacter);
+        Assert.Equal(Mathf.CeilToInt(other.character.hp - Core.Util.LOW_PRECISION_EPSILON).ToString(), team.hpText.text);
+        Assert.Equal(other.character.skills.Select(x => x.localizedDisplayName), team.skillContainer.GetComponentsInChildren<TeamPanelSkill>().Select(x => x.displayName.text));
 
         Tap(other);
         Assert.True(RunUntil(() => barbarian.lastUsedSkill != null, 20));
