@@ -52,6 +52,7 @@ public static class VillageScenes
         Engine.RegisterResource("UI/listItem_GenericItem", typeof(RectTransform), typeof(listItem_GenericItem));
         Engine.RegisterResource("UI/listItem_HorizontalReward", typeof(RectTransform), typeof(listItem_HorizontalReward));
         Engine.RegisterResource("UI/PlayerAvatar", typeof(RectTransform), typeof(PlayerAvatar));
+        Engine.RegisterResource(QuestManager.QUEST_REWARD_RESOURCES_PATH, typeof(RectTransform), typeof(listItem_DailyQuestReward));
         Engine.RegisterScene("Village", Village);
         Engine.RegisterScene("VillageMenus", () => Menus("VillageMenus"));
         Engine.RegisterScene("VillageMenus_Tutorial", () => Menus("VillageMenus_Tutorial"));
@@ -68,6 +69,20 @@ public static class VillageScenes
         GameObject header = new GameObject("VillageMain", typeof(RectTransform));
         header.transform.SetParent(root.transform, false);
         menu_VillageMain main = village.m_villageMain = header.AddComponent<menu_VillageMain>();
+        // The guild screens' language names and the camera that films the guild titan.
+        village.languages = new[] { "English" };
+        village.menuGuildCamera = new GameObject("GuildCamera", typeof(Camera)).GetComponent<Camera>();
+        // The hero picker's four team windows.
+        GameObject windows = new GameObject("MapHeroWindows", typeof(RectTransform));
+        windows.transform.SetParent(root.transform, false);
+        village.m_MapHeroWindows = windows.AddComponent<MapHeroWindows>();
+        village.m_MapHeroWindows.m_Windows = new MapHeroWindows.HeroWindow[4];
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject window = new GameObject("Window" + i, typeof(RectTransform));
+            window.transform.SetParent(windows.transform, false);
+            village.m_MapHeroWindows.m_Windows[i] = window.AddComponent<MapHeroWindows.HeroWindow>();
+        }
         ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
         ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
         ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
@@ -157,6 +172,53 @@ public static class VillageScenes
                     Field(daily, "rewardList" + layout).SetValue(daily, list.GetComponent<ScrollBox>());
                     Field(daily, "heroWindow" + layout).SetValue(daily, heroWindow.GetComponent<RectTransform>());
                 }
+            }
+            if (component is menu_Map map)
+            {
+                // The hero picker's five affinity icons and four friendship icons with their level texts.
+                GameObject picker = new GameObject("heroPicker", typeof(RectTransform));
+                picker.transform.SetParent(go.transform, false);
+                map.heroPicker = picker.AddComponent<subMenu_HeroPicker>();
+                // The hero and enemy tiles, and the hero list's content laid out by a UILayout.
+                map.heroPicker.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+                map.heroPicker.m_EnemyPanelPrefab = Engine.Prefab("EnemyPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+                GameObject heroList = new GameObject("m_ScrollRect", typeof(RectTransform), typeof(ScrollRect));
+                heroList.transform.SetParent(picker.transform, false);
+                GameObject content = new GameObject("Content", typeof(RectTransform), typeof(Core.UI.UILayout));
+                content.transform.SetParent(heroList.transform, false);
+                map.heroPicker.m_ScrollRect = heroList.GetComponent<ScrollRect>();
+                map.heroPicker.m_ScrollRect.content = content.GetComponent<RectTransform>();
+                map.heroPicker.m_OpponentProperties = new Image[5];
+                map.heroPicker.m_FriendIcons = new Image[4];
+                for (int i = 0; i < 5; i++)
+                {
+                    GameObject icon = new GameObject("Affinity" + i, typeof(RectTransform), typeof(Image));
+                    icon.transform.SetParent(map.heroPicker.transform, false);
+                    map.heroPicker.m_OpponentProperties[i] = icon.GetComponent<Image>();
+                }
+                for (int i = 0; i < 4; i++)
+                {
+                    GameObject icon = new GameObject("FriendIcon" + i, typeof(RectTransform), typeof(Image));
+                    icon.transform.SetParent(map.heroPicker.transform, false);
+                    new GameObject("Level", typeof(RectTransform), typeof(Text)).transform.SetParent(icon.transform, false);
+                    map.heroPicker.m_FriendIcons[i] = icon.GetComponent<Image>();
+                }
+            }
+            if (component is menu_Guild guildMenu)
+            {
+                // The titan model's and the guild camera's place for each guild titan (ids 295-299).
+                guildMenu.titanValues = new menu_Guild.PositionData[5];
+                guildMenu.cameraValues = new menu_Guild.PositionData[5];
+                for (int i = 0; i < 5; i++)
+                {
+                    guildMenu.titanValues[i] = new menu_Guild.PositionData { id = 295 + i };
+                    guildMenu.cameraValues[i] = new menu_Guild.PositionData { id = 295 + i, size = 5 };
+                }
+            }
+            if (component is menu_GuildMembers guildMembers)
+            {
+                // A member row carries its item component.
+                guildMembers.guildMemberPrefab = Engine.Prefab("guildMemberPrefab", typeof(RectTransform), typeof(GuildMemberItem));
             }
             UnityEngine.Events.UnityAction close;
             if ((close = CloseButton(component)) != null)

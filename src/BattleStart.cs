@@ -34,6 +34,32 @@ public static class BattleStart
         Singleton<PreBattleClearManager>.Instance.EnterBattle();
     }
 
+    /// <summary>
+    /// A map mission: the server registers the start, then the battle's waves are fought on its
+    /// map. A refused start stays on the picker.
+    /// </summary>
+    public static void StartPveBattle(int battleID, List<Character> heroes)
+    {
+        List<int> unitIDs = heroes.ConvertAll(c => c.unitID);
+        BattleStartAuthentication(battleID, unitIDs, delegate
+        {
+            DB.BattleDB.BattleDBItem battle = DB.BattleDB.GetBattleByID(battleID);
+            BattleInitData.heroes = heroes;
+            BattleInitData.enemies = new List<Character[]>();
+            foreach (List<Character> wave in GSBattleEnemy.GetBattleEnemies(battleID).Values)
+            {
+                BattleInitData.enemies.Add(wave.ToArray());
+            }
+            BattleInitData.map = DB.MapDB.getMap(battle.mapID.ToString());
+            BattleInitData.SetBattleID(battleID);
+            BattleInitData.levelName = battle.localizedDisplayName;
+            BattleInitData.areaName = DB.BattleDB.s_BattleZones.ContainsKey(battle.zoneID) ? DB.BattleDB.s_BattleZones[battle.zoneID].localizedName : battle.localizedDisplayName;
+            BattleInitData.isBattleTest = false;
+            BattleInitData.gameMode = GameMode.Campaign;
+            Singleton<PreBattleClearManager>.Instance.EnterBattle();
+        });
+    }
+
     private static void SetUpVersus(List<Character> heroes, List<Character> enemies, Dictionary<int, int> stealTokenCounts, pvpOppData opponent)
     {
         BattleInitData.heroes = heroes;

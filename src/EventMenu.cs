@@ -410,7 +410,10 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
         {
             ChangePopupStateForPhase(m_Event.schedule.state);
         }
-        UpdateTimer();
+        if (m_Event != null)
+        {
+            UpdateTimer();
+        }
 
         OnUpdate();
     }

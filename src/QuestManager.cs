@@ -87,6 +87,34 @@ public class QuestManager
         return BlitzHelper.currentUser != null && BlitzHelper.currentUser.activeQuests != null ? BlitzHelper.currentUser.activeQuests : new ActiveQuest[0];
     }
 
+    public const string QUEST_REWARD_RESOURCES_PATH = "UI/Listitems/ListItem_DailyQuestReward";
+
+    /// <summary>
+    /// Lists the quests under the parent, replacing what it listed before: one row per quest
+    /// ("Quest" + its ID) with its progress in percent and a reward entry per item its reward gives.
+    /// </summary>
+    public static void ListQuests(UnityEngine.Transform parent, ActiveQuest[] quests)
+    {
+        for (int i = parent.childCount - 1; i >= 0; i--)
+        {
+            UnityEngine.Object.Destroy(parent.GetChild(i).gameObject);
+        }
+        listItem_DailyQuestReward prefab = UnityEngine.Resources.Load<listItem_DailyQuestReward>(QUEST_REWARD_RESOURCES_PATH);
+        foreach (ActiveQuest quest in quests)
+        {
+            UnityEngine.GameObject row = new UnityEngine.GameObject("Quest" + quest.questID, typeof(UnityEngine.RectTransform));
+            row.transform.SetParent(parent, false);
+            UnityEngine.GameObject progress = new UnityEngine.GameObject("m_ProgressText", typeof(UnityEngine.RectTransform), typeof(UnityEngine.UI.Text));
+            progress.transform.SetParent(row.transform, false);
+            progress.GetComponent<UnityEngine.UI.Text>().text = UnityEngine.Mathf.RoundToInt(quest.progress * 100) + "%";
+            foreach (DB.CraftingDB.QuantityChanceItem item in DB.CraftingDB.FlattenItemQC(quest.rewardCraftingID))
+            {
+                listItem_DailyQuestReward reward = UnityEngine.Object.Instantiate(prefab, row.transform, false);
+                reward.Setup(item);
+            }
+        }
+    }
+
     public void MarkQuestsSeen()
     {
         MarkQuestsSeen(InGameNotificationManager.NotificationCategory.DailyGoal);

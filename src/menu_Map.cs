@@ -66,6 +66,48 @@ public class menu_Map : GameMenu
         PlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, missionIndex);
     }
 
+    private void Awake()
+    {
+        // Without locations from the scene, the map has one location per battle zone, with a
+        // mission per battle of that zone.
+        if (m_Locations.Count == 0)
+        {
+            foreach (DB.BattleDB.BattleZone zone in DB.BattleDB.s_BattleZones.Values)
+            {
+                MapLocation location = new MapLocation { m_LocationName = zone.localizedName, m_ZoneID = zone.ID };
+                foreach (DB.BattleDB.BattleDBItem battle in DB.BattleDB.GetBattlesInZone(zone.ID, -1))
+                {
+                    location.m_Missions.Add(new MapLocation.Mission { m_MissionName = battle.localizedDisplayName, m_BattleID = battle.ID });
+                }
+                m_Locations.Add(location);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Opens the hero picker for the selected location's mission; its fight button starts the
+    /// battle with the picked heroes.
+    /// </summary>
+    public void ButtonMission(int missionIndex)
+    {
+        SetMission(missionIndex);
+        MapLocation location = m_Locations[m_SelectedLocation];
+        MapLocation.Mission mission = location.m_Missions[m_SelectedMission];
+        heroPicker.gameObject.SetActive(true);
+        heroPicker.SetUpPve(location, mission, DB.BattleDB.GetBattleStaminaCost(mission.m_BattleID), delegate
+        {
+            List<Character> heroes = new List<Character>();
+            foreach (int unitID in heroPicker.GetSelectedUnits())
+            {
+                if (unitID != subMenu_HeroPicker.INVALID_ID)
+                {
+                    heroes.Add(BlitzHelper.currentUser.units[unitID]);
+                }
+            }
+            BattleStart.StartPveBattle(mission.m_BattleID, heroes);
+        }, null);
+    }
+
     public void TutorialLockMissionSelection()
     {
         m_MissionSelectionLocked = true;

@@ -1,5 +1,5 @@
 /*
- * The achievements tab of menu_DailyGoalsAndAchievements: the achievements it lists and whether it shows.
+ * The achievements tab of menu_DailyGoalsAndAchievements: the achievements it lists (a row each, with its progress and reward) and whether it shows.
  */
 using UnityEngine;
 
@@ -10,6 +10,7 @@ public class submenu_Achievements : MonoBehaviour
     public void Setup(ActiveQuest[] quests)
     {
         m_Quests = quests;
+        QuestManager.ListQuests(transform, m_Quests);
     }
 
     public void Activate()

@@ -1,5 +1,5 @@
 /*
- * The daily goals tab of menu_DailyGoalsAndAchievements: the quests it lists and whether it shows.
+ * The daily goals tab of menu_DailyGoalsAndAchievements: the quests it lists (a row each, with its progress and reward) and whether it shows.
  */
 using UnityEngine;
 
@@ -10,6 +10,7 @@ public class submenu_DailyGoals : MonoBehaviour
     public void Setup(ActiveQuest[] quests)
     {
         m_Quests = quests;
+        QuestManager.ListQuests(transform, m_Quests);
     }
 
     public void Activate()

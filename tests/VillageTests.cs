@@ -350,12 +350,22 @@ public class VillageTests : GameTest
         Do("press VillageManager/Bottom/ButtonGoals");
         Assert.Contains("MenuManager/Menu_DailyGoalsAndAchievements/m_HeaderText: TXT_UI_DailyGoals_Title\n", Show());
         Assert.Contains(Badge + "1\n", Show());
+        // One row per daily goal with its progress and its reward's entries (5002: item 102, a stamina
+        // item showing its attributes' sum; 5005: item 301 x1).
+        const string Goals = "MenuManager/Menu_DailyGoalsAndAchievements/m_DailyGoalsMenu/";
+        Assert.Contains(Goals + "Quest1/m_ProgressText: 50%\n" + Goals + "Quest1/ListItem_DailyQuestReward(Clone)/m_RewardCountText: x10\n", Show());
+        Assert.Contains(Goals + "Quest2/ListItem_DailyQuestReward(Clone)/m_RewardCountText: x1\n", Show());
+        Assert.DoesNotContain(Goals + "Quest101", Show());
 
         menu_DailyGoalsAndAchievements goals = Village.GetMenu<menu_DailyGoalsAndAchievements>(VillageManager.MenuType.Menu_DailyGoalsAndAchievements);
         UnityEngine.UI.Button tab = (UnityEngine.UI.Button)typeof(menu_DailyGoalsAndAchievements).GetField("m_AchievementsTabButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(goals);
         tab.onClick.Invoke();
         Assert.Contains("MenuManager/Menu_DailyGoalsAndAchievements/m_HeaderText: TXT_UI_Achievements_Title\n", Show());
         Assert.DoesNotContain("NewBadge(Clone)", Show());
+        // The achievement's row (reward 5004: item 102 x3) shows once its tab is active.
+        const string Achievements = "MenuManager/Menu_DailyGoalsAndAchievements/m_AchievementsMenu/";
+        Assert.Contains(Achievements + "Quest101/m_ProgressText: 100%\n" + Achievements + "Quest101/ListItem_DailyQuestReward(Clone)/m_RewardCountText: x10\n", Show());
+        Assert.Single(goals.GetComponentInChildren<submenu_Achievements>(true).GetComponentsInChildren<listItem_DailyQuestReward>(true));
     }
 
     [Fact]

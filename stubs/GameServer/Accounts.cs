@@ -85,6 +85,7 @@ namespace GameServer
             AddShopMessages();
             AddVillageMessages();
             AddStoreMessages();
+            AddGuildMessages();
         }
 
         public string Handle(string body)
