@@ -15,7 +15,7 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void GetLocalGuildInfo(bool members, bool activityLog, bool chat, bool gifts, Action<ServerObj_Response> callback)
     {
-        Send("GuildGetLocalGuildInfo", Fields("members", members, "activityLog", activityLog, "chat", chat, "gifts", gifts), callback);
+        Send("GuildGetLocalGuildInfo", ServerManager.Fields("members", members, "activityLog", activityLog, "chat", chat, "gifts", gifts), callback);
     }
 
     /// <summary>
@@ -23,7 +23,7 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void GetGuildInfo(int guildID, bool includeMembers, Action<ServerObj_Response> callback)
     {
-        Send("GuildGetOtherGuildInfo", Fields("guildID", guildID, "includeMembers", includeMembers), callback);
+        Send("GuildGetOtherGuildInfo", ServerManager.Fields("guildID", guildID, "includeMembers", includeMembers), callback);
     }
 
     /// <summary>
@@ -31,17 +31,17 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void GetLatestChatMessages(int lastMessageNum, Action<ServerObj_Response> callback)
     {
-        Send("GuildGetChatMessages", Fields("lastMsgNum", lastMessageNum), callback);
+        Send("GuildGetChatMessages", ServerManager.Fields("lastMsgNum", lastMessageNum), callback);
     }
 
     public void SendChatMessage(string message, Action<ServerObj_Response> callback)
     {
-        Send("GuildSendChatMessage", Fields("msg", message), callback);
+        Send("GuildSendChatMessage", ServerManager.Fields("msg", message), callback);
     }
 
     public void GetActivityLogs(Action<ServerObj_Response> callback)
     {
-        Send("GuildGetActivityLog", Fields(), callback);
+        Send("GuildGetActivityLog", ServerManager.Fields(), callback);
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void OpenChest(int titanExp, int titanID, Action<ServerObj_Response> callback)
     {
-        Send("GuildOpenChest", Fields("titanExp", titanExp, "titanID", titanID), callback);
+        Send("GuildOpenChest", ServerManager.Fields("titanExp", titanExp, "titanID", titanID), callback);
     }
 
     /// <summary>
@@ -57,12 +57,12 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void AdjustRank(int userID, int rank, Action<ServerObj_Response> callback)
     {
-        Send("GuildAdjustRank", Fields("memberID", userID, "rank", rank), callback);
+        Send("GuildAdjustRank", ServerManager.Fields("memberID", userID, "rank", rank), callback);
     }
 
     public void KickMember(int userID, Action<ServerObj_Response> callback)
     {
-        Send("GuildKickMember", Fields("memberID", userID), callback);
+        Send("GuildKickMember", ServerManager.Fields("memberID", userID), callback);
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void GuildJoinOpen(int guildID, Action<ServerObj_Response> callback)
     {
-        Send("GuildJoinOpen", Fields("guildID", guildID), callback);
+        Send("GuildJoinOpen", ServerManager.Fields("guildID", guildID), callback);
     }
 
     /// <summary>
@@ -78,12 +78,12 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void GuildJoinRequest(int guildID, Action<ServerObj_Response> callback)
     {
-        Send("GuildJoinRequest", Fields("guildID", guildID), callback);
+        Send("GuildJoinRequest", ServerManager.Fields("guildID", guildID), callback);
     }
 
     public void Leave(Action<ServerObj_Response> callback)
     {
-        Send("GuildLeave", Fields(), callback);
+        Send("GuildLeave", ServerManager.Fields(), callback);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void UnlockTitan(int titanID, Action<ServerObj_Response> callback)
     {
-        Send("GuildUnlockTitan", Fields("titanID", titanID), callback);
+        Send("GuildUnlockTitan", ServerManager.Fields("titanID", titanID), callback);
     }
 
     /// <summary>
@@ -99,7 +99,7 @@ public class GuildManager : Singleton<GuildManager>
     /// </summary>
     public void RedeemGift(GuildGift gift, bool all, Action<ServerObj_Response> callback)
     {
-        Send("GuildRedeemGift", Fields("id", gift.id, "giftId", gift.giftId, "all", all), callback);
+        Send("GuildRedeemGift", ServerManager.Fields("id", gift.id, "giftId", gift.giftId, "all", all), callback);
     }
 
     private void Send(string cmd, Dictionary<string, object> fields, Action<ServerObj_Response> callback)
@@ -117,15 +117,5 @@ public class GuildManager : Singleton<GuildManager>
                 callback(response);
             }
         });
-    }
-
-    private static Dictionary<string, object> Fields(params object[] namesAndValues)
-    {
-        Dictionary<string, object> fields = new Dictionary<string, object>();
-        for (int i = 0; i + 1 < namesAndValues.Length; i += 2)
-        {
-            fields.Add((string)namesAndValues[i], namesAndValues[i + 1]);
-        }
-        return fields;
     }
 }

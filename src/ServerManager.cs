@@ -174,7 +174,7 @@ public class ServerManager : Singleton<ServerManager>
         }
     }
 
-    private static Dictionary<string, object> Fields(params object[] namesAndValues)
+    public static Dictionary<string, object> Fields(params object[] namesAndValues)
     {
         Dictionary<string, object> fields = new Dictionary<string, object>();
         for (int i = 0; i + 1 < namesAndValues.Length; i += 2)
