@@ -262,7 +262,7 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The intro tutorial's manager with the canvas (and its Background), camera and overlay it makes.
+    /// The intro tutorial's manager with the canvas (its Background and prefab screen), camera, overlay and button glow.
     /// </summary>
     private static GameObject IntroTutorialPrefab()
     {
@@ -270,9 +270,50 @@ public static class Scenes
         IntroTutorialManager manager = prefab.GetComponent<IntroTutorialManager>();
         manager.introTutorialCanvasPrefab = Engine.Prefab("IntroTutorialCanvas", typeof(RectTransform), typeof(Canvas));
         Engine.Prefab("Background", typeof(RectTransform), typeof(Image)).transform.SetParent(manager.introTutorialCanvasPrefab.transform, false);
+        Engine.Prefab("TutorialPrefabScreen", typeof(RectTransform), typeof(TutorialPrefabScreen)).transform.SetParent(manager.introTutorialCanvasPrefab.transform, false);
+        manager.buttonGlowPrefab2 = Engine.Prefab("ButtonGlow", typeof(RectTransform), typeof(Image));
         manager.introTutorialCameraPrefab = Engine.Prefab("IntroTutorialCamera", typeof(Camera));
-        manager.overlayCanvasPrefab = Engine.Prefab("IntroTutorialOverlay", typeof(RectTransform), typeof(Canvas), typeof(IntroTutorialOverlay));
+        manager.overlayCanvasPrefab = IntroTutorialOverlayPrefab();
         return prefab;
+    }
+
+    /// <summary>
+    /// The tutorial overlay: the prompts, arrows and pictures that the steps show start hidden, texts sit on their
+    /// boxes (the battle prompts carry their text), the hidden skip button has a renderer (its alpha is set), labels
+    /// come from their own prefab.
+    /// </summary>
+    private static GameObject IntroTutorialOverlayPrefab()
+    {
+        GameObject prefab = Engine.Prefab("IntroTutorialOverlay", typeof(RectTransform), typeof(Canvas), typeof(IntroTutorialOverlay));
+        IntroTutorialOverlay overlay = prefab.GetComponent<IntroTutorialOverlay>();
+        Transform focus = prefab.transform.Find("m_Focus");
+        prefab.transform.Find("m_FocusText").SetParent(focus, false);
+        overlay.arrowGeneralText.transform.SetParent(overlay.arrowGeneralTextBox, false);
+        overlay.zoopUseAoeTextHead.transform.SetParent(overlay.zoopUseAoe, false);
+        overlay.zoopUseAoeTextBody.transform.SetParent(overlay.zoopUseAoe, false);
+        overlay.skipButton.gameObject.AddComponent<CanvasRenderer>();
+        overlay.zoopTapToAttack.SetParent(overlay.tapToAttack.transform, false);
+        Prompt(overlay.zoopTapToAttack.gameObject, "TXT_Tutorial_TapToAttack");
+        Prompt(overlay.SelectEnemiesArrows, "TXT_Tutorial_SelectEnemy");
+        GameObject labelPlaceholder = overlay.labelPrefab.gameObject;
+        overlay.labelPrefab = Engine.Prefab("TutorialLabel", typeof(RectTransform), typeof(UITutorialLabel)).GetComponent<UITutorialLabel>();
+        foreach (GameObject hidden in new GameObject[] { labelPlaceholder, focus.gameObject, overlay.overlayButton.gameObject,
+            overlay.arrowGeneral.gameObject, overlay.arrowGeneralTextBox.gameObject, overlay.SelectEnemiesArrows, overlay.tapToAttack,
+            overlay.specialActionKey, overlay.specialActionKey2, overlay.specialActionDefeatPotions, overlay.specialActionPropertyWheel,
+            overlay.specialActionSlot4UnlockAnim, overlay.specialActionPropertyDialog.gameObject, overlay.zoopTapToAttack.gameObject,
+            overlay.zoopUseAoe.gameObject, overlay.zoopDefeatPotions.gameObject })
+        {
+            hidden.SetActive(false);
+        }
+        return prefab;
+    }
+
+    // The prompt text of a tutorial picture, shown while the picture is.
+    private static void Prompt(GameObject picture, string term)
+    {
+        Text text = Engine.Prefab("Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+        text.transform.SetParent(picture.transform, false);
+        text.text = term;
     }
 
     // A scene of the table; its build is logged, so a run shows the scenes it goes through.

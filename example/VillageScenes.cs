@@ -37,6 +37,7 @@ public static class VillageScenes
         { VillageManager.MenuType.Menu_OutOfPVEStamina, "menu_OutOfPVEStamina" },
         { VillageManager.MenuType.Menu_Pvp, "menu_Pvp" },
         { VillageManager.MenuType.Menu_PvpLeaderboard, "menu_PvpLeaderboard" },
+        { VillageManager.MenuType.Menu_PvpVersus, "menu_PvpVersusMenu" },
         { VillageManager.MenuType.Menu_Resupply, "Menu_Resupply" },
         { VillageManager.MenuType.Menu_RewardSequence, "RewardSequenceScreen" },
         { VillageManager.MenuType.Menu_Shop, "menu_Shop" },
@@ -53,6 +54,8 @@ public static class VillageScenes
         Engine.RegisterResource("UI/listItem_HorizontalReward", typeof(RectTransform), typeof(listItem_HorizontalReward));
         Engine.RegisterResource("UI/PlayerAvatar", typeof(RectTransform), typeof(PlayerAvatar));
         Engine.RegisterResource(QuestManager.QUEST_REWARD_RESOURCES_PATH, typeof(RectTransform), typeof(listItem_DailyQuestReward));
+        Engine.RegisterResource("UI/ListItems/listItem_Character", typeof(RectTransform), typeof(listItem_Character));
+        Engine.RegisterResource("UI/ListItems/listItem_RewardUnit", typeof(RectTransform), typeof(listItem_RewardUnit));
         Engine.RegisterScene("Village", Village);
         Engine.RegisterScene("VillageMenus", () => Menus("VillageMenus"));
         Engine.RegisterScene("VillageMenus_Tutorial", () => Menus("VillageMenus_Tutorial"));
@@ -64,15 +67,24 @@ public static class VillageScenes
         GameObject camera = new GameObject("Main Camera", typeof(Camera));
         camera.tag = "MainCamera";
 
-        GameObject root = new GameObject("VillageManager", typeof(RectTransform), typeof(Canvas));
+        GameObject root = new GameObject("VillageManager", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
         VillageManager village = root.AddComponent<VillageManager>();
+        // The village's effect spawner (rank-up flashes) and the arena's shared art (the level-up banner's icon).
+        new GameObject("VillageEffects", typeof(VillageEffects));
+        new GameObject("PVPManager", typeof(PVPManager));
         GameObject header = new GameObject("VillageMain", typeof(RectTransform));
         header.transform.SetParent(root.transform, false);
         menu_VillageMain main = village.m_villageMain = header.AddComponent<menu_VillageMain>();
         // The guild screens' language names and the camera that films the guild titan.
         village.languages = new[] { "English" };
         village.menuGuildCamera = new GameObject("GuildCamera", typeof(Camera)).GetComponent<Camera>();
-        // The hero picker's four team windows.
+        // The cameras that film the titans of the titan list, one per row.
+        village.guildGodCameras = new Camera[2];
+        for (int i = 0; i < 2; i++)
+        {
+            village.guildGodCameras[i] = new GameObject("GuildGodCamera" + i, typeof(Camera)).GetComponent<Camera>();
+        }
+        // The hero picker's four team windows, shown while the picker is open.
         GameObject windows = new GameObject("MapHeroWindows", typeof(RectTransform));
         windows.transform.SetParent(root.transform, false);
         village.m_MapHeroWindows = windows.AddComponent<MapHeroWindows>();
@@ -83,6 +95,7 @@ public static class VillageScenes
             window.transform.SetParent(windows.transform, false);
             village.m_MapHeroWindows.m_Windows[i] = window.AddComponent<MapHeroWindows.HeroWindow>();
         }
+        windows.SetActive(false);
         ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
         ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
         ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
@@ -95,6 +108,8 @@ public static class VillageScenes
         ButtonTo(bottom, "ButtonMine", village.ButtonMine);
         ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
         ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
+        village.m_ButtonQuests = ButtonTo(bottom, "ButtonQuests", village.ButtonSideQuests).GetComponent<Button>();
+        ButtonTo(bottom, "ButtonGuild", village.ButtonGuild).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGuild);
 
         // The badges: the manager's two badge prefabs carry the Text that shows the count; the goals
         // button's badge counts the new daily goals and achievements.
@@ -204,6 +219,29 @@ public static class VillageScenes
                     map.heroPicker.m_FriendIcons[i] = icon.GetComponent<Image>();
                 }
             }
+            if (component is menu_HeroCollections collections)
+            {
+                // The hero grid with its new-heroes strip (hidden until it opens: a scroll view whose content
+                // holds the hero tiles), the rank-up scene's prefab and the rank-up button.
+                GameObject grid = new GameObject("m_HeroGrid", typeof(RectTransform));
+                grid.transform.SetParent(go.transform, false);
+                collections.m_HeroGrid = grid.AddComponent<menu_HeroGrid>();
+                GameObject strip = new GameObject("m_NewHeroes", typeof(RectTransform), typeof(ScrollRect));
+                strip.SetActive(false);
+                strip.transform.SetParent(grid.transform, false);
+                GameObject viewport = new GameObject("Viewport", typeof(RectTransform));
+                viewport.transform.SetParent(strip.transform, false);
+                GameObject tiles = new GameObject("Content", typeof(RectTransform));
+                tiles.transform.SetParent(viewport.transform, false);
+                SubMenu_NewHeroes newHeroes = collections.m_HeroGrid.m_NewHeroes = strip.AddComponent<SubMenu_NewHeroes>();
+                newHeroes.m_HeroGrid = collections.m_HeroGrid;
+                newHeroes.m_ScrollRect = strip.GetComponent<ScrollRect>();
+                newHeroes.m_ScrollRect.viewport = viewport.GetComponent<RectTransform>();
+                newHeroes.m_ScrollRect.content = tiles.GetComponent<RectTransform>();
+                newHeroes.m_ScrollBox = tiles.transform;
+                collections.m_RankupPrefab = Engine.Prefab("RankupCamera", typeof(RectTransform), typeof(RankupCameraController)).GetComponent<RankupCameraController>();
+                collections.m_ButtonRankup = ButtonTo(go, "m_ButtonRankup", collections.ButtonRankup).GetComponent<Button>();
+            }
             if (component is menu_Guild guildMenu)
             {
                 // The titan model's and the guild camera's place for each guild titan (ids 295-299).
@@ -214,11 +252,56 @@ public static class VillageScenes
                     guildMenu.titanValues[i] = new menu_Guild.PositionData { id = 295 + i };
                     guildMenu.cameraValues[i] = new menu_Guild.PositionData { id = 295 + i, size = 5 };
                 }
+                // The member panel and the log and chat rows are prefabs, not objects of the screen.
+                guildMenu.guildMemberModifyPrefab = Engine.Prefab("guildMemberModifyPrefab", typeof(RectTransform), typeof(GuildMemberModify)).GetComponent<GuildMemberModify>();
+                foreach (string row in new[] { "guildMessagePrefab", "guildJoinRequestPrefab", "guildChatMessagePrefab", "guildOwnChatMessagePrefab" })
+                {
+                    Field(guildMenu, row).SetValue(guildMenu, Engine.Prefab(row, typeof(RectTransform), typeof(GuildActivityLogItem)).GetComponent<GuildActivityLogItem>());
+                }
+                // The token donation popup lists its heroes in rows that carry their item component.
+                GameObject donations = new GameObject("donateTokenGO", typeof(RectTransform));
+                donations.transform.SetParent(go.transform, false);
+                guildMenu.donateTokenGO = donations.AddComponent<DonationsPopup>();
+                Field(guildMenu.donateTokenGO, "m_EntryPrefab").SetValue(guildMenu.donateTokenGO, Engine.Prefab("DonationListItem", typeof(RectTransform), typeof(DonationListItem)));
+                // Its donate button greys through the button's image.
+                Button donate = new GameObject("m_DonateButton", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+                donate.transform.SetParent(donations.transform, false);
+                donate.image = donate.GetComponent<Image>();
+                Field(guildMenu.donateTokenGO, "m_DonateButton").SetValue(guildMenu.donateTokenGO, donate);
+            }
+            if (component is menu_GuildGods gods)
+            {
+                GuildGods(gods);
+            }
+            if (component is menu_GuildHub hub)
+            {
+                ButtonTo(go, "TitanButton", hub.TitanClick);
+                ButtonTo(go, "SaveButton", hub.SaveClick);
+                ButtonTo(go, "SearchButton", hub.SearchClick);
+            }
+            if (component is menu_GuildGifts gifts)
+            {
+                // A gift row carries its item component.
+                Field(gifts, "m_GiftPrefab").SetValue(gifts, Engine.Prefab("listItem_GuildGifts", typeof(RectTransform), typeof(listItem_GuildGifts)));
             }
             if (component is menu_GuildMembers guildMembers)
             {
                 // A member row carries its item component.
                 guildMembers.guildMemberPrefab = Engine.Prefab("guildMemberPrefab", typeof(RectTransform), typeof(GuildMemberItem));
+                guildMembers.guildMemberModifyPrefab = Engine.Prefab("guildMemberModifyPrefab", typeof(RectTransform), typeof(GuildMemberModify)).GetComponent<GuildMemberModify>();
+            }
+            if (component is menu_PvpVersusMenu versus)
+            {
+                PvpTeamSelect(versus);
+            }
+            if (component is menu_SideQuests sideQuests)
+            {
+                SideQuestMenu(sideQuests);
+            }
+            if (component is menu_PvpLeaderboard pvpLeaderboard)
+            {
+                // A season row carries its item component and the layout element it switches on.
+                Field(pvpLeaderboard, "m_LeaderboardItemPrefab").SetValue(pvpLeaderboard, Engine.Prefab("listItem_SeasonsLeaderboard", typeof(RectTransform), typeof(LayoutElement), typeof(listItem_SeasonsLeaderboard)));
             }
             UnityEngine.Events.UnityAction close;
             if ((close = CloseButton(component)) != null)
@@ -226,6 +309,123 @@ public static class VillageScenes
                 ButtonTo(go, "Close", close);
             }
         }
+    }
+
+    // The titan list: one row a guild titan (295, 296), each with its model's place, image and buttons, which
+    // start hidden until the row shows them.
+    private static void GuildGods(menu_GuildGods gods)
+    {
+        gods.titanValues = new menu_GuildGods.PositionData[2];
+        gods.rawImageRects = new RectTransform[2];
+        gods.rawImages = new RawImage[2];
+        for (int i = 0; i < 2; i++)
+        {
+            int titanID = 295 + i;
+            gods.titanValues[i] = new menu_GuildGods.PositionData { id = titanID };
+            GameObject image = new GameObject("TitanImage" + titanID, typeof(RectTransform), typeof(RawImage));
+            image.transform.SetParent(gods.transform, false);
+            gods.rawImageRects[i] = image.GetComponent<RectTransform>();
+            gods.rawImages[i] = image.GetComponent<RawImage>();
+            GameObject row = new GameObject("Titan" + titanID, typeof(RectTransform));
+            row.transform.SetParent(gods.transform, false);
+            GodListItem item = row.AddComponent<GodListItem>();
+            item.titanId = titanID;
+            item.chooseButton = LabelButton(row, "chooseButton", "Choose", () => gods.ChooseTitanClick(item.titanId));
+            item.switchButton = LabelButton(row, "switchButton", "Switch", () => gods.ChooseTitanClick(item.titanId));
+            item.unlockButton = LabelButton(row, "unlockButton", "Unlock", item.UnlockTitan);
+            item.selectedButton = LabelButton(row, "selectedButton", "Selected", null);
+            item.lockImage = LabelButton(row, "lockImage", "Locked", null);
+            gods.godListItems.Add(item);
+        }
+    }
+
+    // A hidden button with its label (and its action, if it has one).
+    private static GameObject LabelButton(GameObject parent, string name, string label, UnityEngine.Events.UnityAction action)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        go.transform.SetParent(parent.transform, false);
+        if (action != null)
+        {
+            go.AddComponent<Button>().onClick.AddListener(action);
+        }
+        GameObject text = new GameObject("Text", typeof(RectTransform), typeof(Text));
+        text.transform.SetParent(go.transform, false);
+        text.GetComponent<Text>().text = label;
+        return go;
+    }
+
+    // The arena team select: its four team slots with their empty-slot marks (ScaleBounce targets),
+    // four enemy panels and the hero list.
+    private static void PvpTeamSelect(menu_PvpVersusMenu versus)
+    {
+        GameObject go = new GameObject("TeamSelect", typeof(RectTransform), typeof(ScaleBounce));
+        go.transform.SetParent(versus.transform, false);
+        SubMenu_PvpTeamSelect teamSelect = go.AddComponent<SubMenu_PvpTeamSelect>();
+        versus.teamSelect = teamSelect;
+        GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
+        start.transform.SetParent(go.transform, false);
+        teamSelect.m_StartGameButton = start.GetComponent<Button>();
+        teamSelect.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        ScaleBounce emptyMarks = go.GetComponent<ScaleBounce>();
+        emptyMarks.m_TargetTransforms = new Transform[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
+        teamSelect.m_SelectedPanels = new MapHeroPanel[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
+        teamSelect.m_EnemyPanels = new MapHeroPanel[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
+        for (int i = 0; i < SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS; i++)
+        {
+            GameObject slot = new GameObject("Slot" + i, typeof(RectTransform));
+            slot.transform.SetParent(go.transform, false);
+            teamSelect.m_SelectedPanels[i] = slot.AddComponent<MapHeroPanel>();
+            GameObject empty = new GameObject("Empty", typeof(RectTransform));
+            empty.transform.SetParent(slot.transform, false);
+            emptyMarks.m_TargetTransforms[i] = empty.transform;
+            GameObject enemy = new GameObject("Enemy" + i, typeof(RectTransform));
+            enemy.transform.SetParent(go.transform, false);
+            teamSelect.m_EnemyPanels[i] = enemy.AddComponent<MapHeroPanel>();
+        }
+        GameObject heroList = new GameObject("m_ScrollRect", typeof(RectTransform), typeof(ScrollRect));
+        heroList.transform.SetParent(go.transform, false);
+        GameObject content = new GameObject("Content", typeof(RectTransform), typeof(Core.UI.UILayout));
+        content.transform.SetParent(heroList.transform, false);
+        teamSelect.m_ScrollRect = heroList.GetComponent<ScrollRect>();
+        teamSelect.m_ScrollRect.content = content.GetComponent<RectTransform>();
+        teamSelect.m_ScrollRect.viewport = heroList.GetComponent<RectTransform>();
+    }
+
+    // The side-quest board's three frames, its quest list, and the team select with its six team slots
+    // and its hero list.
+    private static void SideQuestMenu(menu_SideQuests menu)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject frame = new GameObject("Frame" + i, typeof(RectTransform));
+            frame.transform.SetParent(menu.transform, false);
+            menu.questFrames.Add(frame.AddComponent<SubMenu_QuestFrame>());
+        }
+        menu.questListSlotPrefab = Engine.Prefab("QuestListSlot", typeof(RectTransform), typeof(SubMenu_QuestListSlot)).GetComponent<SubMenu_QuestListSlot>();
+        GameObject go = new GameObject("TeamSelect", typeof(RectTransform));
+        go.transform.SetParent(menu.transform, false);
+        submenu_sideQuestTeamSelect teamSelect = go.AddComponent<submenu_sideQuestTeamSelect>();
+        menu.teamSelectGO = go;
+        GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
+        start.transform.SetParent(go.transform, false);
+        teamSelect.m_StartGameButton = start.GetComponent<Button>();
+        teamSelect.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        teamSelect.m_PlayerUnits = new MapHeroPanel[submenu_sideQuestTeamSelect.MAX_SELECTABLE_UNITS];
+        for (int i = 0; i < teamSelect.m_PlayerUnits.Length; i++)
+        {
+            GameObject slot = new GameObject("Slot" + i, typeof(RectTransform));
+            slot.transform.SetParent(go.transform, false);
+            teamSelect.m_PlayerUnits[i] = slot.AddComponent<MapHeroPanel>();
+        }
+        GameObject heroList = new GameObject("m_ScrollRect", typeof(RectTransform), typeof(ScrollRect));
+        heroList.transform.SetParent(go.transform, false);
+        GameObject content = new GameObject("Content", typeof(RectTransform), typeof(Core.UI.UILayout));
+        content.transform.SetParent(heroList.transform, false);
+        teamSelect.m_ScrollRect = heroList.GetComponent<ScrollRect>();
+        teamSelect.m_ScrollRect.content = content.GetComponent<RectTransform>();
+        teamSelect.m_ScrollRect.viewport = heroList.GetComponent<RectTransform>();
+        go.SetActive(false);
     }
 
     // The close (continue, ok) button of the menus that the code gives one.

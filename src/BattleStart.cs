@@ -9,7 +9,8 @@ using ServerObjects;
 public static class BattleStart
 {
     /// <summary>
-    /// An arena match against the opponent; the enemies form one wave.
+    /// An arena match against the opponent on the arena map (GSProperties "pvp map id"); the
+    /// enemies form one wave.
     /// </summary>
     public static void StartMultBattle(List<Character> heroes, List<Character> enemies, Dictionary<int, int> stealTokenCounts, int pvpID, pvpOppData opponent)
     {
@@ -17,6 +18,8 @@ public static class BattleStart
         BattleInitData.pvpID = pvpID;
         BattleInitData.tournament = false;
         BattleInitData.gameMode = GameMode.PVP;
+        BattleInitData.mapID = GSProperties.ByIdAsString("pvp map id");
+        BattleInitData.map = DB.MapDB.getMap(BattleInitData.mapID);
         Singleton<PreBattleClearManager>.Instance.EnterBattle();
     }
 

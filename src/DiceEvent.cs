@@ -2,12 +2,11 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A scheduled dice event: while it runs, dice items in the hero picker roll random heroes. The
-/// event's dice are the GSDiceEventItem rows that name it.
+/// event's dice are the GSDiceEventItem rows that name it. Its badge opens its event menu.
 /// </summary>
-public class DiceEvent : GSEvent<DiceEvent>, ISchedulable
+[System.Serializable]
+public class DiceEvent : GSEventSchedulable<DiceEvent>
 {
-    public GSSchedule schedule { get; set; }
-
     public static DiceEvent currentEvent
     {
         get { return GSSchedule.GetPhase<DiceEvent>(ScheduleState.MainPhase); }
@@ -28,39 +27,4 @@ public class DiceEvent : GSEvent<DiceEvent>, ISchedulable
             return dice;
         }
     }
-
-    public static DiceEvent FromStatic(string id, GSSchedule schedule)
-    {
-        // A JSON round trip keeps the static row untouched when the schedule is set.
-        string json = Newtonsoft.Json.JsonConvert.SerializeObject(GSStaticData<DiceEvent>.ByID(id));
-        DiceEvent dice = Newtonsoft.Json.JsonConvert.DeserializeObject<DiceEvent>(json);
-        dice.schedule = schedule;
-        return dice;
-    }
-
-    public void BadgeClicked()
-    {
-    }
-
-    public bool BadgeVisible()
-    {
-        return false;
-    }
-
-    public void UpdateNotifications()
-    {
-    }
-
-    public void MarkSeen()
-    {
-    }
-
-    string ISchedulable.Title { get { return Title; } }
-    string ISchedulable.Desc { get { return Desc; } }
-    string ISchedulable.MainBackgroundImage { get { return MainBackgroundImage; } }
-    string ISchedulable.ActionButtonImage { get { return ActionButtonImage; } }
-    string ISchedulable.InfoTooltipID { get { return InfoTooltipID; } }
-    string ISchedulable.RulesTitleText { get { return RulesTitleText; } }
-    string ISchedulable.RulesTooltipHeaderText { get { return RulesTooltipHeaderText; } }
-    string ISchedulable.RulesTooltipInfoText { get { return RulesTooltipInfoText; } }
 }

@@ -522,13 +522,12 @@ public class GSSchedule : GSStaticData<GSSchedule>
 	}
 
 	/// <summary>
-	/// Needs both bounds positive, so a schedule left at -1 returns false. The list filter treats
-	/// that same schedule as unbounded.
+	/// A bound of 0 or below is no bound, as in the list filter.
 	/// </summary>
 	public bool UserMeetsLevelRequirements()
 	{
 		int userLevel = BlitzHelper.currentUser.GetLevel();
-		return minPlayerLevel > 0 && userLevel >= minPlayerLevel && maxPlayerLevel > 0 && userLevel <= maxPlayerLevel;
+		return (minPlayerLevel <= 0 || userLevel >= minPlayerLevel) && (maxPlayerLevel <= 0 || userLevel <= maxPlayerLevel);
 	}
 
 	/// <summary>

@@ -95,6 +95,14 @@ public class GuildManager : Singleton<GuildManager>
     }
 
     /// <summary>
+    /// Makes one of the guild's unlocked titans the one it feeds; the reply carries guildInfo.
+    /// </summary>
+    public void EditGuild(int titanID, Action<ServerObj_Response> callback)
+    {
+        Send("GuildEdit", ServerManager.Fields("titanID", titanID), callback);
+    }
+
+    /// <summary>
     /// Redeems a gift; with all set, every gift with the same giftId is redeemed too.
     /// </summary>
     public void RedeemGift(GuildGift gift, bool all, Action<ServerObj_Response> callback)
@@ -110,6 +118,11 @@ public class GuildManager : Singleton<GuildManager>
             if (response == null)
             {
                 response = new ServerObj_Response();
+            }
+            else if (response.success && response.currency != null)
+            {
+                // A reply that spent or gave coins carries the whole currency.
+                CurrencyManager.updateCurrency(response.currency, cmd);
             }
 
             if (callback != null)

@@ -37,8 +37,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	/// <summary>
 	/// Runs the step's special action and finishes when it is done. A step without one finishes at
-	/// once. The actions are named by the tutorial data, and the ones this code knows are handled
-	/// inside DoTutorialStep ("clearLoad", "delayEnemies").
+	/// once. The actions DoTutorialStep handles itself are "clearLoad" and "delayEnemies"; here the
+	/// action names the village menu (VillageManager.MenuType) that the player is asked to open,
+	/// and the step waits until it is open. An unknown name is logged and ends the action.
 	/// </summary>
 	private IEnumerator SpecialAction(TutorialStepData step)
 	{
@@ -46,7 +47,16 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			yield break;
 		}
-		throw new System.NotImplementedException("IntroTutorialManager.SpecialAction: " + step.specialAction);
+		VillageManager.MenuType menuType;
+		if (!System.Enum.TryParse(step.specialAction, out menuType))
+		{
+			Debug.LogError("IntroTutorialManager.SpecialAction: unknown action " + step.specialAction);
+			yield break;
+		}
+		while (VillageManager.Instance == null || !VillageManager.Instance.IsMenuOpen(menuType))
+		{
+			yield return null;
+		}
 	}
 
 	/// <summary>

@@ -1,7 +1,8 @@
 /// <summary>
-/// One letter in the player's mailbox.
+/// One letter in the player's mailbox; a scheduled Mail event (GSSchedule.EventType.Mail) is a letter
+/// from its own table, shown in its event menu.
 /// </summary>
-public class Mail
+public class Mail : GSEventSchedulable<Mail>
 {
     public const int MYSTERIOUS_LETTER_ID = 1;
 

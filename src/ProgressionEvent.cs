@@ -29,6 +29,7 @@ public class ProgressionEvent : GSProgressionEvent, ISchedulable
 
     public void BadgeClicked()
     {
+        EventMenuOpener.Open(this);
     }
 
     public bool BadgeVisible()

@@ -1,8 +1,9 @@
 /*
  * A scheduled event that adds an item readout to the village top bar (VillageManager's
- * ReadoutOverride). ReadoutCategory selects which readout layout the top bar uses.
+ * ReadoutOverride). ReadoutCategory selects which readout layout the top bar uses. Its badge
+ * opens its event menu.
  */
-public class ReadoutEvent
+public class ReadoutEvent : GSEventSchedulable<ReadoutEvent>
 {
     public enum ReadoutCategory
     {

@@ -30,10 +30,12 @@ public class RewardXPBar : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts the bar from the shown experience up to newExp over the animation duration.
+    /// Counts the bar from the hero's experience before the reward up to newExp over the
+    /// animation duration, reporting each level reached on the way.
     /// </summary>
     public void ShowExpGainAnimated(Character character, int newExp)
     {
+        ShowExp(character, character.GetExperience());
         StartCoroutine(AnimateExp(character.rarity, m_CurrentExp, newExp));
     }
 

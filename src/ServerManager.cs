@@ -248,6 +248,18 @@ public class ServerManager : Singleton<ServerManager>
         SendMSG("battleOver", Fields("won", won, "friendships", friendships, "battleData", battleData, "enemyData", enemyData, "wave", wave), callback);
     }
 
+    // Heroes
+
+    public void SendMSG_rankUpUnit(int unitID, Action<ServerObj_Response> callback)
+    {
+        SendMSG("rankUpUnit", Fields("unitID", unitID), callback);
+    }
+
+    public void SendMSG_summonHero(int classID, int pieces, string source, Action<ServerObj_Response> callback)
+    {
+        SendMSG("summonHero", Fields("classID", classID, "pieces", pieces, "source", source), callback);
+    }
+
     // Shop and crafting
 
     public void SendMSG_villageCraft(int craftingID, string source, int craftCount, Action<ServerObj_Response> callback, int quantity = 1)
@@ -292,6 +304,11 @@ public class ServerManager : Singleton<ServerManager>
         SendMSG("eventRollHeroDie", Fields("dieItemID", dieItemID, "slot", slot, "currentHeroIDs", currentHeroIDs), callback);
     }
 
+    public void SendMSG_tieredGachaPick(string eventID, int position, Action<ServerObj_Response> callback)
+    {
+        SendMSG("tieredGachaPick", Fields("eventID", eventID, "position", position), callback);
+    }
+
     public void SendMSG_GetLeaderboardRanking(string scheduleItemID, Action<ServerObj_Response> callback)
     {
         SendMSG("GetLeaderboardRanking", Fields("scheduleItemID", scheduleItemID), callback);
@@ -327,6 +344,18 @@ public class ServerManager : Singleton<ServerManager>
     public void SendMSG_pvpNewOpponent(Action<ServerObj_Response> callback)
     {
         SendMSG("pvpNewOpponent", Fields(), callback);
+    }
+
+    // Side quests
+
+    public void SendMSG_sideQuestGetQuests(Action<ServerObj_Response> callback)
+    {
+        SendMSG("sideQuestGetQuests", Fields(), callback);
+    }
+
+    public void SendMSG_sideQuestStart(int sideQuestID, List<int> unitIDs, Action<ServerObj_Response> callback)
+    {
+        SendMSG("sideQuestStart", Fields("sideQuestID", sideQuestID, "unitIDs", unitIDs), callback);
     }
 
     public void SendMSG_getBigBrawlRankings(int seasonID, int start, int count, Action<ServerObj_Response> callback, bool includeSelf)
@@ -370,7 +399,18 @@ public class ServerManager : Singleton<ServerManager>
 
     public void SendMSG_getGuildItem(Action<ServerObj_Response> callback)
     {
-        SendMSG("getGuildItem", Fields(), callback);
+        // The gifts replace the user's before the caller reads them.
+        SendMSG("getGuildItem", Fields(), (ServerObj_Response response) =>
+        {
+            if (response != null && response.success)
+            {
+                BlitzHelper.currentUser.SetGuildGifts(response.gGifts);
+            }
+            if (callback != null)
+            {
+                callback(response);
+            }
+        });
     }
 
     public void SendMSG_DonateTokens(int tokenItemID, int count, int titanID, Action<ServerObj_Response> callback)

@@ -13,6 +13,7 @@ public class SubMenu_QuestFrame : MonoBehaviour
     public Button openChestButton;
     public int tutorialFixedcost = -1;
     [SerializeField] private Text m_CostText;
+    [SerializeField] private Text m_QuestNameText;
 
     private int m_SpeedUpCost;
 
@@ -20,5 +21,18 @@ public class SubMenu_QuestFrame : MonoBehaviour
     {
         int cost = tutorialFixedcost >= 0 ? tutorialFixedcost : m_SpeedUpCost;
         m_CostText.text = cost.ToString();
+    }
+
+    /// <summary>
+    /// Shows the side quest in this frame, or the pick button when quest is null.
+    /// </summary>
+    public void Setup(ServerObjects.UserSideQuest quest)
+    {
+        currentUserSideQuest = quest;
+        DB.SideQuestDB.SideQuest sideQuest = quest != null ? DB.SideQuestDB.GetSideQuestById(quest.sideQuestID) : null;
+        m_QuestNameText.text = sideQuest != null ? sideQuest.localizedName : string.Empty;
+        pickQuestButton.gameObject.SetActive(quest == null);
+        speedUpButton.gameObject.SetActive(quest != null && quest.complete == 0);
+        openChestButton.gameObject.SetActive(quest != null && quest.complete != 0);
     }
 }

@@ -76,6 +76,7 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 
     public void BadgeClicked()
     {
+        EventMenuOpener.Open(this);
     }
 
     public bool BadgeVisible()

@@ -24,4 +24,16 @@ public class TrackingBadgeList : MonoBehaviour
         }
         m_Tracked = GSSchedule.GetSchedulablesForTrackerBadges();
     }
+
+    /// <summary>
+    /// A tap on the tracked badge of the schedule with that id.
+    /// </summary>
+    public void BadgeClicked(string scheduleID)
+    {
+        ISchedulable tracked = m_Tracked.Find(x => x.schedule.id == scheduleID);
+        if (tracked != null)
+        {
+            tracked.BadgeClicked();
+        }
+    }
 }

@@ -1,7 +1,7 @@
 /*
  * The tutorial definitions: every step by id, the intro sequence and the step lists of the
  * conditional tutorials. init reads them from the tutorial asset bundle as JSON whose keys are the
- * field names below.
+ * field names below; a step's character gives only classID and rank.
  */
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,11 @@ public class TutorialData
                 if (string.IsNullOrEmpty(step.Value.id))
                 {
                     step.Value.id = step.Key;
+                }
+                // A step's hero is named by class and rank; its stats come from GSCharacter.
+                if (step.Value.character != null)
+                {
+                    step.Value.character = Character.FromCharacter(GSCharacter.ByClassID(step.Value.character.classID), 0, step.Value.character.rank);
                 }
             }
             initialized = true;

@@ -49,7 +49,20 @@ public class VillageManager : MonoBehaviour
         Menu_Shop,
         Menu_ShopPackPreview,
         Menu_SideQuests,
-        Menu_UserLevelPopup
+        Menu_UserLevelPopup,
+        Menu_EventChallenge,
+        Menu_EventInvasion,
+        Menu_EventBounty,
+        Menu_EventProgression,
+        Menu_EventArenaChallenge,
+        Menu_EventMail,
+        Menu_EventReadout,
+        Menu_EventReward,
+        Menu_EventDice,
+        Menu_TieredGacha,
+        Menu_EventSharedReward,
+        Menu_EventMisc,
+        Menu_PvpVersus
     }
 
     public static readonly string VILLAGE_SCENE_BUNDLE = "scene_village";
@@ -208,6 +221,19 @@ public class VillageManager : MonoBehaviour
     public void ButtonOptions()
     {
         OpenMenu(MenuType.Menu_Options);
+    }
+
+    public void ButtonSideQuests()
+    {
+        OpenMenu<menu_SideQuests>(MenuType.Menu_SideQuests, menu => menu.Setup());
+    }
+
+    /// <summary>
+    /// The guild screen, which sends a player in no guild on to the guild hub.
+    /// </summary>
+    public void ButtonGuild()
+    {
+        OpenMenu<menu_Guild>(MenuType.Menu_Guild, menu => menu.Setup());
     }
 
     public bool IsReady()

@@ -1,9 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ServerObjects;
 
 /// <summary>
 /// One face-down card of a card-pick (tiered gacha) event. Tapping opens its buy panel; buying
-/// costs item_required_quantity of the event resource. A card already taken shows as bought.
+/// costs item_required_quantity of the event resource and takes the prize the server deals at the
+/// card's place. A card already taken shows as bought.
 /// </summary>
 public class listItem_Card : MonoBehaviour
 {
@@ -69,7 +71,32 @@ public class listItem_Card : MonoBehaviour
             m_Menu.ShowRessuply(m_Item.item_required_quantity - owned, RefreshCost);
             return;
         }
-        // The server message that picks a card is not known here.
-        throw new System.NotImplementedException();
+        // The server deals the same seeded order, so the card's place names the prize it takes.
+        ServerManager.Instance.SendMSG_tieredGachaPick(m_Item.event_id, transform.GetSiblingIndex(), OnPicked);
+    }
+
+    /// <summary>
+    /// Pays the card, adds the prize and stores the new progress; a finished round deals again.
+    /// </summary>
+    private void OnPicked(ServerObj_Response response)
+    {
+        if (response == null || !response.success || response.tieredGacha == null)
+        {
+            return;
+        }
+        LocalUser user = BlitzHelper.currentUser;
+        user.items[m_Item.item_required_id] = m_Item.GetOwnedAmount() - m_Item.item_required_quantity;
+        if (response.itemsAdded != null)
+        {
+            foreach (itemsAddedObj added in response.itemsAdded)
+            {
+                int owned;
+                user.items.TryGetValue(added.itemID, out owned);
+                user.items[added.itemID] = owned + added.quantity;
+            }
+        }
+        int completedBefore = user.m_TieredGachaProgress.ContainsKey(m_Item.event_id) ? user.m_TieredGachaProgress[m_Item.event_id].num_completed : 0;
+        user.m_TieredGachaProgress[m_Item.event_id] = response.tieredGacha;
+        m_Menu.ReInit(m_Item.event_id, response.tieredGacha.num_completed != completedBefore);
     }
 }

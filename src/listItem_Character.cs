@@ -1,12 +1,14 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// A hero tile of the collection grid and of the new-heroes strip.
+/// A hero tile of the collection grid and of the new-heroes strip, with the hero's name.
 /// </summary>
 public class listItem_Character : MonoBehaviour
 {
     public SimpleCharacterPortrait m_Portrait;
+    public Text m_NameText;
     public GameObject m_NewBanner;
     public GameObject m_LimitedTimeBanner;
 
@@ -22,6 +24,7 @@ public class listItem_Character : MonoBehaviour
         item.m_Character = character;
         item.m_OnTap = onTap;
         item.m_Portrait.InitializeStaticCharacter(Character.FromCharacter(character, 0, 1));
+        item.m_NameText.text = character.localizedDisplayName + " " + character.localizedName;
         item.m_NewBanner.SetActive(state == HeroState.New);
         item.m_LimitedTimeBanner.SetActive(state == HeroState.LimitedTime);
         return item;

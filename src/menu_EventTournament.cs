@@ -1,7 +1,7 @@
 /// <summary>
-/// The tournament event screen.
+/// The tournament event screen: the event menu of a TournamentEvent, opened from its HUD badge.
 /// </summary>
-public class menu_EventTournament : GameMenu, IGameMenu
+public class menu_EventTournament : EventMenu<TournamentEvent>
 {
     /// <summary>
     /// Rebuilds the screen from the current event state (menu_Guild calls it after the guild
@@ -9,10 +9,6 @@ public class menu_EventTournament : GameMenu, IGameMenu
     /// </summary>
     public void ReSetup()
     {
-        throw new System.NotImplementedException();
-    }
-
-    public void ChangeTopConfig()
-    {
+        Setup(m_Event);
     }
 }

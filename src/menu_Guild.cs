@@ -692,7 +692,7 @@ public class menu_Guild : GameMenu, IGameMenu
 				{
 					donationCount++;
 
-					if(donationCount > kMAX_DONATION_LOGS && logList[i].id != BlitzHelper.currentUser.ID)
+					if(donationCount > kMAX_DONATION_LOGS && logList[i].userID != BlitzHelper.currentUser.ID)
 					{
 						continue;
 					}

@@ -32,6 +32,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 		// gift takes the instantiate path.
 		int num = -1;
 		stackedEntries.Clear();
+		activeObjects = 0;
 		if (m_Entrys.Count > 0)
 		{
 			num = 0;
@@ -54,7 +55,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 					m_Entrys[stackedEntries[guildGift.giftId]].IncrementCounter();
 					continue;
 				}
-				stackedEntries.Add(guildGift.giftId, m_Entrys.Count);
+				stackedEntries.Add(guildGift.giftId, (m_Entrys.Count > num && num >= 0) ? num : m_Entrys.Count);
 			}
 			if (m_Entrys.Count > num && num >= 0)
 			{

@@ -2,6 +2,9 @@
  * The summoner: the player drags a summon key onto the altar to summon a hero. In the tutorial the
  * menu waits for that drag (isDoingTutorialDrag) and may summon a given hero directly.
  */
+using ServerObjects;
+using UnityEngine.UI;
+
 public class menu_HeroSummoner : GameMenu
 {
     public bool isDoingTutorialDrag;
@@ -13,6 +16,11 @@ public class menu_HeroSummoner : GameMenu
     /// The summon keys the player holds, as last read by ForceCheckKeys.
     /// </summary>
     public int summonKeyCount;
+    /// <summary>
+    /// The summon result panel and the summoned hero's name on it.
+    /// </summary>
+    public subMenu_SummonResult m_SummonResult;
+    public Text m_SummonedHeroText;
 
     /// <summary>
     /// Starts the tutorial key drag; isDoingTutorialDrag stays set until the key is dropped.
@@ -23,11 +31,37 @@ public class menu_HeroSummoner : GameMenu
     }
 
     /// <summary>
-    /// Plays the summon of hero with heroPieceQuantity pieces.
+    /// Plays the summon of hero with heroPieceQuantity pieces: the server gives the hero, or its
+    /// pieces (tokens) when the user already owns it, and the result panel shows it.
     /// </summary>
     public void SummonHero(Character hero, int heroPieceQuantity, string source)
     {
-        throw new System.NotImplementedException("menu_HeroSummoner.SummonHero");
+        ServerManager.Instance.SendMSG_summonHero(hero.classID, heroPieceQuantity, source, delegate (ServerObj_Response response)
+        {
+            if (response == null || !response.success)
+            {
+                return;
+            }
+            LocalUser user = BlitzHelper.currentUser;
+            if (response.unitsAdded != null)
+            {
+                foreach (Unit unit in response.unitsAdded)
+                {
+                    user.units[response.unitID] = Character.FromCharacter(GSCharacter.ByClassID(unit.classID), unit.exp, unit.rank, response.unitID, unit.unitKeys);
+                }
+            }
+            if (response.itemsAdded != null)
+            {
+                foreach (itemsAddedObj item in response.itemsAdded)
+                {
+                    int held;
+                    user.items.TryGetValue(item.itemID, out held);
+                    user.items[item.itemID] = held + item.quantity;
+                }
+            }
+            m_SummonedHeroText.text = hero.localizedDisplayName + " " + hero.localizedName;
+            m_SummonResult.gameObject.SetActive(true);
+        });
     }
 
     /// <summary>

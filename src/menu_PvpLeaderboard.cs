@@ -36,8 +36,14 @@ public class menu_PvpLeaderboard : GameMenu, IGameMenu
         }
         else
         {
-            // The brawl board's message is not known here.
-            throw new System.NotImplementedException();
+            // The brawl board: the players of the player's current brawl.
+            BrawlManager.Instance.GetBrawl(brawl =>
+            {
+                if (brawl != null && brawl.users != null)
+                {
+                    ShowRows(brawl.users);
+                }
+            });
         }
 
         gameObject.SetActive(true);
@@ -50,19 +56,26 @@ public class menu_PvpLeaderboard : GameMenu, IGameMenu
             return;
         }
 
+        ShowRows(response.leaderboardUsers.ConvertAll(entry => entry.user));
+    }
+
+    /// <summary>
+    /// One row a user, by rank, at most m_MaxLeaderboardItems.
+    /// </summary>
+    private void ShowRows(List<BrawlUser> users)
+    {
         foreach (Transform child in m_LeaderboardItemParent)
         {
             Destroy(child.gameObject);
         }
 
-        List<LeaderboardUserDataFull> users = response.leaderboardUsers;
-        users.Sort((LeaderboardUserDataFull x, LeaderboardUserDataFull y) => x.user.rank.CompareTo(y.user.rank));
+        users.Sort((BrawlUser x, BrawlUser y) => x.rank.CompareTo(y.rank));
         for (int i = 0; i < users.Count && i < m_MaxLeaderboardItems; i++)
         {
             GameObject obj = Instantiate(m_LeaderboardItemPrefab);
             obj.transform.SetParent(m_LeaderboardItemParent, false);
             SeasonRankedItemData data = new SeasonRankedItemData();
-            data.user = users[i].user;
+            data.user = users[i];
             obj.GetComponent<listItem_SeasonsLeaderboard>().Setup(data);
         }
     }

@@ -3,4 +3,5 @@
  */
 public class menu_PvpVersusMenu : GameMenu
 {
+    public SubMenu_PvpTeamSelect teamSelect;
 }

@@ -6,6 +6,5 @@ using UnityEngine;
 /// </summary>
 public class subMenu_DraftDungeonLeaderBoard : SubMenu
 {
-    [HideInInspector]
-    public ListItem_DDLeaderboardPanel currentSelected;
+    public ListItem_DDLeaderboardPanel currentSelected { get; set; }
 }

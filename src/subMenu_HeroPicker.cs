@@ -1050,7 +1050,7 @@ public class subMenu_HeroPicker : SubMenu
                                                     {
                                                         m_FriendIcons[i].transform.position = m_HeroObjects[i].transform.position + collider.bounds.size.y * Vector3.up + -2f * Vector3.forward;
                                                     }
-                                                    m_FriendIcons[i].GetComponentInChildren<Text>().text = BlitzHelper.currentUser.GetFriendshipLevel(BlitzHelper.currentUser.units[m_SelectedUnits[i]].classID, BlitzHelper.currentUser.units[m_SelectedUnits[selectionIndex]].classID).ToString();
+                                                    m_FriendIcons[i].GetComponentInChildren<Text>(true).text = BlitzHelper.currentUser.GetFriendshipLevel(BlitzHelper.currentUser.units[m_SelectedUnits[i]].classID, BlitzHelper.currentUser.units[m_SelectedUnits[selectionIndex]].classID).ToString();
                                                     m_FriendIcons[i].gameObject.SetActive(true);
                                                 }
                                             }

@@ -60,7 +60,7 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
     [SerializeField] private int m_MaxLeaderboardItems = 4;
 
     /// <summary>
-    /// Assigned only from the world ranking points, and shown in the points field in both states.
+    /// Assigned only from the world ranking points.
     /// </summary>
     private int m_Trophies;
 
@@ -128,7 +128,6 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
             m_Trophies = m_WorldRanking.Points;
             m_PointsValueText.text = m_Trophies.ToString();
             SetupState(WORLD_STATE);
-            GetWorldLeaderboard();
         }
         if (m_BrawlRanking != null)
         {
@@ -220,7 +219,7 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
         
         m_RankTitleText.text = LocUtil.Localize(rankKey);
         m_RankValueText.text = ranking.Rank.ToString();
-        m_PointsValueText.text = m_Trophies.ToString();
+        m_PointsValueText.text = ranking.Points.ToString();
     }
 
     private void SetUpBrawlLeaderboards()

@@ -187,6 +187,7 @@ public class submenu_sideQuestTeamSelect : SubMenu
 	/// </summary>
 	private void UpdateCount()
 	{
+		m_SelectedUnitCount = m_SelectedUnits.Count(x => x != INVALID_ID);
 		m_ScrollRect.horizontalNormalizedPosition = Mathf.Clamp01(m_ScrollRect.horizontalNormalizedPosition);
 
 		foreach (MapHeroPanel panel in m_HeroPanels)

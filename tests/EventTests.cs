@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -7,6 +11,7 @@ using Object = UnityEngine.Object;
 public class EventTests : GameTest
 {
     private const string XpMenu = "MenuManager/Menu_EventXP(Clone)/";
+    private const string ChallengeMenu = "MenuManager/Menu_EventChallenge(Clone)/";
 
     private void EnterVillage()
     {
@@ -15,6 +20,19 @@ public class EventTests : GameTest
         Do("call PostBattleClearManager EnterVillage");
         Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
         Do("wait 1");
+    }
+
+    private static T Field<T>(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return (T)f.GetValue(target);
+            }
+        }
+        throw new ArgumentException(name);
     }
 
     [Fact]
@@ -33,5 +51,149 @@ public class EventTests : GameTest
         Assert.Contains(XpMenu + "m_Desc: Heroes earn double experience in battle.\n", show);
         // Main phase: the timer counts down to the schedule's end (days and hours checked; the seconds run on).
         Assert.Contains(XpMenu + "m_TimerText: " + (int)xp.schedule.timeRemaining.TotalDays + "d " + xp.schedule.timeRemaining.Hours + "h ", show);
+    }
+
+    [Fact]
+    public void J49_EachEventOfTheSchedule_OpensTheMenuItsBundleNames_FromItsTrackerBadge()
+    {
+        EnterVillage();
+        var opened = new List<string>();
+        foreach (GSSchedule schedule in GSStaticData<GSSchedule>.data.Values)
+        {
+            GSEventBundle bundle = GSStaticData<GSEventBundle>.ByID(schedule.event_type.ToString());
+            if (bundle == null || schedule.event_type == GSSchedule.EventType.News)
+            {
+                continue;
+            }
+            Do("call TrackingBadgeList BadgeClicked " + schedule.id);
+            Do("wait 0.5");
+            Assert.True(VillageManager.Instance.IsMenuOpen(bundle.menuType), schedule.id);
+            string menu = "MenuManager/" + bundle.menuType + "(Clone)/";
+            string show = Show();
+            string title = schedule.event_type == GSSchedule.EventType.TieredGacha ? "m_Title: Lucky Cards" : "m_Header: " + GSSchedule.GetSchedulable(schedule).Title.ToUpper();
+            Assert.Contains(menu + title + "\n", show);
+            switch (schedule.state)
+            {
+                case ScheduleState.PrePhase:
+                    // Before the start: the pre description, and the timer counts down to the start.
+                    Assert.Contains(menu + "m_Desc: " + GSSchedule.GetSchedulable(schedule).Desc + "_Pre\n", show);
+                    Assert.Contains(menu + "m_TimerText: " + (int)schedule.timeTillStart.TotalDays + "d ", show);
+                    break;
+                case ScheduleState.PostPhase:
+                    Assert.Contains(menu + "m_TimerText: Data_GSSchedule_hudAfter_Complete\n", show);
+                    break;
+            }
+            VillageManager.Instance.CloseMenu(bundle.menuType);
+            opened.Add(schedule.event_type.ToString());
+        }
+        Assert.Empty(new[] { "ChallengeEvent", "InvasionEvent", "BountyEvent", "ProgressionEvent", "ArenaChallengeEvent", "Mail", "ReadoutEvent",
+            "RewardEvent", "DiceEvent", "TieredGacha", "TournamentEvent", "SharedRewardEvent", "misc" }.Except(opened));
+
+        // The rules: the challenge's bonus hero under its rules title.
+        Do("call TrackingBadgeList BadgeClicked s_challenge");
+        Do("wait 0.5");
+        string challenge = Show();
+        Assert.Contains(ChallengeMenu + "m_CharacterRulesTitle: Bonus heroes\n", challenge);
+        Assert.Contains(ChallengeMenu + "m_CharacterRulesParent/m_EventRulesPrefab(Clone)/m_BonusText: Barbarian Barbarian x2\n", challenge);
+    }
+
+    [Fact]
+    public void J49_EventMenu_FollowsItsPhase_TimerAndDescription_BeforeDuringAndAfter()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_challenge");
+        Do("wait 0.5");
+        GSSchedule schedule = GSSchedule.ByItemID("ch_forest");
+        long now = DBTimeHelper.GetCurrentDBTimestamp();
+        try
+        {
+            // Two hours before the start (the pre phase is 24 hours).
+            DBTimeHelper.SetLoginTime(new DateTimeOffset(schedule.start).ToUnixTimeSeconds() - 7200);
+            Do("frames 2");
+            Assert.Contains(ChallengeMenu + "m_TimerText: 2h 0m 0s\n", Show());
+            Assert.Contains(ChallengeMenu + "m_Desc: Beat the forest battles for hero tokens._Pre\n", Show());
+
+            // During: the countdown to the end; the event has no level bounds, so no player is too low for it.
+            DBTimeHelper.SetLoginTime(new DateTimeOffset(schedule.end).ToUnixTimeSeconds() - 90061);
+            Do("frames 2");
+            Assert.Contains(ChallengeMenu + "m_TimerText: 1d 1h 1m 1s\n", Show());
+            Assert.Contains(ChallengeMenu + "m_Desc: Beat the forest battles for hero tokens.\n", Show());
+
+            // After the end: complete.
+            DBTimeHelper.SetLoginTime(new DateTimeOffset(schedule.end).ToUnixTimeSeconds() + 60);
+            Do("frames 2");
+            Assert.Contains(ChallengeMenu + "m_TimerText: Data_GSSchedule_hudAfter_Complete\n", Show());
+            Assert.Contains(ChallengeMenu + "m_Desc: Beat the forest battles for hero tokens._Post\n", Show());
+        }
+        finally
+        {
+            DBTimeHelper.SetLoginTime(now);
+        }
+    }
+
+    [Fact]
+    public void J53_TieredGacha_DealsSeededCards_BuysTheServersCardAtAPlace_ThenOffersAResupply()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_tiered_gacha");
+        Do("wait 0.5");
+        Menu_TieredGacha menu = Object.FindObjectOfType<Menu_TieredGacha>();
+        List<listItem_Card> cards = Field<List<listItem_Card>>(menu, "m_Entries");
+        Assert.Equal(6, cards.Count);
+        // The deal is seeded by the user id: the same player sees the same order.
+        var order = new System.Text.StringBuilder();
+        var expected = new List<int>(new[] { 0, 1, 2, 3, 4, 5 });
+        var rng = new Random(BlitzHelper.currentUser.ID);
+        for (int i = 0; i < 6; i++)
+        {
+            int place = rng.Next() % 6;
+            expected.Remove(i);
+            expected.Insert(Math.Min(place, expected.Count), i);
+        }
+        for (int place = 0; place < 6; place++)
+        {
+            Assert.Equal(cards[expected[place]].transform, cards[0].transform.parent.GetChild(place));
+        }
+
+        // The one summon key buys the card at place 0; the server deals the same card there.
+        listItem_Card card = (listItem_Card)cards[0].transform.parent.GetChild(0).GetComponent(typeof(listItem_Card));
+        GSTieredGachaItems prize = Field<GSTieredGachaItems>(card, "m_Item");
+        int before;
+        BlitzHelper.currentUser.items.TryGetValue(prize.item_id, out before);
+        card.Buy();
+        Assert.True(RunUntil(() => BlitzHelper.currentUser.m_TieredGachaProgress.ContainsKey("tg_lucky")));
+        Do("wait 0.5");
+        Assert.Equal(new List<int> { 0 }, BlitzHelper.currentUser.m_TieredGachaProgress["tg_lucky"].positions);
+        Assert.Equal(0, BlitzHelper.currentUser.items[101]);
+        Assert.Equal(before + 1, BlitzHelper.currentUser.items[prize.item_id]);
+        Assert.True(Field<UnityEngine.GameObject>(card, "m_BoughtObject").activeSelf);
+        Assert.Contains("MenuManager/Menu_TieredGacha(Clone)/m_ResourceCount: 0\n", Show());
+
+        // No key left: the next card offers the resupply of the one key missing.
+        ((listItem_Card)cards[0].transform.parent.GetChild(1).GetComponent(typeof(listItem_Card))).Buy();
+        Do("wait 0.5");
+        Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Resupply));
+        Assert.Contains("MenuManager/Menu_Resupply/m_ItemName: Summon Key\n", Show());
+        Assert.Contains("MenuManager/Menu_Resupply/m_AmountText: 1\n", Show());
+    }
+
+    [Fact]
+    public void J54_ChallengeCheckpoint_ShowsItsRewardTooltip_AndATapClosesIt()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_challenge");
+        Do("wait 0.5");
+        Do("call Menu_EventChallenge CheckpointTapped 1");
+        Do("wait 0.5");
+        string show = Show();
+        // Battle 1 gives one Barbarian token (crafting 5003).
+        string tooltip = ChallengeMenu + "m_CheckpointParent/m_CheckpointPrefab(Clone)/tooltipPosition/m_TooltipPrefab(Clone)/";
+        Assert.Contains(tooltip + "title: TXT_SCRIPTS_GENERIC_BATTLE 1 TXT_SCRIPTS_GENERIC_REWARD\n", show);
+        Assert.Contains(tooltip + "hero: Barbarian Barbarian\n", show);
+        Assert.Contains(tooltip + "rarity: COMMON TXT_SCRIPTS_ITEMDETAILS_TOKEN\n", show);
+        Assert.Contains(tooltip + "quantity: x1\n", show);
+        Do("call EventChallengeTooltip Tapped");
+        Do("wait 1");
+        Assert.DoesNotContain(tooltip, Show());
     }
 }

@@ -94,11 +94,23 @@ public abstract class GameTest : IDisposable
         m_Server.Stop();
     }
 
+    /// <summary>
+    /// Set by the tests of the intro tutorial. Without it the game's dev start options skip the intro (devStart_doIntro
+    /// 0 marks it completed; devStart_newUser 0 leaves out the onboarding catch-up): a new player starts as one past it.
+    /// </summary>
+    protected bool PlaysIntro;
+
     /// <summary>Starts the game as the example does, after the reset the game does when it restarts.</summary>
     protected void Start()
     {
         Host.Stop();
         StartSceneManager.RestartGame();
+        if (!PlaysIntro)
+        {
+            Engine.Reset();
+            UnityEngine.PlayerPrefs.SetInt("devStart_doIntro", 0);
+            UnityEngine.PlayerPrefs.SetInt("devStart_newUser", 0);
+        }
         Host.Start();
         Scenes.Clear();
         Scenes.Add(Scene);

@@ -4,7 +4,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The guild jobs J44, J45 and J48 in the running village: the player joins the sample guild of the server
+/// The guild jobs J44-J48 in the running village: the player joins the sample guild of the server
 /// stand-in from its detail screen (menu_GuildMembers), which opens the guild screen (menu_Guild).
 /// </summary>
 public class GuildTests : GameTest
@@ -127,5 +127,147 @@ public class GuildTests : GameTest
         modify.OnKickClicked();
         Do("wait 1");
         Assert.DoesNotContain(3, ServerMemberIDs());
+    }
+
+    // Every row of the open gift screen: its title, and its counter when it stacks gifts.
+    private static string[] GiftRows()
+    {
+        listItem_GuildGifts[] rows = Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts).GetComponentsInChildren<listItem_GuildGifts>();
+        return Array.ConvertAll(rows, row => row.titleText.text + (row.counterText.gameObject.activeSelf ? " " + row.counterText.text : ""));
+    }
+
+    [Fact]
+    public void J46_GuildGifts_StackGiftsOfHiddenGiversAndRedeemAStackAtOnce()
+    {
+        EnterVillage();
+        OpenGuild();
+        Do("call menu_Guild OpenGuildItemMenu");
+        Do("wait 2");
+        Assert.Contains("listItem_GuildGifts(Clone)/giverText: Brenna\n", Show());
+        Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
+
+        // Opened again, the screen reuses its rows: the two event chests still stack on the second row.
+        Do("call menu_GuildGifts CloseMenu");
+        Do("call menu_Guild OpenGuildItemMenu");
+        Do("wait 2");
+        Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
+
+        // Redeeming the stack redeems both chests: each gives its awakening gem.
+        listItem_GuildGifts chests = Array.Find(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts).GetComponentsInChildren<listItem_GuildGifts>(), row => row.GiftID == "gift_event_chest");
+        chests.OnRedeemClicked();
+        Do("wait 2");
+        Assert.Equal(new[] { "Hero Pack" }, GiftRows());
+        Assert.Equal(2, Village.GetMenu<RewardSequenceScreen>(VillageManager.MenuType.Menu_RewardSequence).GetComponentsInChildren<listItem_GenericItem>().Length);
+        ServerObjects.ServerObj_Response gifts = null;
+        ServerManager.Instance.SendMSG_getGuildItem(resp => gifts = resp);
+        Assert.True(RunUntil(() => gifts != null, 5));
+        Assert.Equal(new[] { "gift_hero_pack" }, gifts.gGifts.ConvertAll(gift => gift.giftId).ToArray());
+        Assert.Single(BlitzHelper.currentUser.GuildGifts);
+
+        // With the last gift redeemed the screen tells that there are none.
+        Do("call RewardSequenceScreen ButtonContinue");
+        Do("call listItem_GuildGifts OnRedeemClicked");
+        Do("wait 2");
+        GameObject none = (GameObject)typeof(menu_GuildGifts).GetField("m_NoGifts", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts));
+        Assert.Empty(GiftRows());
+        Assert.True(none.activeSelf);
+    }
+
+    [Fact]
+    public void J47_GuildTitans_UnlockATitanAndMakeItTheGuildsTitan()
+    {
+        EnterVillage();
+        OpenGuild();
+        Village.OpenMenu<menu_GuildHub>(VillageManager.MenuType.Menu_GuildHub, m => m.Setup(menu_GuildHub.GuildHubType.Edit));
+        Do("press MenuManager/Menu_GuildHub/TitanButton");
+        Do("wait 2");
+        string show = Show();
+        Assert.Contains("Menu_GuildGods/Titan295/selectedButton/Text: Selected\n", show);
+        Assert.Contains("Menu_GuildGods/Titan296/lockImage/Text: Locked\n", show);
+        Assert.Contains("Menu_GuildGods/Titan296/costText: 500\n", show);
+
+        // The leader buys the marsh titan with 500 of its 1000 coins, then switches the guild to it.
+        Do("press MenuManager/Menu_GuildGods/Titan296/unlockButton");
+        Do("wait 2");
+        Assert.Contains("Menu_GuildGods/Titan296/switchButton/Text: Switch\n", Show());
+        Assert.Equal(500, CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
+        Do("press MenuManager/Menu_GuildGods/Titan296/switchButton");
+        Assert.Equal(296, Village.GetMenu<menu_GuildHub>(VillageManager.MenuType.Menu_GuildHub).SelectedTitanID);
+        Do("press MenuManager/Menu_GuildHub/SaveButton");
+        Do("wait 2");
+        Assert.Contains("Menu_Guild/titanName: TITAN OF THE MARSH\n", Show());
+        ServerObjects.ServerObj_Response info = null;
+        GuildManager.Instance.GetLocalGuildInfo(false, false, false, false, resp => info = resp);
+        Assert.True(RunUntil(() => info != null, 5));
+        Assert.Equal(296, info.guildInfo.guildTitanID);
+        Assert.Equal(2, info.guildInfo.titanList.Count);
+    }
+
+    [Fact]
+    public void J44_TitanChest_ADonationFillsTheTitanBarAndItsChestOpensIntoTheTitanRewards()
+    {
+        EnterVillage();
+        menu_Guild guild = OpenGuild();
+        // Two barbarian tokens (rarity 1, a point each) fill half of level 1 (4 exp) and its chest (every 2 points).
+        Do("call menu_Guild DonateTokenClick");
+        Do("call DonationsPopup MoveDonator 1");
+        Do("call DonationsPopup Donate");
+        // The barbarian is the guild's bonus hero: twice the 50 coins of its rarity.
+        Assert.Contains("donateTokenGO/m_DonationCoinRewardText: +100\n", Show());
+        Do("call DonationsPopup Donate");
+        Do("wait 7");
+        Assert.Equal(0.502f, guild.titanXPImage.fillAmount, 3);
+        Assert.Single(guild.chests);
+
+        Do("call menu_Guild TitanChestCollectButton");
+        Do("wait 2");
+        Do("call menu_Guild InitializeRewardsSequenceEvent");
+        Do("wait 1");
+        // The level 1 reward of the titan: a tome of lore.
+        listItem_GenericItem reward = Assert.Single(Village.GetMenu<RewardSequenceScreen>(VillageManager.MenuType.Menu_RewardSequence).GetComponentsInChildren<listItem_GenericItem>());
+        Do("call RewardSequenceScreen ButtonContinue");
+        Do("wait 1");
+        Assert.Empty(guild.chests);
+        ServerObjects.ServerObj_Response info = null;
+        GuildManager.Instance.GetLocalGuildInfo(false, false, false, true, resp => info = resp);
+        Assert.True(RunUntil(() => info != null, 5));
+        Assert.Empty(info.unopenedChests);
+    }
+
+    [Fact]
+    public void TitanLevelBar_FillsBetweenItsEndsByTheExpWithinTheLevelAndStaysAtTheTopLevel()
+    {
+        EnterVillage();
+        menu_Guild guild = OpenGuild();
+        // Level 2 runs from 4 to 20 exp: 12 exp is half way, 0.047 + 0.5 * (0.957 - 0.047).
+        guild.SetTitanXPBar(2, 12);
+        Assert.Equal(0.502f, guild.titanXPImage.fillAmount, 3);
+        guild.SetTitanXPBar(2, 4);
+        Assert.Equal(0.047f, guild.titanXPImage.fillAmount, 3);
+        // At level 5, the top of the table, the bar keeps its fill.
+        guild.SetTitanXPBar(5, 400);
+        Assert.Equal(0.047f, guild.titanXPImage.fillAmount, 3);
+    }
+
+    [Fact]
+    public void J45_JoinRequest_AGuildFoundByIdThatTakesRequestsIsAskedAndKeptPending()
+    {
+        EnterVillage();
+        // A player in no guild is sent from the guild screen to the hub, where it looks up guild 2.
+        Do("call VillageManager ButtonGuild");
+        Do("wait 2");
+        Assert.True(Village.IsMenuOpen(VillageManager.MenuType.Menu_GuildHub));
+        Do("type MenuManager/Menu_GuildHub/searchInput 2");
+        Do("press MenuManager/Menu_GuildHub/SearchButton");
+        Do("wait 2");
+        string show = Show();
+        Assert.Contains("Menu_GuildMembers/guildNameText: Closed Circle\n", show);
+        Assert.Contains("Menu_GuildMembers/guildType: TXT_SCRIPTS_GuildMembers_Private\n", show);
+
+        Do("call menu_GuildMembers OnJoinClicked");
+        Do("wait 1");
+        Do("call menu_GuildMembers CloseMenu");
+        Assert.Equal("[2]", BlitzPlayerPrefs.GetString("PendingGuildIds"));
+        Assert.Null(BlitzHelper.currentUser.guild);
     }
 }

@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -7,7 +9,7 @@ using Xunit;
 /// Heroes and teams (J26-J33). Pets: a server pet row becomes a Pet with its stats, upgrade cost and sell price
 /// from the GSProperties curves. The properties are picked so that the curves are easy to follow by hand:
 /// power = 10 * (level - 1), upgrade total = (level - 1)^2 + (level - 1), sell = half the total plus an offset
-/// that fades from 59 at level 1 to 0 at level 60.
+/// that fades from 59 at level 1 to 0 at level 60. Rank-up: the popup's stat gains over the sample tables.
 /// </summary>
 public class HeroTests : TableTest
 {
@@ -43,11 +45,58 @@ public class HeroTests : TableTest
         Assert.Equal(sellPrice, pet.sellPrice);
         Assert.Null(Pet.FromServer(JsonConvert.DeserializeObject<Pet>("{'id':'dragon','level':1}")));
     }
+
+    private static string Text(Component popup, string name)
+    {
+        return popup.transform.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    // The rank-up popup is given the hero at its new rank: it shows the stats of the rank below, counts them up
+    // one a step, then shows the gains (rank adds 10 levels and power; speed and defense don't depend on rank).
+    [Theory]
+    [InlineData(2)]
+    [InlineData(5)]
+    public void J31_RankUpgrade_CountsUpFromTheRankBelow_AndShowsWhatTheRankAdds(int rank)
+    {
+        Engine.Reset();
+        foreach (string file in Directory.GetFiles(Path.Combine(System.AppContext.BaseDirectory, "data", "tables"), "*.json"))
+        {
+            System.Type row = typeof(Character).Assembly.GetTypes().FirstOrDefault(t => t.Name == Path.GetFileNameWithoutExtension(file) && typeof(GSStaticData).IsAssignableFrom(t));
+            if (row != null)
+            {
+                typeof(GSStaticData<>).MakeGenericType(row).GetMethod("LoadFromText").Invoke(null, new object[] { File.ReadAllText(file) });
+            }
+        }
+        Character hero = Character.FromCharacter(GSCharacter.ByID("barbarian"), 0, rank);
+        Character below = Character.FromCharacter(GSCharacter.ByID("barbarian"), 0, rank - 1);
+        new GameObject("VillageEffects", typeof(VillageEffects));
+        subMenu_RankUpgrade popup = new GameObject("Popup").AddComponent<subMenu_RankUpgrade>();
+
+        popup.Setup(hero);
+        Assert.Equal(rank, hero.rank);
+        Assert.Equal(((rank - 1) * 10).ToString(), Text(popup, "txtStats_curMaxLevel"));
+        Assert.Equal(Mathf.RoundToInt(below.maxHP).ToString(), Text(popup, "txtStats_curHP"));
+        Assert.Equal("", Text(popup, "txtStats_nextHP"));
+        popup.StartStatsAnim();
+        Engine.RunFor(1f);
+        Assert.Equal((rank * 10).ToString(), Text(popup, "txtStats_curMaxLevel"));
+        Assert.True(Engine.RunUntil(() => Text(popup, "txtStats_nextHP") != "", 300f));
+        Assert.Equal("+10", Text(popup, "txtStats_nextMaxLevel"));
+        Assert.Equal("+" + (Mathf.RoundToInt(hero.maxHP) - Mathf.RoundToInt(below.maxHP)), Text(popup, "txtStats_nextHP"));
+        Assert.Equal("+" + (Mathf.RoundToInt(hero.displayPower) - Mathf.RoundToInt(below.displayPower)), Text(popup, "txtStats_nextPower"));
+        Assert.Equal("+0", Text(popup, "txtStats_nextSpeed"));
+        Assert.Equal("+0%", Text(popup, "txtStats_nextDef"));
+        Assert.Equal(Mathf.RoundToInt(hero.maxHP).ToString(), Text(popup, "txtStats_curHP"));
+        Engine.Reset();
+    }
 }
 
 /// <summary>
-/// The hero and team screens in the running village. The new player is level 1 with three heroes; the fourth
-/// slot unlocks at level 3 (GSLevelUnlock).
+/// The hero and team screens in the running village. The new player is level 1 with three heroes (Barbarian,
+/// Ivy Druid, Bear), 1000 coins and 10 Barbarian tokens, the first rank-up's cost; the fourth slot unlocks at
+/// level 3 (GSLevelUnlock). Ranger (New) and Paladin (Limited Time) are the heroes the new-heroes strip offers.
+/// The level-up popup, reward rows, avatar popup and skill box have no opener in the code: the test starts them
+/// through their public methods.
 /// </summary>
 public class HeroVillageTests : GameTest
 {
@@ -91,5 +140,146 @@ public class HeroVillageTests : GameTest
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.Equal(heroes.Select(h => h.GetCharacter().unitID).OrderBy(x => x), BattleInitData.heroes.Select(c => c.unitID).OrderBy(x => x));
         Assert.Equal(GSBattleEnemy.GetBattleEnemies(101).Count, BattleInitData.enemies.Count);
+    }
+
+    [Fact]
+    public void J30_HeroGrid_OpensTheNewHeroesStripOnce_WithTheUnseenHeroesNotOwned()
+    {
+        EnterVillage();
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_HeroCollection);
+        Do("wait 1");
+        const string Strip = "MenuManager/Menu_HeroCollection/m_HeroGrid/m_NewHeroes/Viewport/Content/listItem_Character(Clone)/m_NameText: ";
+        string shown = Show();
+        Assert.Contains(Strip + "Ranger Ranger", shown);
+        Assert.Contains(Strip + "Paladin Paladin", shown);
+        Assert.DoesNotContain(Strip + "Bear", shown);
+        listItem_Character[] tiles = UnityEngine.Object.FindObjectsOfType<listItem_Character>();
+        Assert.Equal(new[] { true, false }, tiles.Select(t => t.m_NewBanner.activeSelf));
+        Assert.Equal(new[] { false, true }, tiles.Select(t => t.m_LimitedTimeBanner.activeSelf));
+
+        tiles[0].ButtonTapped();
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_HeroInfo), 5));
+        Assert.Contains("MenuManager/Menu_HeroInfo/m_NameText: Ranger Ranger", Show());
+        VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroInfo);
+        VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroCollection);
+        Do("wait 1");
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_HeroCollection);
+        Do("wait 1");
+        Assert.False(VillageManager.Instance.GetMenu<menu_HeroCollections>(VillageManager.MenuType.Menu_HeroCollection).m_HeroGrid.m_NewHeroes.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J31_RankUp_PaysTheCost_AndCountsTheHerosStatsUpToItsNewRank()
+    {
+        EnterVillage();
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_HeroCollection);
+        Do("wait 1");
+        Assert.Contains("MenuManager/Menu_HeroCollection/m_RankupCostText: 10/10 500", Show());
+        Character barbarian = BlitzHelper.currentUser.GetUnitByClassID(1);
+        int hp = Mathf.RoundToInt(barbarian.maxHP);
+
+        Do("press MenuManager/Menu_HeroCollection/m_ButtonRankup");
+        Assert.True(RunUntil(() => barbarian.rank == 2, 5));
+        Assert.Equal(500, BlitzHelper.currentUser.currency[2]);
+        Assert.Equal(0, BlitzHelper.currentUser.items[201]);
+        Transform popup = UnityEngine.Object.FindObjectOfType<subMenu_RankUpgrade>().transform;
+        Assert.True(RunUntil(() => popup.Find("txtStats_nextHP").GetComponent<UnityEngine.UI.Text>().text != "", 90));
+        string shown = Show();
+        Assert.Contains("RankupCamera(Clone)/m_RankupPopup/txtStats_curMaxLevel: 20", shown);
+        Assert.Contains("RankupCamera(Clone)/m_RankupPopup/txtStats_curHP: " + Mathf.RoundToInt(barbarian.maxHP), shown);
+        Assert.Contains("RankupCamera(Clone)/m_RankupPopup/txtStats_nextHP: +" + (Mathf.RoundToInt(barbarian.maxHP) - hp), shown);
+        Assert.Contains("MenuManager/Menu_HeroCollection/m_RankupCostText: 0/20 1000", shown);
+        // The server refuses the next rank without its tokens.
+        ServerObjects.ServerObj_Response refused = null;
+        ServerManager.Instance.SendMSG_rankUpUnit(barbarian.unitID, response => refused = response);
+        Assert.True(RunUntil(() => refused != null, 5));
+        Assert.False(refused.success);
+        Do("call RankupCameraController ButtonClose");
+        Do("wait 1");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RankupCameraController>());
+    }
+
+    [Fact]
+    public void J32_LevelUpPopup_ShowsTheHerosStats_ThenOnOkayTheGainsAndTheTopBanner()
+    {
+        EnterVillage();
+        Character barbarian = BlitzHelper.currentUser.GetUnitByClassID(1);
+        GameObject model = null;
+        MenuModelLoader.Load3DModel(barbarian.classID, null, Vector3.zero, Quaternion.identity, 1f, null, null, loaded => model = loaded);
+        submenu_LevelUp popup = new GameObject("LevelUpPopup", typeof(RectTransform)).AddComponent<submenu_LevelUp>();
+        popup.ShowLevelUp(barbarian, model, 0, 150);
+        Do("wait 1");
+        string shown = Show();
+        Assert.Contains("LevelUpPopup/title: EXPERIENCE_LEVEL_UP", shown);
+        Assert.Contains("LevelUpPopup/heroNameText: <b>Barbarian Barbarian</b> (POWER_RANK_NAME 1)", shown);
+        Assert.Contains("LevelUpPopup/heroClassText: <b>HEROES_LEVEL_NAME 1</b> EXPERIENCE_CLASS_NAME Barbarian", shown);
+        Assert.Contains("LevelUpPopup/hp/m_Amount: " + Mathf.RoundToInt(barbarian.maxHP - 1), shown);
+        Assert.Contains("LevelUpPopup/hp/m_NewAmount: " + Mathf.RoundToInt(barbarian.maxHP), shown);
+        Assert.Contains("LevelUpPopup/power/m_Amount: " + Mathf.RoundToInt(barbarian.displayPower - 70), shown);
+        Assert.True(model.transform.localScale.x > 1f);
+
+        Do("call submenu_LevelUp ButtonOkay");
+        Do("wait 3");
+        shown = Show();
+        Assert.Contains("LevelUpPopup/speed/m_NewAmount: +150", shown);
+        Assert.Contains("GenericPopupController/m_TopBanner/m_Header: PANEL_RECEIVED", shown);
+        Assert.Contains("GenericPopupController/m_TopBanner/m_Description: LEVEL_UP_POP_UP_DESC_T_1", shown);
+        Assert.Equal(1f, model.transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void J33_RewardRow_CountsTheExpGainUpThroughEachLevel_AvatarPopupAndSkillBoxShowTheHero()
+    {
+        EnterVillage();
+        Character barbarian = BlitzHelper.currentUser.GetUnitByClassID(1);
+        listItem_RewardUnit row = listItem_RewardUnit.Instantiate(barbarian, 0, 350, 2f);
+        string shown = Show();
+        Assert.Contains("listItem_RewardUnit(Clone)/m_TxtLvl: TXT_SCRIPTS_Generic_LV 3 / 10", shown);
+        Assert.Contains("listItem_RewardUnit(Clone)/m_BonusXPText: TXT_UI_ExpEvent_SideQuestBanner", shown);
+        RewardXPBar bar = row.GetComponentInChildren<RewardXPBar>();
+        System.Collections.Generic.List<int> levels = new System.Collections.Generic.List<int>();
+        bar.OnLevelUp += levels.Add;
+        row.StartAnim();
+        Assert.Equal(1, bar.GetCurrentLevel());
+        Do("wait 2");
+        Assert.Equal(new[] { 2, 3 }, levels);
+        Assert.Contains("listItem_RewardUnit(Clone)/m_TxtLvl: TXT_SCRIPTS_Generic_LV 3 / 10", Show());
+
+        // The avatar popup opens over its slot, follows it and hands the hero to the select callback.
+        Transform canvas = new GameObject("AvatarCanvas", typeof(RectTransform), typeof(Canvas)).transform;
+        listItem_Avatar slot = new GameObject("Slot", typeof(RectTransform)).AddComponent<listItem_Avatar>();
+        slot.transform.SetParent(canvas, false);
+        listItem_SelectedAvatar avatar = new GameObject("SelectedAvatar", typeof(RectTransform)).AddComponent<listItem_SelectedAvatar>();
+        avatar.transform.SetParent(canvas, false);
+        Character picked = null;
+        avatar.SetSelectedCallback(c => picked = c);
+        avatar.Setup(slot, barbarian);
+        slot.transform.position = new Vector3(40f, 10f, 0f);
+        Do("wait 1");
+        Assert.Equal(slot.transform.position, avatar.transform.position);
+        Do("press AvatarCanvas/SelectedAvatar/m_SelectButton");
+        Assert.Same(barbarian, picked);
+
+        SummonerSkillBox box = new GameObject("SkillBox", typeof(RectTransform)).AddComponent<SummonerSkillBox>();
+        box.Setup(barbarian.skills[0]);
+        Assert.Contains("SkillBox/m_TxtSkillName: " + barbarian.skills[0].localizedDisplayName.ToUpper(), Show());
+    }
+
+    [Fact]
+    public void Summon_GivesAHeroTheUserLacks_AndPiecesOfAHeroTheUserOwns()
+    {
+        EnterVillage();
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_HeroSummoner);
+        Do("wait 1");
+        menu_HeroSummoner summoner = VillageManager.Instance.GetMenu<menu_HeroSummoner>(VillageManager.MenuType.Menu_HeroSummoner);
+        summoner.SummonHero(Character.FromCharacter(GSCharacter.ByID("ranger"), 0, 1), 5, "test");
+        Assert.True(RunUntil(() => BlitzHelper.currentUser.GetUnitByClassID(7) != null, 5));
+        Assert.Contains("MenuManager/Menu_HeroSummoner/m_SummonedHeroText: Ranger Ranger", Show());
+        Assert.False(BlitzHelper.currentUser.items.ContainsKey(207));
+
+        summoner.SummonHero(Character.FromCharacter(GSCharacter.ByID("ranger"), 0, 1), 5, "test");
+        Assert.True(RunUntil(() => BlitzHelper.currentUser.items.ContainsKey(207), 5));
+        Assert.Equal(5, BlitzHelper.currentUser.items[207]);
+        Assert.Equal(4, BlitzHelper.currentUser.units.Count);
     }
 }

@@ -144,7 +144,8 @@ public class StartAccountTests : GameTest
         Assert.True(RunUntil(() => Scenes.Count == 3));
         Assert.Equal(new[] { "StartScene", "CustomSettings", "StartScene" }, Scenes);
 
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan));
+        // Past the intro (GameTest), the intro tutorial takes the player into the village first.
+        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && IntroTutorialManager.IsInitialized()));
         Do("call SceneManager LoadScene CustomSettings");
         Do("wait 1");
         Assert.Equal("CustomSettings", Scene);
@@ -179,7 +180,8 @@ public class StartAccountTests : GameTest
     public void J8_LoadingOverlays_BigLoadWithATip_SmallLoad_ProgressAndBytesTexts_InputBlocker()
     {
         Start();
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan));
+        // Past the intro (GameTest), the intro tutorial's loads into the village are over first.
+        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && IntroTutorialManager.IsInitialized()));
         LoadingManager loading = LoadingManager.Instance;
 
         loading.HideBigLoad();

@@ -16,26 +16,27 @@ public class VillageTests : GameTest
     private const string Badge = "VillageManager/Bottom/ButtonGoals/NewBadge(Clone): ";
 
     /// <summary>
-    /// Logs a new player in and enters the village. A player past the intro tutorial (its last checkpoint key,
-    /// and exp from the server) restarts first, so that the login brings what the village reads.
+    /// Logs a new player in (past the intro tutorial, GameTest), whom the intro tutorial takes into the village. Exp
+    /// is given on the server before the village is entered, and a restart makes the login bring it. For a player
+    /// past the tutorials the first-pet tutorial is recorded as seen, so that it doesn't close the menus that open on
+    /// entry (the new player's first-pet tutorial closes them).
     /// </summary>
     private void EnterVillage(bool pastTutorial = false, long exp = 0)
     {
         Start();
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && Object.FindObjectOfType<IntroTutorialManager>() != null));
+        Assert.True(RunUntil(() => LoginManager.loggedIn && Object.FindObjectOfType<IntroTutorialManager>() != null));
+        if (exp > 0)
+        {
+            ServerManager.Instance.SendMSG_giveUserExp(exp);
+            Do("frames 3");
+            Do("call StartSceneManager RestartGame");
+            Assert.True(RunUntil(() => LoginManager.loggedIn && Object.FindObjectOfType<IntroTutorialManager>() != null));
+        }
         if (pastTutorial)
         {
-            Do("call IntroTutorialManager GiveCheckpointKey 15");
-            if (exp > 0)
-            {
-                ServerManager.Instance.SendMSG_giveUserExp(exp);
-            }
-            Do("wait 2");
-            Do("call StartSceneManager RestartGame");
-            Assert.True(RunUntil(() => BlitzHelper.startSceneRan && LoginManager.loggedIn));
+            IntroTutorialManager.AddTutorialKey(IntroTutorialManager.ConditionalTutType.FIRST_PET);
         }
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
+        Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized() && VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
         Do("wait 1");
     }
 

@@ -36,6 +36,10 @@ namespace DB
             /// <summary>Team power the quest is balanced for.</summary>
             public float power;
             public List<SideQuestRequirements> reqs;
+            /// <summary>Seconds the heroes are away.</summary>
+            public int duration;
+            /// <summary>The item (GSItem) in the reward chest.</summary>
+            public int rewardItemID;
 
             public string localizedName { get { return LocUtil.Localize(name); } }
             public string localizedDescription { get { return LocUtil.Localize(description); } }

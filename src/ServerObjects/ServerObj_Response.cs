@@ -77,6 +77,8 @@ namespace ServerObjects
 
         // Rewards
         public itemsAddedObj[] itemsAdded;
+        /// <summary>The player's progress in a tiered gacha after a pick.</summary>
+        public TieredGachaProgress tieredGacha;
         public currAddedObj[] curAdded;
         public List<Unit> unitsAdded;
         public List<Pet> petAdded;
@@ -122,5 +124,8 @@ namespace ServerObjects
 
         // PvP brawl
         public BrawlManager.Brawl brawl;
+
+        // Side quests
+        public List<UserSideQuest> userSideQuests;
     }
 }

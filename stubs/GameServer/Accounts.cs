@@ -56,6 +56,7 @@ namespace GameServer
             public Dictionary<string, int> FacebookLinks;
             public int NextUserID;
             public int NextObjectID;
+            public List<GuildState> Guilds;
         }
 
         public Accounts(GameData data, string stateFile)
@@ -70,6 +71,7 @@ namespace GameServer
                 m_FacebookLinks = state.FacebookLinks;
                 m_NextUserID = state.NextUserID;
                 m_NextObjectID = state.NextObjectID;
+                m_Guilds = state.Guilds;
             }
             m_UserMessages = new Dictionary<string, Func<User, JObject, JObject>>
             {
@@ -86,6 +88,10 @@ namespace GameServer
             AddVillageMessages();
             AddStoreMessages();
             AddGuildMessages();
+            AddTeamMessages();
+            AddLeaderboardMessages();
+            AddHeroMessages();
+            AddEventMessages();
         }
 
         public string Handle(string body)
@@ -139,6 +145,7 @@ namespace GameServer
             state.FacebookLinks = m_FacebookLinks;
             state.NextUserID = m_NextUserID;
             state.NextObjectID = m_NextObjectID;
+            state.Guilds = m_Guilds;
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(m_StateFile)));
             System.IO.File.WriteAllText(m_StateFile, JsonConvert.SerializeObject(state));
         }
@@ -234,6 +241,7 @@ namespace GameServer
             JObject eventData = new JObject();
             eventData["events"] = new JObject();
             reply["eventData"] = eventData;
+            GuildLogin(user, reply);
             return reply;
         }
 

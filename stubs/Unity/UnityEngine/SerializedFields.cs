@@ -53,6 +53,11 @@ namespace UnityEngine
 
         private static object CopyValue(object value, Dictionary<Object, Object> map)
         {
+            // Listeners added by code are not serialized: a copied event starts without them.
+            if (value is Events.UnityEventBase)
+            {
+                return Activator.CreateInstance(value.GetType());
+            }
             Object o = value as Object;
             if (!ReferenceEquals(o, null))
             {

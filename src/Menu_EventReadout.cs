@@ -1,0 +1,6 @@
+/// <summary>
+/// Event menu of a readout event (ReadoutEvent), opened from its HUD badge.
+/// </summary>
+public class Menu_EventReadout : EventMenu<ReadoutEvent>
+{
+}

@@ -1,0 +1,188 @@
+// The game server stand-in's leaderboards: the event leaderboards (players and guilds ranked by their
+// event points) and the season (world) leaderboard of the arena (players ranked by trophies), with the
+// season reward that a ranked player claims once. Points and trophies are kept in memory: the sample
+// guild's members start with some (SampleLeaderboards), an account starts with none.
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    internal partial class Accounts
+    {
+        private class Standing
+        {
+            public int UserID;
+            public string Name;
+            public int Level;
+            public int Points;
+        }
+
+        // Event points by event id, then by user id; trophies by user id; the users who claimed a season's reward.
+        private readonly Dictionary<string, Dictionary<int, int>> m_EventPoints = new Dictionary<string, Dictionary<int, int>>();
+        private readonly Dictionary<int, int> m_Trophies = new Dictionary<int, int>();
+        private readonly Dictionary<int, HashSet<int>> m_SeasonClaims = new Dictionary<int, HashSet<int>>();
+
+        private void AddLeaderboardMessages()
+        {
+            SampleLeaderboards();
+            m_UserMessages["GetLeaderboardRanking"] = GetLeaderboardRanking;
+            m_UserMessages["GetEventPointsForGuildUsers"] = GetEventPointsForGuildUsers;
+            m_UserMessages["getBigBrawlRankings"] = GetBigBrawlRankings;
+            m_UserMessages["claimBigBrawlRewards"] = ClaimBigBrawlRewards;
+        }
+
+        // The sample guild's members: points in every leaderboard event of the tables, and trophies.
+        private void SampleLeaderboards()
+        {
+            foreach (JObject row in m_Data.Rows("GSLeaderboardEvent"))
+            {
+                m_EventPoints[(string)row["id"]] = new Dictionary<int, int> { { 2, 1500 }, { 3, 700 } };
+            }
+            m_Trophies[2] = 1200;
+            m_Trophies[3] = 800;
+        }
+
+        // The sample guild's members and the accounts, each once, highest points first (ties by id).
+        private List<Standing> Standings(System.Func<int, int> points)
+        {
+            List<Standing> all = m_Guild.Members.Where(member => !m_Users.ContainsKey((int)member["userID"]))
+                .Select(member => new Standing { UserID = (int)member["userID"], Name = (string)member["username"], Level = (int)member["level"] }).ToList();
+            all.AddRange(m_Users.Values.Select(user => new Standing { UserID = user.ID, Name = (string)user.Data["username"], Level = Level(user) }));
+            all.ForEach(standing => standing.Points = points(standing.UserID));
+            return all.OrderByDescending(standing => standing.Points).ThenBy(standing => standing.UserID).ToList();
+        }
+
+        private static int PointsOf(Dictionary<int, int> table, int id)
+        {
+            int points;
+            return table != null && table.TryGetValue(id, out points) ? points : 0;
+        }
+
+        // Rank from 1; ranked only with points.
+        private static JObject Ranking(int index, int points)
+        {
+            return new JObject { { "IsRanked", index >= 0 && points > 0 }, { "Collected", false }, { "Rank", index + 1 }, { "Points", points } };
+        }
+
+        // The event's player and guild rows and the player's and its guild's standing.
+        private JObject GetLeaderboardRanking(User user, JObject message)
+        {
+            Dictionary<int, int> points;
+            if (!m_EventPoints.TryGetValue((string)message["scheduleItemID"] ?? "", out points))
+            {
+                return Error("no leaderboard");
+            }
+            List<Standing> players = Standings(id => PointsOf(points, id)).Where(standing => standing.Points > 0 || standing.UserID == user.ID).ToList();
+            JArray users = new JArray();
+            for (int i = 0; i < players.Count; i++)
+            {
+                bool member = m_Guild.Members.Any(m => (int)m["userID"] == players[i].UserID);
+                users.Add(new JObject
+                {
+                    { "index", i }, { "userID", players[i].UserID }, { "username", players[i].Name }, { "avatarID", 0 }, { "level", players[i].Level },
+                    { "guildName", member ? m_Guild.Info["name"] : null }, { "guildFlagID", member ? (int)m_Guild.Info["flag"] : -1 },
+                    { "points", players[i].Points }, { "rank", i + 1 }, { "rankDelta", 0 },
+                });
+            }
+            int guildPoints = m_Guild.Members.Sum(m => PointsOf(points, (int)m["userID"]));
+            JObject reply = Ok();
+            reply["users"] = users;
+            reply["guilds"] = new JArray(new JObject
+            {
+                { "index", 0 }, { "guildID", m_Guild.Info["guildID"] }, { "name", m_Guild.Info["name"] }, { "flag", m_Guild.Info["flag"] },
+                { "level", m_Guild.Info["currentTitanLvl"] }, { "points", guildPoints }, { "rank", 1 }, { "rankDelta", 0 },
+            });
+            int self = players.FindIndex(standing => standing.UserID == user.ID);
+            reply["userRanking"] = Ranking(self, PointsOf(points, user.ID));
+            reply["guildRanking"] = Ranking(InGuild(user) ? 0 : -1, guildPoints);
+            return reply;
+        }
+
+        // The event points of a guild's members and of the guild.
+        private JObject GetEventPointsForGuildUsers(User user, JObject message)
+        {
+            Dictionary<int, int> points;
+            if (!m_EventPoints.TryGetValue((string)message["eventID"] ?? "", out points) || (int?)message["guildID"] != (int)m_Guild.Info["guildID"])
+            {
+                return Error("no leaderboard");
+            }
+            JObject reply = Ok();
+            reply["users"] = new JArray(m_Guild.Members.Select(m => new JObject { { "userID", m["userID"] }, { "points", PointsOf(points, (int)m["userID"]) } }));
+            reply["guilds"] = new JArray(new JObject { { "guildID", m_Guild.Info["guildID"] }, { "points", m_Guild.Members.Sum(m => PointsOf(points, (int)m["userID"])) } });
+            return reply;
+        }
+
+        // The season board by trophies: the rows from start (count of them); with includeSelf also the
+        // season and the player's standing in it.
+        private JObject GetBigBrawlRankings(User user, JObject message)
+        {
+            int seasonID = (int?)message["seasonID"] ?? 0;
+            int start = (int?)message["start"] ?? 0;
+            int count = (int?)message["count"] ?? 0;
+            List<Standing> players = Standings(id => PointsOf(m_Trophies, id));
+            JArray rows = new JArray();
+            for (int i = start; i < players.Count && i < start + count; i++)
+            {
+                bool member = m_Guild.Members.Any(m => (int)m["userID"] == players[i].UserID);
+                rows.Add(new JObject
+                {
+                    { "user", new JObject
+                    {
+                        { "rank", i + 1 }, { "userID", players[i].UserID }, { "username", players[i].Name }, { "avatarId", 0 }, { "level", players[i].Level },
+                        { "guildname", member ? m_Guild.Info["name"] : null }, { "guildFlag", member ? (int)m_Guild.Info["flag"] : -1 }, { "trophies", players[i].Points },
+                    } },
+                });
+            }
+            JObject reply = Ok();
+            reply["leaderboardUsers"] = rows;
+            if ((bool?)message["includeSelf"] ?? false)
+            {
+                JObject ranking = SeasonRanking(user, seasonID);
+                reply["season"] = new JObject { { "ID", seasonID }, { "RankInfo", ranking } };
+            }
+            return reply;
+        }
+
+        // Every player is ranked on the season board by trophies.
+        private JObject SeasonRanking(User user, int seasonID)
+        {
+            List<Standing> players = Standings(id => PointsOf(m_Trophies, id));
+            int index = players.FindIndex(standing => standing.UserID == user.ID);
+            HashSet<int> claims;
+            return new JObject
+            {
+                { "IsRanked", true }, { "Collected", m_SeasonClaims.TryGetValue(seasonID, out claims) && claims.Contains(user.ID) },
+                { "Rank", index + 1 }, { "Points", PointsOf(m_Trophies, user.ID) },
+            };
+        }
+
+        // The latest season of GSBigTournamentWeekReward: its reward for the player's rank, once.
+        private JObject ClaimBigBrawlRewards(User user, JObject message)
+        {
+            List<JObject> rows = m_Data.Rows("GSBigTournamentWeekReward").ToList();
+            if (rows.Count == 0)
+            {
+                return Error("no season");
+            }
+            int seasonID = rows.Max(row => (int)row["seasonID"]);
+            JObject ranking = SeasonRanking(user, seasonID);
+            int rank = (int)ranking["Rank"];
+            JObject reward = rows.FirstOrDefault(row => (int)row["seasonID"] == seasonID && (int)row["startRank"] <= rank && (int)row["endRank"] >= rank);
+            if ((bool)ranking["Collected"] || reward == null)
+            {
+                return Error("no reward");
+            }
+            if (!m_SeasonClaims.ContainsKey(seasonID))
+            {
+                m_SeasonClaims[seasonID] = new HashSet<int>();
+            }
+            m_SeasonClaims[seasonID].Add(user.ID);
+            int itemID = (int)reward["itemID"];
+            AddTo(Dict(user.Data, "items"), itemID, 1);
+            JObject reply = Ok();
+            reply["itemsAdded"] = new JArray(new JObject { { "itemID", itemID }, { "quantity", 1 } });
+            return reply;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The tutorial jobs (J5, J41-J43) as the example host runs them: a new player is taken from the start scene into
+/// the intro and its battle, plays it with the taps the overlay asks for, and reaches the village; a player past the
+/// intro goes straight to the village, where the conditional tutorials are checked; tutorial-gated buttons.
+/// </summary>
+public class TutorialTests : GameTest, IDisposable
+{
+    private const string GuildButton = "VillageManager/Bottom/ButtonGuild";
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        BattleRuleTests.ResetBattleState();
+        IntroTutorialManager.isIntroBattleReady = false;
+        IntroTutorialManager.blockCharacterSelection = false;
+        IntroTutorialManager.pendingConditionalCheck = false;
+    }
+
+    private static IntroTutorialOverlay Overlay
+    {
+        get { return Object.FindObjectOfType<IntroTutorialOverlay>(); }
+    }
+
+    private static bool VillageReady
+    {
+        get { return VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading(); }
+    }
+
+    // A press on the locked button is refused as on a disabled one.
+    private static bool Locked()
+    {
+        return Host.Execute("press " + GuildButton).StartsWith("press: no active, interactable Button");
+    }
+
+    private static bool Enabled()
+    {
+        return GameObject.Find("ButtonGuild").GetComponent<Button>().interactable;
+    }
+
+    private static void AssertIntroKeys()
+    {
+        Assert.All(IntroTutorialManager.checkpointKeys.Values.Append(IntroTutorialManager.KEY_TUTORIAL_END_1),
+            key => Assert.True(BlitzHelper.currentUser.keys.ContainsKey(key), "key " + key));
+    }
+
+    [Fact]
+    public void J5_J41_NewPlayer_PlaysTheIntroBattleIntoTheVillage_EveryCheckpointOnTheServer_ThenStartsInTheVillage()
+    {
+        PlaysIntro = true;
+        Start();
+        Assert.True(RunUntil(() => Overlay != null && Overlay.tapToAttack.activeSelf, 60));
+        Assert.Equal(new[] { "LoginScene", "StartScene", "PreBattleClear" }, Scenes.Skip(Scenes.Count - 3));
+        Assert.Equal(110, BattleInitData.GetBattleID());
+        Assert.Equal("barbarian", Assert.Single(BattleManager.Instance().characterManager.heroes.Values).character.id);
+        Assert.Empty(BlitzHelper.currentUser.keys.Keys.Intersect(IntroTutorialManager.checkpointKeys.Values));
+
+        // Wave 1: the tap that the overlay asks for attacks; wave 2: the enemy arrows ask for a tap on the enemy, which
+        // attacks with the skill the tutorial picked; then a tap a turn until the battle is over.
+        Do("call BattleManager charClicked \"char blob E0.0\"");
+        Assert.True(RunUntil(() => Overlay.SelectEnemiesArrows.activeSelf, 30));
+        for (int turn = 0; turn < 4 && !BattleManager.IsBattleOver(); turn++)
+        {
+            Do("call BattleManager charClicked \"char blob E1.0\"");
+            RunUntil(() => BattleManager.GetCurrentState() != BattleManager.BattleState.PLAYER_SKILL_SELECTION, 5);
+            RunUntil(() => BattleManager.IsBattleOver() || BattleManager.GetCurrentState() == BattleManager.BattleState.PLAYER_SKILL_SELECTION, 30);
+        }
+        // The welcome story waits in the village for the player to close it.
+        Assert.True(RunUntil(() => VillageReady && Object.FindObjectOfType<PopupManager>() != null && PopupManager.Instance().IsPopupActive(), 60));
+        Assert.EndsWith("speech", IntroTutorialManager.Instance.debugMostRecentStep);
+        Assert.True(BattleInitData.lastBattleWon);
+        Assert.True(IntroTutorialManager.isTutorial);
+        Assert.True(Locked());
+
+        Do("call PopupManager CloseStoryPopup");
+        Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 30));
+        Assert.True(Enabled());
+        AssertIntroKeys();
+
+        // A second start logs in with the keys the server kept and goes straight to the village.
+        IntroTutorialManager first = IntroTutorialManager.Instance;
+        Do("call StartSceneManager RestartGame");
+        Scenes.Clear();
+        Assert.True(RunUntil(() => IntroTutorialManager.Instance != first && IntroTutorialManager.IsInitialized() && VillageReady, 60));
+        Assert.DoesNotContain("PreBattleClear", Scenes);
+        AssertIntroKeys();
+        Assert.False(IntroTutorialManager.isTutorial);
+    }
+
+    [Fact]
+    public void J42_ConditionalTutorial_RunsInTheVillageWhenItsConditionHolds_AndIsRecordedOnTheServerOnce()
+    {
+        Start();
+        // The new player has a pet and lacks the first-pet key: once the village is ready, that tutorial runs.
+        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && BlitzHelper.currentUser.keys.ContainsKey(169), 60));
+        Assert.False(IntroTutorialManager.isTutorial);
+        Assert.False(IntroTutorialManager.ForceConditionalTutorialCheck(IntroTutorialManager.ConditionalTutType.FIRST_PET));
+
+        Do("call StartSceneManager RestartGame");
+        Assert.True(RunUntil(() => LoginManager.loggedIn && BlitzHelper.currentUser != null, 60));
+        Assert.True(BlitzHelper.currentUser.keys.ContainsKey(169));
+    }
+
+    [Fact]
+    public void J43_TutorialGatedButton_IsLockedWhileTheTutorialStateIsOn_ThenEnabledAndSeen()
+    {
+        Start();
+        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
+        Assert.True(Enabled());
+
+        Do("call IntroTutorialManager DEVUIStateHelper_SetAllTutorialEndState");
+        Assert.True(Locked());
+        Assert.False(Singleton<UITutorialStateManager>.Instance.IsEnabled(UITutorialType.Village_ButtonGuild));
+        Do("wait 4.5");
+        Assert.True(Singleton<UITutorialStateManager>.Instance.IsEnabled(UITutorialType.Village_ButtonGuild));
+        Assert.True(Enabled());
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialSeen_Village_ButtonGuild"));
+    }
+}
