@@ -13,15 +13,6 @@ public class EventTests : GameTest
     private const string XpMenu = "MenuManager/Menu_EventXP(Clone)/";
     private const string ChallengeMenu = "MenuManager/Menu_EventChallenge(Clone)/";
 
-    private void EnterVillage()
-    {
-        Start();
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && Object.FindObjectOfType<IntroTutorialManager>() != null));
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
-        Do("wait 1");
-    }
-
     private static T Field<T>(object target, string name)
     {
         for (Type t = target.GetType(); t != null; t = t.BaseType)

@@ -141,6 +141,16 @@ public abstract class GameTest : IDisposable
         return Host.Execute("show");
     }
 
+    /// <summary>Starts the game and brings the player into the village as its call would (a button in the editor).</summary>
+    protected void EnterVillage()
+    {
+        Start();
+        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && UnityEngine.Object.FindObjectOfType<IntroTutorialManager>() != null));
+        Do("call PostBattleClearManager EnterVillage");
+        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
+        Do("wait 1");
+    }
+
     protected bool RunUntilLoggedIn(float maxSeconds = 30f)
     {
         return RunUntil(() => LoginManager.loggedIn && BlitzHelper.currentUser != null, maxSeconds);

@@ -14,15 +14,6 @@ public class GuildTests : GameTest
         get { return VillageManager.Instance; }
     }
 
-    private void EnterVillage()
-    {
-        Start();
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && Object.FindObjectOfType<IntroTutorialManager>() != null));
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
-        Do("wait 1");
-    }
-
     // Joins the sample guild (id 1) the way the guild's detail screen does, then opens the guild screen.
     private menu_Guild OpenGuild()
     {

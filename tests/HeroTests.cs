@@ -100,15 +100,6 @@ public class HeroTests : TableTest
 /// </summary>
 public class HeroVillageTests : GameTest
 {
-    private void EnterVillage()
-    {
-        Start();
-        Assert.True(RunUntilLoggedIn());
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan));
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<menu_VillageMain>() != null && !LoadingManager.Instance.IsLoading()));
-    }
-
     [Fact]
     public void J27_MapMission_HeroPickerFillsSlotsByTap_CountsTeamPower_LocksTheFourthSlot_AndStartsTheBattle()
     {

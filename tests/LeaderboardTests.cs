@@ -16,15 +16,6 @@ public class LeaderboardTests : GameTest
 {
     private const string EVENT_ID = "lb_tournament";
 
-    private void EnterVillage()
-    {
-        Start();
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && Object.FindObjectOfType<IntroTutorialManager>() != null));
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
-        Do("wait 1");
-    }
-
     private ServerObj_Response Send(Action<Action<ServerObj_Response>> send)
     {
         ServerObj_Response reply = null;

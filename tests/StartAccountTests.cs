@@ -181,7 +181,7 @@ public class StartAccountTests : GameTest
     {
         Start();
         // Past the intro (GameTest), the intro tutorial's loads into the village are over first.
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && IntroTutorialManager.IsInitialized()));
+        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
         LoadingManager loading = LoadingManager.Instance;
 
         loading.HideBigLoad();

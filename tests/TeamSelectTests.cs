@@ -12,15 +12,6 @@ using Xunit;
 /// </summary>
 public class TeamSelectTests : GameTest
 {
-    private void EnterVillage()
-    {
-        Start();
-        Assert.True(RunUntilLoggedIn());
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan));
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => Object.FindObjectOfType<menu_VillageMain>() != null && !LoadingManager.Instance.IsLoading()));
-    }
-
     private static MapHeroPanel[] ListPanels(Component teamSelect)
     {
         return teamSelect.GetComponentsInChildren<MapHeroPanel>(true).Where(p => p.transform.parent.name == "Content").ToArray();
