@@ -197,12 +197,7 @@ public static class VillageScenes
                 // The hero and enemy tiles, and the hero list's content laid out by a UILayout.
                 map.heroPicker.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
                 map.heroPicker.m_EnemyPanelPrefab = Engine.Prefab("EnemyPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
-                GameObject heroList = new GameObject("m_ScrollRect", typeof(RectTransform), typeof(ScrollRect));
-                heroList.transform.SetParent(picker.transform, false);
-                GameObject content = new GameObject("Content", typeof(RectTransform), typeof(Core.UI.UILayout));
-                content.transform.SetParent(heroList.transform, false);
-                map.heroPicker.m_ScrollRect = heroList.GetComponent<ScrollRect>();
-                map.heroPicker.m_ScrollRect.content = content.GetComponent<RectTransform>();
+                map.heroPicker.m_ScrollRect = HeroList(picker);
                 map.heroPicker.m_OpponentProperties = new Image[5];
                 map.heroPicker.m_FriendIcons = new Image[4];
                 for (int i = 0; i < 5; i++)
@@ -383,13 +378,20 @@ public static class VillageScenes
             enemy.transform.SetParent(go.transform, false);
             teamSelect.m_EnemyPanels[i] = enemy.AddComponent<MapHeroPanel>();
         }
+        teamSelect.m_ScrollRect = HeroList(go);
+    }
+
+    // A team select's scrolling hero list, with its content.
+    private static ScrollRect HeroList(GameObject parent)
+    {
         GameObject heroList = new GameObject("m_ScrollRect", typeof(RectTransform), typeof(ScrollRect));
-        heroList.transform.SetParent(go.transform, false);
+        heroList.transform.SetParent(parent.transform, false);
         GameObject content = new GameObject("Content", typeof(RectTransform), typeof(Core.UI.UILayout));
         content.transform.SetParent(heroList.transform, false);
-        teamSelect.m_ScrollRect = heroList.GetComponent<ScrollRect>();
-        teamSelect.m_ScrollRect.content = content.GetComponent<RectTransform>();
-        teamSelect.m_ScrollRect.viewport = heroList.GetComponent<RectTransform>();
+        ScrollRect scrollRect = heroList.GetComponent<ScrollRect>();
+        scrollRect.content = content.GetComponent<RectTransform>();
+        scrollRect.viewport = heroList.GetComponent<RectTransform>();
+        return scrollRect;
     }
 
     // The side-quest board's three frames, its quest list, and the team select with its six team slots
@@ -418,13 +420,7 @@ public static class VillageScenes
             slot.transform.SetParent(go.transform, false);
             teamSelect.m_PlayerUnits[i] = slot.AddComponent<MapHeroPanel>();
         }
-        GameObject heroList = new GameObject("m_ScrollRect", typeof(RectTransform), typeof(ScrollRect));
-        heroList.transform.SetParent(go.transform, false);
-        GameObject content = new GameObject("Content", typeof(RectTransform), typeof(Core.UI.UILayout));
-        content.transform.SetParent(heroList.transform, false);
-        teamSelect.m_ScrollRect = heroList.GetComponent<ScrollRect>();
-        teamSelect.m_ScrollRect.content = content.GetComponent<RectTransform>();
-        teamSelect.m_ScrollRect.viewport = heroList.GetComponent<RectTransform>();
+        teamSelect.m_ScrollRect = HeroList(go);
         go.SetActive(false);
     }
 
