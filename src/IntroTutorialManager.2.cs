@@ -422,7 +422,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 		// If the unit already holds that unit key, the tutorial is recorded as done and never
 		// shown.
-		if (BlitzHelper.currentUser.GetUnitByClassID(86) != null && BlitzHelper.currentUser.GetUnitByClassID(86).unitKeys.ContainsKey(101))
+		if (BlitzHelper.currentUser.GetUnitByClassID(86).unitKeys.ContainsKey(101))
 		{
 			AddTutorialKey(ConditionalTutType.SKILL_GEM);
 			return false;

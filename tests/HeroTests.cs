@@ -92,8 +92,8 @@ public class HeroTests : TableTest
 }
 
 /// <summary>
-/// The hero and team screens in the running village. The new player is level 1 with three heroes (Barbarian,
-/// Ivy Druid, Bear), 1000 coins and 10 Barbarian tokens, the first rank-up's cost; the fourth slot unlocks at
+/// The hero and team screens in the running village. The new player is level 1 with four heroes (Barbarian,
+/// Ivy Druid, Bear, Squire), 1000 coins and 10 Barbarian tokens, the first rank-up's cost; the fourth slot unlocks at
 /// level 3 (GSLevelUnlock). Ranger (New) and Paladin (Limited Time) are the heroes the new-heroes strip offers.
 /// The level-up popup, reward rows, avatar popup and skill box have no opener in the code: the test starts them
 /// through their public methods.
@@ -113,11 +113,13 @@ public class HeroVillageTests : GameTest
         Assert.Contains("MapHeroWindows/m_FourthWindowLockText: TXT_SCRIPTS_HeroPicker_UnlocksAt\\nTXT_UI_Generic_Level 3", shown);
 
         MapHeroPanel[] heroes = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null).ToArray();
-        Assert.Equal(3, heroes.Length);
+        Assert.Equal(4, heroes.Length);
         foreach (MapHeroPanel hero in heroes)
         {
             hero.ButtonTapped();
         }
+        Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 3/4", Show());
+        heroes = heroes.Take(3).ToArray();
         heroes[0].ButtonTapped();
         Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 2/4", Show());
         heroes[0].ButtonTapped();
@@ -271,6 +273,6 @@ public class HeroVillageTests : GameTest
         summoner.SummonHero(Character.FromCharacter(GSCharacter.ByID("ranger"), 0, 1), 5, "test");
         Assert.True(RunUntil(() => BlitzHelper.currentUser.items.ContainsKey(207), 5));
         Assert.Equal(5, BlitzHelper.currentUser.items[207]);
-        Assert.Equal(4, BlitzHelper.currentUser.units.Count);
+        Assert.Equal(5, BlitzHelper.currentUser.units.Count);
     }
 }
