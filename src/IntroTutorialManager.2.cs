@@ -354,7 +354,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 		//If we have unlocked a later part of arena tutorial, then this tutorial will lock itself
 		if (BlitzHelper.currentUser.keys.ContainsKey(PvpDB.s_PlacementMatchkeys[1]))
 		{
-			AddTutorialKey(ConditionalTutType.ARENA_START_FIRST_BATTLE);
+			AddTutorialKey(ConditionalTutType.ARENA_START_FIRST_WIN);
 			return false;
 		}
 

@@ -108,6 +108,20 @@ public class TutorialTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void ArenaStartTutorials_PastTheirPlacementMatches_EachLocksItselfWithItsOwnKey()
+    {
+        Start();
+        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
+        BlitzHelper.currentUser.keys[DB.PvpDB.s_PlacementMatchkeys[0]] = 1;
+        BlitzHelper.currentUser.keys[DB.PvpDB.s_PlacementMatchkeys[1]] = 1;
+
+        Assert.False(IntroTutorialManager.ForceConditionalTutorialCheck(IntroTutorialManager.ConditionalTutType.ARENA_START_FIRST_WIN));
+        // The done keys of ARENA_START_FIRST_BATTLE and ARENA_START_FIRST_WIN.
+        Assert.True(BlitzHelper.currentUser.keys.ContainsKey(170));
+        Assert.True(BlitzHelper.currentUser.keys.ContainsKey(17));
+    }
+
+    [Fact]
     public void J43_TutorialGatedButton_IsLockedWhileTheTutorialStateIsOn_ThenEnabledAndSeen()
     {
         Start();
