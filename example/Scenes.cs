@@ -338,13 +338,15 @@ public static class Scenes
         camera.tag = "MainCamera";
     }
 
-    private static void ButtonTo(GameObject canvas, string name, UnityEngine.Events.UnityAction action)
+    // A labelled button under parent that calls action (the editor's wiring); the village scenes use it too.
+    internal static GameObject ButtonTo(GameObject parent, string name, UnityEngine.Events.UnityAction action)
     {
         GameObject go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
-        go.transform.SetParent(canvas.transform, false);
+        go.transform.SetParent(parent.transform, false);
         go.GetComponent<Button>().onClick.AddListener(action);
         GameObject label = new GameObject("Text", typeof(RectTransform), typeof(Text));
         label.transform.SetParent(go.transform, false);
         label.GetComponent<Text>().text = name;
+        return go;
     }
 }

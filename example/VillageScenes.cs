@@ -96,20 +96,20 @@ public static class VillageScenes
             village.m_MapHeroWindows.m_Windows[i] = window.AddComponent<MapHeroWindows.HeroWindow>();
         }
         windows.SetActive(false);
-        ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
-        ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
-        ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
+        Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
+        Scenes.ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
+        Scenes.ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
 
         // The bottom bar's buttons open the menus that have no opener in the code.
         GameObject bottom = new GameObject("Bottom", typeof(RectTransform));
         bottom.transform.SetParent(root.transform, false);
         Field(village, "m_VillageBottom").SetValue(village, bottom);
-        GameObject goals = ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
-        ButtonTo(bottom, "ButtonMine", village.ButtonMine);
-        ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
-        ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
-        village.m_ButtonQuests = ButtonTo(bottom, "ButtonQuests", village.ButtonSideQuests).GetComponent<Button>();
-        ButtonTo(bottom, "ButtonGuild", village.ButtonGuild).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGuild);
+        GameObject goals = Scenes.ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
+        Scenes.ButtonTo(bottom, "ButtonMine", village.ButtonMine);
+        Scenes.ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
+        Scenes.ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
+        village.m_ButtonQuests = Scenes.ButtonTo(bottom, "ButtonQuests", village.ButtonSideQuests).GetComponent<Button>();
+        Scenes.ButtonTo(bottom, "ButtonGuild", village.ButtonGuild).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGuild);
 
         // The badges: the manager's two badge prefabs carry the Text that shows the count; the goals
         // button's badge counts the new daily goals and achievements.
@@ -235,7 +235,7 @@ public static class VillageScenes
                 newHeroes.m_ScrollRect.content = tiles.GetComponent<RectTransform>();
                 newHeroes.m_ScrollBox = tiles.transform;
                 collections.m_RankupPrefab = Engine.Prefab("RankupCamera", typeof(RectTransform), typeof(RankupCameraController)).GetComponent<RankupCameraController>();
-                collections.m_ButtonRankup = ButtonTo(go, "m_ButtonRankup", collections.ButtonRankup).GetComponent<Button>();
+                collections.m_ButtonRankup = Scenes.ButtonTo(go, "m_ButtonRankup", collections.ButtonRankup).GetComponent<Button>();
             }
             if (component is menu_Guild guildMenu)
             {
@@ -270,9 +270,9 @@ public static class VillageScenes
             }
             if (component is menu_GuildHub hub)
             {
-                ButtonTo(go, "TitanButton", hub.TitanClick);
-                ButtonTo(go, "SaveButton", hub.SaveClick);
-                ButtonTo(go, "SearchButton", hub.SearchClick);
+                Scenes.ButtonTo(go, "TitanButton", hub.TitanClick);
+                Scenes.ButtonTo(go, "SaveButton", hub.SaveClick);
+                Scenes.ButtonTo(go, "SearchButton", hub.SearchClick);
             }
             if (component is menu_GuildGifts gifts)
             {
@@ -301,7 +301,7 @@ public static class VillageScenes
             UnityEngine.Events.UnityAction close;
             if ((close = CloseButton(component)) != null)
             {
-                ButtonTo(go, "Close", close);
+                Scenes.ButtonTo(go, "Close", close);
             }
         }
     }
@@ -449,16 +449,5 @@ public static class VillageScenes
     private static FieldInfo Field(object target, string name)
     {
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    }
-
-    private static GameObject ButtonTo(GameObject parent, string name, UnityEngine.Events.UnityAction action)
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
-        go.transform.SetParent(parent.transform, false);
-        go.GetComponent<Button>().onClick.AddListener(action);
-        GameObject label = new GameObject("Text", typeof(RectTransform), typeof(Text));
-        label.transform.SetParent(go.transform, false);
-        label.GetComponent<Text>().text = name;
-        return go;
     }
 }

@@ -127,6 +127,23 @@ public class LocalUser
     }
 
     /// <summary>
+    /// Adds the items a server reply says were added (none when null).
+    /// </summary>
+    public void AddItems(ServerObjects.itemsAddedObj[] added)
+    {
+        if (added == null)
+        {
+            return;
+        }
+        foreach (ServerObjects.itemsAddedObj item in added)
+        {
+            int held;
+            items.TryGetValue(item.itemID, out held);
+            items[item.itemID] = held + item.quantity;
+        }
+    }
+
+    /// <summary>
     /// The number of items held whose category is the one given.
     /// </summary>
     public int GetItemCategoryCount(int category)

@@ -86,15 +86,7 @@ public class listItem_Card : MonoBehaviour
         }
         LocalUser user = BlitzHelper.currentUser;
         user.items[m_Item.item_required_id] = m_Item.GetOwnedAmount() - m_Item.item_required_quantity;
-        if (response.itemsAdded != null)
-        {
-            foreach (itemsAddedObj added in response.itemsAdded)
-            {
-                int owned;
-                user.items.TryGetValue(added.itemID, out owned);
-                user.items[added.itemID] = owned + added.quantity;
-            }
-        }
+        user.AddItems(response.itemsAdded);
         int completedBefore = user.m_TieredGachaProgress.ContainsKey(m_Item.event_id) ? user.m_TieredGachaProgress[m_Item.event_id].num_completed : 0;
         user.m_TieredGachaProgress[m_Item.event_id] = response.tieredGacha;
         m_Menu.ReInit(m_Item.event_id, response.tieredGacha.num_completed != completedBefore);

@@ -50,15 +50,7 @@ public class menu_HeroSummoner : GameMenu
                     user.units[response.unitID] = Character.FromCharacter(GSCharacter.ByClassID(unit.classID), unit.exp, unit.rank, response.unitID, unit.unitKeys);
                 }
             }
-            if (response.itemsAdded != null)
-            {
-                foreach (itemsAddedObj item in response.itemsAdded)
-                {
-                    int held;
-                    user.items.TryGetValue(item.itemID, out held);
-                    user.items[item.itemID] = held + item.quantity;
-                }
-            }
+            user.AddItems(response.itemsAdded);
             m_SummonedHeroText.text = hero.localizedDisplayName + " " + hero.localizedName;
             m_SummonResult.gameObject.SetActive(true);
         });

@@ -340,7 +340,7 @@ namespace GameServer
             }
             items[key] = (long)items[key] - count;
             long coins = (long)donation["coinReward"] * count * ((int?)guild.Info["donationBonus"]?["itemID"] == tokenItemID ? 2 : 1);
-            AddTo(Dict(user.Data, "currency"), 2, coins);
+            AddTo(Dict(user.Data, "currency"), COINS, coins);
             int points = (int)(float)donation["points"] * count;
             JObject info = guild.Info;
             JObject titan = (JObject)info["titanList"][(string)info["guildTitanID"]];
@@ -433,15 +433,14 @@ namespace GameServer
             GuildState guild = GuildOf(user);
             JObject self = guild == null ? null : GuildMember(guild, user.ID);
             JObject row = m_Data.Row("GSGuildTitan", "id", ((int?)message["titanID"] ?? 0).ToString());
-            JObject coins = Dict(user.Data, "currency");
-            if (self == null || (int)self["rank"] <= RANK_OFFICER || row == null || guild.Info["titanList"][(string)row["id"]] != null || (long)(coins["2"] ?? 0) < (long)row["unlock_cost_coins"])
+            if (self == null || (int)self["rank"] <= RANK_OFFICER || row == null || guild.Info["titanList"][(string)row["id"]] != null || Currency(user, COINS) < (long)row["unlock_cost_coins"])
             {
                 return Error("cannot unlock titan");
             }
-            AddTo(coins, 2, -(long)row["unlock_cost_coins"]);
+            AddTo(Dict(user.Data, "currency"), COINS, -(long)row["unlock_cost_coins"]);
             guild.Info["titanList"][(string)row["id"]] = Titan((int)guild.Info["guildID"], int.Parse((string)row["id"]));
             JObject reply = Ok();
-            reply["currency"] = coins.DeepClone();
+            reply["currency"] = Dict(user.Data, "currency").DeepClone();
             return reply;
         }
 

@@ -59,8 +59,7 @@ namespace GameServer
             JObject reply = Ok();
             if (units.Properties().Any(unit => (int)unit.Value["classID"] == (int)hero["classID"]))
             {
-                AddTo(Dict(user.Data, "items"), (int)hero["tokenItemID"], pieces);
-                reply["itemsAdded"] = new JArray(new JObject { { "itemID", hero["tokenItemID"] }, { "quantity", pieces } });
+                GrantItem(user, (int)hero["tokenItemID"], pieces, reply);
                 return reply;
             }
             JObject added = new JObject { { "classID", hero["classID"] }, { "exp", 0 }, { "rank", 1 }, { "unitKeys", new JObject() } };

@@ -87,16 +87,14 @@ namespace GameServer
             JObject reply = Ok();
             if (arena.OpponentID != 0)
             {
-                JObject costRow = m_Data.Row("GSProperties", "id", "pvp new opponent cost");
-                long cost = arena.RefreshCount * (costRow != null ? long.Parse((string)costRow["value"], CultureInfo.InvariantCulture) : 0);
-                JObject currency = Dict(user.Data, "currency");
-                if ((long)(currency[COINS.ToString(CultureInfo.InvariantCulture)] ?? 0) < cost)
+                long cost = arena.RefreshCount * (long)Property("pvp new opponent cost");
+                if (Currency(user, COINS) < cost)
                 {
                     return Error("not enough coins");
                 }
-                AddTo(currency, COINS, -cost);
+                AddTo(Dict(user.Data, "currency"), COINS, -cost);
                 arena.RefreshCount++;
-                reply["currency"] = currency.DeepClone();
+                reply["currency"] = Dict(user.Data, "currency").DeepClone();
             }
             User opponent = candidates[m_Random.Next(candidates.Count)];
             arena.OpponentID = opponent.ID;
