@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -12,19 +11,6 @@ public class EventTests : GameTest
 {
     private const string XpMenu = "MenuManager/Menu_EventXP(Clone)/";
     private const string ChallengeMenu = "MenuManager/Menu_EventChallenge(Clone)/";
-
-    private static T Field<T>(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new ArgumentException(name);
-    }
 
     [Fact]
     public void J49_ExpEventBadge_OpensMenuEventXP_WithHeaderDescriptionAndCountdownToTheEnd()

@@ -141,6 +141,20 @@ public abstract class GameTest : IDisposable
         return Host.Execute("show");
     }
 
+    /// <summary>A field of the object, private or declared on a base class, as the scene file would set it.</summary>
+    protected static T Field<T>(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.FieldInfo f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return (T)f.GetValue(target);
+            }
+        }
+        throw new ArgumentException(name);
+    }
+
     /// <summary>Starts the game and brings the player into the village as its call would (a button in the editor).</summary>
     protected void EnterVillage()
     {

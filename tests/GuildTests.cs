@@ -53,7 +53,7 @@ public class GuildTests : GameTest
         Assert.Contains("guildOwnChatMessagePrefab(Clone)/messageText: Hello guild\n", Show());
 
         // The officer who wrote the welcome is promoted one step, then demoted back, from the chat row.
-        GuildMemberModify modify = (GuildMemberModify)typeof(menu_Guild).GetField("guildMemberModify", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(menu);
+        GuildMemberModify modify = Field<GuildMemberModify>(menu, "guildMemberModify");
         menu.OnActivityLogClicked(Vector3.zero, 2, "Brenna", true);
         modify.OnPromoteClicked();
         modify.OnRankSelected((int)GuildRank.ViceLeader);
@@ -104,7 +104,7 @@ public class GuildTests : GameTest
         Do("wait 2");
         menu_GuildMembers members = Village.GetMenu<menu_GuildMembers>(VillageManager.MenuType.Menu_GuildMembers);
         Assert.True(Village.IsMenuOpen(VillageManager.MenuType.Menu_GuildMembers));
-        GuildMemberModify modify = (GuildMemberModify)typeof(menu_GuildMembers).GetField("guildMemberModify", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(members);
+        GuildMemberModify modify = Field<GuildMemberModify>(members, "guildMemberModify");
 
         // The member row's click selects the member; the leader promotes Corwin from Goblin one step, to Scholar.
         GuildMemberItem corwin = Array.Find(members.GetComponentsInChildren<GuildMemberItem>(true), item => item.GetMember().PlayerID == 3);
@@ -159,7 +159,7 @@ public class GuildTests : GameTest
         Do("call RewardSequenceScreen ButtonContinue");
         Do("call listItem_GuildGifts OnRedeemClicked");
         Do("wait 2");
-        GameObject none = (GameObject)typeof(menu_GuildGifts).GetField("m_NoGifts", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts));
+        GameObject none = Field<GameObject>(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts), "m_NoGifts");
         Assert.Empty(GiftRows());
         Assert.True(none.activeSelf);
     }

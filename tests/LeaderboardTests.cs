@@ -32,18 +32,13 @@ public class LeaderboardTests : GameTest
         return go.GetComponent<T>();
     }
 
-    private static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
-
     // The reward icons a row lists.
     private static string Rewards(Component row)
     {
         List<string> icons = new List<string>();
         foreach (listItem_HorizontalReward reward in row.GetComponentsInChildren<listItem_HorizontalReward>())
         {
-            icons.Add((string)Field(Field(reward, "m_Icon"), "m_SpriteName"));
+            icons.Add(Field<string>(Field<object>(reward, "m_Icon"), "m_SpriteName"));
         }
         return string.Join(",", icons);
     }
@@ -163,7 +158,7 @@ public class LeaderboardTests : GameTest
     {
         EnterVillage();
         subMenu_SeasonsLeaderboard menu = SeasonResults();
-        int worldRank = ((ServerObj_Response)Field(menu, "m_BrawlLeaderboardResponse")).season.RankInfo.Rank;
+        int worldRank = Field<ServerObj_Response>(menu, "m_BrawlLeaderboardResponse").season.RankInfo.Rank;
         Do("wait 1");
         string show = Show();
         string screen = "MenuManager/subMenu_SeasonsLeaderboard/";
@@ -193,7 +188,7 @@ public class LeaderboardTests : GameTest
         // The season's reward for the player's rank (2-10: item 9031) is claimed from the server, once.
         Do("call subMenu_SeasonsLeaderboard OnCollectRewardsButtonClicked");
         Do("wait 2");
-        Assert.Equal(9031, ((ServerObj_Response)Field(menu, "m_CollectRewardResponse")).itemsAdded[0].itemID);
+        Assert.Equal(9031, Field<ServerObj_Response>(menu, "m_CollectRewardResponse").itemsAdded[0].itemID);
         Assert.Contains("Menu_RewardSequence/m_Rewards/m_Content/listItem_GenericItem(Clone)/m_QuantityText: x1\n", Show());
         Do("call RewardSequenceScreen ButtonContinue");
         Do("wait 1");

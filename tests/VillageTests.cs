@@ -146,7 +146,7 @@ public class VillageTests : GameTest
         Assert.Matches(@"m_DailyRewardsHeroWindow/m_ResetTimeText: TXT_UI_Map_RESETSIN <color=#e66767>1[34]d \d+h \d+m \d+s</color>", show);
         Assert.True(Village.m_DailyRewardsHeroWindow.m_ResetPanel.activeSelf);
         // Two days missed (day 5, three claimed): the first two marks show.
-        GameObject[] marks = (GameObject[])typeof(menu_DailyRewards).GetField("m_MissedDayExMarks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(daily);
+        GameObject[] marks = Field<GameObject[]>(daily, "m_MissedDayExMarks");
         Assert.All(marks, mark => Assert.Equal(Array.IndexOf(marks, mark) < 2, mark.activeSelf));
         // Nothing was granted, so no reward sequence: the menu closes at once.
         Do("call menu_DailyRewards ButtonClose");
@@ -264,7 +264,7 @@ public class VillageTests : GameTest
             Do("press VillageManager/Bottom/ButtonOptions");
             menu_Options02 options = Village.GetMenu<menu_Options02>(VillageManager.MenuType.Menu_Options);
             Do("call menu_Options02 Button_Facebook");
-            GameObject success = (GameObject)typeof(menu_Options02).GetField("m_SuccessPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(options);
+            GameObject success = Field<GameObject>(options, "m_SuccessPopup");
             Assert.True(RunUntil(() => success.activeSelf, 5));
             Assert.False(options.languageDropdown.gameObject.activeInHierarchy);
             Do("call menu_Options02 CloseSuccess");
@@ -359,7 +359,7 @@ public class VillageTests : GameTest
         Assert.DoesNotContain(Goals + "Quest101", Show());
 
         menu_DailyGoalsAndAchievements goals = Village.GetMenu<menu_DailyGoalsAndAchievements>(VillageManager.MenuType.Menu_DailyGoalsAndAchievements);
-        UnityEngine.UI.Button tab = (UnityEngine.UI.Button)typeof(menu_DailyGoalsAndAchievements).GetField("m_AchievementsTabButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(goals);
+        UnityEngine.UI.Button tab = Field<UnityEngine.UI.Button>(goals, "m_AchievementsTabButton");
         tab.onClick.Invoke();
         Assert.Contains("MenuManager/Menu_DailyGoalsAndAchievements/m_HeaderText: TXT_UI_Achievements_Title\n", Show());
         Assert.DoesNotContain("NewBadge(Clone)", Show());
