@@ -338,7 +338,7 @@ namespace GameServer
             {
                 return Error("cannot donate");
             }
-            items[key] = (long)items[key] - count;
+            AddTo(items, tokenItemID, -count);
             long coins = (long)donation["coinReward"] * count * ((int?)guild.Info["donationBonus"]?["itemID"] == tokenItemID ? 2 : 1);
             AddTo(Dict(user.Data, "currency"), COINS, coins);
             int points = (int)(float)donation["points"] * count;

@@ -38,7 +38,7 @@ namespace GameServer
             {
                 return Error("not enough tokens or coins");
             }
-            items[token] = (long)items[token] - (int)cost["tokenQuantity"];
+            AddTo(items, (int)hero["tokenItemID"], -(int)cost["tokenQuantity"]);
             AddTo(Dict(user.Data, "currency"), COINS, -(int)cost["coinCost"]);
             unit["rank"] = rank + 1;
             JObject reply = Ok();
