@@ -18,7 +18,7 @@ public class ChargeUpEffect : Effect
                 GSSkill staticSkill = null;
                 if (!Core.Str.IsEmpty(property))
                 {
-                    var skills = GSSkill.BySkillID(property);
+                    var skills = GSSkill.BySkillID(property, false);
                     staticSkill = skills != null && skills.Count > 0 ? skills[0] : null;
                 }
                 m_ChargeUpSkill = Skill.FromStaticSkill(staticSkill != null ? staticSkill : sourceSkill, sourceSkill.character, sourceSkill.skillIndex);

@@ -8,23 +8,9 @@ using UnityEngine.Networking;
 /// Asks the endpoints service where the game's servers are, and hands the answer to a callback with
 /// the service's address. The service's address is the GAME_ENDPOINTS_URL setting.
 /// </summary>
-public class EndpointManager
+public class EndpointManager : SingletonWithoutMonoBehaviour<EndpointManager>
 {
     public const string URL_SETTING = "GAME_ENDPOINTS_URL";
-
-    private static EndpointManager s_Instance;
-
-    public static EndpointManager Instance
-    {
-        get
-        {
-            if (s_Instance == null)
-            {
-                s_Instance = new EndpointManager();
-            }
-            return s_Instance;
-        }
-    }
 
     /// <summary>
     /// Coroutine: requests the endpoints and calls onEndpoints(url, endpoints) with the reply. When

@@ -126,7 +126,7 @@ public class GSCharacter : GSStaticData<GSCharacter>
 					{
 						continue;
 					}
-					List<GSSkill> skills = GSSkill.BySkillID(skillID);
+					List<GSSkill> skills = GSSkill.BySkillID(skillID, false);
 					if (skills != null && skills.Count > 0)
 					{
 						_rawSkills[skillID] = skills;
@@ -144,7 +144,7 @@ public class GSCharacter : GSStaticData<GSCharacter>
 		{
 			if (_rawFriendshipSkill == null && !string.IsNullOrEmpty(friendshipSkillID))
 			{
-				List<GSSkill> skills = GSSkill.BySkillID(friendshipSkillID);
+				List<GSSkill> skills = GSSkill.BySkillID(friendshipSkillID, false);
 				_rawFriendshipSkill = skills != null ? skills.FirstOrDefault() : null;
 			}
 			return _rawFriendshipSkill;

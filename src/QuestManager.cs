@@ -5,22 +5,8 @@
 using System.Collections.Generic;
 using System.Linq;
 
-public class QuestManager
+public class QuestManager : SingletonWithoutMonoBehaviour<QuestManager>
 {
-    private static QuestManager s_Instance;
-
-    public static QuestManager Instance
-    {
-        get
-        {
-            if (s_Instance == null)
-            {
-                s_Instance = new QuestManager();
-            }
-            return s_Instance;
-        }
-    }
-
     private readonly Dictionary<int, int> m_DamageByClassID = new Dictionary<int, int>();
 
     /// <summary>

@@ -365,9 +365,6 @@ public class SkillManager : MonoBehaviour
     private void SetupReuseLastSkill(BattleCharacter target, ActionController actionController)
     {
         actionController.acOverride = SpecialMoveStarter.CreateReuseLastSkillController(target, actionController);
-        if (actionController.acOverride != null)
-        {
-            actionController.acOverride.playComboText = false;
-        }
+        actionController.acOverride.playComboText = false;
     }
 }

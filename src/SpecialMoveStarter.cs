@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Builds the extra controllers that play after an action: friendship combos and reused skills.
-/// Each returns the override to hang on the controller, or null when there is none.
+/// Each returns the override to hang on the controller, or null when there is none; a reused skill
+/// always gets one, empty when there is nothing to reuse.
 /// </summary>
 public static class SpecialMoveStarter
 {
@@ -47,10 +48,10 @@ public static class SpecialMoveStarter
     {
         if (target == null || !target.CanReuseLastSkill())
         {
-            return null;
+            return new ActionController.ACOverride();
         }
         ActionUseData last = target.lastUsedSkill;
-        return CreateController(target, last.primaryTarget, last.skill);
+        return CreateController(target, last.primaryTarget, last.skill) ?? new ActionController.ACOverride();
     }
 
     static ActionController.ACOverride CreateController(BattleCharacter caster, BattleCharacter target, Skill skill)

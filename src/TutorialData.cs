@@ -8,23 +8,9 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
-public class TutorialData
+public class TutorialData : SingletonWithoutMonoBehaviour<TutorialData>
 {
     public static readonly string TUTORIAL_DATA_ASSET = "tutorial_data";
-
-    private static TutorialData s_Instance;
-
-    public static TutorialData Instance
-    {
-        get
-        {
-            if (s_Instance == null)
-            {
-                s_Instance = new TutorialData();
-            }
-            return s_Instance;
-        }
-    }
 
     [JsonIgnore]
     public bool initialized;

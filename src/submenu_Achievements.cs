@@ -1,25 +1,6 @@
 /*
- * The achievements tab of menu_DailyGoalsAndAchievements: the achievements it lists (a row each, with its progress and reward) and whether it shows.
+ * The achievements tab of menu_DailyGoalsAndAchievements: lists its achievements (a row each, with its progress and reward) as the daily goals tab lists its quests.
  */
-using UnityEngine;
-
-public class submenu_Achievements : MonoBehaviour
+public class submenu_Achievements : submenu_DailyGoals
 {
-    private ActiveQuest[] m_Quests = new ActiveQuest[0];
-
-    public void Setup(ActiveQuest[] quests)
-    {
-        m_Quests = quests;
-        QuestManager.ListQuests(transform, m_Quests);
-    }
-
-    public void Activate()
-    {
-        gameObject.SetActive(true);
-    }
-
-    public void Deactivate()
-    {
-        gameObject.SetActive(false);
-    }
 }
