@@ -147,8 +147,8 @@ public class ServerManager : Singleton<ServerManager>
     }
 
     /// <summary>
-    /// A successful reply that carries balances (the whole currency, the new stamina amounts) updates
-    /// the signed-in user before the caller reads it.
+    /// A successful reply that carries balances (the whole currency, the new stamina amounts, the
+    /// account's experience) or added items updates the signed-in user before the caller reads it.
     /// </summary>
     private static void ApplyBalances(ServerObj_Response response, string source)
     {
@@ -159,6 +159,11 @@ public class ServerManager : Singleton<ServerManager>
         if (response.currency != null)
         {
             CurrencyManager.updateCurrency(response.currency, source);
+        }
+        BlitzHelper.currentUser.AddItems(response.itemsAdded);
+        if (response.exp >= 0)
+        {
+            LevelManager.AddExp((int)(response.exp - BlitzHelper.currentUser.exp));
         }
         if (response.stamina >= 0f)
         {
