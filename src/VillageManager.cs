@@ -2,7 +2,8 @@
  * Runs the village screen: the top, bottom and left bars, the village buttons, and the menus.
  * Menus are found through MenuManager by MenuType (the menu object's name), opened one at a time
  * or over each other, and closed by type. MenuQueue holds menus to open one after another once the
- * village is ready and no queued menu is still open (daily rewards, level-up popups).
+ * village is built and no queued menu is still open (daily rewards, level-up popups); the village
+ * counts as ready once they have all closed.
  */
 using System;
 using System.Collections.Generic;
@@ -99,6 +100,11 @@ public class VillageManager : MonoBehaviour
             });
         }
 
+        public static bool IsEmpty()
+        {
+            return s_Queue.Count == 0;
+        }
+
         public static void Update(VillageManager village)
         {
             if (s_Current != MenuType.NONE && village.IsMenuOpen(s_Current))
@@ -106,7 +112,7 @@ public class VillageManager : MonoBehaviour
                 return;
             }
             s_Current = MenuType.NONE;
-            if (s_Queue.Count > 0 && village.IsReady())
+            if (s_Queue.Count > 0 && village.m_IsReady)
             {
                 s_Queue.Dequeue()();
             }
@@ -147,6 +153,7 @@ public class VillageManager : MonoBehaviour
     [HideInInspector] public ReadoutEvent ReadoutOverride;
 
     private bool m_IsReady;
+    private bool m_EntryMenusDone;
     private GameObject m_Village;
     private readonly List<KeyValuePair<MenuType, GameMenu>> m_OpenMenus = new List<KeyValuePair<MenuType, GameMenu>>();
 
@@ -236,9 +243,16 @@ public class VillageManager : MonoBehaviour
         OpenMenu<menu_Guild>(MenuType.Menu_Guild, menu => menu.Setup());
     }
 
+    /// <summary>
+    /// True once the village is built and the menus queued on entry have been shown and closed.
+    /// </summary>
     public bool IsReady()
     {
-        return m_IsReady;
+        if (m_IsReady && !m_EntryMenusDone)
+        {
+            m_EntryMenusDone = MenuQueue.IsEmpty() && m_OpenMenus.Count == 0;
+        }
+        return m_EntryMenusDone;
     }
 
     /// <summary>

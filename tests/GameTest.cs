@@ -161,8 +161,27 @@ public abstract class GameTest : IDisposable
         Start();
         Assert.True(RunUntil(() => BlitzHelper.startSceneRan && UnityEngine.Object.FindObjectOfType<IntroTutorialManager>() != null));
         Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
+        Assert.True(RunUntil(() => VillageBuilt));
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => VillageManager.Instance.IsReady()));
         Do("wait 1");
+    }
+
+    /// <summary>The village is built and shown (it is ready once the menus queued on entry have closed).</summary>
+    protected static bool VillageBuilt
+    {
+        get { return VillageManager.Instance != null && !LoadingManager.Instance.IsLoading(); }
+    }
+
+    /// <summary>The daily rewards that open on entry: the reward sequence is continued, then the menu closed.</summary>
+    protected void CloseDailyRewards()
+    {
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 5));
+        Do("call RewardSequenceScreen ButtonContinue");
+        Do("wait 1");
+        Do("call menu_DailyRewards ButtonClose");
+        Do("wait 1");
+        Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_DailyRewards));
     }
 
     protected bool RunUntilLoggedIn(float maxSeconds = 30f)

@@ -18,8 +18,8 @@ public class VillageTests : GameTest
     /// <summary>
     /// Logs a new player in (past the intro tutorial, GameTest), whom the intro tutorial takes into the village. Exp
     /// is given on the server before the village is entered, and a restart makes the login bring it. For a player
-    /// past the tutorials the first-pet tutorial is recorded as seen, so that it doesn't close the menus that open on
-    /// entry (the new player's first-pet tutorial closes them).
+    /// past the tutorials the first-pet tutorial is recorded as seen, so that it doesn't start once the menus that open
+    /// on entry have closed.
     /// </summary>
     private void EnterVillage(bool pastTutorial = false, long exp = 0)
     {
@@ -36,7 +36,7 @@ public class VillageTests : GameTest
         {
             IntroTutorialManager.AddTutorialKey(IntroTutorialManager.ConditionalTutType.FIRST_PET);
         }
-        Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized() && VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
+        Assert.True(RunUntil(() => VillageBuilt));
         Do("wait 1");
     }
 
@@ -49,17 +49,6 @@ public class VillageTests : GameTest
     {
         Village.OpenMenu(type, setup);
         return Village.GetMenu<T>(type);
-    }
-
-    // The daily rewards that open on entry: the reward sequence is continued, then the menu closed.
-    private void CloseDailyRewards()
-    {
-        Assert.True(RunUntil(() => Village.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 5));
-        Do("call RewardSequenceScreen ButtonContinue");
-        Do("wait 1");
-        Do("call menu_DailyRewards ButtonClose");
-        Do("wait 1");
-        Assert.False(Village.IsMenuOpen(VillageManager.MenuType.Menu_DailyRewards));
     }
 
     [Fact]
@@ -104,7 +93,7 @@ public class VillageTests : GameTest
     [Fact]
     public void J36_DailyRewards_TheFirstCalendarShowsTheSevenDayLayout_ClaimsTodayAndPlaysTheRewardSequence()
     {
-        EnterVillage(true);
+        EnterVillage();
 
         menu_DailyRewards daily = Village.GetMenu<menu_DailyRewards>(VillageManager.MenuType.Menu_DailyRewards);
         Assert.NotNull(daily);
@@ -113,13 +102,17 @@ public class VillageTests : GameTest
         Assert.Contains("rewardListFirstTime/m_Content/listItem_DailyRewards(Clone)/txtDay: TXT_SCRIPTS_REWARDS_TODAY\n", show);
         Assert.DoesNotContain("rewardListStandard/m_Content/listItem", show);
         Assert.Contains("VillageManager/m_DailyRewardsHeroWindow/m_ProgressText: 1 / 7\n", show);
-        // Day 1's item, granted by the server, plays in the reward sequence; the calendar cannot close before.
+        // Day 1's item, granted by the server, plays in the reward sequence; the calendar cannot close before, nor does
+        // the new player's first-pet tutorial start.
         Assert.True(RunUntil(() => Village.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 5));
+        Assert.False(IntroTutorialManager.isTutorial);
         Do("call menu_DailyRewards ButtonClose");
         Assert.True(Village.IsMenuOpen(VillageManager.MenuType.Menu_DailyRewards));
         CloseDailyRewards();
         Assert.False(Village.m_DailyRewardsHeroWindow.gameObject.activeSelf);
         Assert.Contains("\"dayClaimed\":1", BlitzPlayerPrefs.GetString(ResetTimerManager.dailyRewardPrefKey));
+        // Day 1's energy potion is held at once (the new player had 2).
+        Assert.Equal(3, BlitzHelper.currentUser.items[102]);
     }
 
     [Fact]
@@ -396,7 +389,8 @@ public class VillageTests : GameTest
     [Fact]
     public void J39_MineAndChallenge_OpenFromTheVillageButtons_AndCloseWithTheirButtons()
     {
-        EnterVillage();
+        EnterVillage(true);
+        CloseDailyRewards();
 
         Do("press VillageManager/Bottom/ButtonMine");
         Assert.True(Village.IsMenuOpen(VillageManager.MenuType.Menu_Mine));
