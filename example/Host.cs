@@ -183,7 +183,8 @@ public static class Host
     }
 
     // A public method of the active component of that type (FindObjectOfType, or the singleton's Instance), else a
-    // public static method of the type; the arguments are converted to the parameters' types (a GameObject or component is given by its path).
+    // public static method of the type; the arguments are converted to the parameters' types (a GameObject or component is given by its path),
+    // optional parameters left out take their defaults.
     // A result is printed.
     private static void Call(List<string> words, StringBuilder output)
     {
@@ -300,13 +301,19 @@ public static class Host
     private static bool Convert(ParameterInfo[] parameters, List<string> args, out object[] values)
     {
         values = new object[parameters.Length];
-        if (parameters.Length != args.Count)
+        // Optional parameters left out take their defaults.
+        if (args.Count > parameters.Length || (args.Count < parameters.Length && !parameters[args.Count].IsOptional))
         {
             return false;
         }
         for (int i = 0; i < parameters.Length; i++)
         {
             System.Type t = parameters[i].ParameterType;
+            if (i >= args.Count)
+            {
+                values[i] = parameters[i].DefaultValue;
+                continue;
+            }
             try
             {
                 if (t == typeof(string))
