@@ -145,7 +145,9 @@ public class StartAccountTests : GameTest
         Assert.Equal(new[] { "StartScene", "CustomSettings", "StartScene" }, Scenes);
 
         // Past the intro (GameTest), the intro tutorial takes the player into the village first.
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && IntroTutorialManager.IsInitialized()));
+        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && VillageBuilt));
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized()));
         Do("call SceneManager LoadScene CustomSettings");
         Do("wait 1");
         Assert.Equal("CustomSettings", Scene);
@@ -181,7 +183,7 @@ public class StartAccountTests : GameTest
     {
         Start();
         // Past the intro (GameTest), the intro tutorial's loads into the village are over first.
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
+        Assert.True(RunUntil(() => VillageBuilt));
         LoadingManager loading = LoadingManager.Instance;
 
         loading.HideBigLoad();

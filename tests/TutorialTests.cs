@@ -87,7 +87,10 @@ public class TutorialTests : GameTest, IDisposable
         IntroTutorialManager first = IntroTutorialManager.Instance;
         Do("call StartSceneManager RestartGame");
         Scenes.Clear();
-        Assert.True(RunUntil(() => IntroTutorialManager.Instance != first && IntroTutorialManager.IsInitialized() && VillageReady, 60));
+        // The day's reward, claimed during the tutorial, shows on this entry.
+        Assert.True(RunUntil(() => IntroTutorialManager.Instance != first && VillageBuilt, 60));
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized() && VillageReady, 60));
         Assert.DoesNotContain("PreBattleClear", Scenes);
         AssertIntroKeys();
         Assert.False(IntroTutorialManager.isTutorial);
@@ -98,6 +101,8 @@ public class TutorialTests : GameTest, IDisposable
     {
         Start();
         // The new player has a pet and lacks the first-pet key: once the village is ready, that tutorial runs.
+        Assert.True(RunUntil(() => VillageBuilt));
+        CloseDailyRewards();
         Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && BlitzHelper.currentUser.keys.ContainsKey(169), 60));
         Assert.False(IntroTutorialManager.isTutorial);
         Assert.False(IntroTutorialManager.ForceConditionalTutorialCheck(IntroTutorialManager.ConditionalTutType.FIRST_PET));
@@ -111,6 +116,8 @@ public class TutorialTests : GameTest, IDisposable
     public void ArenaStartTutorials_PastTheirPlacementMatches_EachLocksItselfWithItsOwnKey()
     {
         Start();
+        Assert.True(RunUntil(() => VillageBuilt));
+        CloseDailyRewards();
         Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
         BlitzHelper.currentUser.keys[DB.PvpDB.s_PlacementMatchkeys[0]] = 1;
         BlitzHelper.currentUser.keys[DB.PvpDB.s_PlacementMatchkeys[1]] = 1;
@@ -125,6 +132,8 @@ public class TutorialTests : GameTest, IDisposable
     public void J43_TutorialGatedButton_IsLockedWhileTheTutorialStateIsOn_ThenEnabledAndSeen()
     {
         Start();
+        Assert.True(RunUntil(() => VillageBuilt));
+        CloseDailyRewards();
         Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
         Assert.True(Enabled());
 
