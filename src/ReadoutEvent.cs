@@ -14,4 +14,5 @@ public class ReadoutEvent : GSEventSchedulable<ReadoutEvent>
     /// The item whose count the top bar shows.
     /// </summary>
     public int item_id;
+    public ReadoutCategory category;
 }

@@ -385,15 +385,19 @@ public class VillageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows or hides the top bar and its sections (see menu_VillageTop.Setup). showEventReadout
-    /// and category belong to the readout-event display, which the top bar shows through its
-    /// extra-item section.
+    /// Shows or hides the top bar and its sections (see menu_VillageTop.Setup). With
+    /// showEventReadout the extra-item section shows the count of the running readout event of that
+    /// category (ReadoutOverride).
     /// </summary>
     public void SetTopVisible(bool rootIsVisible, bool showUsername = true, bool showCurrency = true, bool showOptions = true, bool showPVEStam = true, bool showChat = true, bool showQuests = true, bool showQuickLoot = false, bool showExtraItems = false, bool showEventReadout = false, ReadoutEvent.ReadoutCategory category = ReadoutEvent.ReadoutCategory.defaulted)
     {
         if (m_VillageTop == null)
         {
             return;
+        }
+        if (showEventReadout)
+        {
+            ReadoutOverride = GSSchedule.GetPhaseAll<ReadoutEvent>(ScheduleState.MainPhase).Find(readout => readout.category == category);
         }
         m_VillageTop.Setup(rootIsVisible, showUsername, showCurrency, showOptions, showPVEStam, showChat, showQuests, showQuickLoot, showExtraItems || showEventReadout);
         m_VillageTop.UpdateReadout();
