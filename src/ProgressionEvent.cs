@@ -34,7 +34,7 @@ public class ProgressionEvent : GSProgressionEvent, ISchedulable
 
     public bool BadgeVisible()
     {
-        return false;
+        return schedule.showsHudBadge == (int)HudBadgeMode.Enabled;
     }
 
     public void UpdateNotifications()

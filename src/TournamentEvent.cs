@@ -81,7 +81,7 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 
     public bool BadgeVisible()
     {
-        return schedule != null && schedule.state == ScheduleState.MainPhase;
+        return schedule.showsHudBadge == (int)HudBadgeMode.Enabled;
     }
 
     public void UpdateNotifications()

@@ -22,7 +22,7 @@ public class TrackingBadgeList : MonoBehaviour
         {
             return;
         }
-        m_Tracked = GSSchedule.GetSchedulablesForTrackerBadges();
+        m_Tracked = GSSchedule.GetSchedulablesForTrackerBadges().FindAll(x => x.BadgeVisible());
     }
 
     /// <summary>

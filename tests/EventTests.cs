@@ -44,9 +44,19 @@ public class EventTests : GameTest
             }
             Do("call TrackingBadgeList BadgeClicked " + schedule.id);
             Do("wait 0.5");
-            Assert.True(VillageManager.Instance.IsMenuOpen(bundle.menuType), schedule.id);
+            // A schedule that shows no HUD badge has none to tap (the store's daily gift).
+            Assert.True((schedule.showsHudBadge == 1) == VillageManager.Instance.IsMenuOpen(bundle.menuType), schedule.id);
+            if (schedule.showsHudBadge != 1)
+            {
+                continue;
+            }
             string menu = "MenuManager/" + bundle.menuType + "(Clone)/";
             string show = Show();
+            if (schedule.event_type == GSSchedule.EventType.ReadoutEvent)
+            {
+                // The top bar reads out the event's item, of which the new player holds 1.
+                Assert.Contains("VillageManager/m_VillageTop/m_TxtExtra: 1\n", show);
+            }
             string title = schedule.event_type == GSSchedule.EventType.TieredGacha ? "m_Title: Lucky Cards" : "m_Header: " + GSSchedule.GetSchedulable(schedule).Title.ToUpper();
             Assert.Contains(menu + title + "\n", show);
             switch (schedule.state)
