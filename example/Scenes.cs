@@ -151,6 +151,9 @@ public static class Scenes
 
         SkillSelectionPanelBehaviour skills = Child<SkillSelectionPanelBehaviour>(canvas, "SkillSelectionPanel", typeof(CanvasGroup));
         ui.skillSelectionPanel = skills;
+        skills.mCooldownTooltipID = "SkillCooldown";
+        skills.mSilenceTooltipID = "SkillSilenced";
+        skills.mSkillLockTooltipID = "SkillLocked";
         skills.mSelectionIndicatorPrefab = Engine.Prefab("SelectedSkill", typeof(RectTransform), typeof(SelectedSkillBehaviour));
         SelectedSkillBehaviour selected = skills.mSelectionIndicatorPrefab.GetComponent<SelectedSkillBehaviour>();
         selected.mRectTransform = selected.GetComponent<RectTransform>();

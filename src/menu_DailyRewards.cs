@@ -124,11 +124,10 @@ public class menu_DailyRewards : GameMenu, IGameMenu
             m_MissedDayExMarks[i].SetActive(i <= (missedDays - 1));
         }
 
-        // The featured hero is found through the summon key's summon group; a calendar without a
-        // summon key has none.
+        // The featured hero is found through the summon key's summon group.
         GSSummonKey summonKey = GSSummonKey.ByID(DPResponse.GSSummonKeyID);
-        GSSummonGroup summonGroup = summonKey != null ? GSSummonGroup.BySummonGroupID(summonKey.summonGroupID) : null;
-        characterReward = summonGroup != null ? GSCharacter.ByID(summonGroup.characterID) : null;
+        GSSummonGroup summonGroup = GSSummonGroup.BySummonGroupID(summonKey.summonGroupID);
+        characterReward = GSCharacter.ByID(summonGroup.characterID);
 
         BlitzPlayerPrefs.SetString(ResetTimerManager.dailyRewardPrefKey, dailyRewardsResponse.dailyRewardJson);
 

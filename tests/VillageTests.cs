@@ -102,6 +102,8 @@ public class VillageTests : GameTest
         Assert.Contains("rewardListFirstTime/m_Content/listItem_DailyRewards(Clone)/txtDay: TXT_SCRIPTS_REWARDS_TODAY\n", show);
         Assert.DoesNotContain("rewardListStandard/m_Content/listItem", show);
         Assert.Contains("VillageManager/m_DailyRewardsHeroWindow/m_ProgressText: 1 / 7\n", show);
+        // The featured hero: the first of the calendar's summon key's group.
+        Assert.Contains("VillageManager/m_DailyRewardsHeroWindow/m_HeroName: " + GSCharacter.ByID("bear").localizedDisplayName + "\n", show);
         // Day 1's item, granted by the server, plays in the reward sequence; the calendar cannot close before, nor does
         // the new player's first-pet tutorial start.
         Assert.True(RunUntil(() => Village.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 5));
@@ -127,7 +129,7 @@ public class VillageTests : GameTest
             success = true,
             totalDays = 18,
             totalLimitSecs = 18 * 86400,
-            dailyRewardJson = "{\"dailyRewardID\":1,\"dayClaimed\":3,\"realDay\":5,\"startTs\":" + start + ",\"GSSummonKeyID\":null}",
+            dailyRewardJson = "{\"dailyRewardID\":1,\"dayClaimed\":3,\"realDay\":5,\"startTs\":" + start + ",\"GSSummonKeyID\":\"sk_basic\"}",
         };
         menu_DailyRewards daily = Open<menu_DailyRewards>(VillageManager.MenuType.Menu_DailyRewards, menu => menu.Setup(calendar));
         Do("wait 1");

@@ -451,7 +451,8 @@ namespace GameServer
         /// <summary>
         /// The daily reward calendar (DailyItemReward rows of track 1): the first call of each UTC
         /// day grants the next unclaimed day's items. A calendar lasts as many days as the track
-        /// has, then a new one starts. The claim flag is not needed to grant.
+        /// has, then a new one starts. The claim flag is not needed to grant. The calendar features
+        /// the hero of the first summon key (GSSummonKey).
         /// </summary>
         private JObject GetDailyReward(User user, JObject message)
         {
@@ -492,7 +493,8 @@ namespace GameServer
             calendar["dayClaimed"] = user.DailyClaimed;
             calendar["realDay"] = realDay;
             calendar["startTs"] = user.DailyStart;
-            calendar["GSSummonKeyID"] = null;
+            JObject summonKey = m_Data.Rows("GSSummonKey").FirstOrDefault();
+            calendar["GSSummonKeyID"] = summonKey != null ? summonKey["id"] : null;
             reply["dailyRewardJson"] = calendar.ToString(Formatting.None);
             reply["remainingSecsUntilNextDay"] = SECONDS_PER_DAY - now % SECONDS_PER_DAY;
             reply["totalDays"] = totalDays;
