@@ -1,6 +1,7 @@
 // The host's entry point: what Unity's player does to start the game. It starts the game (Host.Start), then reads
 // commands from standard input, one a line, while the game runs about 30 frames a real second between them. At the
-// end of the input the game runs on for GAME_RUN_SECONDS (default 30) virtual seconds, then the host quits.
+// end of the input the game runs on for GAME_RUN_SECONDS (default 30) virtual seconds, then the host quits. On quitting
+// the player leaves the game: its scripts get OnApplicationPause(true) and OnApplicationQuit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -62,6 +63,7 @@ public static class Program
                 Console.Error.WriteLine("frame: " + e);
             }
         }
+        Engine.Quit();
         Host.Stop();
         return 0;
     }

@@ -372,7 +372,8 @@ public class VillageTests : GameTest
         // A daily goal that expires in two hours gets its warning then.
         BlitzHelper.currentUser.activeQuests[0].expireTs = DBTimeHelper.GetCurrentDBTimestamp() + 7200;
 
-        Do("call NotificationScheduleManager ScheduleAllNotifications");
+        // The player leaves the game.
+        UnityEngine.StandIn.Engine.Quit();
         LocalNotification.Scheduled[] scheduled = LocalNotification.ScheduledNotifications.ToArray();
         LocalNotification.Scheduled full = Assert.Single(scheduled, n => n.id == (int)GSNotificationType.StaminaFull * 100);
         Assert.Equal(3 * 3600 * 1000L, full.delayMs);

@@ -48,6 +48,13 @@ namespace UnityEngine.StandIn
             }
         }
 
+        // The player leaves the game (the host quits or its input ends): the active scripts get OnApplicationPause(true),
+        // then OnApplicationQuit, as Unity sends them.
+        public static void Quit()
+        {
+            PlayerLoop.Quit();
+        }
+
         // Runs frames for the virtual (unscaled) seconds.
         public static void RunFor(float seconds)
         {

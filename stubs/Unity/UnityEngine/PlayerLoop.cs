@@ -31,7 +31,7 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        private static MethodInfo Message(Type type, string name)
+        private static MethodInfo Message(Type type, string name, Type[] parameters)
         {
             KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
             MethodInfo m;
@@ -41,23 +41,24 @@ namespace UnityEngine
             }
             for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
             }
             s_Messages[key] = m;
             return m;
         }
 
-        // Calls a message if the script has it; an exception is logged and the game goes on, as in Unity.
-        internal static object Call(MonoBehaviour mb, string name)
+        // Calls a message (with its arguments) if the script has it; an exception is logged and the game goes on, as
+        // in Unity.
+        internal static object Call(MonoBehaviour mb, string name, params object[] args)
         {
-            MethodInfo m = Message(mb.GetType(), name);
+            MethodInfo m = Message(mb.GetType(), name, Array.ConvertAll(args, a => a.GetType()));
             if (m == null)
             {
                 return null;
             }
             try
             {
-                return m.Invoke(mb, null);
+                return m.Invoke(mb, args);
             }
             catch (TargetInvocationException e)
             {
@@ -330,6 +331,26 @@ namespace UnityEngine
             Object.DestroyPending();
             s_Coroutines.RemoveAll(c => c.isDone);
             s_Behaviours.RemoveAll(mb => mb.isDestroyed);
+        }
+
+        // The player leaves the game: OnApplicationPause(true), then OnApplicationQuit, to every active script.
+        internal static void Quit()
+        {
+            MonoBehaviour[] behaviours = s_Behaviours.ToArray();
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                if (!mb.isDestroyed && mb.m_EnableCalled)
+                {
+                    Call(mb, "OnApplicationPause", true);
+                }
+            }
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                if (!mb.isDestroyed && mb.m_EnableCalled)
+                {
+                    Call(mb, "OnApplicationQuit");
+                }
+            }
         }
 
         private static void CallStarted(MonoBehaviour[] behaviours, string message)
