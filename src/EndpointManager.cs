@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using I2.Loc;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -29,7 +30,8 @@ public class EndpointManager
     /// <summary>
     /// Coroutine: requests the endpoints and calls onEndpoints(url, endpoints) with the reply. When
     /// the request or the reply fails the error is logged and onEndpoints is not called, so the
-    /// caller finds no server address.
+    /// caller finds no server address; a failed request shows the connection popup, whose OK
+    /// restarts the game.
     /// </summary>
     public IEnumerator Initialize(Action<string, EndpointsObject> onEndpoints)
     {
@@ -57,6 +59,12 @@ public class EndpointManager
         else
         {
             Debug.LogError("EndpointManager.Initialize: " + url + " failed: " + request.error);
+            // As for a failed login: the only way on is a restart.
+            PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_Connection_Issue, ScriptLocalization.TXT_SCRIPTS_Connection_CouldNotConnect,
+                () =>
+                {
+                    StartSceneManager.RestartGame();
+                });
         }
         request.Dispose();
 

@@ -267,6 +267,11 @@ public class StartAccountTests : GameTest
         Assert.True(RunUntil(() => Show().Contains(ErrorPopup)));
         Assert.Equal("LoginScene", Scene);
         Assert.False(LoginManager.loggedIn);
+
+        // OK restarts; with no server the endpoints request fails, and the popup shows again.
+        Scenes.Clear();
+        Do("press PopupManager/Popup/Button1");
+        Assert.True(RunUntil(() => Scenes.Contains("real_start_scene") && Scene == "StartScene" && Show().Contains(ErrorPopup)));
     }
 
     [Fact]
