@@ -226,6 +226,11 @@ public class BattleFlowTests : GameTest
         Assert.Equal(expected, enemies.Select(e => e.character.hp));
         Assert.True(warCry.IsOnCooldown());
         Assert.Equal(warCry.cooldown + 1, warCry.currentCooldown);
+
+        // On the barbarian's next turn a tap on War Cry tells why it can't be used.
+        Assert.True(RunUntil(() => Active == barbarian && Now == State.PLAYER_SKILL_SELECTION, 30));
+        Do("call SkillSelectionPanelBehaviour buttonPressed 1");
+        Assert.Equal("SkillCooldown", Object.FindObjectOfType<SkillSelectionPanelBehaviour>().mUnuseableSkillTooltip.currentTooltip.id);
     }
 
     [Fact]
