@@ -145,7 +145,9 @@ public class StartAccountTests : GameTest
         Assert.Equal(new[] { "StartScene", "CustomSettings", "StartScene" }, Scenes);
 
         // Past the intro (GameTest), the intro tutorial takes the player into the village first.
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && IntroTutorialManager.IsInitialized()));
+        Assert.True(RunUntil(() => BlitzHelper.startSceneRan && VillageBuilt));
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized()));
         Do("call SceneManager LoadScene CustomSettings");
         Do("wait 1");
         Assert.Equal("CustomSettings", Scene);
@@ -181,7 +183,7 @@ public class StartAccountTests : GameTest
     {
         Start();
         // Past the intro (GameTest), the intro tutorial's loads into the village are over first.
-        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading()));
+        Assert.True(RunUntil(() => VillageBuilt));
         LoadingManager loading = LoadingManager.Instance;
 
         loading.HideBigLoad();
@@ -265,6 +267,11 @@ public class StartAccountTests : GameTest
         Assert.True(RunUntil(() => Show().Contains(ErrorPopup)));
         Assert.Equal("LoginScene", Scene);
         Assert.False(LoginManager.loggedIn);
+
+        // OK restarts; with no server the endpoints request fails, and the popup shows again.
+        Scenes.Clear();
+        Do("press PopupManager/Popup/Button1");
+        Assert.True(RunUntil(() => Scenes.Contains("real_start_scene") && Scene == "StartScene" && Show().Contains(ErrorPopup)));
     }
 
     [Fact]
