@@ -220,12 +220,30 @@ public class ServerManager : Singleton<ServerManager>
 
     public void SendMSG_addKey(int key, bool silent)
     {
-        SendMSG("addKey", Fields("key", key, "silent", silent), null);
+        SendMSG("addKey", Fields("key", key, "silent", silent), (ServerObj_Response response) => KeysAdded(response, key));
     }
 
     public void SendMSG_addKeys(int[] keys, bool silent)
     {
-        SendMSG("addKeys", Fields("keys", keys, "silent", silent), null);
+        SendMSG("addKeys", Fields("keys", keys, "silent", silent), (ServerObj_Response response) => KeysAdded(response, keys));
+    }
+
+    /// <summary>
+    /// The keys the server confirmed are the player's from then on, as the server holds them.
+    /// </summary>
+    private static void KeysAdded(ServerObj_Response response, params int[] keys)
+    {
+        if (response == null || !response.success || BlitzHelper.currentUser == null)
+        {
+            return;
+        }
+        foreach (int key in keys)
+        {
+            if (!BlitzHelper.currentUser.keys.ContainsKey(key))
+            {
+                BlitzHelper.currentUser.keys.Add(key, 1);
+            }
+        }
     }
 
     public void SendMSG_doResetableAction(ResetTimerManager.ResetType resetType, Action<ServerObj_Response> callback)

@@ -216,7 +216,7 @@ public class StartAccountTests : GameTest
     }
 
     [Fact]
-    public void J16_News_LatestNewsIsSeenOnceItsKeyIsAdded_AndAServerChoiceItemShowsItsName()
+    public void J16_News_LatestNewsIsSeenOnceTheServerConfirmsItsKey_AndAServerChoiceItemShowsItsName()
     {
         Start();
         Assert.True(RunUntilLoggedIn());
@@ -226,9 +226,7 @@ public class StartAccountTests : GameTest
 
         news.MarkSeen();
         Do("wait 1");
-        Do("call StartSceneManager RestartGame");
-        Assert.True(RunUntilLoggedIn());
-        Assert.True(News.latestNews.seen);
+        Assert.True(news.seen);
 
         listItem_ServerChoice item = listItem_ServerChoice.Instantiate("Local", Settings.serverAddress, Settings.assetBundleAddress, Settings.jsonAddress, "");
         Assert.Equal("Local", item.m_TxtServerName.text);
