@@ -172,6 +172,10 @@ public static class VillageScenes
                 success.transform.SetParent(go.transform, false);
                 Field(options, "m_SuccessPopup").SetValue(options, success);
             }
+            if (component is menu_ShopPackPreview preview)
+            {
+                Scenes.ButtonTo(go, "ButtonBuy", preview.ButtonBuy);
+            }
             if (component is menu_DailyRewards daily)
             {
                 // Each layout's panel holds its reward list and its hero window's place.

@@ -5,9 +5,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The shop menu: the visible store items of the open tab, one line each with its cost, bought
-/// through ShopPurchaseManager (for currency by crafting, or by in-app purchase). A bought item
-/// opens the reward sequence; a refusal for want of currency opens that currency's out-of menu.
+/// The shop menu: the visible store items of the open tab, one line each with its cost, a button
+/// that buys the item through ShopPurchaseManager (for currency by crafting, or by in-app
+/// purchase). A bought item opens the reward sequence; a refusal for want of currency opens that
+/// currency's out-of menu.
 /// </summary>
 public class menu_Shop : GameMenu
 {
@@ -54,9 +55,11 @@ public class menu_Shop : GameMenu
         {
             if (item.isStoreEventItem ? item.isVisible : StoreDB.IsItemVisible(item))
             {
-                GameObject line = new GameObject("Item_" + item.id, typeof(RectTransform), typeof(Text));
+                GameObject line = new GameObject("Item_" + item.id, typeof(RectTransform), typeof(Text), typeof(Button));
                 line.transform.SetParent(m_ItemList, false);
                 line.GetComponent<Text>().text = item.localizedDisplayName + " x" + item.descQuantity + ": " + CostText(item);
+                int id = int.Parse(item.id);
+                line.GetComponent<Button>().onClick.AddListener(() => ButtonBuy(id));
             }
         }
     }

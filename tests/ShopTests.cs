@@ -40,7 +40,7 @@ public class ShopTests : GameTest
         OpenShop();
         Assert.Contains("Menu_Shop/m_ItemList/Item_90302: Summon Key Pouch x1: 500 coins", Show());
 
-        Do("call menu_Shop ButtonBuy 90302");
+        Do("press MenuManager/Menu_Shop/m_ItemList/Item_90302");
         Assert.True(MenuOpens(VillageManager.MenuType.Menu_RewardSequence));
         Assert.Equal(500, Currency(CurrencyManager.CurrencyType.coins));
         string shown = Show();
@@ -90,7 +90,7 @@ public class ShopTests : GameTest
         Assert.Contains("Menu_ShopPackPreview/m_Title: Pile of Crowns", Show());
         Engine.PurchasesPaid = true;
 
-        Do("call menu_ShopPackPreview ButtonBuy");
+        Do("press MenuManager/Menu_ShopPackPreview/ButtonBuy");
         Assert.True(MenuOpens(VillageManager.MenuType.Menu_RewardSequence));
         Assert.Equal(550, Currency(CurrencyManager.CurrencyType.crowns));
         Assert.Contains("VillageMain/txtCrowns: 550", Show());
