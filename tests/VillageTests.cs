@@ -271,6 +271,7 @@ public class VillageTests : GameTest
             Assert.True(options.languageDropdown.gameObject.activeInHierarchy && !success.activeSelf);
 
             // Another device, another player, the same Facebook identity.
+            string firstDevice = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
             NewDevice();
             EnterVillage();
             int other = BlitzHelper.currentUser.ID;
@@ -290,6 +291,11 @@ public class VillageTests : GameTest
             Do("press PopupManager/Popup/Button1");
             Assert.True(RunUntil(() => LoginManager.loggedIn && BlitzHelper.currentUser != null && BlitzHelper.currentUser.ID == linked, 30));
             Assert.Equal(linked, BlitzPlayerPrefs.GetInt("userID"));
+
+            // The first device still logs in to its account.
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", firstDevice);
+            Start();
+            Assert.True(RunUntil(() => LoginManager.loggedIn && BlitzHelper.currentUser != null && BlitzHelper.currentUser.ID == linked));
         }
         finally
         {

@@ -18,6 +18,8 @@ namespace GameServer
         {
             public int ID;
             public string Pass;
+            // The passwords of the devices that took this account over (OverrideFB), accepted beside Pass.
+            public List<string> OtherPasses = new List<string>();
             public string Session;
             public string FlareID;
             public string FlarePass;
@@ -317,7 +319,7 @@ namespace GameServer
             {
                 reply["conflict"] = true;
                 reply["conflictType"] = 0;
-                reply["existingUser"] = Existing(m_Users[ownerID], false);
+                reply["existingUser"] = Existing(m_Users[ownerID]);
             }
             else if (user.FacebookID != null)
             {
@@ -334,8 +336,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Resolves a LinkFB conflict. When another account holds the id, the reply names it (with
-        /// its password) so the game can switch to it; otherwise the id moves to this account.
+        /// Resolves a LinkFB conflict. When another account holds the id, the reply names it and that
+        /// account accepts this device's password from then on, so that the game can switch to it with
+        /// the password it keeps; otherwise the id moves to this account.
         /// </summary>
         private JObject OverrideFB(User user, JObject message)
         {
@@ -348,7 +351,12 @@ namespace GameServer
             int ownerID;
             if (m_FacebookLinks.TryGetValue(facebookID, out ownerID) && ownerID != user.ID)
             {
-                reply["existingUser"] = Existing(m_Users[ownerID], true);
+                User owner = m_Users[ownerID];
+                if (!owner.OtherPasses.Contains(user.Pass))
+                {
+                    owner.OtherPasses.Add(user.Pass);
+                }
+                reply["existingUser"] = Existing(owner);
                 return reply;
             }
             if (user.FacebookID != null)
@@ -357,20 +365,16 @@ namespace GameServer
             }
             m_FacebookLinks[facebookID] = user.ID;
             user.FacebookID = facebookID;
-            reply["existingUser"] = Existing(user, false);
+            reply["existingUser"] = Existing(user);
             return reply;
         }
 
-        private JObject Existing(User user, bool withPassword)
+        private JObject Existing(User user)
         {
             JObject existing = new JObject();
             existing["id"] = user.ID;
             existing["username"] = user.Data["username"];
             existing["level"] = Level(user);
-            if (withPassword)
-            {
-                existing["password"] = user.Pass;
-            }
             return existing;
         }
 
@@ -506,7 +510,7 @@ namespace GameServer
         {
             int id;
             User user;
-            if (!TryInt(userID, out id) || !m_Users.TryGetValue(id, out user) || user.Pass != pass)
+            if (!TryInt(userID, out id) || !m_Users.TryGetValue(id, out user) || (user.Pass != pass && !user.OtherPasses.Contains(pass)))
             {
                 return null;
             }

@@ -32,20 +32,6 @@ namespace GameServer
             m_UserMessages["buyKitsuneChips"] = (user, message) => BuyWithCrowns(user, message, "crowns per kitsune chip", (amount, reply) => reply["quickLootStamina"] = AddStamina(user, STAMINA_QUICKLOOT, amount));
             m_UserMessages["villageCraft"] = VillageCraft;
             m_UserMessages["doResetableAction"] = DoResetableAction;
-            // OverrideFB (Accounts.cs) moving the game to the account that holds the Facebook id: the game
-            // then keeps its stored password, so that account takes this device's password.
-            Func<User, JObject, JObject> overrideFB = m_UserMessages["OverrideFB"];
-            m_UserMessages["OverrideFB"] = (user, message) =>
-            {
-                JObject reply = overrideFB(user, message);
-                User owner;
-                if (reply["existingUser"] != null && m_Users.TryGetValue((int)reply["existingUser"]["id"], out owner) && owner != user)
-                {
-                    owner.Pass = user.Pass;
-                    ((JObject)reply["existingUser"]).Remove("password");
-                }
-                return reply;
-            };
         }
 
         private JObject BuyWithCrowns(User user, JObject message, string rateProperty, Action<int, JObject> grant)
