@@ -160,11 +160,11 @@ public static class VillageScenes
             }
             if (component is menu_Options02 options)
             {
-                // The language dropdown sits on its own panel, which the Facebook popups hide; the
-                // success popup starts hidden.
+                // The language dropdown (filled with I2's languages) sits on its own panel, which the
+                // Facebook popups hide; the success popup starts hidden.
                 GameObject panel = new GameObject("LanguagePanel", typeof(RectTransform));
                 panel.transform.SetParent(go.transform, false);
-                GameObject dropdown = new GameObject("languageDropdown", typeof(RectTransform), typeof(Dropdown));
+                GameObject dropdown = new GameObject("languageDropdown", typeof(RectTransform), typeof(Dropdown), typeof(I2.Loc.SetLanguageDropdown));
                 dropdown.transform.SetParent(panel.transform, false);
                 options.languageDropdown = dropdown.GetComponent<Dropdown>();
                 GameObject success = new GameObject("m_SuccessPopup", typeof(RectTransform));

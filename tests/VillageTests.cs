@@ -69,7 +69,7 @@ public class VillageTests : GameTest
 
         string show = Show();
         Assert.Contains(Header + "txtUsername: " + BlitzHelper.currentUser.GetUsername() + "\n", show);
-        Assert.Contains(Header + "txtUserLevel: Text_LVL_Abreviated 1\n", show);
+        Assert.Contains(Header + "txtUserLevel: Lv. 1\n", show);
         Assert.Contains(Header + "txtCoins: 1000\n", show);
         Assert.Contains(Header + "txtCrowns: 50\n", show);
         Assert.Contains(Header + "userEXPText: 0/100\n", show);
@@ -157,7 +157,7 @@ public class VillageTests : GameTest
     public void J38_LevelUpPopup_OverTwoLevels_ClaimsEachLevelsRewardAndShowsItsUnlocks_ThenCloses()
     {
         EnterVillage(true, 260);
-        Assert.Contains(Header + "txtUserLevel: Text_LVL_Abreviated 3\n", Show());
+        Assert.Contains(Header + "txtUserLevel: Lv. 3\n", Show());
         CloseDailyRewards();
         Assert.True(RunUntil(() => Show().Contains("m_LevelUpPrefab(Clone)/m_LevelText: 2\n"), 3));
         Assert.Contains("m_LevelUpPrefab(Clone)/m_RewardParent/listItem_GenericItem(Clone)/m_QuantityText: x", Show());
@@ -227,12 +227,12 @@ public class VillageTests : GameTest
     }
 
     [Fact]
-    public void J9_Options_SoundAndMusicToggles_FeedbackSentWithItsPopup()
+    public void J9_Options_SoundAndMusicToggles_FeedbackSentWithItsPopup_ALanguageChosenRestartsInIt()
     {
         EnterVillage();
         Do("press VillageManager/Bottom/ButtonOptions");
         menu_Options02 options = Village.GetMenu<menu_Options02>(VillageManager.MenuType.Menu_Options);
-        Assert.Contains("MenuManager/Menu_Options/userID: TXT_SCRIPTS_Options_ID" + BlitzHelper.currentUser.ID + "\n", Show());
+        Assert.Contains("MenuManager/Menu_Options/userID: Player ID: " + BlitzHelper.currentUser.ID + "\n", Show());
 
         bool sfx = AudioManager.Instance.IsSFXEnabled(), music = AudioManager.Instance.IsMusicEnabled();
         Do("call menu_Options02 Button_SFX");
@@ -249,6 +249,9 @@ public class VillageTests : GameTest
         Assert.True(RunUntil(() => Show().Contains("PopupManager/Popup/Title: TXT_SCRIPTS_Feedback_Sent\n"), 5));
         Assert.True(options.optionsTab.activeSelf && !options.feedbackTab.activeSelf);
         Assert.True(string.IsNullOrEmpty(options.feedback.text));
+
+        Do("type MenuManager/Menu_Options/LanguagePanel/languageDropdown Deutsch");
+        Assert.True(RunUntil(() => Show().Contains(Header + "txtUserLevel: St. 1\n")));
     }
 
     [Fact]
