@@ -71,6 +71,7 @@ public static class Scenes
             ButtonTo(canvas, "StartGame", manager.startGame);
             ButtonTo(canvas, "TestBattle", manager.testBattlePressed);
             ButtonTo(canvas, "English", () => manager.setLanguage("EN"));
+            ButtonTo(canvas, "Deutsch", () => manager.setLanguage("DE"));
         });
 
         // The battle tester, reached from the settings and login scenes (TestBattleSetup) and after a test

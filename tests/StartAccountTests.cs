@@ -149,9 +149,10 @@ public class StartAccountTests : GameTest
         Do("call SceneManager LoadScene CustomSettings");
         Do("wait 1");
         Assert.Equal("CustomSettings", Scene);
-        Settings.language = "DE";
+        Do("press Canvas/Deutsch");
+        Assert.Equal("Deutsch", I2.Loc.LocalizationManager.CurrentLanguage);
         Do("press Canvas/English");
-        Assert.Equal("EN", Settings.language);
+        Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
 
         LocalUser before = BlitzHelper.currentUser;
         Do("press Canvas/StartGame");

@@ -33,6 +33,25 @@ namespace I2.Loc
             }
         }
 
+        /// <summary>
+        /// Sets the current language by its code; a code that no loaded source has changes nothing.
+        /// </summary>
+        public static string CurrentLanguageCode
+        {
+            set
+            {
+                foreach (LanguageSource source in Sources)
+                {
+                    LanguageData language = source != null ? source.mLanguages.Find(x => x.Code == value) : null;
+                    if (language != null)
+                    {
+                        CurrentLanguage = language.Name;
+                        return;
+                    }
+                }
+            }
+        }
+
         public static void AddSource(LanguageSource source)
         {
             if (source != null && !Sources.Contains(source))
