@@ -160,17 +160,21 @@ public static class VillageScenes
             }
             if (component is menu_Options02 options)
             {
-                // The language dropdown sits on its own panel, which the Facebook popups hide; the
-                // success popup starts hidden.
+                // The language dropdown (filled with I2's languages) sits on its own panel, which the
+                // Facebook popups hide; the success popup starts hidden.
                 GameObject panel = new GameObject("LanguagePanel", typeof(RectTransform));
                 panel.transform.SetParent(go.transform, false);
-                GameObject dropdown = new GameObject("languageDropdown", typeof(RectTransform), typeof(Dropdown));
+                GameObject dropdown = new GameObject("languageDropdown", typeof(RectTransform), typeof(Dropdown), typeof(I2.Loc.SetLanguageDropdown));
                 dropdown.transform.SetParent(panel.transform, false);
                 options.languageDropdown = dropdown.GetComponent<Dropdown>();
                 GameObject success = new GameObject("m_SuccessPopup", typeof(RectTransform));
                 success.SetActive(false);
                 success.transform.SetParent(go.transform, false);
                 Field(options, "m_SuccessPopup").SetValue(options, success);
+            }
+            if (component is menu_ShopPackPreview preview)
+            {
+                Scenes.ButtonTo(go, "ButtonBuy", preview.ButtonBuy);
             }
             if (component is menu_DailyRewards daily)
             {

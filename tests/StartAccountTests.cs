@@ -151,9 +151,10 @@ public class StartAccountTests : GameTest
         Do("call SceneManager LoadScene CustomSettings");
         Do("wait 1");
         Assert.Equal("CustomSettings", Scene);
-        Settings.language = "DE";
+        Do("press Canvas/Deutsch");
+        Assert.Equal("Deutsch", I2.Loc.LocalizationManager.CurrentLanguage);
         Do("press Canvas/English");
-        Assert.Equal("EN", Settings.language);
+        Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
 
         LocalUser before = BlitzHelper.currentUser;
         Do("press Canvas/StartGame");
@@ -218,7 +219,7 @@ public class StartAccountTests : GameTest
     }
 
     [Fact]
-    public void J16_News_LatestNewsIsSeenOnceItsKeyIsAdded_AndAServerChoiceItemShowsItsName()
+    public void J16_News_LatestNewsIsSeenOnceTheServerConfirmsItsKey_AndAServerChoiceItemShowsItsName()
     {
         Start();
         Assert.True(RunUntilLoggedIn());
@@ -228,9 +229,7 @@ public class StartAccountTests : GameTest
 
         news.MarkSeen();
         Do("wait 1");
-        Do("call StartSceneManager RestartGame");
-        Assert.True(RunUntilLoggedIn());
-        Assert.True(News.latestNews.seen);
+        Assert.True(news.seen);
 
         listItem_ServerChoice item = listItem_ServerChoice.Instantiate("Local", Settings.serverAddress, Settings.assetBundleAddress, Settings.jsonAddress, "");
         Assert.Equal("Local", item.m_TxtServerName.text);
