@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class menu_BattleOptions : MonoBehaviour
 {
-    public static readonly string GAME_AUTOBATTLE_KEY = "game_autobattle";
+    public static readonly string GAME_AUTOBATTLE_KEY = "BattleOptions_AutoBattle";
     public static readonly string GAME_SPEED_KEY = "game_speed";
     public static bool s_FullDamageBreakdownOn = false;
 

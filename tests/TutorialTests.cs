@@ -54,8 +54,11 @@ public class TutorialTests : GameTest, IDisposable
     public void J5_J41_NewPlayer_PlaysTheIntroBattleIntoTheVillage_EveryCheckpointOnTheServer_ThenStartsInTheVillage()
     {
         PlaysIntro = true;
+        // Auto battle left on (as in the battle tester) is turned off for the intro battle.
+        menu_BattleOptions.ToggleAutoBattle(true);
         Start();
         Assert.True(RunUntil(() => Overlay != null && Overlay.tapToAttack.activeSelf, 60));
+        Assert.False(menu_BattleOptions.IsAutoBattleOn());
         Assert.Equal(new[] { "LoginScene", "StartScene", "PreBattleClear" }, Scenes.Skip(Scenes.Count - 3));
         Assert.Equal(110, BattleInitData.GetBattleID());
         Assert.Equal("barbarian", Assert.Single(BattleManager.Instance().characterManager.heroes.Values).character.id);
