@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -15,11 +16,25 @@ public class CharTurnManager : MonoBehaviour
     public int activeCharacterIndex = -1;
     [System.NonSerialized]
     public List<BattleCharacter> sortedCharacters = new List<BattleCharacter>();
-    [System.NonSerialized]
-    public int currentRound = 0;
+    // Rounds of this wave whose first turn has started, and the index of the last turn started.
+    private int m_RoundsBegun;
+    private int m_LastTurnIndex = -1;
 
     /// <summary>
-    /// Takes the wave's units (heroes and this wave's enemies) in turn order, from round 0.
+    /// The round being played; before the wave's first turn, or once no living unit is left to
+    /// play after the last turn, the round about to start (what BattleManager.OnRoundStart reads).
+    /// </summary>
+    public int currentRound
+    {
+        get
+        {
+            bool roundOver = m_RoundsBegun == 0 || !sortedCharacters.Skip(m_LastTurnIndex + 1).Any(x => x != null && !x.character.isDead);
+            return roundOver ? m_RoundsBegun + 1 : m_RoundsBegun;
+        }
+    }
+
+    /// <summary>
+    /// Takes the wave's units (heroes and this wave's enemies) in turn order, before round 1.
     /// </summary>
     public void OnWaveStart(List<BattleCharacter> characters)
     {
@@ -27,21 +42,23 @@ public class CharTurnManager : MonoBehaviour
         sortedCharacters.Sort();
         activeCharacterIndex = -1;
         activeCharacter = null;
-        currentRound = 0;
+        m_RoundsBegun = 0;
+        m_LastTurnIndex = -1;
     }
 
     /// <summary>
-    /// Starts the turn of the unit at index; index 0 begins a new round, in an order sorted again so
-    /// that speed changes and GoFirst gained in the last round count (the fallen go last).
+    /// Starts the turn of the unit at index. The first turn of a round, whoever plays it, begins the
+    /// round: the slots from index on (those before hold only the fallen) are sorted again so that
+    /// speed changes and GoFirst gained in the last round count, the fallen last.
     /// </summary>
     public void StartTurn(int index)
     {
-        if (index == 0)
+        if (m_RoundsBegun == 0 || index <= m_LastTurnIndex)
         {
-            currentRound++;
-            sortedCharacters.RemoveAll(x => x == null);
-            sortedCharacters.Sort((a, b) => a.character.isDead != b.character.isDead ? a.character.isDead.CompareTo(b.character.isDead) : a.CompareTo(b));
+            m_RoundsBegun++;
+            sortedCharacters.Sort(index, sortedCharacters.Count - index, Comparer<BattleCharacter>.Create((a, b) => IsDown(a) != IsDown(b) ? IsDown(a).CompareTo(IsDown(b)) : IsDown(a) ? 0 : a.CompareTo(b)));
         }
+        m_LastTurnIndex = index;
         activeCharacterIndex = index;
         activeCharacter = sortedCharacters[index];
         if (indicatorManager != null)
@@ -92,6 +109,12 @@ public class CharTurnManager : MonoBehaviour
         StartTurn(activeCharacterIndex);
     }
 
+    // A fallen unit, or a slot emptied by RemoveCharacter.
+    private static bool IsDown(BattleCharacter unit)
+    {
+        return unit == null || unit.character.isDead;
+    }
+
     public void AddCharacter(BattleCharacter character)
     {
         if (!sortedCharacters.Contains(character))
@@ -121,7 +144,8 @@ public class CharTurnManager : MonoBehaviour
         sortedCharacters.Clear();
         activeCharacter = null;
         activeCharacterIndex = -1;
-        currentRound = 0;
+        m_RoundsBegun = 0;
+        m_LastTurnIndex = -1;
         if (indicatorManager != null)
         {
             indicatorManager.CleanUp();

@@ -201,7 +201,7 @@ public class BattleFlowTests : GameTest
         Effect goFirst = Effect.FromStaticEffect(GSEffect.ByID("gofirst_enrage"), crab.activeSkills[0], crab, crab, 1f);
         Battle.StartCoroutine(goFirst.Apply(0));
 
-        Assert.True(RunUntil(() => Battle.characterTurnManager.currentRound == 2, 60));
+        Assert.True(RunUntil(() => Battle.characterTurnManager.currentRound == 2 && crab.lastUsedSkill != null && Now == State.CPU_SKILL_SELECTION, 60));
         Assert.Same(crab, Active);
     }
 
@@ -254,6 +254,32 @@ public class BattleFlowTests : GameTest
         Assert.True(IntroManager.IsFinished());
         Assert.True(Wave(2).Single().character.isBoss);
         Assert.Equal(cleared, Battle.defeatedEnemies.Count);
+    }
+
+    [Fact]
+    public void J22_Weather_HitsInTheFirstRoundsOfAWave_AsManyAsItsDuration()
+    {
+        StartTester();
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter output = System.Console.Out;
+        System.Console.SetOut(log);
+        try
+        {
+            Fight("207", "Sand Dunes", true, "barbarian", "bear");
+            // The heroes are kept standing so that the wave runs past the weather's rounds.
+            Assert.True(RunUntil(() =>
+            {
+                Heroes().ForEach(h => h.character.hp = h.character.maxHP);
+                return Battle.characterTurnManager.currentRound == BattleInitData.map.weatherDuration + 2 || Battle.currentWave > 0;
+            }, 300));
+        }
+        finally
+        {
+            System.Console.SetOut(output);
+        }
+        Assert.Equal(0, Battle.currentWave);
+        string weather = "Skill activation: " + GSSkill.ByID(BattleInitData.map.weatherSkillID).displayName;
+        Assert.Equal(BattleInitData.map.weatherDuration, log.ToString().Split('\n').Count(line => line.Contains(weather)));
     }
 
     [Theory]

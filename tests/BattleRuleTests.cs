@@ -342,4 +342,38 @@ public class BattleRuleTests : IDisposable
         turns.OnWaveStart(m_Battle.characterManager.getChars(0));
         Assert.Same(slowest, turns.sortedCharacters[0]);
     }
+
+    /// <summary>Every living unit's turn in order, as BattleManager's round loop starts them (the fallen skipped).</summary>
+    private static void PlayRound(CharTurnManager turns)
+    {
+        for (int i = 0; i < turns.sortedCharacters.Count; i++)
+        {
+            if (turns.sortedCharacters[i] != null && !turns.sortedCharacters[i].character.isDead)
+            {
+                turns.StartTurn(i);
+            }
+        }
+    }
+
+    [Fact]
+    public void Rounds_CountAtEachRoundsFirstTurn_EvenAfterTheUnitAtIndex0Died_AndTheOrderIsSortedAgain()
+    {
+        CharTurnManager turns = m_Battle.characterTurnManager;
+        turns.indicatorManager = null;
+        turns.OnWaveStart(m_Battle.characterManager.getChars(0));
+        Assert.Equal(1, turns.currentRound);
+        PlayRound(turns);
+        Assert.Equal(2, turns.currentRound);
+
+        BattleCharacter first = turns.sortedCharacters[0], slowest = turns.sortedCharacters.Last();
+        first.ApplyDamage(first, first.character.hp, true, "");
+        ResolveDeaths();
+        Effect goFirst = Effect.FromStaticEffect(GSEffect.ByID("gofirst_enrage"), SkillOf(slowest, "e_enrage"), slowest, slowest, 1f);
+        m_Battle.StartCoroutine(goFirst.Apply(0));
+        Engine.RunFrames(2);
+        Assert.Equal(2, turns.currentRound);
+        PlayRound(turns);
+        Assert.Same(slowest, turns.sortedCharacters[1]);
+        Assert.Equal(3, turns.currentRound);
+    }
 }
