@@ -200,7 +200,12 @@ public static class Scenes
 
         StatusEffectsHelpPopup help = Child<StatusEffectsHelpPopup>(canvas, "StatusEffectsHelpPopup", typeof(CanvasGroup));
         help.closeButton = Child<Button>(help.gameObject, "Close", typeof(Image));
+        Label(help.gameObject, "Status effects");
         help.gameObject.SetActive(false);
+        // The panel's status bar: a press opens the help.
+        ui.teamPanel.m_StatusBar = Child<DMStatusBar>(ui.teamPanel.gameObject, "StatusBar", typeof(Image), typeof(Button));
+        ui.teamPanel.m_StatusBar.helpPopup = help;
+        ui.teamPanel.m_StatusBar.GetComponent<Button>().onClick.AddListener(ui.teamPanel.m_StatusBar.ShowHelp);
     }
 
     private static T Child<T>(GameObject parent, string name, params System.Type[] others) where T : Component

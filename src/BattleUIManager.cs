@@ -243,7 +243,9 @@ public class BattleUIManager : MonoBehaviour
         m_Target = target;
         if (teamPanel != null)
         {
-            // The targeted unit's info panel: its stats and skills.
+            // The targeted unit's info panel: its stats and skills, set up again even for the unit
+            // already shown (TeamPanel keeps a unit's panel as it was).
+            teamPanel.battleCharacter = null;
             teamPanel.Select(target);
         }
         if (choosing)

@@ -344,8 +344,17 @@ public class BattleFlowTests : GameTest
         Assert.True(RunUntil(() => barbarian.lastUsedSkill != null, 20));
         Assert.DoesNotContain(Object.FindObjectsOfType<CharIndicator>(), i => i.gameObject.activeInHierarchy && i.name.StartsWith("Target Indicator"));
 
+        // A later turn: the unit shown is tapped again and the panel shows its HP and effects now.
+        Assert.True(RunUntil(() => Now == State.PLAYER_SKILL_SELECTION, 60));
+        Tap(other);
+        Assert.Equal(Mathf.CeilToInt(other.character.hp - Core.Util.LOW_PRECISION_EPSILON).ToString(), team.hpText.text);
+        Assert.True(other.character.hp < other.character.maxHP);
+        Assert.Equal(other.character.GetAllEffects(true).Where(e => e.isVisible).Select(e => e.tooltipTitle + (e.isPermanent ? "" : " (" + e.durationRemaining + ")")),
+            team.m_StatusBar.GetComponentsInChildren<Text>().Select(x => x.text));
+
         StatusEffectsHelpPopup help = Object.FindObjectOfType<BattleUIManager>().transform.Find("StatusEffectsHelpPopup").GetComponent<StatusEffectsHelpPopup>();
-        help.gameObject.SetActive(true);
+        Do("press BattleUI/TeamPanel/StatusBar");
+        Assert.True(help.gameObject.activeSelf);
         Do("press BattleUI/StatusEffectsHelpPopup/Close");
         Do("wait 1");
         Assert.False(help.gameObject.activeSelf);
