@@ -139,6 +139,7 @@ public class ServerManager : Singleton<ServerManager>
         {
             ServerObj_Response response = ParseResponse(text);
             ApplyBalances(response, cmd);
+            ApplyProgress(response);
             if (callback != null)
             {
                 callback(response);
@@ -170,6 +171,37 @@ public class ServerManager : Singleton<ServerManager>
             if (VillageManager.Instance != null && VillageManager.Instance.m_villageMain != null)
             {
                 VillageManager.Instance.m_villageMain.QuicklootStaminaUpdated(response.quickLootStamina, source);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A successful reply that carries progress (the whole experience, keys added, heroes changed, as
+    /// battleOver's does) updates the signed-in user.
+    /// </summary>
+    private static void ApplyProgress(ServerObj_Response response)
+    {
+        LocalUser user = BlitzHelper.currentUser;
+        if (response == null || !response.success || user == null)
+        {
+            return;
+        }
+        if (response.exp >= 0)
+        {
+            LevelManager.AddExp((int)(response.exp - user.exp));
+        }
+        if (response.keysAdded != null)
+        {
+            foreach (int key in response.keysAdded)
+            {
+                user.keys[key] = 1;
+            }
+        }
+        if (response.units != null)
+        {
+            foreach (KeyValuePair<int, Unit> unit in response.units)
+            {
+                user.units[unit.Key] = Character.FromCharacter(GSCharacter.ByClassID(unit.Value.classID), unit.Value.exp, unit.Value.rank, unit.Key, unit.Value.unitKeys);
             }
         }
     }

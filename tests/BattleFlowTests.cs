@@ -318,6 +318,38 @@ public class BattleFlowTests : GameTest
     }
 
     [Fact]
+    public void J23_MapBattleWon_TheServersExperienceKeyAndHeroExperienceReachThePlayer_AndTheVillageHeader()
+    {
+        EnterVillage();
+        int[] team = BlitzHelper.currentUser.units.Keys.Take(3).ToArray();
+        for (int slot = 0; slot < team.Length; slot++)
+        {
+            PlayerPrefs.SetInt(string.Format(subMenu_HeroPicker.REMEMBER_SELECTED_UNIT_KEY, slot), team[slot]);
+        }
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Map), 5));
+        Do("call menu_Map ButtonMission 0");
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => Battle != null && Now == State.PLAYER_SKILL_SELECTION, 60));
+        int battleID = BattleInitData.GetBattleID();
+        Do("press BattleUI/BattleOptions/AutoBattle");
+        while (!BattleManager.IsBattleOver())
+        {
+            Kill(Wave(Battle.currentWave));
+            RunUntil(() => BattleManager.IsBattleOver() || Now == State.CPU_SKILL_SELECTION, 60);
+        }
+        Assert.True(RunUntil(() => Object.FindObjectOfType<BattleUIManager>().battleOverPanel.activeSelf && BlitzHelper.currentUser.exp > 0, 30));
+        Do("press BattleUI/BattleOverPanel/Continue");
+        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading(), 60));
+
+        DB.BattleDB.BattleRewardObj rewards = DB.BattleDB.GetBattleRewards(battleID);
+        Assert.Equal(rewards.userExp, BlitzHelper.currentUser.exp);
+        Assert.True(DB.BattleDB.BattleIsBeaten(battleID));
+        Assert.All(team, unit => Assert.Equal(rewards.userExp, BlitzHelper.currentUser.units[unit].GetExperience()));
+        Assert.Contains("VillageMain/userEXPText: " + DB.AccountLevelDB.GetExpTextToNextLevel(), Show());
+    }
+
+    [Fact]
     public void J24_BattleInfoPanels_TurnAndTargetReticles_AndTheTeamPanel_FollowTheTurnAndTheTarget_HelpPopupHides()
     {
         StartTester();

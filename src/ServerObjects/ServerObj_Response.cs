@@ -86,6 +86,11 @@ namespace ServerObjects
         public float quickLootStamina = -1f;
         /// <summary>The user's whole balance after a purchase; null when the reply does not carry it.</summary>
         public Dictionary<int, long> currency;
+        /// <summary>The user's whole experience after the reply (below 0 when the reply does not carry it).</summary>
+        public long exp = -1;
+        public int[] keysAdded;
+        /// <summary>The heroes the reply changed, by unit id, as the server now holds them.</summary>
+        public Dictionary<int, Unit> units;
 
         // Daily reward
         public int remainingSecsUntilNextDay;

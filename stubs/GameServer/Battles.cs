@@ -1,6 +1,7 @@
 // The game server stand-in's battle messages: battleStart records the battle a user fights and with
 // which units, the four stealToken messages roll for the token of a hero the user's unit hits, and
-// battleOver ends the battle, granting a won battle's key and experience. Answered from the request,
+// battleOver ends the battle, granting a won battle's key and experience; its reply carries the user's
+// whole experience, the key (keysAdded) and the heroes that gained (units). Answered from the request,
 // the user's state and the static tables (BattleDBItem, GSBattleEnemy, GSCharacter, GSProperties).
 using System;
 using System.Collections.Generic;
@@ -90,11 +91,15 @@ namespace GameServer
             long exp = (long)(row["userExp"] ?? 0);
             user.Data["exp"] = (long)(user.Data["exp"] ?? 0) + exp;
             JObject units = Dict(user.Data, "units");
+            JObject changed = new JObject();
             foreach (int unitID in battle.UnitIDs)
             {
                 JObject unit = (JObject)units[unitID.ToString(CultureInfo.InvariantCulture)];
                 unit["exp"] = (long)(unit["exp"] ?? 0) + exp;
+                changed[unitID.ToString(CultureInfo.InvariantCulture)] = unit.DeepClone();
             }
+            reply["keysAdded"] = new JArray((int)row["winKey"]);
+            reply["units"] = changed;
             user.Stats["battlesWon"] = (int)(user.Stats["battlesWon"] ?? 0) + 1;
             reply["exp"] = user.Data["exp"];
             reply["level"] = Level(user);
