@@ -25,7 +25,7 @@ public class submenu_BattleTesterHeroInfo : MonoBehaviour
         m_NameText.text = character.localizedDisplayName + " " + character.localizedName + " (" + character.id + ")";
         m_StatsText.text = "HP " + Mathf.RoundToInt(character.maxHP)
             + "\nATK " + Mathf.RoundToInt(character.attackPower)
-            + "\nDEF " + Mathf.RoundToInt(character.Defense)
+            + "\nDEF " + Mathf.RoundToInt(character.Defense * 100) + "%"
             + "\nSKL " + Mathf.RoundToInt(character.skillPower)
             + "\nSPD " + Mathf.RoundToInt(character.Speed)
             + "\nPOW " + Mathf.RoundToInt(character.displayPower);

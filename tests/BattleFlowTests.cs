@@ -400,7 +400,7 @@ public class BattleFlowTests : GameTest
         Character ranger = Menu.playerTeam2.character;
         Assert.True(Menu.heroInfo.gameObject.activeSelf);
         Assert.EndsWith("(ranger)", Menu.heroInfo.m_NameText.text);
-        Assert.StartsWith("HP " + Mathf.RoundToInt(ranger.maxHP) + "\nATK " + Mathf.RoundToInt(ranger.attackPower), Menu.heroInfo.m_StatsText.text);
+        Assert.StartsWith("HP " + Mathf.RoundToInt(ranger.maxHP) + "\nATK " + Mathf.RoundToInt(ranger.attackPower) + "\nDEF " + Mathf.RoundToInt(ranger.Defense * 100) + "%", Menu.heroInfo.m_StatsText.text);
 
         GSCharacter row = GSCharacter.ByID("ranger");
         Character first = Character.FromCharacter(row, 0, 1);
