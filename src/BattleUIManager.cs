@@ -75,6 +75,7 @@ public class BattleUIManager : MonoBehaviour
     {
         m_MenuCharacter = character;
         m_MenuSkills = skills;
+        m_CharacterUIHandlers.ForEach(x => x.Show(x.gameObject.activeSelf));
         Debug.Log("Player turn: " + character.id + ", skills: " + string.Join(", ", skills.ConvertAll(x => x.displayName + (x.IsUseable() ? "" : " (not usable)"))));
         if (skillSelectionPanel != null)
         {
@@ -136,20 +137,33 @@ public class BattleUIManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The bottom bar's unit info (the team panel) is put away while an action plays; a tap shows it
+    /// again.
+    /// </summary>
     public void clearBottomBar()
     {
+        if (teamPanel != null)
+        {
+            teamPanel.gameObject.SetActive(false);
+        }
     }
 
     public void hideAllOverheadPanels()
     {
-    }
-
-    public void minimizeOverheadPanels()
-    {
+        m_CharacterUIHandlers.ForEach(x => x.Show(false));
     }
 
     /// <summary>
-    /// A wave has started: each of its units gets an overhead panel.
+    /// While an action plays the overhead panels shrink; a player's turn shows them in full.
+    /// </summary>
+    public void minimizeOverheadPanels()
+    {
+        m_CharacterUIHandlers.ForEach(x => x.Show(x.gameObject.activeSelf, true));
+    }
+
+    /// <summary>
+    /// A wave has started: each of its units gets an overhead panel, shown in full.
     /// </summary>
     public void updateProgressText(int wave)
     {
@@ -160,7 +174,11 @@ public class BattleUIManager : MonoBehaviour
         }
         foreach (BattleCharacter unit in units)
         {
-            if (unit != null && FindCharacterUIHandler(unit) == null)
+            if (unit != null && FindCharacterUIHandler(unit) != null)
+            {
+                FindCharacterUIHandler(unit).Show(true);
+            }
+            else if (unit != null)
             {
                 GameObject panel = new GameObject("Overhead " + unit.name, typeof(RectTransform));
                 panel.transform.SetParent(transform, false);

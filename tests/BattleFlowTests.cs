@@ -245,6 +245,9 @@ public class BattleFlowTests : GameTest
         Kill(Wave(0));
         Assert.True(RunUntil(() => Battle.currentWave == 1 && Now == State.CPU_SKILL_SELECTION, 60));
         Assert.All(Wave(1), e => Assert.True(e.gameObject.activeSelf));
+        // Overhead panels: the living units of the wave, the fallen's hidden.
+        Assert.Equal(BattleManager.GetAllCurrentCharacters().Where(u => !u.character.isDead).Select(u => u.name).OrderBy(n => n),
+            Object.FindObjectsOfType<DMCharacterUIHandler>().Where(h => h.gameObject.activeInHierarchy).Select(h => h.battleCharacter.name).OrderBy(n => n));
         Assert.False(Battle.map.IsBossWave(1));
 
         Kill(Wave(1));
