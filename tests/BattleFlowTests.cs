@@ -201,7 +201,7 @@ public class BattleFlowTests : GameTest
         Effect goFirst = Effect.FromStaticEffect(GSEffect.ByID("gofirst_enrage"), crab.activeSkills[0], crab, crab, 1f);
         Battle.StartCoroutine(goFirst.Apply(0));
 
-        Assert.True(RunUntil(() => Battle.characterTurnManager.currentRound == 2, 60));
+        Assert.True(RunUntil(() => Battle.characterTurnManager.currentRound == 2 && crab.lastUsedSkill != null && Now == State.CPU_SKILL_SELECTION, 60));
         Assert.Same(crab, Active);
     }
 
@@ -250,6 +250,9 @@ public class BattleFlowTests : GameTest
         Kill(Wave(0));
         Assert.True(RunUntil(() => Battle.currentWave == 1 && Now == State.CPU_SKILL_SELECTION, 60));
         Assert.All(Wave(1), e => Assert.True(e.gameObject.activeSelf));
+        // Overhead panels: the living units of the wave, the fallen's hidden.
+        Assert.Equal(BattleManager.GetAllCurrentCharacters().Where(u => !u.character.isDead).Select(u => u.name).OrderBy(n => n),
+            Object.FindObjectsOfType<DMCharacterUIHandler>().Where(h => h.gameObject.activeInHierarchy).Select(h => h.battleCharacter.name).OrderBy(n => n));
         Assert.False(Battle.map.IsBossWave(1));
 
         Kill(Wave(1));
@@ -259,6 +262,32 @@ public class BattleFlowTests : GameTest
         Assert.True(IntroManager.IsFinished());
         Assert.True(Wave(2).Single().character.isBoss);
         Assert.Equal(cleared, Battle.defeatedEnemies.Count);
+    }
+
+    [Fact]
+    public void J22_Weather_HitsInTheFirstRoundsOfAWave_AsManyAsItsDuration()
+    {
+        StartTester();
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter output = System.Console.Out;
+        System.Console.SetOut(log);
+        try
+        {
+            Fight("207", "Sand Dunes", true, "barbarian", "bear");
+            // The heroes are kept standing so that the wave runs past the weather's rounds.
+            Assert.True(RunUntil(() =>
+            {
+                Heroes().ForEach(h => h.character.hp = h.character.maxHP);
+                return Battle.characterTurnManager.currentRound == BattleInitData.map.weatherDuration + 2 || Battle.currentWave > 0;
+            }, 300));
+        }
+        finally
+        {
+            System.Console.SetOut(output);
+        }
+        Assert.Equal(0, Battle.currentWave);
+        string weather = "Skill activation: " + GSSkill.ByID(BattleInitData.map.weatherSkillID).displayName;
+        Assert.Equal(BattleInitData.map.weatherDuration, log.ToString().Split('\n').Count(line => line.Contains(weather)));
     }
 
     [Theory]
@@ -297,6 +326,38 @@ public class BattleFlowTests : GameTest
     }
 
     [Fact]
+    public void J23_MapBattleWon_TheServersExperienceKeyAndHeroExperienceReachThePlayer_AndTheVillageHeader()
+    {
+        EnterVillage();
+        int[] team = BlitzHelper.currentUser.units.Keys.Take(3).ToArray();
+        for (int slot = 0; slot < team.Length; slot++)
+        {
+            PlayerPrefs.SetInt(string.Format(subMenu_HeroPicker.REMEMBER_SELECTED_UNIT_KEY, slot), team[slot]);
+        }
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Map), 5));
+        Do("call menu_Map ButtonMission 0");
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => Battle != null && Now == State.PLAYER_SKILL_SELECTION, 60));
+        int battleID = BattleInitData.GetBattleID();
+        Do("press BattleUI/BattleOptions/AutoBattle");
+        while (!BattleManager.IsBattleOver())
+        {
+            Kill(Wave(Battle.currentWave));
+            RunUntil(() => BattleManager.IsBattleOver() || Now == State.CPU_SKILL_SELECTION, 60);
+        }
+        Assert.True(RunUntil(() => Object.FindObjectOfType<BattleUIManager>().battleOverPanel.activeSelf && BlitzHelper.currentUser.exp > 0, 30));
+        Do("press BattleUI/BattleOverPanel/Continue");
+        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && !LoadingManager.Instance.IsLoading(), 60));
+
+        DB.BattleDB.BattleRewardObj rewards = DB.BattleDB.GetBattleRewards(battleID);
+        Assert.Equal(rewards.userExp, BlitzHelper.currentUser.exp);
+        Assert.True(DB.BattleDB.BattleIsBeaten(battleID));
+        Assert.All(team, unit => Assert.Equal(rewards.userExp, BlitzHelper.currentUser.units[unit].GetExperience()));
+        Assert.Contains("VillageMain/userEXPText: " + DB.AccountLevelDB.GetExpTextToNextLevel(), Show());
+    }
+
+    [Fact]
     public void J24_BattleInfoPanels_TurnAndTargetReticles_AndTheTeamPanel_FollowTheTurnAndTheTarget_HelpPopupHides()
     {
         StartTester();
@@ -323,8 +384,17 @@ public class BattleFlowTests : GameTest
         Assert.True(RunUntil(() => barbarian.lastUsedSkill != null, 20));
         Assert.DoesNotContain(Object.FindObjectsOfType<CharIndicator>(), i => i.gameObject.activeInHierarchy && i.name.StartsWith("Target Indicator"));
 
+        // A later turn: the unit shown is tapped again and the panel shows its HP and effects now.
+        Assert.True(RunUntil(() => Now == State.PLAYER_SKILL_SELECTION, 60));
+        Tap(other);
+        Assert.Equal(Mathf.CeilToInt(other.character.hp - Core.Util.LOW_PRECISION_EPSILON).ToString(), team.hpText.text);
+        Assert.True(other.character.hp < other.character.maxHP);
+        Assert.Equal(other.character.GetAllEffects(true).Where(e => e.isVisible).Select(e => e.tooltipTitle + (e.isPermanent ? "" : " (" + e.durationRemaining + ")")),
+            team.m_StatusBar.GetComponentsInChildren<Text>().Select(x => x.text));
+
         StatusEffectsHelpPopup help = Object.FindObjectOfType<BattleUIManager>().transform.Find("StatusEffectsHelpPopup").GetComponent<StatusEffectsHelpPopup>();
-        help.gameObject.SetActive(true);
+        Do("press BattleUI/TeamPanel/StatusBar");
+        Assert.True(help.gameObject.activeSelf);
         Do("press BattleUI/StatusEffectsHelpPopup/Close");
         Do("wait 1");
         Assert.False(help.gameObject.activeSelf);
@@ -338,7 +408,7 @@ public class BattleFlowTests : GameTest
         Character ranger = Menu.playerTeam2.character;
         Assert.True(Menu.heroInfo.gameObject.activeSelf);
         Assert.EndsWith("(ranger)", Menu.heroInfo.m_NameText.text);
-        Assert.StartsWith("HP " + Mathf.RoundToInt(ranger.maxHP) + "\nATK " + Mathf.RoundToInt(ranger.attackPower), Menu.heroInfo.m_StatsText.text);
+        Assert.StartsWith("HP " + Mathf.RoundToInt(ranger.maxHP) + "\nATK " + Mathf.RoundToInt(ranger.attackPower) + "\nDEF " + Mathf.RoundToInt(ranger.Defense * 100) + "%", Menu.heroInfo.m_StatsText.text);
 
         GSCharacter row = GSCharacter.ByID("ranger");
         Character first = Character.FromCharacter(row, 0, 1);
