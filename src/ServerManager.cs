@@ -148,8 +148,8 @@ public class ServerManager : Singleton<ServerManager>
     }
 
     /// <summary>
-    /// A successful reply that carries balances (the whole currency, the new stamina amounts, the
-    /// account's experience) or added items updates the signed-in user before the caller reads it.
+    /// A successful reply that carries balances (the whole currency, the new stamina amounts) or added
+    /// items updates the signed-in user before the caller reads it.
     /// </summary>
     private static void ApplyBalances(ServerObj_Response response, string source)
     {
@@ -162,10 +162,6 @@ public class ServerManager : Singleton<ServerManager>
             CurrencyManager.updateCurrency(response.currency, source);
         }
         BlitzHelper.currentUser.AddItems(response.itemsAdded);
-        if (response.exp >= 0)
-        {
-            LevelManager.AddExp((int)(response.exp - BlitzHelper.currentUser.exp));
-        }
         if (response.stamina >= 0f)
         {
             Singleton<StaminaManager>.Instance.SetStamina(response.stamina);
@@ -182,7 +178,7 @@ public class ServerManager : Singleton<ServerManager>
 
     /// <summary>
     /// A successful reply that carries progress (the whole experience, keys added, heroes changed, as
-    /// battleOver's does) updates the signed-in user.
+    /// battleOver's does) updates the signed-in user; the server holds the keys it confirms.
     /// </summary>
     private static void ApplyProgress(ServerObj_Response response)
     {
@@ -257,30 +253,12 @@ public class ServerManager : Singleton<ServerManager>
 
     public void SendMSG_addKey(int key, bool silent)
     {
-        SendMSG("addKey", Fields("key", key, "silent", silent), (ServerObj_Response response) => KeysAdded(response, key));
+        SendMSG("addKey", Fields("key", key, "silent", silent), null);
     }
 
     public void SendMSG_addKeys(int[] keys, bool silent)
     {
-        SendMSG("addKeys", Fields("keys", keys, "silent", silent), (ServerObj_Response response) => KeysAdded(response, keys));
-    }
-
-    /// <summary>
-    /// The keys the server confirmed are the player's from then on, as the server holds them.
-    /// </summary>
-    private static void KeysAdded(ServerObj_Response response, params int[] keys)
-    {
-        if (response == null || !response.success || BlitzHelper.currentUser == null)
-        {
-            return;
-        }
-        foreach (int key in keys)
-        {
-            if (!BlitzHelper.currentUser.keys.ContainsKey(key))
-            {
-                BlitzHelper.currentUser.keys.Add(key, 1);
-            }
-        }
+        SendMSG("addKeys", Fields("keys", keys, "silent", silent), null);
     }
 
     public void SendMSG_doResetableAction(ResetTimerManager.ResetType resetType, Action<ServerObj_Response> callback)

@@ -63,8 +63,6 @@ namespace ServerObjects
         public int errorCode;
 
         // Account
-        /// <summary>The account's experience after the change; below 0 when the reply does not carry it.</summary>
-        public long exp = -1;
         public AccountConflictObj accountConflicts;
         public bool conflict;
         public int conflictType;

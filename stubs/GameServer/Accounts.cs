@@ -406,7 +406,9 @@ namespace GameServer
                 return Error("no key");
             }
             GiveKey(user, key);
-            return Ok();
+            JObject reply = Ok();
+            reply["keysAdded"] = new JArray(key);
+            return reply;
         }
 
         private JObject AddKeys(User user, JObject message)
@@ -425,7 +427,9 @@ namespace GameServer
                 }
                 GiveKey(user, key);
             }
-            return Ok();
+            JObject reply = Ok();
+            reply["keysAdded"] = keys;
+            return reply;
         }
 
         private static void GiveKey(User user, int key)
