@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -44,6 +45,12 @@ public static class VillageScenes
         { VillageManager.MenuType.Menu_ShopPackPreview, "menu_ShopPackPreview" },
         { VillageManager.MenuType.Menu_SideQuests, "menu_SideQuests" },
         { VillageManager.MenuType.Menu_UserLevelPopup, "menu_UserLevelPopup" },
+    };
+
+    // The menus whose Setup expects a fresh copy: each opening is a new copy of the scene's menu.
+    private static readonly List<VillageManager.MenuType> s_DestroyedOnClose = new List<VillageManager.MenuType>
+    {
+        VillageManager.MenuType.Menu_Guild, VillageManager.MenuType.Menu_GuildMembers, VillageManager.MenuType.Menu_GuildGifts, VillageManager.MenuType.Menu_GuildGods,
     };
 
     public static void Register()
@@ -148,6 +155,10 @@ public static class VillageScenes
             go.SetActive(false);
             go.transform.SetParent(root.transform, false);
             Component component = go.AddComponent(typeof(MenuManager).Assembly.GetType(menu.Value, true));
+            if (s_DestroyedOnClose.Contains(menu.Key))
+            {
+                typeof(GameMenu).GetField("m_DestroyOnClose", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, true);
+            }
             if (component is menu_DailyGoalsAndAchievements goals)
             {
                 // The tab buttons carry the image that the tabs tint.
@@ -262,6 +273,7 @@ public static class VillageScenes
                 Button donate = new GameObject("m_DonateButton", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
                 donate.transform.SetParent(donations.transform, false);
                 donate.image = donate.GetComponent<Image>();
+                UnityEventTools.AddPersistentListener(donate.onClick, guildMenu.donateTokenGO.Donate);
                 Field(guildMenu.donateTokenGO, "m_DonateButton").SetValue(guildMenu.donateTokenGO, donate);
             }
             if (component is menu_GuildGods gods)
@@ -325,25 +337,24 @@ public static class VillageScenes
             row.transform.SetParent(gods.transform, false);
             GodListItem item = row.AddComponent<GodListItem>();
             item.titanId = titanID;
-            item.chooseButton = LabelButton(row, "chooseButton", "Choose", () => gods.ChooseTitanClick(item.titanId));
-            item.switchButton = LabelButton(row, "switchButton", "Switch", () => gods.ChooseTitanClick(item.titanId));
-            item.unlockButton = LabelButton(row, "unlockButton", "Unlock", item.UnlockTitan);
-            item.selectedButton = LabelButton(row, "selectedButton", "Selected", null);
-            item.lockImage = LabelButton(row, "lockImage", "Locked", null);
+            item.chooseButton = LabelButton(row, "chooseButton", "Choose");
+            UnityEventTools.AddIntPersistentListener(item.chooseButton.AddComponent<Button>().onClick, gods.ChooseTitanClick, titanID);
+            item.switchButton = LabelButton(row, "switchButton", "Switch");
+            UnityEventTools.AddIntPersistentListener(item.switchButton.AddComponent<Button>().onClick, gods.ChooseTitanClick, titanID);
+            item.unlockButton = LabelButton(row, "unlockButton", "Unlock");
+            UnityEventTools.AddPersistentListener(item.unlockButton.AddComponent<Button>().onClick, item.UnlockTitan);
+            item.selectedButton = LabelButton(row, "selectedButton", "Selected");
+            item.lockImage = LabelButton(row, "lockImage", "Locked");
             gods.godListItems.Add(item);
         }
     }
 
-    // A hidden button with its label (and its action, if it has one).
-    private static GameObject LabelButton(GameObject parent, string name, string label, UnityEngine.Events.UnityAction action)
+    // A hidden object with its label.
+    private static GameObject LabelButton(GameObject parent, string name, string label)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
         go.SetActive(false);
         go.transform.SetParent(parent.transform, false);
-        if (action != null)
-        {
-            go.AddComponent<Button>().onClick.AddListener(action);
-        }
         GameObject text = new GameObject("Text", typeof(RectTransform), typeof(Text));
         text.transform.SetParent(go.transform, false);
         text.GetComponent<Text>().text = label;

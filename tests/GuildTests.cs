@@ -42,9 +42,9 @@ public class GuildTests : GameTest
         EnterVillage();
         menu_Guild menu = OpenGuild();
         string show = Show();
-        Assert.Contains("Menu_Guild/guildName: Sample Guild\n", show);
-        Assert.Contains("Menu_Guild/memberCountText: <color=#04e0b9>3</color>/30\n", show);
-        Assert.Contains("Menu_Guild/titanLevelText: Lv 1\n", show);
+        Assert.Contains("Menu_Guild(Clone)/guildName: Sample Guild\n", show);
+        Assert.Contains("Menu_Guild(Clone)/memberCountText: <color=#04e0b9>3</color>/30\n", show);
+        Assert.Contains("Menu_Guild(Clone)/titanLevelText: Lv 1\n", show);
         Assert.Contains("guildChatMessagePrefab(Clone)/messageText: Welcome to the guild!\n", show);
 
         // The joining player leads the leaderless sample guild: its chat goes out and comes back as its own row.
@@ -137,12 +137,6 @@ public class GuildTests : GameTest
         Assert.Contains("listItem_GuildGifts(Clone)/giverText: Brenna\n", Show());
         Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
 
-        // Opened again, the screen reuses its rows: the two event chests still stack on the second row.
-        Do("call menu_GuildGifts CloseMenu");
-        Do("call menu_Guild OpenGuildItemMenu");
-        Do("wait 2");
-        Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
-
         // Redeeming the stack redeems both chests: each gives its awakening gem.
         listItem_GuildGifts chests = Array.Find(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts).GetComponentsInChildren<listItem_GuildGifts>(), row => row.GiftID == "gift_event_chest");
         chests.OnRedeemClicked();
@@ -155,8 +149,14 @@ public class GuildTests : GameTest
         Assert.Equal(new[] { "gift_hero_pack" }, gifts.gGifts.ConvertAll(gift => gift.giftId).ToArray());
         Assert.Single(BlitzHelper.currentUser.GuildGifts);
 
-        // With the last gift redeemed the screen tells that there are none.
+        // Opened again, the screen is a new copy: the one gift left, once.
         Do("call RewardSequenceScreen ButtonContinue");
+        Do("call menu_GuildGifts CloseMenu");
+        Do("call menu_Guild OpenGuildItemMenu");
+        Do("wait 2");
+        Assert.Equal(new[] { "Hero Pack" }, GiftRows());
+
+        // With the last gift redeemed the screen tells that there are none.
         Do("call listItem_GuildGifts OnRedeemClicked");
         Do("wait 2");
         GameObject none = Field<GameObject>(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts), "m_NoGifts");
@@ -173,20 +173,20 @@ public class GuildTests : GameTest
         Do("press MenuManager/Menu_GuildHub/TitanButton");
         Do("wait 2");
         string show = Show();
-        Assert.Contains("Menu_GuildGods/Titan295/selectedButton/Text: Selected\n", show);
-        Assert.Contains("Menu_GuildGods/Titan296/lockImage/Text: Locked\n", show);
-        Assert.Contains("Menu_GuildGods/Titan296/costText: 500\n", show);
+        Assert.Contains("Menu_GuildGods(Clone)/Titan295/selectedButton/Text: Selected\n", show);
+        Assert.Contains("Menu_GuildGods(Clone)/Titan296/lockImage/Text: Locked\n", show);
+        Assert.Contains("Menu_GuildGods(Clone)/Titan296/costText: 500\n", show);
 
         // The leader buys the marsh titan with 500 of its 1000 coins, then switches the guild to it.
-        Do("press MenuManager/Menu_GuildGods/Titan296/unlockButton");
+        Do("press MenuManager/Menu_GuildGods(Clone)/Titan296/unlockButton");
         Do("wait 2");
-        Assert.Contains("Menu_GuildGods/Titan296/switchButton/Text: Switch\n", Show());
+        Assert.Contains("Menu_GuildGods(Clone)/Titan296/switchButton/Text: Switch\n", Show());
         Assert.Equal(500, CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
-        Do("press MenuManager/Menu_GuildGods/Titan296/switchButton");
+        Do("press MenuManager/Menu_GuildGods(Clone)/Titan296/switchButton");
         Assert.Equal(296, Village.GetMenu<menu_GuildHub>(VillageManager.MenuType.Menu_GuildHub).SelectedTitanID);
         Do("press MenuManager/Menu_GuildHub/SaveButton");
         Do("wait 2");
-        Assert.Contains("Menu_Guild/titanName: TITAN OF THE MARSH\n", Show());
+        Assert.Contains("Menu_Guild(Clone)/titanName: TITAN OF THE MARSH\n", Show());
         ServerObjects.ServerObj_Response info = null;
         GuildManager.Instance.GetLocalGuildInfo(false, false, false, false, resp => info = resp);
         Assert.True(RunUntil(() => info != null, 5));
@@ -252,13 +252,26 @@ public class GuildTests : GameTest
         Do("press MenuManager/Menu_GuildHub/SearchButton");
         Do("wait 2");
         string show = Show();
-        Assert.Contains("Menu_GuildMembers/guildNameText: Closed Circle\n", show);
-        Assert.Contains("Menu_GuildMembers/guildType: TXT_SCRIPTS_GuildMembers_Private\n", show);
+        Assert.Contains("Menu_GuildMembers(Clone)/guildNameText: Closed Circle\n", show);
+        Assert.Contains("Menu_GuildMembers(Clone)/guildType: TXT_SCRIPTS_GuildMembers_Private\n", show);
 
         Do("call menu_GuildMembers OnJoinClicked");
         Do("wait 1");
         Do("call menu_GuildMembers CloseMenu");
         Assert.Equal("[2]", BlitzPlayerPrefs.GetString("PendingGuildIds"));
         Assert.Null(BlitzHelper.currentUser.guild);
+
+        // The detail screen opened again is a new copy: the open sample guild lists its own members and is joined.
+        Do("type MenuManager/Menu_GuildHub/searchInput 1");
+        Do("press MenuManager/Menu_GuildHub/SearchButton");
+        Do("wait 2");
+        Assert.Equal(2, Village.GetMenu<menu_GuildMembers>(VillageManager.MenuType.Menu_GuildMembers).GetComponentsInChildren<GuildMemberItem>().Length);
+        Do("call menu_GuildMembers OnJoinClicked");
+        Do("wait 3");
+        // The guild screen opened a second time shows its titan again.
+        Do("call menu_Guild CloseMenu");
+        Do("call VillageManager ButtonGuild");
+        Do("wait 2");
+        Assert.Contains("Menu_Guild(Clone)/titanName: TITAN OF THE DEEP\n", Show());
     }
 }

@@ -11,6 +11,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in Listeners())
             {
                 ((UnityAction)d)();

@@ -53,10 +53,12 @@ namespace UnityEngine
 
         private static object CopyValue(object value, Dictionary<Object, Object> map)
         {
-            // Listeners added by code are not serialized: a copied event starts without them.
+            // Listeners added by code are not serialized: a copied event starts with the persistent ones only.
             if (value is Events.UnityEventBase)
             {
-                return Activator.CreateInstance(value.GetType());
+                Events.UnityEventBase copy = (Events.UnityEventBase)Activator.CreateInstance(value.GetType());
+                ((Events.UnityEventBase)value).CopyPersistentTo(copy, o => map.TryGetValue(o, out Object to) ? to : o);
+                return copy;
             }
             Object o = value as Object;
             if (!ReferenceEquals(o, null))
