@@ -66,12 +66,12 @@ public class EventTests : GameTest
         Assert.Empty(new[] { "ChallengeEvent", "InvasionEvent", "BountyEvent", "ProgressionEvent", "ArenaChallengeEvent", "Mail", "ReadoutEvent",
             "RewardEvent", "DiceEvent", "TieredGacha", "TournamentEvent", "SharedRewardEvent", "misc" }.Except(opened));
 
-        // The rules: the challenge's bonus hero under its rules title.
+        // The rules, the challenge opened a second time: its one bonus hero under its rules title.
         Do("call TrackingBadgeList BadgeClicked s_challenge");
         Do("wait 0.5");
         string challenge = Show();
         Assert.Contains(ChallengeMenu + "m_CharacterRulesTitle: Bonus heroes\n", challenge);
-        Assert.Contains(ChallengeMenu + "m_CharacterRulesParent/m_EventRulesPrefab(Clone)/m_BonusText: Barbarian Barbarian x2\n", challenge);
+        Assert.Single(challenge.Split('\n'), line => line == ChallengeMenu + "m_CharacterRulesParent/m_EventRulesPrefab(Clone)/m_BonusText: Barbarian Barbarian x2");
     }
 
     [Fact]
@@ -112,6 +112,10 @@ public class EventTests : GameTest
     public void J53_TieredGacha_DealsSeededCards_BuysTheServersCardAtAPlace_ThenOffersAResupply()
     {
         EnterVillage();
+        // Opened a second time, the gacha deals its six cards once.
+        Do("call TrackingBadgeList BadgeClicked s_tiered_gacha");
+        Do("wait 0.5");
+        Do("call Menu_TieredGacha CloseMenu");
         Do("call TrackingBadgeList BadgeClicked s_tiered_gacha");
         Do("wait 0.5");
         Menu_TieredGacha menu = Object.FindObjectOfType<Menu_TieredGacha>();
