@@ -351,16 +351,20 @@ public class DonationsPopup : MonoBehaviour
             return;
         }
 
-        // Rank is capped at 5 for the rank-up cost lookup.
-        GSCharacterRankUp rankCost = GSCharacterRankUp.GetRankUpCosts(item.StaticCharacter.id, item.StaticCharacter.rarity, Mathf.Min(item.CharacterInstance.rank, 5));
+        // Rank is capped at 5 for the rank-up cost lookup; a hero not owned counts as rank 1.
+        GSCharacterRankUp rankCost = GSCharacterRankUp.GetRankUpCosts(item.StaticCharacter.id, item.StaticCharacter.rarity, Mathf.Min(item.CharacterInstance != null ? item.CharacterInstance.rank : 1, 5));
 
         if (BlitzHelper.currentUser.items.ContainsKey(item.StaticCharacter.tokenItemID))
         {
-            // The batch never exceeds the tokens held for this hero.
+            // The batch never exceeds the tokens held for this hero; a tap past them adds nothing.
             if (m_CurrentDonations < BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID])
             {
                 m_CurrentDonations += 1;
                 Debug.Log("Donate() m_CurrentDonations = " + m_CurrentDonations + " max = " + BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID]);
+            }
+            else
+            {
+                return;
             }
         }
 

@@ -147,7 +147,7 @@ public class ServerManager : Singleton<ServerManager>
     }
 
     /// <summary>
-    /// A successful reply that carries balances (the whole currency, the new stamina amounts) updates
+    /// A successful reply that carries balances (the whole currency, new item counts, the new stamina amounts) updates
     /// the signed-in user before the caller reads it.
     /// </summary>
     private static void ApplyBalances(ServerObj_Response response, string source)
@@ -159,6 +159,13 @@ public class ServerManager : Singleton<ServerManager>
         if (response.currency != null)
         {
             CurrencyManager.updateCurrency(response.currency, source);
+        }
+        if (response.items != null)
+        {
+            foreach (KeyValuePair<int, int> item in response.items)
+            {
+                BlitzHelper.currentUser.items[item.Key] = item.Value;
+            }
         }
         if (response.stamina >= 0f)
         {

@@ -72,27 +72,27 @@ public class GuildTests : GameTest
     }
 
     [Fact]
-    public void J48_TokenDonation_AddsTitanPointsByRarityAChestAndALevel()
+    public void J48_TokenDonation_OfAHeroNotOwned_AddsTitanPointsAChestALevelAndTheCoins()
     {
         EnterVillage();
-        OpenGuild();
-        // The new player's two paladin tokens (a rarity-2 hero): 2 points each (GSGuildDonation), so 4 points
-        // fill level 1's chest (every 2 points) and reach level 2 (4 exp).
-        ServerObjects.ServerObj_Response reply = null;
-        ServerManager.Instance.SendMSG_DonateTokens(208, 2, 295, resp => reply = resp);
-        Assert.True(RunUntil(() => reply != null, 5));
-        Assert.True(reply.success);
-        Assert.Equal(4, reply.donationData.points);
-        Assert.True(reply.donationData.chestAdded);
-        Assert.Equal(295, reply.donationData.chestTitanID);
-        Assert.Equal(4, reply.donationData.titan.exp);
-        Assert.Equal(2, reply.donationData.titan.level);
+        menu_Guild guild = OpenGuild();
+        // The new player's two paladin tokens (a rarity-2 hero it does not own): 2 points each (GSGuildDonation), so 4
+        // points fill level 1's chest (every 2 points) and reach level 2 (4 exp); 100 coins each.
+        Do("call menu_Guild DonateTokenClick");
+        Do("call DonationsPopup MoveDonator 8");
+        Do("press MenuManager/Menu_Guild(Clone)/donateTokenGO/m_DonateButton");
+        Do("press MenuManager/Menu_Guild(Clone)/donateTokenGO/m_DonateButton");
+        Do("wait 7");
+        Assert.Contains("Menu_Guild(Clone)/titanLevelText: Lv 2\n", Show());
+        Assert.Single(guild.chests);
 
-        // The tokens are spent: a third is refused.
-        reply = null;
-        ServerManager.Instance.SendMSG_DonateTokens(208, 1, 295, resp => reply = resp);
-        Assert.True(RunUntil(() => reply != null, 5));
-        Assert.False(reply.success);
+        // Opened again, the popup and the header show the balances of the reply: no paladin token, 1200 coins.
+        Do("call menu_Guild DonateTokenClose");
+        Do("call menu_Guild DonateTokenClick");
+        Assert.Equal(0, BlitzHelper.currentUser.items[208]);
+        string show = Show();
+        Assert.Contains("donateTokenGO/m_Coins: 1200\n", show);
+        Assert.Contains("VillageMain/txtCoins: 1200\n", show);
     }
 
     [Fact]

@@ -86,6 +86,8 @@ namespace ServerObjects
         public float quickLootStamina = -1f;
         /// <summary>The user's whole balance after a purchase; null when the reply does not carry it.</summary>
         public Dictionary<int, long> currency;
+        /// <summary>The new counts of the items the reply took or gave; null when the reply does not carry them.</summary>
+        public Dictionary<int, int> items;
 
         // Daily reward
         public int remainingSecsUntilNextDay;

@@ -326,6 +326,7 @@ namespace GameServer
         // Tokens of a hero feed the guild's titan: each gives the GSGuildDonation points of the hero's
         // rarity as titan exp and the player its coin reward (twice that for the guild's bonus hero). Exp passing a multiple of the level's
         // points_per_chest gives every member a chest; exp reaching the next level's exp_required raises the level.
+        // The reply carries the player's new coins and the new count of the tokens given.
         private JObject DonateTokens(User user, JObject message)
         {
             int tokenItemID, count;
@@ -377,6 +378,8 @@ namespace GameServer
             data["titan"] = new JObject { { "level", level }, { "exp", exp } };
             JObject reply = Ok();
             reply["donationData"] = data;
+            reply["currency"] = Dict(user.Data, "currency").DeepClone();
+            reply["items"] = new JObject { { key, items[key] } };
             return reply;
         }
 
