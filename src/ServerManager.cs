@@ -147,7 +147,7 @@ public class ServerManager : Singleton<ServerManager>
     }
 
     /// <summary>
-    /// A successful reply that carries balances (the whole currency, new item counts, the new stamina amounts) updates
+    /// A successful reply that carries balances (the whole currency, added items and new item counts, the new stamina amounts) updates
     /// the signed-in user before the caller reads it.
     /// </summary>
     private static void ApplyBalances(ServerObj_Response response, string source)
@@ -160,6 +160,7 @@ public class ServerManager : Singleton<ServerManager>
         {
             CurrencyManager.updateCurrency(response.currency, source);
         }
+        BlitzHelper.currentUser.AddItems(response.itemsAdded);
         if (response.items != null)
         {
             foreach (KeyValuePair<int, int> item in response.items)

@@ -76,7 +76,7 @@ public class listItem_Card : MonoBehaviour
     }
 
     /// <summary>
-    /// Pays the card, adds the prize and stores the new progress; a finished round deals again.
+    /// Pays the card (the reply handling added the prize) and stores the new progress; a finished round deals again.
     /// </summary>
     private void OnPicked(ServerObj_Response response)
     {
@@ -86,7 +86,6 @@ public class listItem_Card : MonoBehaviour
         }
         LocalUser user = BlitzHelper.currentUser;
         user.items[m_Item.item_required_id] = m_Item.GetOwnedAmount() - m_Item.item_required_quantity;
-        user.AddItems(response.itemsAdded);
         int completedBefore = user.m_TieredGachaProgress.ContainsKey(m_Item.event_id) ? user.m_TieredGachaProgress[m_Item.event_id].num_completed : 0;
         user.m_TieredGachaProgress[m_Item.event_id] = response.tieredGacha;
         m_Menu.ReInit(m_Item.event_id, response.tieredGacha.num_completed != completedBefore);

@@ -50,7 +50,6 @@ public class menu_HeroSummoner : GameMenu
                     user.units[response.unitID] = Character.FromCharacter(GSCharacter.ByClassID(unit.classID), unit.exp, unit.rank, response.unitID, unit.unitKeys);
                 }
             }
-            user.AddItems(response.itemsAdded);
             m_SummonedHeroText.text = hero.localizedDisplayName + " " + hero.localizedName;
             m_SummonResult.gameObject.SetActive(true);
         });

@@ -116,6 +116,11 @@ public class menu_Shop : GameMenu
             menu.Setup(resp, RewardSequenceScreen.Skintype.Treasure);
         });
         Setup(m_CurrentMenuState, m_ShowBackButton, m_IsGsStore);
+        // A resupply that sent the player here hears of the purchase, and through it the menu that ran short.
+        if (VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Resupply))
+        {
+            VillageManager.Instance.GetMenu<Menu_Resupply>(VillageManager.MenuType.Menu_Resupply).UpdateAfterRessuply();
+        }
     }
 
     private void ItemRefused(GSStoreItems item, ServerObj_Response resp)

@@ -156,6 +156,17 @@ public class EventTests : GameTest
         Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Resupply));
         Assert.Contains("MenuManager/Menu_Resupply/m_ItemName: Summon Key\n", Show());
         Assert.Contains("MenuManager/Menu_Resupply/m_AmountText: 1\n", Show());
+
+        // A Summon Key Pouch bought in the shop the resupply opens reaches the cards: the next card is bought.
+        Do("call Menu_Resupply ButtonShop");
+        Do("call menu_Shop ButtonTab deals");
+        Do("call menu_Shop ButtonBuy 90302");
+        Do("wait 1");
+        Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Resupply));
+        Assert.Contains("MenuManager/Menu_TieredGacha(Clone)/m_ResourceCount: 1\n", Show());
+        ((listItem_Card)cards[0].transform.parent.GetChild(1).GetComponent(typeof(listItem_Card))).Buy();
+        Do("wait 0.5");
+        Assert.Equal(new List<int> { 0, 1 }, BlitzHelper.currentUser.m_TieredGachaProgress["tg_lucky"].positions);
     }
 
     [Fact]
