@@ -9,7 +9,12 @@ public static class EventMenuOpener
         VillageManager.MenuType menuType = MenuTypeOf(schedulable);
         if (menuType != VillageManager.MenuType.NONE)
         {
-            VillageManager.Instance.OpenMenu<EventMenu<T>>(menuType, menu => menu.Setup(schedulable));
+            // An event opened after it ended looks for its leaderboard rewards.
+            VillageManager.Instance.OpenMenu<EventMenu<T>>(menuType, menu =>
+            {
+                menu.Setup(schedulable);
+                menu.CheckForLeaderboardRewards();
+            });
         }
     }
 

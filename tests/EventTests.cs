@@ -38,7 +38,7 @@ public class EventTests : GameTest
         foreach (GSSchedule schedule in GSStaticData<GSSchedule>.data.Values)
         {
             GSEventBundle bundle = GSStaticData<GSEventBundle>.ByID(schedule.event_type.ToString());
-            if (bundle == null || schedule.event_type == GSSchedule.EventType.News)
+            if (bundle == null || schedule.event_type == GSSchedule.EventType.News || schedule.event_type == GSSchedule.EventType.LeaderboardEvent)
             {
                 continue;
             }
@@ -106,6 +106,32 @@ public class EventTests : GameTest
         {
             DBTimeHelper.SetLoginTime(now);
         }
+    }
+
+    [Fact]
+    public void J49_AnEndedEventLinkedToALeaderboard_ShowsItsRankRewardsOnce()
+    {
+        EnterVillage();
+        // A member of the sample guild, which ranks first on the leaderboard that the ended bounty links (lb_tournament).
+        Do("call VillageManager ButtonGuild");
+        Do("wait 2");
+        Do("type MenuManager/Menu_GuildHub/searchInput 1");
+        Do("press MenuManager/Menu_GuildHub/SearchButton");
+        Do("wait 2");
+        Do("call menu_GuildMembers OnJoinClicked");
+        Do("wait 3");
+        Do("call menu_Guild CloseMenu");
+        Do("call TrackingBadgeList BadgeClicked s_bounty");
+        Do("wait 1");
+        Assert.Contains("MenuManager/Menu_EventLeaderboardRewards(Clone)/m_GuildRankText: 1\n", Show());
+
+        // Opened again, the event has no rewards left to show.
+        Do("call Menu_LeaderboardEventRewards CloseMenu");
+        Do("call Menu_EventBounty CloseMenu");
+        Do("call TrackingBadgeList BadgeClicked s_bounty");
+        Do("wait 1");
+        Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_EventBounty));
+        Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_EventLeaderboardRewards));
     }
 
     [Fact]

@@ -71,7 +71,7 @@ public class LeaderboardTests : GameTest
         items[4].ButtonShowGuildPopup();
         Do("wait 3");
         Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_GuildMembers));
-        Assert.Contains("Menu_GuildMembers/guildMemberTransform/Brenna/pointsText: 1,500\n", Show());
+        Assert.Contains("Menu_GuildMembers(Clone)/guildMemberTransform/Brenna/pointsText: 1,500\n", Show());
         try
         {
             Assert.Equal(1500, LeaderboardEvent.GetCurrentEventPointsForUser(2));

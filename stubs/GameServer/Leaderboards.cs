@@ -22,6 +22,8 @@ namespace GameServer
         private readonly Dictionary<string, Dictionary<int, int>> m_EventPoints = new Dictionary<string, Dictionary<int, int>>();
         private readonly Dictionary<int, int> m_Trophies = new Dictionary<int, int>();
         private readonly Dictionary<int, HashSet<int>> m_SeasonClaims = new Dictionary<int, HashSet<int>>();
+        // The players whose rankings an ended event (by its scheduleItemID) delivered.
+        private readonly Dictionary<string, HashSet<int>> m_Deliveries = new Dictionary<string, HashSet<int>>();
 
         private void AddLeaderboardMessages()
         {
@@ -65,11 +67,15 @@ namespace GameServer
             return new JObject { { "IsRanked", index >= 0 && points > 0 }, { "Collected", false }, { "Rank", index + 1 }, { "Points", points } };
         }
 
-        // The event's player and guild rows and the player's and its guild's standing.
+        // The event's player and guild rows and the player's and its guild's standing. An event linked to a leaderboard
+        // (the same GSSchedule linkingId) is answered with that board's; its rankings count as collected once delivered.
         private JObject GetLeaderboardRanking(User user, JObject message)
         {
             Dictionary<int, int> points;
-            if (!m_EventPoints.TryGetValue((string)message["scheduleItemID"] ?? "", out points))
+            string id = (string)message["scheduleItemID"] ?? "";
+            JObject linked = m_Data.Rows("GSSchedule").FirstOrDefault(row => (string)row["scheduleItemID"] == id && (string)row["event_type"] != "LeaderboardEvent" && row["linkingId"] != null);
+            JObject board = linked == null ? null : m_Data.Rows("GSSchedule").FirstOrDefault(row => (string)row["event_type"] == "LeaderboardEvent" && (string)row["linkingId"] == (string)linked["linkingId"]);
+            if (!m_EventPoints.TryGetValue(board == null ? id : (string)board["scheduleItemID"], out points))
             {
                 return Error("no leaderboard");
             }
@@ -96,6 +102,16 @@ namespace GameServer
             int self = players.FindIndex(standing => standing.UserID == user.ID);
             reply["userRanking"] = Ranking(self, PointsOf(points, user.ID));
             reply["guildRanking"] = Ranking(InGuild(user) ? 0 : -1, guildPoints);
+            if (board != null)
+            {
+                if (!m_Deliveries.ContainsKey(id))
+                {
+                    m_Deliveries[id] = new HashSet<int>();
+                }
+                bool delivered = !m_Deliveries[id].Add(user.ID);
+                reply["userRanking"]["Collected"] = delivered;
+                reply["guildRanking"]["Collected"] = delivered;
+            }
             return reply;
         }
 
