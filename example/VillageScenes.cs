@@ -36,6 +36,7 @@ public static class VillageScenes
         { VillageManager.MenuType.Menu_OutOfCrowns, "menu_OutOfCrowns" },
         { VillageManager.MenuType.Menu_OutOfKitsuneChips, "menu_OutOfKitsuneChips" },
         { VillageManager.MenuType.Menu_OutOfPVEStamina, "menu_OutOfPVEStamina" },
+        { VillageManager.MenuType.Menu_PlayerProfile, "menu_PlayerProfile" },
         { VillageManager.MenuType.Menu_Pvp, "menu_Pvp" },
         { VillageManager.MenuType.Menu_PvpLeaderboard, "menu_PvpLeaderboard" },
         { VillageManager.MenuType.Menu_PvpVersus, "menu_PvpVersusMenu" },
@@ -450,7 +451,7 @@ public static class VillageScenes
         {
             return rewards.ButtonContinue;
         }
-        if (menu is menu_Mine || menu is menu_Challenge)
+        if (menu is menu_Mine || menu is menu_Challenge || menu is menu_PlayerProfile)
         {
             return ((GameMenu)menu).CloseMenu;
         }

@@ -317,6 +317,11 @@ public class ServerManager : Singleton<ServerManager>
         SendMSG("tieredGachaPick", Fields("eventID", eventID, "position", position), callback);
     }
 
+    public void SendMSG_getPlayerProfile(int userID, Action<ServerObj_Response> callback)
+    {
+        SendMSG("getPlayerProfile", Fields("playerID", userID), callback);
+    }
+
     public void SendMSG_GetLeaderboardRanking(string scheduleItemID, Action<ServerObj_Response> callback)
     {
         SendMSG("GetLeaderboardRanking", Fields("scheduleItemID", scheduleItemID), callback);

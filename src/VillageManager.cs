@@ -62,7 +62,8 @@ public class VillageManager : MonoBehaviour
         Menu_TieredGacha,
         Menu_EventSharedReward,
         Menu_EventMisc,
-        Menu_PvpVersus
+        Menu_PvpVersus,
+        Menu_PlayerProfile
     }
 
     public static readonly string VILLAGE_SCENE_BUNDLE = "scene_village";
@@ -446,11 +447,13 @@ public class VillageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows a player's profile. The profile popup is not among the game's files, so the request is
-    /// only logged.
+    /// Shows a player's profile (menu_PlayerProfile), fetched from the server by the player's id.
     /// </summary>
     public void OpenPlayerProfile(int userID)
     {
-        Debug.Log("VillageManager.OpenPlayerProfile() " + userID);
+        OpenMenu<menu_PlayerProfile>(MenuType.Menu_PlayerProfile, (menu_PlayerProfile menu) =>
+        {
+            menu.Setup(userID);
+        });
     }
 }

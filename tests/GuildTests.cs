@@ -118,6 +118,13 @@ public class GuildTests : GameTest
         modify.OnKickClicked();
         Do("wait 1");
         Assert.DoesNotContain(3, ServerMemberIDs());
+
+        // A member row's profile button opens the member's profile.
+        Array.Find(members.GetComponentsInChildren<GuildMemberItem>(true), item => item.GetMember().PlayerID == 2).OnClicked();
+        modify.OnProfileClicked();
+        Do("wait 1");
+        Assert.Contains("MenuManager/Menu_PlayerProfile/m_GuildName: Sample Guild\n", Show());
+        Assert.Contains("MenuManager/Menu_PlayerProfile/m_Username: Brenna\n", Show());
     }
 
     // Every row of the open gift screen: its title, and its counter when it stacks gifts.

@@ -29,6 +29,7 @@ namespace GameServer
         {
             SampleLeaderboards();
             m_UserMessages["GetLeaderboardRanking"] = GetLeaderboardRanking;
+            m_UserMessages["getPlayerProfile"] = GetPlayerProfile;
             m_UserMessages["GetEventPointsForGuildUsers"] = GetEventPointsForGuildUsers;
             m_UserMessages["getBigBrawlRankings"] = GetBigBrawlRankings;
             m_UserMessages["claimBigBrawlRewards"] = ClaimBigBrawlRewards;
@@ -112,6 +113,23 @@ namespace GameServer
                 reply["userRanking"]["Collected"] = delivered;
                 reply["guildRanking"]["Collected"] = delivered;
             }
+            return reply;
+        }
+
+        // A player's profile, an account's or a sample guild member's: its name, level and guild, as a users row.
+        private JObject GetPlayerProfile(User user, JObject message)
+        {
+            Standing player = Standings(id => 0).FirstOrDefault(standing => standing.UserID == ((int?)message["playerID"] ?? 0));
+            if (player == null)
+            {
+                return Error("no such player");
+            }
+            GuildState guild = m_Users.ContainsKey(player.UserID) ? GuildOf(m_Users[player.UserID]) : m_Guild;
+            JObject reply = Ok();
+            reply["users"] = new JArray(new JObject
+            {
+                { "userID", player.UserID }, { "username", player.Name }, { "level", player.Level }, { "guildName", guild == null ? null : guild.Info["name"] },
+            });
             return reply;
         }
 
