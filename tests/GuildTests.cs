@@ -144,28 +144,26 @@ public class GuildTests : GameTest
         Assert.Contains("listItem_GuildGifts(Clone)/giverText: Brenna\n", Show());
         Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
 
-        // Redeeming the stack redeems both chests: each gives its awakening gem.
-        listItem_GuildGifts chests = Array.Find(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts).GetComponentsInChildren<listItem_GuildGifts>(), row => row.GiftID == "gift_event_chest");
-        chests.OnRedeemClicked();
+        // The hero pack redeemed, the screen opened again is a new copy: the stack left, once.
+        Do("call listItem_GuildGifts OnRedeemClicked");
         Do("wait 2");
-        Assert.Equal(new[] { "Hero Pack" }, GiftRows());
-        Assert.Equal(2, Village.GetMenu<RewardSequenceScreen>(VillageManager.MenuType.Menu_RewardSequence).GetComponentsInChildren<listItem_GenericItem>().Length);
-        ServerObjects.ServerObj_Response gifts = null;
-        ServerManager.Instance.SendMSG_getGuildItem(resp => gifts = resp);
-        Assert.True(RunUntil(() => gifts != null, 5));
-        Assert.Equal(new[] { "gift_hero_pack" }, gifts.gGifts.ConvertAll(gift => gift.giftId).ToArray());
-        Assert.Single(BlitzHelper.currentUser.GuildGifts);
-
-        // Opened again, the screen is a new copy: the one gift left, once.
         Do("call RewardSequenceScreen ButtonContinue");
         Do("call menu_GuildGifts CloseMenu");
         Do("call menu_Guild OpenGuildItemMenu");
         Do("wait 2");
-        Assert.Equal(new[] { "Hero Pack" }, GiftRows());
+        Assert.Equal(new[] { "Event Chest x2" }, GiftRows());
 
-        // With the last gift redeemed the screen tells that there are none.
+        // Redeeming the stack redeems both chests: each gives its awakening gem.
         Do("call listItem_GuildGifts OnRedeemClicked");
         Do("wait 2");
+        Assert.Equal(2, Village.GetMenu<RewardSequenceScreen>(VillageManager.MenuType.Menu_RewardSequence).GetComponentsInChildren<listItem_GenericItem>().Length);
+        ServerObjects.ServerObj_Response gifts = null;
+        ServerManager.Instance.SendMSG_getGuildItem(resp => gifts = resp);
+        Assert.True(RunUntil(() => gifts != null, 5));
+        Assert.Empty(gifts.gGifts);
+        Assert.Empty(BlitzHelper.currentUser.GuildGifts);
+
+        // With the last gift redeemed the screen tells that there are none.
         GameObject none = Field<GameObject>(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts), "m_NoGifts");
         Assert.Empty(GiftRows());
         Assert.True(none.activeSelf);
