@@ -148,8 +148,8 @@ public class ServerManager : Singleton<ServerManager>
     }
 
     /// <summary>
-    /// A successful reply that carries balances (the whole currency, the new stamina amounts) or added
-    /// items updates the signed-in user before the caller reads it.
+    /// A successful reply that carries balances (the whole currency, added items and new item counts,
+    /// the new stamina amounts) updates the signed-in user before the caller reads it.
     /// </summary>
     private static void ApplyBalances(ServerObj_Response response, string source)
     {
@@ -162,6 +162,13 @@ public class ServerManager : Singleton<ServerManager>
             CurrencyManager.updateCurrency(response.currency, source);
         }
         BlitzHelper.currentUser.AddItems(response.itemsAdded);
+        if (response.items != null)
+        {
+            foreach (KeyValuePair<int, int> item in response.items)
+            {
+                BlitzHelper.currentUser.items[item.Key] = item.Value;
+            }
+        }
         if (response.stamina >= 0f)
         {
             Singleton<StaminaManager>.Instance.SetStamina(response.stamina);
@@ -340,6 +347,11 @@ public class ServerManager : Singleton<ServerManager>
     public void SendMSG_tieredGachaPick(string eventID, int position, Action<ServerObj_Response> callback)
     {
         SendMSG("tieredGachaPick", Fields("eventID", eventID, "position", position), callback);
+    }
+
+    public void SendMSG_getPlayerProfile(int userID, Action<ServerObj_Response> callback)
+    {
+        SendMSG("getPlayerProfile", Fields("playerID", userID), callback);
     }
 
     public void SendMSG_GetLeaderboardRanking(string scheduleItemID, Action<ServerObj_Response> callback)

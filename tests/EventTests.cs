@@ -38,7 +38,7 @@ public class EventTests : GameTest
         foreach (GSSchedule schedule in GSStaticData<GSSchedule>.data.Values)
         {
             GSEventBundle bundle = GSStaticData<GSEventBundle>.ByID(schedule.event_type.ToString());
-            if (bundle == null || schedule.event_type == GSSchedule.EventType.News)
+            if (bundle == null || schedule.event_type == GSSchedule.EventType.News || schedule.event_type == GSSchedule.EventType.LeaderboardEvent)
             {
                 continue;
             }
@@ -76,12 +76,12 @@ public class EventTests : GameTest
         Assert.Empty(new[] { "ChallengeEvent", "InvasionEvent", "BountyEvent", "ProgressionEvent", "ArenaChallengeEvent", "Mail", "ReadoutEvent",
             "RewardEvent", "DiceEvent", "TieredGacha", "TournamentEvent", "SharedRewardEvent", "misc" }.Except(opened));
 
-        // The rules: the challenge's bonus hero under its rules title.
+        // The rules, the challenge opened a second time: its one bonus hero under its rules title.
         Do("call TrackingBadgeList BadgeClicked s_challenge");
         Do("wait 0.5");
         string challenge = Show();
         Assert.Contains(ChallengeMenu + "m_CharacterRulesTitle: Bonus heroes\n", challenge);
-        Assert.Contains(ChallengeMenu + "m_CharacterRulesParent/m_EventRulesPrefab(Clone)/m_BonusText: Barbarian Barbarian x2\n", challenge);
+        Assert.Single(challenge.Split('\n'), line => line == ChallengeMenu + "m_CharacterRulesParent/m_EventRulesPrefab(Clone)/m_BonusText: Barbarian Barbarian x2");
     }
 
     [Fact]
@@ -119,9 +119,39 @@ public class EventTests : GameTest
     }
 
     [Fact]
+    public void J49_AnEndedEventLinkedToALeaderboard_ShowsItsRankRewardsOnce()
+    {
+        EnterVillage();
+        // A member of the sample guild, which ranks first on the leaderboard that the ended bounty links (lb_tournament).
+        Do("call VillageManager ButtonGuild");
+        Do("wait 2");
+        Do("type MenuManager/Menu_GuildHub/searchInput 1");
+        Do("press MenuManager/Menu_GuildHub/SearchButton");
+        Do("wait 2");
+        Do("call menu_GuildMembers OnJoinClicked");
+        Do("wait 3");
+        Do("call menu_Guild CloseMenu");
+        Do("call TrackingBadgeList BadgeClicked s_bounty");
+        Do("wait 1");
+        Assert.Contains("MenuManager/Menu_EventLeaderboardRewards(Clone)/m_GuildRankText: 1\n", Show());
+
+        // Opened again, the event has no rewards left to show.
+        Do("call Menu_LeaderboardEventRewards CloseMenu");
+        Do("call Menu_EventBounty CloseMenu");
+        Do("call TrackingBadgeList BadgeClicked s_bounty");
+        Do("wait 1");
+        Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_EventBounty));
+        Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_EventLeaderboardRewards));
+    }
+
+    [Fact]
     public void J53_TieredGacha_DealsSeededCards_BuysTheServersCardAtAPlace_ThenOffersAResupply()
     {
         EnterVillage();
+        // Opened a second time, the gacha deals its six cards once.
+        Do("call TrackingBadgeList BadgeClicked s_tiered_gacha");
+        Do("wait 0.5");
+        Do("call Menu_TieredGacha CloseMenu");
         Do("call TrackingBadgeList BadgeClicked s_tiered_gacha");
         Do("wait 0.5");
         Menu_TieredGacha menu = Object.FindObjectOfType<Menu_TieredGacha>();
@@ -162,6 +192,17 @@ public class EventTests : GameTest
         Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Resupply));
         Assert.Contains("MenuManager/Menu_Resupply/m_ItemName: Summon Key\n", Show());
         Assert.Contains("MenuManager/Menu_Resupply/m_AmountText: 1\n", Show());
+
+        // A Summon Key Pouch bought in the shop the resupply opens reaches the cards: the next card is bought.
+        Do("call Menu_Resupply ButtonShop");
+        Do("call menu_Shop ButtonTab deals");
+        Do("call menu_Shop ButtonBuy 90302");
+        Do("wait 1");
+        Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Resupply));
+        Assert.Contains("MenuManager/Menu_TieredGacha(Clone)/m_ResourceCount: 1\n", Show());
+        ((listItem_Card)cards[0].transform.parent.GetChild(1).GetComponent(typeof(listItem_Card))).Buy();
+        Do("wait 0.5");
+        Assert.Equal(new List<int> { 0, 1 }, BlitzHelper.currentUser.m_TieredGachaProgress["tg_lucky"].positions);
     }
 
     [Fact]

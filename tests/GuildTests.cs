@@ -42,9 +42,9 @@ public class GuildTests : GameTest
         EnterVillage();
         menu_Guild menu = OpenGuild();
         string show = Show();
-        Assert.Contains("Menu_Guild/guildName: Sample Guild\n", show);
-        Assert.Contains("Menu_Guild/memberCountText: <color=#04e0b9>3</color>/30\n", show);
-        Assert.Contains("Menu_Guild/titanLevelText: Lv 1\n", show);
+        Assert.Contains("Menu_Guild(Clone)/guildName: Sample Guild\n", show);
+        Assert.Contains("Menu_Guild(Clone)/memberCountText: <color=#04e0b9>3</color>/30\n", show);
+        Assert.Contains("Menu_Guild(Clone)/titanLevelText: Lv 1\n", show);
         Assert.Contains("guildChatMessagePrefab(Clone)/messageText: Welcome to the guild!\n", show);
 
         // The joining player leads the leaderless sample guild: its chat goes out and comes back as its own row.
@@ -72,27 +72,27 @@ public class GuildTests : GameTest
     }
 
     [Fact]
-    public void J48_TokenDonation_AddsTitanPointsByRarityAChestAndALevel()
+    public void J48_TokenDonation_OfAHeroNotOwned_AddsTitanPointsAChestALevelAndTheCoins()
     {
         EnterVillage();
-        OpenGuild();
-        // The new player's two paladin tokens (a rarity-2 hero): 2 points each (GSGuildDonation), so 4 points
-        // fill level 1's chest (every 2 points) and reach level 2 (4 exp).
-        ServerObjects.ServerObj_Response reply = null;
-        ServerManager.Instance.SendMSG_DonateTokens(208, 2, 295, resp => reply = resp);
-        Assert.True(RunUntil(() => reply != null, 5));
-        Assert.True(reply.success);
-        Assert.Equal(4, reply.donationData.points);
-        Assert.True(reply.donationData.chestAdded);
-        Assert.Equal(295, reply.donationData.chestTitanID);
-        Assert.Equal(4, reply.donationData.titan.exp);
-        Assert.Equal(2, reply.donationData.titan.level);
+        menu_Guild guild = OpenGuild();
+        // The new player's two paladin tokens (a rarity-2 hero it does not own): 2 points each (GSGuildDonation), so 4
+        // points fill level 1's chest (every 2 points) and reach level 2 (4 exp); 100 coins each.
+        Do("call menu_Guild DonateTokenClick");
+        Do("call DonationsPopup MoveDonator 8");
+        Do("press MenuManager/Menu_Guild(Clone)/donateTokenGO/m_DonateButton");
+        Do("press MenuManager/Menu_Guild(Clone)/donateTokenGO/m_DonateButton");
+        Do("wait 7");
+        Assert.Contains("Menu_Guild(Clone)/titanLevelText: Lv 2\n", Show());
+        Assert.Single(guild.chests);
 
-        // The tokens are spent: a third is refused.
-        reply = null;
-        ServerManager.Instance.SendMSG_DonateTokens(208, 1, 295, resp => reply = resp);
-        Assert.True(RunUntil(() => reply != null, 5));
-        Assert.False(reply.success);
+        // Opened again, the popup and the header show the balances of the reply: no paladin token, 1200 coins.
+        Do("call menu_Guild DonateTokenClose");
+        Do("call menu_Guild DonateTokenClick");
+        Assert.Equal(0, BlitzHelper.currentUser.items[208]);
+        string show = Show();
+        Assert.Contains("donateTokenGO/m_Coins: 1200\n", show);
+        Assert.Contains("VillageMain/txtCoins: 1200\n", show);
     }
 
     [Fact]
@@ -118,6 +118,13 @@ public class GuildTests : GameTest
         modify.OnKickClicked();
         Do("wait 1");
         Assert.DoesNotContain(3, ServerMemberIDs());
+
+        // A member row's profile button opens the member's profile.
+        Array.Find(members.GetComponentsInChildren<GuildMemberItem>(true), item => item.GetMember().PlayerID == 2).OnClicked();
+        modify.OnProfileClicked();
+        Do("wait 1");
+        Assert.Contains("MenuManager/Menu_PlayerProfile/m_GuildName: Sample Guild\n", Show());
+        Assert.Contains("MenuManager/Menu_PlayerProfile/m_Username: Brenna\n", Show());
     }
 
     // Every row of the open gift screen: its title, and its counter when it stacks gifts.
@@ -137,28 +144,26 @@ public class GuildTests : GameTest
         Assert.Contains("listItem_GuildGifts(Clone)/giverText: Brenna\n", Show());
         Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
 
-        // Opened again, the screen reuses its rows: the two event chests still stack on the second row.
+        // The hero pack redeemed, the screen opened again is a new copy: the stack left, once.
+        Do("call listItem_GuildGifts OnRedeemClicked");
+        Do("wait 2");
+        Do("call RewardSequenceScreen ButtonContinue");
         Do("call menu_GuildGifts CloseMenu");
         Do("call menu_Guild OpenGuildItemMenu");
         Do("wait 2");
-        Assert.Equal(new[] { "Hero Pack", "Event Chest x2" }, GiftRows());
+        Assert.Equal(new[] { "Event Chest x2" }, GiftRows());
 
         // Redeeming the stack redeems both chests: each gives its awakening gem.
-        listItem_GuildGifts chests = Array.Find(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts).GetComponentsInChildren<listItem_GuildGifts>(), row => row.GiftID == "gift_event_chest");
-        chests.OnRedeemClicked();
+        Do("call listItem_GuildGifts OnRedeemClicked");
         Do("wait 2");
-        Assert.Equal(new[] { "Hero Pack" }, GiftRows());
         Assert.Equal(2, Village.GetMenu<RewardSequenceScreen>(VillageManager.MenuType.Menu_RewardSequence).GetComponentsInChildren<listItem_GenericItem>().Length);
         ServerObjects.ServerObj_Response gifts = null;
         ServerManager.Instance.SendMSG_getGuildItem(resp => gifts = resp);
         Assert.True(RunUntil(() => gifts != null, 5));
-        Assert.Equal(new[] { "gift_hero_pack" }, gifts.gGifts.ConvertAll(gift => gift.giftId).ToArray());
-        Assert.Single(BlitzHelper.currentUser.GuildGifts);
+        Assert.Empty(gifts.gGifts);
+        Assert.Empty(BlitzHelper.currentUser.GuildGifts);
 
         // With the last gift redeemed the screen tells that there are none.
-        Do("call RewardSequenceScreen ButtonContinue");
-        Do("call listItem_GuildGifts OnRedeemClicked");
-        Do("wait 2");
         GameObject none = Field<GameObject>(Village.GetMenu<menu_GuildGifts>(VillageManager.MenuType.Menu_GuildGifts), "m_NoGifts");
         Assert.Empty(GiftRows());
         Assert.True(none.activeSelf);
@@ -173,20 +178,20 @@ public class GuildTests : GameTest
         Do("press MenuManager/Menu_GuildHub/TitanButton");
         Do("wait 2");
         string show = Show();
-        Assert.Contains("Menu_GuildGods/Titan295/selectedButton/Text: Selected\n", show);
-        Assert.Contains("Menu_GuildGods/Titan296/lockImage/Text: Locked\n", show);
-        Assert.Contains("Menu_GuildGods/Titan296/costText: 500\n", show);
+        Assert.Contains("Menu_GuildGods(Clone)/Titan295/selectedButton/Text: Selected\n", show);
+        Assert.Contains("Menu_GuildGods(Clone)/Titan296/lockImage/Text: Locked\n", show);
+        Assert.Contains("Menu_GuildGods(Clone)/Titan296/costText: 500\n", show);
 
         // The leader buys the marsh titan with 500 of its 1000 coins, then switches the guild to it.
-        Do("press MenuManager/Menu_GuildGods/Titan296/unlockButton");
+        Do("press MenuManager/Menu_GuildGods(Clone)/Titan296/unlockButton");
         Do("wait 2");
-        Assert.Contains("Menu_GuildGods/Titan296/switchButton/Text: Switch\n", Show());
+        Assert.Contains("Menu_GuildGods(Clone)/Titan296/switchButton/Text: Switch\n", Show());
         Assert.Equal(500, CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
-        Do("press MenuManager/Menu_GuildGods/Titan296/switchButton");
+        Do("press MenuManager/Menu_GuildGods(Clone)/Titan296/switchButton");
         Assert.Equal(296, Village.GetMenu<menu_GuildHub>(VillageManager.MenuType.Menu_GuildHub).SelectedTitanID);
         Do("press MenuManager/Menu_GuildHub/SaveButton");
         Do("wait 2");
-        Assert.Contains("Menu_Guild/titanName: TITAN OF THE MARSH\n", Show());
+        Assert.Contains("Menu_Guild(Clone)/titanName: TITAN OF THE MARSH\n", Show());
         ServerObjects.ServerObj_Response info = null;
         GuildManager.Instance.GetLocalGuildInfo(false, false, false, false, resp => info = resp);
         Assert.True(RunUntil(() => info != null, 5));
@@ -252,13 +257,26 @@ public class GuildTests : GameTest
         Do("press MenuManager/Menu_GuildHub/SearchButton");
         Do("wait 2");
         string show = Show();
-        Assert.Contains("Menu_GuildMembers/guildNameText: Closed Circle\n", show);
-        Assert.Contains("Menu_GuildMembers/guildType: TXT_SCRIPTS_GuildMembers_Private\n", show);
+        Assert.Contains("Menu_GuildMembers(Clone)/guildNameText: Closed Circle\n", show);
+        Assert.Contains("Menu_GuildMembers(Clone)/guildType: TXT_SCRIPTS_GuildMembers_Private\n", show);
 
         Do("call menu_GuildMembers OnJoinClicked");
         Do("wait 1");
         Do("call menu_GuildMembers CloseMenu");
         Assert.Equal("[2]", BlitzPlayerPrefs.GetString("PendingGuildIds"));
         Assert.Null(BlitzHelper.currentUser.guild);
+
+        // The detail screen opened again is a new copy: the open sample guild lists its own members and is joined.
+        Do("type MenuManager/Menu_GuildHub/searchInput 1");
+        Do("press MenuManager/Menu_GuildHub/SearchButton");
+        Do("wait 2");
+        Assert.Equal(2, Village.GetMenu<menu_GuildMembers>(VillageManager.MenuType.Menu_GuildMembers).GetComponentsInChildren<GuildMemberItem>().Length);
+        Do("call menu_GuildMembers OnJoinClicked");
+        Do("wait 3");
+        // The guild screen opened a second time shows its titan again.
+        Do("call menu_Guild CloseMenu");
+        Do("call VillageManager ButtonGuild");
+        Do("wait 2");
+        Assert.Contains("Menu_Guild(Clone)/titanName: TITAN OF THE DEEP\n", Show());
     }
 }

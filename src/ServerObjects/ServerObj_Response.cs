@@ -91,6 +91,8 @@ namespace ServerObjects
         public int[] keysAdded;
         /// <summary>The heroes the reply changed, by unit id, as the server now holds them.</summary>
         public Dictionary<int, Unit> units;
+        /// <summary>The new counts of the items the reply took or gave; null when the reply does not carry them.</summary>
+        public Dictionary<int, int> items;
 
         // Daily reward
         public int remainingSecsUntilNextDay;
