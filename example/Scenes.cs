@@ -181,7 +181,9 @@ public static class Scenes
         ui.skillActivationPanel.gameObject.SetActive(false);
 
         ui.battleOptionsMenu = Child<menu_BattleOptions>(canvas, "BattleOptions");
-        ButtonTo(ui.battleOptionsMenu.gameObject, "AutoBattle", () => menu_BattleOptions.ToggleAutoBattle(!menu_BattleOptions.IsAutoBattleOn()));
+        Toggle autoBattle = Child<Toggle>(ui.battleOptionsMenu.gameObject, "AutoBattle");
+        autoBattle.isOn = menu_BattleOptions.IsAutoBattleOn();
+        autoBattle.onValueChanged.AddListener(menu_BattleOptions.ToggleAutoBattle);
         ButtonTo(ui.battleOptionsMenu.gameObject, "GameSpeed", () => ui.battleOptionsMenu.ChangeGameSpeed((ui.battleOptionsMenu.GetGameSpeed() + 1) % ui.battleOptionsMenu.m_GameSpeeds.Length));
         ButtonTo(ui.battleOptionsMenu.gameObject, "Flee", ui.battleOptionsMenu.FleeNoQuestionsAsked);
 

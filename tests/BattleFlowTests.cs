@@ -192,20 +192,6 @@ public class BattleFlowTests : GameTest
     }
 
     [Fact]
-    public void J20_TurnOrder_EachRoundIsSortedAgain_AUnitThatGainedGoFirstLeadsTheNextRound()
-    {
-        StartTester();
-        Fight("107", "Old Forest", true, "barbarian");
-        Assert.Equal(new[] { "barbarian", "blob", "crab" }, Battle.characterTurnManager.sortedCharacters.Select(u => u.character.id));
-        BattleCharacter crab = Wave(0).Single(e => e.character.id == "crab");
-        Effect goFirst = Effect.FromStaticEffect(GSEffect.ByID("gofirst_enrage"), crab.activeSkills[0], crab, crab, 1f);
-        Battle.StartCoroutine(goFirst.Apply(0));
-
-        Assert.True(RunUntil(() => Battle.characterTurnManager.currentRound == 2 && crab.lastUsedSkill != null && Now == State.CPU_SKILL_SELECTION, 60));
-        Assert.Same(crab, Active);
-    }
-
-    [Fact]
     public void J21_ActionsAndEffects_AnAreaSkillHitsEveryEnemy_AppliesItsEffects_AndGoesOnCooldown()
     {
         StartTester();

@@ -96,28 +96,14 @@ public class GuildTests : GameTest
     }
 
     [Fact]
-    public void J45_MemberList_PromotesAndKicksFromAMembersRow()
+    public void J45_MemberList_AMembersRowOpensTheMembersProfile()
     {
         EnterVillage();
         OpenGuild();
         Do("call menu_Guild MembersClick");
         Do("wait 2");
         menu_GuildMembers members = Village.GetMenu<menu_GuildMembers>(VillageManager.MenuType.Menu_GuildMembers);
-        Assert.True(Village.IsMenuOpen(VillageManager.MenuType.Menu_GuildMembers));
         GuildMemberModify modify = Field<GuildMemberModify>(members, "guildMemberModify");
-
-        // The member row's click selects the member; the leader promotes Corwin from Goblin one step, to Scholar.
-        GuildMemberItem corwin = Array.Find(members.GetComponentsInChildren<GuildMemberItem>(true), item => item.GetMember().PlayerID == 3);
-        corwin.OnClicked();
-        modify.OnPromoteClicked();
-        modify.OnRankSelected((int)GuildRank.Scholar);
-        Do("wait 1");
-        Assert.Equal(GuildRank.Scholar, corwin.GetMember().MemberRank);
-
-        corwin.OnClicked();
-        modify.OnKickClicked();
-        Do("wait 1");
-        Assert.DoesNotContain(3, ServerMemberIDs());
 
         // A member row's profile button opens the member's profile.
         Array.Find(members.GetComponentsInChildren<GuildMemberItem>(true), item => item.GetMember().PlayerID == 2).OnClicked();

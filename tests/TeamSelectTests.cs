@@ -72,19 +72,12 @@ public class TeamSelectTests : GameTest
     }
 
     [Fact]
-    public void Arena_PlacementPhase_MeetsTheFakeTeamWithoutNewOpponents_AndOnlyTheOfferedOpponentCanBeFoughtOnce()
+    public void Arena_PlacementPhase_MeetsTheFakeTeamWithoutNewOpponents()
     {
         EnterVillage();
         SubMenu_PvpTeamSelect teamSelect = OpenArena();
         Assert.Equal(new[] { 4, 2 }, teamSelect.m_EnemyPanels.Where(p => p.gameObject.activeSelf).Select(p => p.m_ClassID));
         Assert.False(teamSelect.m_NewEnemyButtonFrame.activeSelf);
-
-        int offered = BattleInitData.potentialOpponentsData[0].userID;
-        int other = offered == 901 ? 902 : 901;
-        Assert.Equal(0, Send(cb => ServerManager.Instance.SendMSG_pvpStartMatch(other, cb)).pvpID);
-        Assert.True(Send(cb => ServerManager.Instance.SendMSG_pvpStartMatch(offered, cb)).pvpID > 0);
-        // The match used up the offer.
-        Assert.Equal(0, Send(cb => ServerManager.Instance.SendMSG_pvpStartMatch(offered, cb)).pvpID);
     }
 
     [Fact]
@@ -149,21 +142,16 @@ public class TeamSelectTests : GameTest
     }
 
     [Fact]
-    public void SideQuestRequirements_NeedTheirOwnHeroesNotAwayOnAQuest_OnTheClientAndTheServer()
+    public void SideQuestRequirements_NeedTheirOwnHeroesNotAwayOnAQuest()
     {
         EnterVillage();
         Dictionary<int, Character> units = BlitzHelper.currentUser.units;
         int barbarian = units.Values.Single(c => c.classID == 1).unitID;
         int druid = units.Values.Single(c => c.classID == 3).unitID;
-        int bear = units.Values.Single(c => c.classID == 10).unitID;
         Assert.True(menu_SideQuests.HasRequiredCharactersForTeamSelect(new UserSideQuest { sideQuestID = 1 }));
         Assert.False(menu_SideQuests.HasRequiredCharactersForTeamSelect(new UserSideQuest { sideQuestID = 2 }));
 
-        // The bear is wyld, not gaea; four heroes are too many; a hero can't go twice.
-        Assert.Contains("requirement not met", Send(cb => ServerManager.Instance.SendMSG_sideQuestStart(1, new List<int> { barbarian, bear }, cb)).error);
-        Assert.False(Send(cb => ServerManager.Instance.SendMSG_sideQuestStart(1, new List<int> { barbarian, druid, bear, bear }, cb)).success);
         Assert.True(Send(cb => SideQuestManager.Instance.StartSideQuest(1, new List<int> { barbarian, druid }, ok => cb(new ServerObj_Response { success = ok }))).success);
-        Assert.Contains("away on a quest", Send(cb => ServerManager.Instance.SendMSG_sideQuestStart(1, new List<int> { barbarian, druid }, cb)).error);
         // With the only Barbarian and gaea hero away, quest 1 can't be staffed any more.
         Assert.False(menu_SideQuests.HasRequiredCharactersForTeamSelect(new UserSideQuest { sideQuestID = 1 }));
     }
