@@ -310,6 +310,15 @@ public static class VillageScenes
             {
                 SideQuestMenu(sideQuests);
             }
+            if (component is menu_Pvp pvp)
+            {
+                // The season results screen inside the arena menu starts hidden; its rows carry their item component.
+                GameObject results = new GameObject("SeasonsLeaderboard", typeof(RectTransform));
+                results.SetActive(false);
+                results.transform.SetParent(go.transform, false);
+                pvp.m_SeasonsLeaderboard = results.AddComponent<subMenu_SeasonsLeaderboard>();
+                Field(pvp.m_SeasonsLeaderboard, "m_LeaderboardItemPrefab").SetValue(pvp.m_SeasonsLeaderboard, Engine.Prefab("listItem_SeasonsLeaderboard", typeof(RectTransform), typeof(LayoutElement), typeof(listItem_SeasonsLeaderboard)));
+            }
             if (component is menu_PvpLeaderboard pvpLeaderboard)
             {
                 // A season row carries its item component and the layout element it switches on.

@@ -34,8 +34,9 @@ public class BrawlManager : Singleton<BrawlManager>
 
     /// <summary>
     /// Passes the cached brawl while it runs, else asks the server; null when there is none.
+    /// onReply gets the server's successful reply (which may hold an ended brawl's results).
     /// </summary>
-    public void GetBrawl(Action<Brawl> onBrawl)
+    public void GetBrawl(Action<Brawl> onBrawl, Action<ServerObj_Response> onReply = null)
     {
         if (m_Brawl != null && m_Brawl.secondsUntilEnd > 0)
         {
@@ -46,6 +47,10 @@ public class BrawlManager : Singleton<BrawlManager>
         {
             m_Brawl = resp != null && resp.success ? resp.brawl : null;
             onBrawl(m_Brawl);
+            if (m_Brawl != null && onReply != null)
+            {
+                onReply(resp);
+            }
         });
     }
 

@@ -9,6 +9,10 @@ public class menu_Pvp : GameMenu
     public Button fightButton;
     public Text m_TrophyText;
     public Text m_RankText;
+    /// <summary>
+    /// The results screen after a brawl or a season, shown when the brawl reply holds them.
+    /// </summary>
+    public subMenu_SeasonsLeaderboard m_SeasonsLeaderboard;
 
     /// <summary>
     /// Loads the player's arena standing and opponents from the server.
@@ -26,7 +30,7 @@ public class menu_Pvp : GameMenu
             {
                 m_RankText.text = self.rank.ToString();
             }
-        });
+        }, m_SeasonsLeaderboard.Setup);
     }
 
     /// <summary>

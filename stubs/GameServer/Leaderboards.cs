@@ -33,6 +33,7 @@ namespace GameServer
             m_UserMessages["GetEventPointsForGuildUsers"] = GetEventPointsForGuildUsers;
             m_UserMessages["getBigBrawlRankings"] = GetBigBrawlRankings;
             m_UserMessages["claimBigBrawlRewards"] = ClaimBigBrawlRewards;
+            m_UserMessages["pvpGetBrawl"] = GetBrawl;
         }
 
         // The sample guild's members: points in every leaderboard event of the tables, and trophies.
@@ -189,6 +190,34 @@ namespace GameServer
                 { "IsRanked", true }, { "Collected", m_SeasonClaims.TryGetValue(seasonID, out claims) && claims.Contains(user.ID) },
                 { "Rank", index + 1 }, { "Points", PointsOf(m_Trophies, user.ID) },
             };
+        }
+
+        // The brawl running this week: the players by trophies, to the week's end. A result the player has waiting
+        // (an ended brawl's tier, rank, points and reward item) comes with it once, its item granted, beside the
+        // player's standing in the latest season, whose reward claimBigBrawlRewards gives.
+        private JObject GetBrawl(User user, JObject message)
+        {
+            const long week = 7 * 24 * 3600;
+            JArray users = new JArray();
+            foreach (JObject row in ((JArray)GetBigBrawlRankings(user, new JObject { { "count", int.MaxValue } })["leaderboardUsers"]).Cast<JObject>())
+            {
+                users.Add(row["user"]);
+            }
+            JObject reply = Ok();
+            reply["brawl"] = new JObject { { "users", users }, { "endTS", (Now() / week + 1) * week } };
+            JObject ended = user.Data["endedBrawl"] as JObject;
+            if (ended != null)
+            {
+                user.Data.Remove("endedBrawl");
+                int itemID = (int)ended["itemID"];
+                AddTo(Dict(user.Data, "items"), itemID, 1);
+                int seasonID = m_Data.Rows("GSBigTournamentWeekReward").Max(row => (int)row["seasonID"]);
+                reply["rank_info"] = new JObject { { "IsRanked", true }, { "Collected", false }, { "Rank", ended["rank"] }, { "Points", ended["points"] } };
+                reply["endedBrawl"] = new JObject { { "tier", ended["tier"] }, { "users", users } };
+                reply["itemsAdded"] = new JArray(new JObject { { "itemID", itemID }, { "quantity", 1 } });
+                reply["season"] = new JObject { { "ID", seasonID }, { "RankInfo", SeasonRanking(user, seasonID) } };
+            }
+            return reply;
         }
 
         // The latest season of GSBigTournamentWeekReward: its reward for the player's rank, once.
