@@ -310,6 +310,10 @@ public static class VillageScenes
             {
                 SideQuestMenu(sideQuests);
             }
+            if (component is menu_DraftDungeon draftDungeon)
+            {
+                DraftDungeonLeaderboard(go);
+            }
             if (component is menu_Pvp pvp)
             {
                 // The season results screen inside the arena menu starts hidden; its rows carry their item component.
@@ -330,6 +334,28 @@ public static class VillageScenes
                 Scenes.ButtonTo(go, "Close", close);
             }
         }
+    }
+
+    // The draft dungeon's leaderboard (hidden until its button opens it) and its row: five reward slots, the three
+    // rank medals, and a press that selects the row.
+    private static void DraftDungeonLeaderboard(GameObject menu)
+    {
+        GameObject board = new GameObject("Leaderboard", typeof(RectTransform));
+        board.SetActive(false);
+        board.transform.SetParent(menu.transform, false);
+        subMenu_DraftDungeonLeaderBoard leaderboard = board.AddComponent<subMenu_DraftDungeonLeaderBoard>();
+        Scenes.ButtonTo(menu, "LeaderboardButton", leaderboard.Open);
+        GameObject prefab = Engine.Prefab("ListItem_DDLeaderboardPanel", typeof(RectTransform), typeof(Button), typeof(ListItem_DDLeaderboardPanel));
+        ListItem_DDLeaderboardPanel row = prefab.GetComponent<ListItem_DDLeaderboardPanel>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject slot = new GameObject("Reward" + i, typeof(RectTransform));
+            slot.transform.SetParent(prefab.transform, false);
+            row.m_ItemRewards.Add(slot.AddComponent<listItem_GenericItem>());
+        }
+        row.m_RankIcons = new List<Sprite> { Resources.Load<Sprite>("rank_gold"), Resources.Load<Sprite>("rank_silver"), Resources.Load<Sprite>("rank_bronze") };
+        UnityEventTools.AddPersistentListener(prefab.GetComponent<Button>().onClick, row.OnPointerClick);
+        Field(leaderboard, "m_ItemPrefab").SetValue(leaderboard, prefab);
     }
 
     // The titan list: one row a guild titan (295, 296), each with its model's place, image and buttons, which

@@ -359,6 +359,11 @@ public class ServerManager : Singleton<ServerManager>
         SendMSG("GetLeaderboardRanking", Fields("scheduleItemID", scheduleItemID), callback);
     }
 
+    public void SendMSG_getDraftDungeonLeaderboard(Action<ServerObj_Response> callback)
+    {
+        SendMSG("getDraftDungeonLeaderboard", Fields(), callback);
+    }
+
     public void SendMSG_GetEventPointsForGuildUsers(string eventID, int guildID, Action<ServerObj_Response> callback)
     {
         SendMSG("GetEventPointsForGuildUsers", Fields("eventID", eventID, "guildID", guildID), callback);

@@ -1,6 +1,6 @@
 // The game server stand-in's leaderboards: the event leaderboards (players and guilds ranked by their
-// event points) and the season (world) leaderboard of the arena (players ranked by trophies), with the
-// season reward that a ranked player claims once. Points and trophies are kept in memory: the sample
+// event points), the draft dungeon's week (players by battles won) and the season (world) leaderboard of the
+// arena (players ranked by trophies), with the season reward that a ranked player claims once. Points and trophies are kept in memory: the sample
 // guild's members start with some (SampleLeaderboards), an account starts with none.
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +21,8 @@ namespace GameServer
         // Event points by event id, then by user id; trophies by user id; the users who claimed a season's reward.
         private readonly Dictionary<string, Dictionary<int, int>> m_EventPoints = new Dictionary<string, Dictionary<int, int>>();
         private readonly Dictionary<int, int> m_Trophies = new Dictionary<int, int>();
+        // Draft dungeon battles won this week by user id.
+        private readonly Dictionary<int, int> m_DungeonWins = new Dictionary<int, int>();
         private readonly Dictionary<int, HashSet<int>> m_SeasonClaims = new Dictionary<int, HashSet<int>>();
         // The players whose rankings an ended event (by its scheduleItemID) delivered.
         private readonly Dictionary<string, HashSet<int>> m_Deliveries = new Dictionary<string, HashSet<int>>();
@@ -34,6 +36,7 @@ namespace GameServer
             m_UserMessages["getBigBrawlRankings"] = GetBigBrawlRankings;
             m_UserMessages["claimBigBrawlRewards"] = ClaimBigBrawlRewards;
             m_UserMessages["pvpGetBrawl"] = GetBrawl;
+            m_UserMessages["getDraftDungeonLeaderboard"] = GetDraftDungeonLeaderboard;
         }
 
         // The sample guild's members: points in every leaderboard event of the tables, and trophies.
@@ -45,6 +48,8 @@ namespace GameServer
             }
             m_Trophies[2] = 1200;
             m_Trophies[3] = 800;
+            m_DungeonWins[2] = 12;
+            m_DungeonWins[3] = 5;
         }
 
         // The sample guild's members and the accounts, each once, highest points first (ties by id).
@@ -217,6 +222,26 @@ namespace GameServer
                 reply["itemsAdded"] = new JArray(new JObject { { "itemID", itemID }, { "quantity", 1 } });
                 reply["season"] = new JObject { { "ID", seasonID }, { "RankInfo", SeasonRanking(user, seasonID) } };
             }
+            return reply;
+        }
+
+        // The week's draft dungeon board: every player by battles won; one without wins is listed unranked (rank 0).
+        private JObject GetDraftDungeonLeaderboard(User user, JObject message)
+        {
+            List<Standing> players = Standings(id => PointsOf(m_DungeonWins, id));
+            JArray users = new JArray();
+            for (int i = 0; i < players.Count; i++)
+            {
+                bool member = m_Guild.Members.Any(m => (int)m["userID"] == players[i].UserID);
+                users.Add(new JObject
+                {
+                    { "index", i }, { "userID", players[i].UserID }, { "username", players[i].Name }, { "avatarID", 0 }, { "level", players[i].Level },
+                    { "guildName", member ? m_Guild.Info["name"] : null }, { "guildFlagID", member ? (int)m_Guild.Info["flag"] : -1 },
+                    { "points", players[i].Points }, { "rank", players[i].Points > 0 ? i + 1 : 0 },
+                });
+            }
+            JObject reply = Ok();
+            reply["users"] = users;
             return reply;
         }
 
