@@ -310,6 +310,19 @@ public static class VillageScenes
             {
                 SideQuestMenu(sideQuests);
             }
+            if (component is menu_DraftDungeon draftDungeon)
+            {
+                DraftDungeonLeaderboard(go);
+            }
+            if (component is menu_Pvp pvp)
+            {
+                // The season results screen inside the arena menu starts hidden; its rows carry their item component.
+                GameObject results = new GameObject("SeasonsLeaderboard", typeof(RectTransform));
+                results.SetActive(false);
+                results.transform.SetParent(go.transform, false);
+                pvp.m_SeasonsLeaderboard = results.AddComponent<subMenu_SeasonsLeaderboard>();
+                Field(pvp.m_SeasonsLeaderboard, "m_LeaderboardItemPrefab").SetValue(pvp.m_SeasonsLeaderboard, Engine.Prefab("listItem_SeasonsLeaderboard", typeof(RectTransform), typeof(LayoutElement), typeof(listItem_SeasonsLeaderboard)));
+            }
             if (component is menu_PvpLeaderboard pvpLeaderboard)
             {
                 // A season row carries its item component and the layout element it switches on.
@@ -321,6 +334,28 @@ public static class VillageScenes
                 Scenes.ButtonTo(go, "Close", close);
             }
         }
+    }
+
+    // The draft dungeon's leaderboard (hidden until its button opens it) and its row: five reward slots, the three
+    // rank medals, and a press that selects the row.
+    private static void DraftDungeonLeaderboard(GameObject menu)
+    {
+        GameObject board = new GameObject("Leaderboard", typeof(RectTransform));
+        board.SetActive(false);
+        board.transform.SetParent(menu.transform, false);
+        subMenu_DraftDungeonLeaderBoard leaderboard = board.AddComponent<subMenu_DraftDungeonLeaderBoard>();
+        Scenes.ButtonTo(menu, "LeaderboardButton", leaderboard.Open);
+        GameObject prefab = Engine.Prefab("ListItem_DDLeaderboardPanel", typeof(RectTransform), typeof(Button), typeof(ListItem_DDLeaderboardPanel));
+        ListItem_DDLeaderboardPanel row = prefab.GetComponent<ListItem_DDLeaderboardPanel>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject slot = new GameObject("Reward" + i, typeof(RectTransform));
+            slot.transform.SetParent(prefab.transform, false);
+            row.m_ItemRewards.Add(slot.AddComponent<listItem_GenericItem>());
+        }
+        row.m_RankIcons = new List<Sprite> { Resources.Load<Sprite>("rank_gold"), Resources.Load<Sprite>("rank_silver"), Resources.Load<Sprite>("rank_bronze") };
+        UnityEventTools.AddPersistentListener(prefab.GetComponent<Button>().onClick, row.OnPointerClick);
+        Field(leaderboard, "m_ItemPrefab").SetValue(leaderboard, prefab);
     }
 
     // The titan list: one row a guild titan (295, 296), each with its model's place, image and buttons, which
