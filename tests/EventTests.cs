@@ -26,8 +26,10 @@ public class EventTests : GameTest
         string show = Show();
         Assert.Contains(XpMenu + "m_Header: DOUBLE EXPERIENCE\n", show);
         Assert.Contains(XpMenu + "m_Desc: Heroes earn double experience in battle.\n", show);
-        // Main phase: the timer counts down to the schedule's end (days and hours checked; the seconds run on).
-        Assert.Contains(XpMenu + "m_TimerText: " + (int)xp.schedule.timeRemaining.TotalDays + "d " + xp.schedule.timeRemaining.Hours + "h ", show);
+        // Main phase: the timer counts down to the schedule's end (days and hours checked; the seconds run on, so the
+        // text may be of a few seconds before, across an hour's turn).
+        TimeSpan left = xp.schedule.timeRemaining;
+        Assert.Contains(new[] { left, left.Add(TimeSpan.FromSeconds(5)) }, t => show.Contains(XpMenu + "m_TimerText: " + (int)t.TotalDays + "d " + t.Hours + "h "));
     }
 
     [Fact]
