@@ -271,7 +271,7 @@ public static class Scenes
         manager.introTutorialCanvasPrefab = Engine.Prefab("IntroTutorialCanvas", typeof(RectTransform), typeof(Canvas));
         Engine.Prefab("Background", typeof(RectTransform), typeof(Image)).transform.SetParent(manager.introTutorialCanvasPrefab.transform, false);
         Engine.Prefab("TutorialPrefabScreen", typeof(RectTransform), typeof(TutorialPrefabScreen)).transform.SetParent(manager.introTutorialCanvasPrefab.transform, false);
-        manager.buttonGlowPrefab2 = Engine.Prefab("ButtonGlow", typeof(RectTransform), typeof(Image));
+        manager.buttonGlowPrefab2 = Engine.Prefab("ButtonGlow", typeof(RectTransform), typeof(Spine.Unity.SkeletonGraphic));
         manager.introTutorialCameraPrefab = Engine.Prefab("IntroTutorialCamera", typeof(Camera));
         manager.overlayCanvasPrefab = IntroTutorialOverlayPrefab();
         return prefab;

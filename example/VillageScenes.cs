@@ -96,8 +96,9 @@ public static class VillageScenes
             village.m_MapHeroWindows.m_Windows[i] = window.AddComponent<MapHeroWindows.HeroWindow>();
         }
         windows.SetActive(false);
-        Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
-        Scenes.ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
+        // The village buttons that tutorials lock carry the tutorial UI type the code names for them.
+        Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonShop);
+        Scenes.ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonArena);
         Scenes.ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
 
         // The bottom bar's buttons open the menus that have no opener in the code.
@@ -105,10 +106,12 @@ public static class VillageScenes
         bottom.transform.SetParent(root.transform, false);
         Field(village, "m_VillageBottom").SetValue(village, bottom);
         GameObject goals = Scenes.ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
+        goals.AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGoals);
         Scenes.ButtonTo(bottom, "ButtonMine", village.ButtonMine);
         Scenes.ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
-        Scenes.ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
+        Scenes.ButtonTo(bottom, "ButtonOptions", village.ButtonOptions).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonOptions);
         village.m_ButtonQuests = Scenes.ButtonTo(bottom, "ButtonQuests", village.ButtonSideQuests).GetComponent<Button>();
+        village.m_ButtonQuests.gameObject.AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonQuests);
         Scenes.ButtonTo(bottom, "ButtonGuild", village.ButtonGuild).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGuild);
 
         // The badges: the manager's two badge prefabs carry the Text that shows the count; the goals

@@ -270,9 +270,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 					ZoopAnimation.StartZoop(overlay.zoopTapToAttack.gameObject);
 					bool firstTap = false;
 
-					BattleManager.characterTapped characterTapped = delegate
+					BattleManager.characterTapped characterTapped = delegate(BattleCharacter target)
 					{
-						firstTap = true;
+						firstTap = !target.isHeroTeam;
 					};
 					// The tap handler is subscribed before character selection is unblocked, so
 					// the first tap can't be missed.

@@ -75,11 +75,34 @@ public class IntroTutorialOverlay : MonoBehaviour
     public void SetAllowedButtons(UITutorialType[] allowedButtons)
     {
         m_AllowedButtons = allowedButtons;
+        ApplyAllowedButtons();
     }
 
     public void ClearUITutorialRequiredTarget()
     {
         m_AllowedButtons = null;
+        ApplyAllowedButtons();
+    }
+
+    private void LateUpdate()
+    {
+        if (m_AllowedButtons != null)
+        {
+            ApplyAllowedButtons();
+        }
+    }
+
+    /// <summary>
+    /// While a step names its buttons, the overlay lets presses through to those alone: every other tutorial
+    /// controlled button is refused; once cleared, each takes its tutorial state again.
+    /// </summary>
+    private void ApplyAllowedButtons()
+    {
+        foreach (UITutorialStateHandler handler in FindObjectsOfType<UITutorialStateHandler>())
+        {
+            bool allowed = m_AllowedButtons == null || System.Array.IndexOf(m_AllowedButtons, handler.MyUIType) >= 0;
+            handler.SetInteractableState(allowed && Singleton<UITutorialStateManager>.Instance.IsEnabled(handler.MyUIType));
+        }
     }
 
     /// <summary>

@@ -16,6 +16,8 @@ public class PopupManager : MonoBehaviour
     private readonly List<GameObject> m_Popups = new List<GameObject>();
     private DB.StoryDB.BattleStory m_Story;
     private Action m_OnStoryComplete;
+    private GameObject m_StoryPopup;
+    private int m_StoryLine;
 
     public static PopupManager Instance()
     {
@@ -67,8 +69,7 @@ public class PopupManager : MonoBehaviour
     /// </summary>
     public void NewStoryPopup(DB.StoryDB.BattleStory story, Action onComplete, bool hideBattleUI = false)
     {
-        m_Story = story;
-        m_OnStoryComplete = onComplete;
+        OpenStory(story, onComplete, true);
     }
 
     /// <summary>
@@ -76,8 +77,7 @@ public class PopupManager : MonoBehaviour
     /// </summary>
     public void NewStoryPopup(DB.StoryDB.BattleStory story, bool closeOnEnd, bool hideBattleUI)
     {
-        m_Story = story;
-        m_OnStoryComplete = null;
+        OpenStory(story, null, closeOnEnd);
     }
 
     public void CloseStoryPopup()
@@ -85,9 +85,58 @@ public class PopupManager : MonoBehaviour
         Action onComplete = m_OnStoryComplete;
         m_Story = null;
         m_OnStoryComplete = null;
+        DestroyStory();
         if (onComplete != null)
         {
             onComplete();
+        }
+    }
+
+    /// <summary>
+    /// The "Story" popup: the current line's Speaker and Text, and a Next button that steps through the lines; past
+    /// the last line it closes the story (when closeOnEnd) or stays there until CloseStoryPopup.
+    /// </summary>
+    private void OpenStory(DB.StoryDB.BattleStory story, Action onComplete, bool closeOnEnd)
+    {
+        DestroyStory();
+        m_Story = story;
+        m_OnStoryComplete = onComplete;
+        m_StoryLine = 0;
+        m_StoryPopup = NewChild(transform, "Story", typeof(Image));
+        Text speaker = NewChild(m_StoryPopup.transform, "Speaker", typeof(Text)).GetComponent<Text>();
+        Text text = NewChild(m_StoryPopup.transform, "Text", typeof(Text)).GetComponent<Text>();
+        GameObject next = NewChild(m_StoryPopup.transform, "Next", typeof(Image), typeof(Button));
+        NewChild(next.transform, "Text", typeof(Text)).GetComponent<Text>().text = I2.Loc.ScriptLocalization.TXT_UI_Generic_OKAY;
+        Action showLine = () =>
+        {
+            DB.StoryDB.StoryLine line = story.lines[m_StoryLine];
+            speaker.text = I2.Loc.ScriptLocalization.Get(line.speaker);
+            text.text = I2.Loc.ScriptLocalization.Get(line.text);
+        };
+        next.GetComponent<Button>().onClick.AddListener(() =>
+        {
+            if (m_StoryLine + 1 < story.lines.Length)
+            {
+                m_StoryLine++;
+                showLine();
+            }
+            else if (closeOnEnd)
+            {
+                CloseStoryPopup();
+            }
+        });
+        if (story.lines != null && story.lines.Length > 0)
+        {
+            showLine();
+        }
+    }
+
+    private void DestroyStory()
+    {
+        if (m_StoryPopup != null)
+        {
+            m_StoryPopup.SetActive(false);
+            Destroy(m_StoryPopup);
         }
     }
 

@@ -180,6 +180,8 @@ public class VillageManager : MonoBehaviour
         }
         MenuManager.Get().Initialize();
         m_IsReady = true;
+        // The conditional tutorials are checked once the village is ready after each entry.
+        IntroTutorialManager.pendingConditionalCheck = true;
         SetTopVisible(true);
         if (m_villageMain != null)
         {
