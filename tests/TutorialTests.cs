@@ -61,8 +61,11 @@ public class TutorialTests : GameTest, IDisposable
         Assert.Equal("barbarian", Assert.Single(BattleManager.Instance().characterManager.heroes.Values).character.id);
         Assert.Empty(BlitzHelper.currentUser.keys.Keys.Intersect(IntroTutorialManager.checkpointKeys.Values));
 
-        // Wave 1: the tap that the overlay asks for attacks; wave 2: the enemy arrows ask for a tap on the enemy, which
+        // Wave 1: a tap on the own hero is not the tap that the overlay asks for; the tap on the enemy attacks; wave 2: the enemy arrows ask for a tap on the enemy, which
         // attacks with the skill the tutorial picked; then a tap a turn until the battle is over.
+        Do("call BattleManager charClicked \"char barbarian H0\"");
+        Do("wait 2");
+        Assert.True(Overlay.tapToAttack.activeSelf);
         Do("call BattleManager charClicked \"char blob E0.0\"");
         Assert.True(RunUntil(() => Overlay.SelectEnemiesArrows.activeSelf, 30));
         for (int turn = 0; turn < 4 && !BattleManager.IsBattleOver(); turn++)
@@ -77,8 +80,12 @@ public class TutorialTests : GameTest, IDisposable
         Assert.True(BattleInitData.lastBattleWon);
         Assert.True(IntroTutorialManager.isTutorial);
         Assert.True(Locked());
+        // The speech's step allows the goals button alone: the shop, though its tutorial state is on, is refused.
+        Assert.Contains("PopupManager/Story/Text: TUT_Welcome_Village", Show());
+        Assert.StartsWith("press: no active", Host.Execute("press VillageManager/VillageMain/ButtonShop"));
+        Assert.True(GameObject.Find("ButtonGoals").GetComponent<Button>().interactable);
 
-        Do("call PopupManager CloseStoryPopup");
+        Do("press PopupManager/Story/Next");
         Assert.True(RunUntil(() => IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 30));
         Assert.True(Enabled());
         AssertIntroKeys();
@@ -105,6 +112,27 @@ public class TutorialTests : GameTest, IDisposable
         Do("call StartSceneManager RestartGame");
         Assert.True(RunUntil(() => LoginManager.loggedIn && BlitzHelper.currentUser != null, 60));
         Assert.True(BlitzHelper.currentUser.keys.ContainsKey(169));
+    }
+
+    [Fact]
+    public void J42_FirstDefeat_StartsOnTheVillageEntryAfterALostMapBattle()
+    {
+        Start();
+        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && BlitzHelper.currentUser.keys.ContainsKey(169), 60));
+        Do("call VillageManager OpenMenu Menu_Map");
+        Do("wait 1");
+        Do("call menu_Map ButtonMission 0");
+        Do("call MapHeroPanel ButtonTapped");
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => BattleManager.Instance() != null, 60));
+        Do("wait 10");
+        Do("press BattleUI/BattleOptions/Flee");
+
+        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.isTutorial, 60));
+        Assert.Contains("PopupManager/Story/Text: TUT_First_Defeat", Show());
+        Do("press PopupManager/Story/Next");
+        Assert.True(RunUntil(() => !IntroTutorialManager.isTutorial, 10));
+        Assert.True(BlitzHelper.currentUser.keys.ContainsKey(168));
     }
 
     [Fact]
