@@ -1,5 +1,5 @@
 // The host's part: what Unity itself does to start and drive the game, and the commands a person (or a test) uses
-// to play it: frames N, wait SECONDS, press PATH, call TYPE METHOD [ARGS...], type PATH TEXT, show, quit.
+// to play it: frames N, wait SECONDS, press PATH, call TYPE[@PATH] METHOD [ARGS...], type PATH TEXT, show, quit.
 // A PATH is a GameObject's path from its root, '/'-separated, as GameObject.Find takes it.
 using System;
 using System.Collections.Generic;
@@ -192,7 +192,9 @@ public static class Host
             output.AppendLine("call: TYPE METHOD [ARGS...]");
             return;
         }
-        System.Type type = FindType(words[0]);
+        // TYPE@PATH: the component of that type at that path, where several of the type are on screen.
+        string[] typeAt = words[0].Split(new[] { '@' }, 2);
+        System.Type type = FindType(typeAt[0]);
         if (type == null)
         {
             output.AppendLine("call: no type " + words[0]);
@@ -200,6 +202,11 @@ public static class Host
         }
         List<string> args = words.GetRange(2, words.Count - 2);
         Object target = typeof(Object).IsAssignableFrom(type) ? Object.FindObjectOfType(type) : null;
+        if (typeAt.Length > 1)
+        {
+            List<GameObject> found = FindAll(typeAt[1]);
+            target = found.Count > 0 ? found[0].GetComponent(type) : null;
+        }
         PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
         if (target == null && instance != null && instance.PropertyType == type)
         {

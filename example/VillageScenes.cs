@@ -130,6 +130,14 @@ public static class VillageScenes
         Field(handler, "m_AssociatedCategories").SetValue(handler, new[] { InGameNotificationManager.NotificationCategory.DailyGoal, InGameNotificationManager.NotificationCategory.Achievement });
     }
 
+    // A hero tile of the team pickers; its button calls the tile's tap handler, as the prefab wires it.
+    private static MapHeroPanel HeroTile()
+    {
+        MapHeroPanel tile = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(Image), typeof(Button), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(tile.GetComponent<Button>().onClick, tile.ButtonTapped);
+        return tile;
+    }
+
     // An inactive badge prefab whose Text shows the count.
     private static GameObject Badge(GameObject parent, string name)
     {
@@ -198,9 +206,13 @@ public static class VillageScenes
                 picker.transform.SetParent(go.transform, false);
                 map.heroPicker = picker.AddComponent<subMenu_HeroPicker>();
                 // The hero and enemy tiles, and the hero list's content laid out by a UILayout.
-                map.heroPicker.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+                map.heroPicker.m_UnitPanelPrefab = HeroTile();
                 map.heroPicker.m_EnemyPanelPrefab = Engine.Prefab("EnemyPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
                 map.heroPicker.m_ScrollRect = HeroList(picker);
+                // The tile that follows the finger while a hero is dragged to a slot.
+                GameObject dragTile = new GameObject("m_DraggableUnitTile", typeof(RectTransform), typeof(SimpleCharacterPortrait));
+                dragTile.transform.SetParent(picker.transform, false);
+                map.heroPicker.m_DraggableUnitTile = dragTile.GetComponent<SimpleCharacterPortrait>();
                 map.heroPicker.m_OpponentProperties = new Image[5];
                 map.heroPicker.m_FriendIcons = new Image[4];
                 for (int i = 0; i < 5; i++)
@@ -364,7 +376,7 @@ public static class VillageScenes
         GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
         start.transform.SetParent(go.transform, false);
         teamSelect.m_StartGameButton = start.GetComponent<Button>();
-        teamSelect.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        teamSelect.m_UnitPanelPrefab = HeroTile();
         ScaleBounce emptyMarks = go.GetComponent<ScaleBounce>();
         emptyMarks.m_TargetTransforms = new Transform[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
         teamSelect.m_SelectedPanels = new MapHeroPanel[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
@@ -415,7 +427,7 @@ public static class VillageScenes
         GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
         start.transform.SetParent(go.transform, false);
         teamSelect.m_StartGameButton = start.GetComponent<Button>();
-        teamSelect.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        teamSelect.m_UnitPanelPrefab = HeroTile();
         teamSelect.m_PlayerUnits = new MapHeroPanel[submenu_sideQuestTeamSelect.MAX_SELECTABLE_UNITS];
         for (int i = 0; i < teamSelect.m_PlayerUnits.Length; i++)
         {

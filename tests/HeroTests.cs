@@ -100,6 +100,8 @@ public class HeroTests : TableTest
 /// </summary>
 public class HeroVillageTests : GameTest
 {
+    private const string Tile = "MenuManager/Menu_Map/heroPicker/m_ScrollRect/Content/MapHeroPanel(Clone)";
+
     [Fact]
     public void J27_MapMission_HeroPickerFillsSlotsByTap_CountsTeamPower_LocksTheFourthSlot_AndStartsTheBattle()
     {
@@ -114,9 +116,13 @@ public class HeroVillageTests : GameTest
 
         MapHeroPanel[] heroes = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null).ToArray();
         Assert.Equal(4, heroes.Length);
-        foreach (MapHeroPanel hero in heroes)
+        // The first hero dragged (released at once: over the first slot), the others pressed; the fourth slot is locked.
+        Do("call MapHeroPanel@" + Tile + " ButtonDragStarted");
+        Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 1/4", Show());
+        Assert.Equal(heroes[0].GetCharacter().unitID, Field<int[]>(UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>(), "m_SelectedUnits")[0]);
+        for (int i = 1; i < heroes.Length; i++)
         {
-            hero.ButtonTapped();
+            Do("press " + Tile);
         }
         Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 3/4", Show());
         heroes = heroes.Take(3).ToArray();

@@ -53,10 +53,11 @@ namespace UnityEngine
 
         private static object CopyValue(object value, Dictionary<Object, Object> map)
         {
-            // Listeners added by code are not serialized: a copied event starts without them.
-            if (value is Events.UnityEventBase)
+            // Listeners added by code are not serialized: a copied event starts without them, with its persistent calls.
+            Events.UnityEventBase unityEvent = value as Events.UnityEventBase;
+            if (unityEvent != null)
             {
-                return Activator.CreateInstance(value.GetType());
+                return unityEvent.CopyPersistent(target => target is Object ? CopyValue(target, map) : target);
             }
             Object o = value as Object;
             if (!ReferenceEquals(o, null))
