@@ -58,6 +58,14 @@ public class BrawlManager : Singleton<BrawlManager>
     }
 
     /// <summary>
+    /// Asks the server for the opponent on offer (a first one when none is); free, unlike a new opponent.
+    /// </summary>
+    public void FindOpponent(Action<ServerObj_Response> onResponse)
+    {
+        ServerManager.Instance.SendMSG_pvpFindOpponent(onResponse);
+    }
+
+    /// <summary>
     /// Coins for the next new opponent: the first refresh of the day is free, then each one
     /// costs GSProperties "pvp new opponent cost" more than the last.
     /// </summary>

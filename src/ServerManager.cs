@@ -346,6 +346,11 @@ public class ServerManager : Singleton<ServerManager>
         SendMSG("pvpNewOpponent", Fields(), callback);
     }
 
+    public void SendMSG_pvpFindOpponent(Action<ServerObj_Response> callback)
+    {
+        SendMSG("pvpFindOpponent", Fields(), callback);
+    }
+
     // Side quests
 
     public void SendMSG_sideQuestGetQuests(Action<ServerObj_Response> callback)

@@ -30,13 +30,13 @@ public class menu_Pvp : GameMenu
     }
 
     /// <summary>
-    /// Finds an opponent; when one is found the versus screen opens with the team select on it.
+    /// Finds the opponent on offer; when one is found the versus screen opens with the team select on it.
     /// </summary>
     public void ButtonFight()
     {
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
         Singleton<LoadingManager>.Instance.EnableInputBlocker();
-        Singleton<BrawlManager>.Instance.NewOpponent(OnMatchFound);
+        Singleton<BrawlManager>.Instance.FindOpponent(OnMatchFound);
     }
 
     private void OnMatchFound(ServerObjects.ServerObj_Response response)

@@ -80,6 +80,17 @@ public class TeamSelectTests : GameTest
         Assert.False(teamSelect.m_NewEnemyButtonFrame.activeSelf);
 
         int offered = BattleInitData.potentialOpponentsData[0].userID;
+        // Opening the versus screen again meets the opponent on offer, free.
+        long coins = CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins);
+        for (int i = 0; i < 3; i++)
+        {
+            Do("call VillageManager CloseMenu Menu_PvpVersus");
+            Do("wait 1");
+            Do("press MenuManager/Menu_Pvp/fightButton");
+            Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_PvpVersus), 5));
+        }
+        Assert.Equal(coins, CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
+        Assert.Equal(offered, BattleInitData.potentialOpponentsData[0].userID);
         int other = offered == 901 ? 902 : 901;
         Assert.Equal(0, Send(cb => ServerManager.Instance.SendMSG_pvpStartMatch(other, cb)).pvpID);
         Assert.True(Send(cb => ServerManager.Instance.SendMSG_pvpStartMatch(offered, cb)).pvpID > 0);

@@ -16,6 +16,7 @@ namespace GameServer
             m_UserMessages["sideQuestGetQuests"] = (user, message) => SideQuestReply(user);
             m_UserMessages["sideQuestStart"] = SideQuestStart;
             m_UserMessages["pvpNewOpponent"] = PvpNewOpponent;
+            m_UserMessages["pvpFindOpponent"] = PvpFindOpponent;
             m_UserMessages["pvpSetPVPDefender"] = PvpSetDefender;
             m_UserMessages["pvpStartMatch"] = (user, message) => StartMatch(user, message, false);
             m_UserMessages["tournamentStartMatch"] = (user, message) => StartMatch(user, message, true);
@@ -96,7 +97,26 @@ namespace GameServer
                 arena.RefreshCount++;
                 reply["currency"] = Dict(user.Data, "currency").DeepClone();
             }
-            User opponent = candidates[m_Random.Next(candidates.Count)];
+            return Offer(arena, candidates[m_Random.Next(candidates.Count)], reply);
+        }
+
+        /// <summary>
+        /// The opponent the arena's versus screen opens with: the one still on offer, else a first one; never charged.
+        /// </summary>
+        private JObject PvpFindOpponent(User user, JObject message)
+        {
+            Arena arena = ArenaOf(user);
+            User offered;
+            if (arena.OpponentID != 0 && m_Users.TryGetValue(arena.OpponentID, out offered))
+            {
+                return Offer(arena, offered, Ok());
+            }
+            arena.OpponentID = 0;
+            return PvpNewOpponent(user, message);
+        }
+
+        private JObject Offer(Arena arena, User opponent, JObject reply)
+        {
             arena.OpponentID = opponent.ID;
             reply["oppData"] = new JArray(OpponentData(opponent));
             reply["refreshCount"] = arena.RefreshCount;
