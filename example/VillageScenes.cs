@@ -436,6 +436,12 @@ public static class VillageScenes
             teamSelect.m_PlayerUnits[i] = slot.AddComponent<MapHeroPanel>();
         }
         teamSelect.m_ScrollRect = HeroList(go);
+        // The quest's story label holds two lines of about thirty characters.
+        GameObject story = new GameObject("m_StoryText", typeof(RectTransform), typeof(Text));
+        story.transform.SetParent(go.transform, false);
+        story.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 50f);
+        story.GetComponent<Text>().fontSize = 20;
+        Field(teamSelect, "m_StoryText").SetValue(teamSelect, story.GetComponent<Text>());
         go.SetActive(false);
     }
 

@@ -135,6 +135,8 @@ public class TeamSelectTests : GameTest
         Character druid = BlitzHelper.currentUser.units.Values.Single(c => c.classID == 3);
         string shown = Show();
         Assert.Contains("TeamSelect/m_QuestTitleText: The Lost Caravan", shown);
+        // The story cut at the last space within what its label holds (two lines of 30 characters).
+        Assert.Contains("TeamSelect/m_StoryText: A merchant caravan vanished on the forest road. Find it...", shown);
         // The required Barbarian is placed at once; the two other slots wait.
         Assert.Contains("TeamSelect/m_PowerText: " + Mathf.RoundToInt(barbarian.displayPower), shown);
         Assert.False(teamSelect.m_PlayerUnits[3].gameObject.activeSelf);

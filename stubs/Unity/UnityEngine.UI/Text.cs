@@ -32,10 +32,21 @@ namespace UnityEngine.UI
             {
                 if (m_TextCache == null)
                 {
-                    m_TextCache = new TextGenerator(() => m_Text);
+                    m_TextCache = new TextGenerator(() => m_Text, Capacity);
                 }
                 return m_TextCache;
             }
+        }
+
+        // The characters that fit the label's rect at the rough measure below; -1 for a label with no size.
+        private int Capacity()
+        {
+            RectTransform rt = transform as RectTransform;
+            if (rt == null || rt.rect.width <= 0f || rt.rect.height <= 0f)
+            {
+                return -1;
+            }
+            return Mathf.FloorToInt(rt.rect.width / (m_FontSize * 0.5f)) * Mathf.FloorToInt(rt.rect.height / (m_FontSize * 1.2f));
         }
 
         // A rough measure without a font: half the font size per character, one line.

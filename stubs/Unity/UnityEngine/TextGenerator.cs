@@ -1,13 +1,16 @@
-// Stand-in for the Unity engine: UnityEngine.TextGenerator, what laid out a Text (no layout: every character counts as visible).
+// Stand-in for the Unity engine: UnityEngine.TextGenerator, what laid out a Text. No font: the visible characters are
+// those that fit the label's size at the rough measure of Text (a label with no size shows its whole text).
 namespace UnityEngine
 {
     public sealed class TextGenerator
     {
         private readonly System.Func<string> m_Text;
+        private readonly System.Func<int> m_Capacity;
 
-        internal TextGenerator(System.Func<string> text)
+        internal TextGenerator(System.Func<string> text, System.Func<int> capacity)
         {
             m_Text = text;
+            m_Capacity = capacity;
         }
 
         public int characterCount
@@ -15,9 +18,15 @@ namespace UnityEngine
             get { string t = m_Text(); return t == null ? 0 : t.Length + 1; }
         }
 
+        /// <summary>What fits the label: its capacity, or the text's length when the label has no size.</summary>
         public int characterCountVisible
         {
-            get { string t = m_Text(); return t == null ? 0 : t.Length; }
+            get
+            {
+                int capacity = m_Capacity();
+                string t = m_Text();
+                return capacity >= 0 ? capacity : t == null ? 0 : t.Length;
+            }
         }
     }
 }
