@@ -185,6 +185,14 @@ public static class Scenes
         ui.battleOverPanel.transform.SetParent(canvas.transform, false);
         ui.battleOverText = Child<Text>(ui.battleOverPanel, "Result");
         ButtonTo(ui.battleOverPanel, "Continue", ui.ContinuePressed);
+        // A won battle's hero rows, and the level-up popup: its okay counts up the gains, its close goes on.
+        ui.heroRewardRows = Child<RectTransform>(ui.battleOverPanel, "HeroRows");
+        ui.levelUpPopup = Child<submenu_LevelUp>(canvas, "LevelUpPopup");
+        ButtonTo(ui.levelUpPopup.gameObject, "Okay", ui.levelUpPopup.ButtonOkay);
+        ButtonTo(ui.levelUpPopup.gameObject, "Close", ui.levelUpPopup.CloseMenu);
+        ui.levelUpPopup.gameObject.SetActive(false);
+        // The arena's shared art (the level-up banner's icon).
+        Root<PVPManager>("PVPManager");
         ui.battleOverPanel.SetActive(false);
 
         ui.draftDungeonMenu = Child<BattleUIManager.DraftDungeonBattleMenu>(canvas, "DraftDungeonMenu");

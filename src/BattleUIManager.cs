@@ -21,6 +21,14 @@ public class BattleUIManager : MonoBehaviour
     public Text skillActivationText;
     public GameObject battleOverPanel;
     public Text battleOverText;
+    /// <summary>
+    /// Where the battle-over panel of a won battle lists a row per hero with its gain of experience.
+    /// </summary>
+    public Transform heroRewardRows;
+    /// <summary>
+    /// Shown after the rows for each hero that reached a new level, one after the other.
+    /// </summary>
+    public submenu_LevelUp levelUpPopup;
     public float skillActivationDuration = 1.0f;
     public float waveIndicatorDuration = 1.5f;
     /// <summary>
@@ -278,8 +286,13 @@ public class BattleUIManager : MonoBehaviour
             return;
         }
         int wave = BattleManager.Instance() != null ? BattleManager.Instance().currentWave : 0;
+        List<int> expBefore = usedHeroes.ConvertAll(x => x.character.GetExperience());
         ServerManager.Instance.SendMSG_battleOver(playerWin, new ServerObjects.FriendshipObj[0], null, null, wave, delegate (ServerObjects.ServerObj_Response response)
         {
+            if (playerWin && response.success)
+            {
+                StartCoroutine(ShowHeroRewards(usedHeroes, expBefore));
+            }
             BattleOverData.AddItemsFromResponse(response);
             if (response.curAdded != null)
             {
@@ -287,6 +300,34 @@ public class BattleUIManager : MonoBehaviour
             }
             BattleManager.RewardsReceived(response, playerWin);
         });
+    }
+
+    /// <summary>
+    /// The row of each hero with its gain of the battle's experience (BattleDB's rewards, what the server grants each
+    /// hero that fought); after the rows' gain, the level-up popup of each hero that levelled, each closed before the next.
+    /// </summary>
+    private IEnumerator ShowHeroRewards(List<BattleCharacter> heroes, List<int> expBefore)
+    {
+        DB.BattleDB.BattleRewardObj rewards = DB.BattleDB.GetBattleRewards(BattleInitData.GetBattleID());
+        int gain = rewards != null ? rewards.userExp : 0;
+        List<int> levelled = new List<int>();
+        for (int i = 0; i < heroes.Count; i++)
+        {
+            Character hero = heroes[i].character;
+            listItem_RewardUnit row = listItem_RewardUnit.Instantiate(hero, expBefore[i], expBefore[i] + gain);
+            row.transform.SetParent(heroRewardRows, false);
+            row.StartAnim();
+            if (Mathf.Min(GSLevelExperience.levelFromExperience(hero.rarity, expBefore[i] + gain), hero.maxLevel) > GSLevelExperience.levelFromExperience(hero.rarity, expBefore[i]))
+            {
+                levelled.Add(i);
+            }
+        }
+        yield return new WaitForSeconds(1f);
+        foreach (int i in levelled)
+        {
+            levelUpPopup.ShowLevelUp(heroes[i].character, heroes[i].battleChar.GetAnimator().gameObject, expBefore[i], expBefore[i] + gain);
+            yield return new WaitWhile(() => levelUpPopup.gameObject.activeSelf);
+        }
     }
 
     private IEnumerator ContinueAfter(float seconds)
