@@ -338,6 +338,17 @@ public static class Host
                 {
                     values[i] = Enum.Parse(t, args[i], true);
                 }
+                else if (t == typeof(Character))
+                {
+                    // A hero of the player, by its unit id.
+                    values[i] = BlitzHelper.currentUser.units[int.Parse(args[i], CultureInfo.InvariantCulture)];
+                }
+                else if (t == typeof(Skill))
+                {
+                    // A skill of a hero of the player: UNITID:INDEX.
+                    string[] skill = args[i].Split(':');
+                    values[i] = BlitzHelper.currentUser.units[int.Parse(skill[0], CultureInfo.InvariantCulture)].skills[int.Parse(skill[1], CultureInfo.InvariantCulture)];
+                }
                 else
                 {
                     values[i] = System.Convert.ChangeType(args[i], t, CultureInfo.InvariantCulture);
