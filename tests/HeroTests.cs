@@ -100,8 +100,6 @@ public class HeroTests : TableTest
 /// </summary>
 public class HeroVillageTests : GameTest
 {
-    private const string Tile = "MenuManager/Menu_Map/heroPicker/m_ScrollRect/Content/MapHeroPanel(Clone)";
-
     [Fact]
     public void J27_MapMission_HeroPickerFillsSlotsByTap_CountsTeamPower_LocksTheFourthSlot_AndStartsTheBattle()
     {
@@ -117,12 +115,12 @@ public class HeroVillageTests : GameTest
         MapHeroPanel[] heroes = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null).ToArray();
         Assert.Equal(4, heroes.Length);
         // The first hero dragged (released at once: over the first slot), the others pressed; the fourth slot is locked.
-        Do("call MapHeroPanel@" + Tile + " ButtonDragStarted");
+        heroes[0].ButtonDragStarted();
         Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 1/4", Show());
         Assert.Equal(heroes[0].GetCharacter().unitID, Field<int[]>(UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>(), "m_SelectedUnits")[0]);
-        for (int i = 1; i < heroes.Length; i++)
+        foreach (MapHeroPanel hero in heroes.Skip(1))
         {
-            Do("press " + Tile);
+            hero.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
         Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 3/4", Show());
         heroes = heroes.Take(3).ToArray();
@@ -139,6 +137,25 @@ public class HeroVillageTests : GameTest
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.Equal(heroes.Select(h => h.GetCharacter().unitID).OrderBy(x => x), BattleInitData.heroes.Select(c => c.unitID).OrderBy(x => x));
         Assert.Equal(GSBattleEnemy.GetBattleEnemies(101).Count, BattleInitData.enemies.Count);
+    }
+
+    [Fact]
+    public void J27_DiceEvent_ATappedDieRollsAHeroOfTheServersChoiceIntoTheFirstFreeSlot_AndIsSpent()
+    {
+        EnterVillage();
+        Assert.NotNull(DiceEvent.currentEvent);
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
+        Do("wait 1");
+        Do("call menu_Map ButtonMission 0");
+        MapHeroPanel whiteDie = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Single(p => p.IsItem() && p.GetItemID() == subMenu_HeroPicker.WHITE_DICE_ID);
+        Assert.Equal(2, whiteDie.GetItemCount());
+        whiteDie.ButtonTapped();
+        subMenu_HeroPicker picker = UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>();
+        Assert.True(RunUntil(() => Field<int[]>(picker, "m_SelectedUnits")[0] > 0, 5));
+        Assert.Contains(Field<int[]>(picker, "m_SelectedUnits")[0], BlitzHelper.currentUser.units.Keys);
+        Assert.Equal(1, whiteDie.GetItemCount());
+        Do("wait 1");
+        Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 1/4", Show());
     }
 
     [Fact]

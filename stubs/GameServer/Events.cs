@@ -3,6 +3,9 @@
 // row's quantity, shuffled by a System.Random seeded with the user id plus the rounds completed. A pick pays the
 // card's item_required_quantity of item_required_id, grants one of its item_id and records the place in the
 // user's tiered_gacahs progress; when every card is taken the round completes and the places clear.
+// The dice event's messages: eventRollHeroDie spends a die (a GSDiceEventItem of a DiceEvent in its main phase) and
+// rolls one of the user's heroes not already in the team into a slot; eventClearRolledHeroSlot and
+// eventClearRolledHeroes clear the rolled heroes the user holds in the slots.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +18,40 @@ namespace GameServer
         private void AddEventMessages()
         {
             m_UserMessages["tieredGachaPick"] = TieredGachaPick;
+            m_UserMessages["eventRollHeroDie"] = EventRollHeroDie;
+            m_UserMessages["eventClearRolledHeroSlot"] = (user, message) => { Dict(user.Data, "rolledHeroes").Remove((string)message["slot"] ?? ""); return Ok(); };
+            m_UserMessages["eventClearRolledHeroes"] = (user, message) => { user.Data["rolledHeroes"] = new JObject(); return Ok(); };
+        }
+
+        private JObject EventRollHeroDie(User user, JObject message)
+        {
+            int dieItemID;
+            int slot;
+            DateTime now = DateTime.UtcNow;
+            JObject die = TryInt(message["dieItemID"], out dieItemID) ? m_Data.Rows("GSDiceEventItem").FirstOrDefault(r => (int)r["itemID"] == dieItemID) : null;
+            JObject schedule = die != null ? m_Data.Rows("GSSchedule").FirstOrDefault(r => (string)r["scheduleItemID"] == (string)die["diceEventID"]
+                && (bool)(r["enabled"] ?? false) && now >= (DateTime)r["start"] && now < (DateTime)r["end"]) : null;
+            if (schedule == null || !TryInt(message["slot"], out slot) || slot < 0 || slot > 3)
+            {
+                return Error("no die of a running dice event");
+            }
+            JObject items = Dict(user.Data, "items");
+            if ((long)(items[dieItemID.ToString()] ?? 0) < 1)
+            {
+                return Error("not enough dice");
+            }
+            List<int> team = ((message["currentHeroIDs"] as JArray) ?? new JArray()).Values<int>().ToList();
+            List<string> heroes = Dict(user.Data, "units").Properties().Select(p => p.Name).Where(id => !team.Contains(int.Parse(id))).ToList();
+            if (heroes.Count == 0)
+            {
+                return Error("no hero to roll");
+            }
+            AddTo(items, dieItemID, -1);
+            string rolled = heroes[new Random().Next(heroes.Count)];
+            Dict(user.Data, "rolledHeroes")[slot.ToString()] = int.Parse(rolled);
+            JObject reply = Ok();
+            reply["unitID"] = int.Parse(rolled);
+            return reply;
         }
 
         private JObject TieredGachaPick(User user, JObject message)
