@@ -5,7 +5,7 @@ using UnityEngine;
 /// Event menu of a challenge event (ChallengeEvent), opened from its HUD badge. Besides the event
 /// popup it lays out one checkpoint per battle of the event (GSChallengeEventBattle rows naming
 /// it, in battleIndex order); tapping a checkpoint shows its reward in the tooltip, and tapping the
-/// tooltip closes it.
+/// tooltip closes it. Its action button fights the event's next battle.
 /// </summary>
 public class Menu_EventChallenge : EventMenu<ChallengeEvent>
 {
@@ -69,6 +69,25 @@ public class Menu_EventChallenge : EventMenu<ChallengeEvent>
         }
         m_Tooltip.gameObject.SetActive(true);
         m_Tooltip.Setup(checkpoint, x => m_Tooltip.Close());
+    }
+
+    /// <summary>
+    /// The event's fight (its action button): its first battle not yet beaten, else its last, in the map's hero picker;
+    /// the picker's fight starts that battle with the picked heroes.
+    /// </summary>
+    protected override void OnActionButtonClicked()
+    {
+        if (m_Checkpoints.Count == 0)
+        {
+            return;
+        }
+        listItem_EventChallengeCheckpoint next = m_Checkpoints.Find(x => !DB.BattleDB.BattleIsBeaten(x.challengeBattle.battleID)) ?? m_Checkpoints[m_Checkpoints.Count - 1];
+        GSChallengeEventBattle battle = next.challengeBattle;
+        VillageManager.Instance.OpenMenu<menu_Map>(VillageManager.MenuType.Menu_Map, delegate(menu_Map map)
+        {
+            map.heroPicker.gameObject.SetActive(true);
+            map.heroPicker.SetUpChallengeEventBattle(battle, () => BattleStart.StartPveBattle(battle.battleID, menu_Map.PickedHeroes(map.heroPicker)), null, null);
+        });
     }
 
     /// <summary>

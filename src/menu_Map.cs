@@ -96,16 +96,24 @@ public class menu_Map : GameMenu
         heroPicker.gameObject.SetActive(true);
         heroPicker.SetUpPve(location, mission, DB.BattleDB.GetBattleStaminaCost(mission.m_BattleID), delegate
         {
-            List<Character> heroes = new List<Character>();
-            foreach (int unitID in heroPicker.GetSelectedUnits())
-            {
-                if (unitID != subMenu_HeroPicker.INVALID_ID)
-                {
-                    heroes.Add(BlitzHelper.currentUser.units[unitID]);
-                }
-            }
-            BattleStart.StartPveBattle(mission.m_BattleID, heroes);
+            BattleStart.StartPveBattle(mission.m_BattleID, PickedHeroes(heroPicker));
         }, null);
+    }
+
+    /// <summary>
+    /// The heroes in the picker's slots.
+    /// </summary>
+    public static List<Character> PickedHeroes(subMenu_HeroPicker picker)
+    {
+        List<Character> heroes = new List<Character>();
+        foreach (int unitID in picker.GetSelectedUnits())
+        {
+            if (unitID != subMenu_HeroPicker.INVALID_ID)
+            {
+                heroes.Add(BlitzHelper.currentUser.units[unitID]);
+            }
+        }
+        return heroes;
     }
 
     public void TutorialLockMissionSelection()
