@@ -96,14 +96,7 @@ public static class VillageScenes
             village.m_MapHeroWindows.m_Windows[i] = window.AddComponent<MapHeroWindows.HeroWindow>();
         }
         windows.SetActive(false);
-        // Screens of pickers the game lacks, started by the host's call: the selected-avatar popup over a hero slot
-        // (awake, hidden until its setup), and a summoner skill's panel.
-        GameObject avatars = new GameObject("AvatarPicker", typeof(RectTransform));
-        avatars.transform.SetParent(root.transform, false);
-        new GameObject("Slot0", typeof(RectTransform), typeof(listItem_Avatar)).transform.SetParent(avatars.transform, false);
-        GameObject selectedAvatar = new GameObject("SelectedAvatar", typeof(RectTransform), typeof(listItem_SelectedAvatar));
-        selectedAvatar.transform.SetParent(avatars.transform, false);
-        selectedAvatar.SetActive(false);
+        // A summoner skill's panel, which nothing in the game opens: started by the host's call.
         new GameObject("SummonerSkillBox", typeof(RectTransform), typeof(SummonerSkillBox)).transform.SetParent(root.transform, false);
         // The village buttons that tutorials lock carry the tutorial UI type the code names for them.
         Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonShop);

@@ -95,8 +95,8 @@ public class HeroTests : TableTest
 /// The hero and team screens in the running village. The new player is level 1 with four heroes (Barbarian,
 /// Ivy Druid, Bear, Squire), 1000 coins and 10 Barbarian tokens, the first rank-up's cost; the fourth slot unlocks at
 /// level 3 (GSLevelUnlock). Ranger (New) and Paladin (Limited Time) are the heroes the new-heroes strip offers.
-/// The level-up popup, reward rows, avatar popup and skill box have no opener in the code: the test starts them
-/// through their public methods.
+/// A won battle's end shows the reward rows and the level-up popup; the skill box, which nothing opens, is started by
+/// the host's call, and the avatar popup, whose picker the game lacks, by its public methods.
 /// </summary>
 public class HeroVillageTests : GameTest
 {
@@ -215,53 +215,47 @@ public class HeroVillageTests : GameTest
         Assert.Null(UnityEngine.Object.FindObjectOfType<RankupCameraController>());
     }
 
+    // A won map battle: its end lists a row per hero with its gain (the Barbarian's 60 exp and the battle's 50 reach level
+    // 2), then the Barbarian's level-up popup; its okay counts the gains and shows the top banner; then the village.
     [Fact]
-    public void J32_LevelUpPopup_ShowsTheHerosStats_ThenOnOkayTheGainsAndTheTopBanner()
+    public void J32_J33_WonBattle_ShowsARowPerHeroWithItsGain_ThenTheLevelUpPopup_BeforeTheVillage()
     {
         EnterVillage();
-        Character barbarian = BlitzHelper.currentUser.GetUnitByClassID(1);
-        GameObject model = null;
-        MenuModelLoader.Load3DModel(barbarian.classID, null, Vector3.zero, Quaternion.identity, 1f, null, null, loaded => model = loaded);
-        submenu_LevelUp popup = new GameObject("LevelUpPopup", typeof(RectTransform)).AddComponent<submenu_LevelUp>();
-        popup.ShowLevelUp(barbarian, model, 0, 150);
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
+        Do("wait 1");
+        Do("call menu_Map ButtonMission 0");
+        foreach (MapHeroPanel hero in UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null))
+        {
+            hero.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => BattleManager.Instance() != null, 60));
+        Do("wait 5");
+        Do("press BattleUI/BattleOptions/AutoBattle");
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<submenu_LevelUp>() != null, 300));
         Do("wait 1");
         string shown = Show();
-        Assert.Contains("LevelUpPopup/title: EXPERIENCE_LEVEL_UP", shown);
-        Assert.Contains("LevelUpPopup/heroNameText: <b>Barbarian Barbarian</b> (POWER_RANK_NAME 1)", shown);
-        Assert.Contains("LevelUpPopup/heroClassText: <b>HEROES_LEVEL_NAME 1</b> EXPERIENCE_CLASS_NAME Barbarian", shown);
-        Assert.Contains("LevelUpPopup/hp/m_Amount: " + Mathf.RoundToInt(barbarian.maxHP - 1), shown);
-        Assert.Contains("LevelUpPopup/hp/m_NewAmount: " + Mathf.RoundToInt(barbarian.maxHP), shown);
-        Assert.Contains("LevelUpPopup/power/m_Amount: " + Mathf.RoundToInt(barbarian.displayPower - 70), shown);
-        Assert.True(model.transform.localScale.x > 1f);
+        const string Row = "BattleUI/BattleOverPanel/HeroRows/listItem_RewardUnit(Clone)/m_TxtLvl: TXT_SCRIPTS_Generic_LV ";
+        Assert.Equal(new[] { "1", "1", "2" }, shown.Split('\n').Where(l => l.StartsWith(Row)).Select(l => l.Substring(Row.Length, 1)).OrderBy(x => x));
+        Assert.Contains("BattleUI/LevelUpPopup/heroNameText: <b>Barbarian Barbarian</b> (POWER_RANK_NAME 1)", shown);
 
-        Do("call submenu_LevelUp ButtonOkay");
+        Do("press BattleUI/LevelUpPopup/Okay");
         Do("wait 3");
         shown = Show();
-        Assert.Contains("LevelUpPopup/speed/m_NewAmount: +150", shown);
-        Assert.Contains("GenericPopupController/m_TopBanner/m_Header: PANEL_RECEIVED", shown);
+        Assert.Contains("BattleUI/LevelUpPopup/speed/m_NewAmount: +50", shown);
         Assert.Contains("GenericPopupController/m_TopBanner/m_Description: LEVEL_UP_POP_UP_DESC_T_1", shown);
-        Assert.Equal(1f, model.transform.localScale.x, 3);
+        Do("press BattleUI/LevelUpPopup/Close");
+        Do("press BattleUI/BattleOverPanel/Continue");
+        Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady(), 60));
     }
 
+    // The avatar popup (whose picker the game lacks) opens over its slot, follows it and hands the hero to the select
+    // callback; a summoner skill's panel, started by the host's call, shows the skill.
     [Fact]
-    public void J33_RewardRow_CountsTheExpGainUpThroughEachLevel_AvatarPopupAndSkillBoxShowTheHero()
+    public void J33_AvatarPopupAndSkillBox_ShowTheHero()
     {
         EnterVillage();
         Character barbarian = BlitzHelper.currentUser.GetUnitByClassID(1);
-        listItem_RewardUnit row = listItem_RewardUnit.Instantiate(barbarian, 0, 350, 2f);
-        string shown = Show();
-        Assert.Contains("listItem_RewardUnit(Clone)/m_TxtLvl: TXT_SCRIPTS_Generic_LV 3 / 10", shown);
-        Assert.Contains("listItem_RewardUnit(Clone)/m_BonusXPText: TXT_UI_ExpEvent_SideQuestBanner", shown);
-        RewardXPBar bar = row.GetComponentInChildren<RewardXPBar>();
-        System.Collections.Generic.List<int> levels = new System.Collections.Generic.List<int>();
-        bar.OnLevelUp += levels.Add;
-        row.StartAnim();
-        Assert.Equal(1, bar.GetCurrentLevel());
-        Do("wait 2");
-        Assert.Equal(new[] { 2, 3 }, levels);
-        Assert.Contains("listItem_RewardUnit(Clone)/m_TxtLvl: TXT_SCRIPTS_Generic_LV 3 / 10", Show());
-
-        // The avatar popup opens over its slot, follows it and hands the hero to the select callback.
         Transform canvas = new GameObject("AvatarCanvas", typeof(RectTransform), typeof(Canvas)).transform;
         listItem_Avatar slot = new GameObject("Slot", typeof(RectTransform)).AddComponent<listItem_Avatar>();
         slot.transform.SetParent(canvas, false);
@@ -276,9 +270,8 @@ public class HeroVillageTests : GameTest
         Do("press AvatarCanvas/SelectedAvatar/m_SelectButton");
         Assert.Same(barbarian, picked);
 
-        SummonerSkillBox box = new GameObject("SkillBox", typeof(RectTransform)).AddComponent<SummonerSkillBox>();
-        box.Setup(barbarian.skills[0]);
-        Assert.Contains("SkillBox/m_TxtSkillName: " + barbarian.skills[0].localizedDisplayName.ToUpper(), Show());
+        Do("call SummonerSkillBox Setup " + barbarian.unitID + ":0");
+        Assert.Contains("VillageManager/SummonerSkillBox/m_TxtSkillName: " + barbarian.skills[0].localizedDisplayName.ToUpper(), Show());
     }
 
     [Fact]
