@@ -159,6 +159,22 @@ public class HeroVillageTests : GameTest
     }
 
     [Fact]
+    public void J27_ChallengeEvent_ItsFightOpensThePickerForItsNextBattle_AndStartsIt()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_challenge");
+        Do("wait 1");
+        Do("press MenuManager/Menu_EventChallenge(Clone)/m_ActionButton");
+        Do("wait 1");
+        int power = Mathf.RoundToInt(GSBattleEnemy.GetBattleEnemies(107).Values.Sum(w => w.Sum(c => Mathf.RoundToInt(c.displayPower))));
+        Assert.Contains("Menu_Map/heroPicker/m_EnemyPowerText: " + power, Show());
+        UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().First(p => p.GetCharacter() != null).ButtonTapped();
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
+        Assert.Equal(107, BattleInitData.GetBattleID());
+    }
+
+    [Fact]
     public void J30_HeroGrid_OpensTheNewHeroesStripOnce_WithTheUnseenHeroesNotOwned()
     {
         EnterVillage();
