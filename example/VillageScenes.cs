@@ -104,8 +104,11 @@ public static class VillageScenes
             village.m_MapHeroWindows.m_Windows[i] = window.AddComponent<MapHeroWindows.HeroWindow>();
         }
         windows.SetActive(false);
-        Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop);
-        Scenes.ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp);
+        // A summoner skill's panel, which nothing in the game opens: started by the host's call.
+        new GameObject("SummonerSkillBox", typeof(RectTransform), typeof(SummonerSkillBox)).transform.SetParent(root.transform, false);
+        // The village buttons that tutorials lock carry the tutorial UI type the code names for them.
+        Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonShop);
+        Scenes.ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonArena);
         Scenes.ButtonTo(main.gameObject, "ButtonProfile", main.Button_ShowPlayerProfile);
 
         // The bottom bar's buttons open the menus that have no opener in the code.
@@ -113,10 +116,12 @@ public static class VillageScenes
         bottom.transform.SetParent(root.transform, false);
         Field(village, "m_VillageBottom").SetValue(village, bottom);
         GameObject goals = Scenes.ButtonTo(bottom, "ButtonGoals", village.ButtonDailyGoals);
+        goals.AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGoals);
         Scenes.ButtonTo(bottom, "ButtonMine", village.ButtonMine);
         Scenes.ButtonTo(bottom, "ButtonChallenge", village.ButtonChallenge);
-        Scenes.ButtonTo(bottom, "ButtonOptions", village.ButtonOptions);
+        Scenes.ButtonTo(bottom, "ButtonOptions", village.ButtonOptions).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonOptions);
         village.m_ButtonQuests = Scenes.ButtonTo(bottom, "ButtonQuests", village.ButtonSideQuests).GetComponent<Button>();
+        village.m_ButtonQuests.gameObject.AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonQuests);
         Scenes.ButtonTo(bottom, "ButtonGuild", village.ButtonGuild).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGuild);
 
         // The badges: the manager's two badge prefabs carry the Text that shows the count; the goals
@@ -133,6 +138,14 @@ public static class VillageScenes
         Field(handler, "m_CustomNewNotification").SetValue(handler, none);
         Field(handler, "m_CustomActionAvailableNotification").SetValue(handler, none);
         Field(handler, "m_AssociatedCategories").SetValue(handler, new[] { InGameNotificationManager.NotificationCategory.DailyGoal, InGameNotificationManager.NotificationCategory.Achievement });
+    }
+
+    // A hero tile of the team pickers; its button calls the tile's tap handler, as the prefab wires it.
+    private static MapHeroPanel HeroTile()
+    {
+        MapHeroPanel tile = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(Image), typeof(Button), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(tile.GetComponent<Button>().onClick, tile.ButtonTapped);
+        return tile;
     }
 
     // An inactive badge prefab whose Text shows the count.
@@ -211,9 +224,13 @@ public static class VillageScenes
                 picker.transform.SetParent(go.transform, false);
                 map.heroPicker = picker.AddComponent<subMenu_HeroPicker>();
                 // The hero and enemy tiles, and the hero list's content laid out by a UILayout.
-                map.heroPicker.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+                map.heroPicker.m_UnitPanelPrefab = HeroTile();
                 map.heroPicker.m_EnemyPanelPrefab = Engine.Prefab("EnemyPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
                 map.heroPicker.m_ScrollRect = HeroList(picker);
+                // The tile that follows the finger while a hero is dragged to a slot.
+                GameObject dragTile = new GameObject("m_DraggableUnitTile", typeof(RectTransform), typeof(SimpleCharacterPortrait));
+                dragTile.transform.SetParent(picker.transform, false);
+                map.heroPicker.m_DraggableUnitTile = dragTile.GetComponent<SimpleCharacterPortrait>();
                 map.heroPicker.m_OpponentProperties = new Image[5];
                 map.heroPicker.m_FriendIcons = new Image[4];
                 for (int i = 0; i < 5; i++)
@@ -412,7 +429,7 @@ public static class VillageScenes
         GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
         start.transform.SetParent(go.transform, false);
         teamSelect.m_StartGameButton = start.GetComponent<Button>();
-        teamSelect.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        teamSelect.m_UnitPanelPrefab = HeroTile();
         ScaleBounce emptyMarks = go.GetComponent<ScaleBounce>();
         emptyMarks.m_TargetTransforms = new Transform[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
         teamSelect.m_SelectedPanels = new MapHeroPanel[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
@@ -463,7 +480,7 @@ public static class VillageScenes
         GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
         start.transform.SetParent(go.transform, false);
         teamSelect.m_StartGameButton = start.GetComponent<Button>();
-        teamSelect.m_UnitPanelPrefab = Engine.Prefab("MapHeroPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
+        teamSelect.m_UnitPanelPrefab = HeroTile();
         teamSelect.m_PlayerUnits = new MapHeroPanel[submenu_sideQuestTeamSelect.MAX_SELECTABLE_UNITS];
         for (int i = 0; i < teamSelect.m_PlayerUnits.Length; i++)
         {
@@ -472,6 +489,12 @@ public static class VillageScenes
             teamSelect.m_PlayerUnits[i] = slot.AddComponent<MapHeroPanel>();
         }
         teamSelect.m_ScrollRect = HeroList(go);
+        // The quest's story label holds two lines of about thirty characters.
+        GameObject story = new GameObject("m_StoryText", typeof(RectTransform), typeof(Text));
+        story.transform.SetParent(go.transform, false);
+        story.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 50f);
+        story.GetComponent<Text>().fontSize = 20;
+        Field(teamSelect, "m_StoryText").SetValue(teamSelect, story.GetComponent<Text>());
         go.SetActive(false);
     }
 

@@ -316,6 +316,7 @@ public class BattleFlowTests : GameTest
     {
         EnterVillage();
         int[] team = BlitzHelper.currentUser.units.Keys.Take(3).ToArray();
+        int[] expBefore = team.Select(unit => BlitzHelper.currentUser.units[unit].GetExperience()).ToArray();
         for (int slot = 0; slot < team.Length; slot++)
         {
             PlayerPrefs.SetInt(string.Format(subMenu_HeroPicker.REMEMBER_SELECTED_UNIT_KEY, slot), team[slot]);
@@ -339,7 +340,7 @@ public class BattleFlowTests : GameTest
         DB.BattleDB.BattleRewardObj rewards = DB.BattleDB.GetBattleRewards(battleID);
         Assert.Equal(rewards.userExp, BlitzHelper.currentUser.exp);
         Assert.True(DB.BattleDB.BattleIsBeaten(battleID));
-        Assert.All(team, unit => Assert.Equal(rewards.userExp, BlitzHelper.currentUser.units[unit].GetExperience()));
+        Assert.Equal(expBefore.Select(exp => exp + rewards.userExp), team.Select(unit => BlitzHelper.currentUser.units[unit].GetExperience()));
         Assert.Contains("VillageMain/userEXPText: " + DB.AccountLevelDB.GetExpTextToNextLevel(), Show());
     }
 

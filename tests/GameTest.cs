@@ -165,7 +165,8 @@ public abstract class GameTest : IDisposable
         Do("call PostBattleClearManager EnterVillage");
         Assert.True(RunUntil(() => VillageBuilt));
         CloseDailyRewards();
-        Assert.True(RunUntil(() => VillageManager.Instance.IsReady()));
+        // Ready, and the intro's catch-up and the conditional tutorials that lock the village's buttons are over.
+        Assert.True(RunUntil(() => VillageManager.Instance.IsReady() && !IntroTutorialManager.isTutorial && !IntroTutorialManager.pendingConditionalCheck));
         Do("wait 1");
     }
 

@@ -15,11 +15,7 @@ public class ShopTests : GameTest
 
     private void OpenShop()
     {
-        Start();
-        Assert.True(RunUntilLoggedIn());
-        Assert.True(RunUntil(() => BlitzHelper.startSceneRan));
-        Do("call PostBattleClearManager EnterVillage");
-        Assert.True(RunUntil(() => Object.FindObjectOfType<menu_VillageMain>() != null && !LoadingManager.Instance.IsLoading()));
+        EnterVillage();
         Do("press VillageManager/VillageMain/ButtonShop");
         Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Shop), 5));
     }

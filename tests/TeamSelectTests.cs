@@ -72,12 +72,25 @@ public class TeamSelectTests : GameTest
     }
 
     [Fact]
-    public void Arena_PlacementPhase_MeetsTheFakeTeamWithoutNewOpponents()
+    public void Arena_PlacementPhase_MeetsTheFakeTeamWithoutNewOpponents_AndReopensItFree()
     {
         EnterVillage();
         SubMenu_PvpTeamSelect teamSelect = OpenArena();
         Assert.Equal(new[] { 4, 2 }, teamSelect.m_EnemyPanels.Where(p => p.gameObject.activeSelf).Select(p => p.m_ClassID));
         Assert.False(teamSelect.m_NewEnemyButtonFrame.activeSelf);
+
+        int offered = BattleInitData.potentialOpponentsData[0].userID;
+        // Opening the versus screen again meets the opponent on offer, free.
+        long coins = CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins);
+        for (int i = 0; i < 3; i++)
+        {
+            Do("call VillageManager CloseMenu Menu_PvpVersus");
+            Do("wait 1");
+            Do("press MenuManager/Menu_Pvp/fightButton");
+            Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_PvpVersus), 5));
+        }
+        Assert.Equal(coins, CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
+        Assert.Equal(offered, BattleInitData.potentialOpponentsData[0].userID);
     }
 
     [Fact]
@@ -117,6 +130,8 @@ public class TeamSelectTests : GameTest
         Character druid = BlitzHelper.currentUser.units.Values.Single(c => c.classID == 3);
         string shown = Show();
         Assert.Contains("TeamSelect/m_QuestTitleText: The Lost Caravan", shown);
+        // The story cut at the last space within what its label holds (two lines of 30 characters).
+        Assert.Contains("TeamSelect/m_StoryText: A merchant caravan vanished on the forest road. Find it...", shown);
         // The required Barbarian is placed at once; the two other slots wait.
         Assert.Contains("TeamSelect/m_PowerText: " + Mathf.RoundToInt(barbarian.displayPower), shown);
         Assert.False(teamSelect.m_PlayerUnits[3].gameObject.activeSelf);

@@ -80,8 +80,9 @@ public class VillageTests : GameTest
         Assert.False(Village.AtVillageHome());
         Assert.Contains("m_LevelUpPrefab(Clone)/m_LevelText: 2\n", Show());
 
-        // A menu opened over the popup comes last; closing all closes both and shows the top bar again.
-        Do("press VillageManager/Bottom/ButtonOptions");
+        // A menu opened over the popup comes last (the village's buttons wait for the intro's catch-up, so it is called);
+        // closing all closes both and shows the top bar again.
+        Do("call VillageManager ButtonOptions");
         Assert.Same(Village.GetMenu<GameMenu>(VillageManager.MenuType.Menu_Options).transform, MenuManager.Get().transform.GetChild(MenuManager.Get().transform.childCount - 1));
         Do("call VillageManager CloseAllMenus");
         Assert.True(Village.AtVillageHome());
@@ -224,7 +225,7 @@ public class VillageTests : GameTest
     [Fact]
     public void J9_Options_SoundAndMusicToggles_FeedbackSentWithItsPopup_ALanguageChosenRestartsInIt()
     {
-        EnterVillage();
+        base.EnterVillage();
         Do("press VillageManager/Bottom/ButtonOptions");
         menu_Options02 options = Village.GetMenu<menu_Options02>(VillageManager.MenuType.Menu_Options);
         Assert.Contains("MenuManager/Menu_Options/userID: Player ID: " + BlitzHelper.currentUser.ID + "\n", Show());
@@ -257,7 +258,7 @@ public class VillageTests : GameTest
         {
             Environment.SetEnvironmentVariable(Facebook.Unity.FB.UserIdSetting, "fb-village-1");
             StartOwnServer();
-            EnterVillage();
+            base.EnterVillage();
             int linked = BlitzHelper.currentUser.ID;
             Do("press VillageManager/Bottom/ButtonOptions");
             menu_Options02 options = Village.GetMenu<menu_Options02>(VillageManager.MenuType.Menu_Options);
@@ -271,7 +272,7 @@ public class VillageTests : GameTest
             // Another device, another player, the same Facebook identity.
             string firstDevice = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
             NewDevice();
-            EnterVillage();
+            base.EnterVillage();
             int other = BlitzHelper.currentUser.ID;
             Assert.NotEqual(linked, other);
             Do("press VillageManager/Bottom/ButtonOptions");
