@@ -175,6 +175,22 @@ public class HeroVillageTests : GameTest
     }
 
     [Fact]
+    public void J27_ArenaChallengeEvent_ItsFightOpensThePickerForTheOpponentOnOffer_AndStartsTheMatch()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_arena");
+        Do("wait 1");
+        Do("press MenuManager/Menu_EventArenaChallenge(Clone)/m_ActionButton");
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Map), 5));
+        Do("wait 1");
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.IsItem()));
+        UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().First(p => p.GetCharacter() != null).ButtonTapped();
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
+        Assert.True(BattleInitData.pvpID > 0);
+    }
+
+    [Fact]
     public void J30_HeroGrid_OpensTheNewHeroesStripOnce_WithTheUnseenHeroesNotOwned()
     {
         EnterVillage();
