@@ -256,7 +256,8 @@ public class HeroVillageTests : GameTest
         VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
         Do("wait 1");
         Do("call menu_Map ButtonMission 0");
-        foreach (MapHeroPanel hero in UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null))
+        // The Barbarian first, so that it is in the team whatever order the tiles are found in.
+        foreach (MapHeroPanel hero in UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null).OrderBy(p => p.GetCharacter().classID != 1))
         {
             hero.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }

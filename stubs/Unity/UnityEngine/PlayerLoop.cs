@@ -21,8 +21,6 @@ namespace UnityEngine
         internal static int s_NoFill;
         // > 0 while prefabs (objects in no scene) are made.
         internal static int s_PrefabDepth;
-        // Engine.Reset destroys without messages.
-        internal static bool s_Silent;
 
         private static bool s_InEndOfFrame;
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
@@ -132,10 +130,6 @@ namespace UnityEngine
         internal static void Destroying(MonoBehaviour mb)
         {
             mb.StopAllCoroutines();
-            if (s_Silent)
-            {
-                return;
-            }
             if (mb.m_EnableCalled)
             {
                 mb.m_EnableCalled = false;
@@ -364,20 +358,13 @@ namespace UnityEngine
             }
         }
 
-        // Destroys every object without messages and forgets every script and coroutine (Engine.Reset).
+        // Destroys every object, with OnDisable and OnDestroy as when the player quits, and forgets every script and
+        // coroutine (Engine.Reset).
         internal static void Reset()
         {
-            s_Silent = true;
-            try
+            foreach (GameObject go in GameObject.AllGameObjects())
             {
-                foreach (GameObject go in GameObject.AllGameObjects())
-                {
-                    go.DestroyNow();
-                }
-            }
-            finally
-            {
-                s_Silent = false;
+                go.DestroyNow();
             }
             Object.ClearPendingDestroys();
             s_Behaviours.Clear();
