@@ -46,11 +46,6 @@ public static class LocalNotification
         Debug.Log("LocalNotification scheduled " + id + " in " + delayMs / 1000 + " s: " + title + " - " + message);
     }
 
-    public static void CancelNotification(int id)
-    {
-        s_Scheduled.RemoveAll(x => x.id == id);
-    }
-
     /// <summary>
     /// Cancels every notification the plug-in has scheduled.
     /// </summary>

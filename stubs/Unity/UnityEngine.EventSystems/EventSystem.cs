@@ -45,14 +45,5 @@ namespace UnityEngine.EventSystems
             }
             raycastResults.Sort((a, b) => b.depth != a.depth ? b.depth.CompareTo(a.depth) : a.distance.CompareTo(b.distance));
         }
-
-        public bool IsPointerOverGameObject()
-        {
-            PointerEventData data = new PointerEventData(this);
-            data.position = Input.mousePosition;
-            List<RaycastResult> results = new List<RaycastResult>();
-            RaycastAll(data, results);
-            return results.Count > 0;
-        }
     }
 }

@@ -10,11 +10,6 @@ namespace UnityEngine.EventSystems
         public int depth;
         public Vector2 screenPosition;
 
-        public bool isValid
-        {
-            get { return module != null && gameObject != null; }
-        }
-
         public void Clear()
         {
             gameObject = null;

@@ -13,11 +13,6 @@ namespace UnityEngine.Events
         private readonly List<Delegate> m_Listeners = new List<Delegate>();
         private readonly List<KeyValuePair<Object, KeyValuePair<MethodInfo, object[]>>> m_Persistent = new List<KeyValuePair<Object, KeyValuePair<MethodInfo, object[]>>>();
 
-        public int GetPersistentEventCount()
-        {
-            return m_Persistent.Count;
-        }
-
         internal void AddPersistent(Delegate call, object[] arguments)
         {
             m_Persistent.Add(new KeyValuePair<Object, KeyValuePair<MethodInfo, object[]>>((Object)call.Target, new KeyValuePair<MethodInfo, object[]>(call.Method, arguments)));

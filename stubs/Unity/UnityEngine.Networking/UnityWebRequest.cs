@@ -68,21 +68,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public ulong downloadedBytes { get; private set; }
 
-        public bool isNetworkError
-        {
-            get { return result == Result.ConnectionError; }
-        }
-
-        public bool isHttpError
-        {
-            get { return result == Result.ProtocolError; }
-        }
-
-        public float downloadProgress
-        {
-            get { return isDone ? 1f : (m_Task != null ? 0f : -1f); }
-        }
-
         public static UnityWebRequest Get(string uri)
         {
             return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
@@ -99,17 +84,6 @@ namespace UnityEngine.Networking
             UploadHandlerRaw upload = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(postData ?? ""));
             upload.contentType = contentType;
             return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), upload);
-        }
-
-        public void SetRequestHeader(string name, string value)
-        {
-            m_RequestHeaders[name] = value;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string v;
-            return m_ResponseHeaders.TryGetValue(name, out v) ? v : null;
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()

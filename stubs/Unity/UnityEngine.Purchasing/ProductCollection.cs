@@ -21,10 +21,5 @@ namespace UnityEngine.Purchasing
         {
             return m_Products.Find(p => p.definition.id == id);
         }
-
-        public Product WithStoreSpecificID(string id)
-        {
-            return m_Products.Find(p => p.definition.storeSpecificId == id);
-        }
     }
 }

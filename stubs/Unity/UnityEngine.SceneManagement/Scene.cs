@@ -45,16 +45,6 @@ namespace UnityEngine.SceneManagement
             get { return m_Data != null && m_Data.loaded; }
         }
 
-        public bool IsValid()
-        {
-            return m_Data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return m_Data != null ? GameObject.RootsIn(m_Data).ToArray() : new GameObject[0];
-        }
-
         public static bool operator ==(Scene a, Scene b)
         {
             return a.m_Data == b.m_Data;

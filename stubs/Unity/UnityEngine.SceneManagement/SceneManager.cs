@@ -33,29 +33,9 @@ namespace UnityEngine.SceneManagement
             Reset();
         }
 
-        public static int sceneCount
-        {
-            get { return s_Loaded.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(s_Active);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || scene.m_Data == s_DontDestroyOnLoad)
-            {
-                return false;
-            }
-            s_Active = scene.m_Data;
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(s_Loaded[index]);
         }
 
         public static Scene GetSceneByName(string name)

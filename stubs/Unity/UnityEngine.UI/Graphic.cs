@@ -27,11 +27,6 @@ namespace UnityEngine.UI
             set { m_Material = value; }
         }
 
-        public virtual Material materialForRendering
-        {
-            get { return material; }
-        }
-
         public virtual bool raycastTarget
         {
             get { return m_RaycastTarget; }
@@ -56,37 +51,6 @@ namespace UnityEngine.UI
         public CanvasRenderer canvasRenderer
         {
             get { return GetComponent<CanvasRenderer>(); }
-        }
-
-        // No tween runs here: the target alpha or colour is set at once.
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            CanvasRenderer r = canvasRenderer;
-            if (r != null)
-            {
-                r.SetAlpha(alpha);
-            }
-        }
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            CanvasRenderer r = canvasRenderer;
-            if (r != null)
-            {
-                r.SetColor(targetColor);
-            }
-        }
-
-        public virtual void SetAllDirty()
-        {
-        }
-
-        public virtual void SetVerticesDirty()
-        {
-        }
-
-        public virtual void SetMaterialDirty()
-        {
         }
 
         public virtual void SetNativeSize()

@@ -41,12 +41,6 @@ namespace UnityEngine.UI
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
 
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; }
-        }
-
         public override Texture mainTexture
         {
             get

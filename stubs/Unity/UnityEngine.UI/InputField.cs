@@ -36,13 +36,6 @@ namespace UnityEngine.UI
             set { m_Placeholder = value; }
         }
 
-        // 0 means no limit.
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); }
-        }
-
         public OnChangeEvent onValueChanged
         {
             get { return m_OnValueChanged; }
@@ -61,11 +54,6 @@ namespace UnityEngine.UI
         {
             get { return m_Text; }
             set { SetText(value, true); }
-        }
-
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
         }
 
         private void SetText(string value, bool sendCallback)

@@ -5,11 +5,5 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 }

@@ -15,12 +15,6 @@ namespace UnityEngine.UI
             set { m_Texture = value; }
         }
 
-        public Rect uvRect
-        {
-            get { return m_UVRect; }
-            set { m_UVRect = value; }
-        }
-
         public override Texture mainTexture
         {
             get { return m_Texture; }

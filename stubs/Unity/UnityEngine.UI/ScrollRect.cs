@@ -75,11 +75,6 @@ namespace UnityEngine.UI
             set { SetNormalizedPosition(new Vector2(m_NormalizedPosition.x, value)); }
         }
 
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
-        }
-
         private void SetNormalizedPosition(Vector2 value)
         {
             if (value == m_NormalizedPosition)

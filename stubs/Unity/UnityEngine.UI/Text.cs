@@ -23,9 +23,6 @@ namespace UnityEngine.UI
             set { m_FontSize = value; }
         }
 
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-
         public TextGenerator cachedTextGenerator
         {
             get

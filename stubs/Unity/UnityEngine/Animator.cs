@@ -31,8 +31,6 @@ namespace UnityEngine
         public void SetBool(int id, bool value) { m_Parameters[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { object v; return m_Parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
-        public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
-        public int GetInteger(string name) { object v; return m_Parameters.TryGetValue(StringToHash(name), out v) && v is int ? (int)v : 0; }
         public void SetFloat(string name, float value) { m_Parameters[StringToHash(name)] = value; }
         public float GetFloat(string name) { object v; return m_Parameters.TryGetValue(StringToHash(name), out v) && v is float ? (float)v : 0f; }
 

@@ -14,17 +14,6 @@ namespace UnityEngine
         public static string identifier { get; set; } = "com.example.game";
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-        public static bool runInBackground { get; set; }
-
-        public static bool isEditor
-        {
-            get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android; }
-        }
 
         public static bool isPlaying
         {

@@ -9,10 +9,5 @@ namespace UnityEngine
         }
 
         public Object asset { get; private set; }
-
-        public Object[] allAssets
-        {
-            get { return asset != null ? new Object[] { asset } : new Object[0]; }
-        }
     }
 }

@@ -5,10 +5,7 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
 
         // The first enabled camera tagged "MainCamera".
@@ -54,14 +51,6 @@ namespace UnityEngine
             float unitsPerPixel = r.height > 0f ? orthographicSize * 2f / r.height : 0f;
             Vector3 local = new Vector3((position.x - r.width / 2f) * unitsPerPixel, (position.y - r.height / 2f) * unitsPerPixel, position.z);
             return transform.TransformPoint(local);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            float pixelsPerUnit = orthographicSize > 0f ? r.height / (orthographicSize * 2f) : 0f;
-            Vector3 local = transform.InverseTransformPoint(position);
-            return new Vector3(local.x * pixelsPerUnit + r.width / 2f, local.y * pixelsPerUnit + r.height / 2f, local.z);
         }
     }
 }

@@ -5,13 +5,6 @@ namespace UnityEngine
     {
         private Color m_Color = Color.white;
 
-        public bool cull { get; set; }
-
-        public float GetAlpha()
-        {
-            return m_Color.a;
-        }
-
         public void SetAlpha(float alpha)
         {
             m_Color.a = alpha;

@@ -5,10 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
 
         public static void Log(object message)
         {
@@ -18,11 +14,6 @@ namespace UnityEngine
         public static void Log(object message, Object context)
         {
             Write("Log", message, context);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("Log", string.Format(format, args), null);
         }
 
         public static void LogWarning(object message)

@@ -445,18 +445,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in s_All)
-            {
-                if (go.m_Tag == tag && go.activeInHierarchy && go.inWorld)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
         // ---- destruction ----
 
         // Children first, then the components (scripts get OnDisable and OnDestroy), then this object, which

@@ -21,12 +21,6 @@ namespace UnityEngine
             set { m_AlphaKeys = value; }
         }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            m_ColorKeys = colorKeys;
-            m_AlphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = EvaluateColor(time);

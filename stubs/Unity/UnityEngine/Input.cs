@@ -28,14 +28,6 @@ namespace UnityEngine
             return IsSet(s_Up, button);
         }
 
-        // Sets a mouse button's state for the current frame.
-        internal static void SetMouseButton(int button, bool held, bool down, bool up)
-        {
-            s_Held[button] = held;
-            s_Down[button] = down;
-            s_Up[button] = up;
-        }
-
         private static bool IsSet(bool[] flags, int button)
         {
             return button >= 0 && button < flags.Length && flags[button];

@@ -23,11 +23,6 @@ namespace UnityEngine
             return index;
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : "";
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask.value;

@@ -33,11 +33,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public bool HasProperty(string name)
-        {
-            return m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name) || m_Floats.ContainsKey(name);
-        }
-
         public Color GetColor(string name)
         {
             Color c;

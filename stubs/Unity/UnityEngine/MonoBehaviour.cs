@@ -92,13 +92,6 @@ namespace UnityEngine
             m_Coroutines.Clear();
         }
 
-        // The coroutines started on this behaviour and not finished or stopped.
-        internal List<Coroutine> GetCoroutines()
-        {
-            m_Coroutines.RemoveAll(c => c.isDone);
-            return m_Coroutines;
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);

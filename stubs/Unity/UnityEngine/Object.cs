@@ -26,11 +26,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return m_InstanceID;
-        }
-
         // True once the object was destroyed: it then compares equal to null, though its fields stay readable.
         internal bool isDestroyed
         {

@@ -39,12 +39,6 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
-
         public Vector2 offsetMin
         {
             get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
@@ -81,16 +75,6 @@ namespace UnityEngine
                 }
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            Vector2 d = m_SizeDelta;
-            RectTransform p = parent as RectTransform;
-            float parentSize = p != null ? p.rect.size[i] : 0f;
-            d[i] = size - parentSize * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = d;
         }
 
         // The rectangle's corners in world space: bottom left, top left, top right, bottom right.

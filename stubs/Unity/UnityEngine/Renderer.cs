@@ -13,22 +13,10 @@ namespace UnityEngine
             set { m_Materials = value ?? new Material[0]; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return m_Materials; }
-            set { materials = value; }
-        }
-
         public Material material
         {
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
             set { m_Materials = new Material[] { value }; }
-        }
-
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { material = value; }
         }
     }
 }

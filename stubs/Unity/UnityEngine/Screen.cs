@@ -6,7 +6,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static float dpi { get; set; } = 326f;
 
         // SleepTimeout.NeverSleep or SleepTimeout.SystemSetting.
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;

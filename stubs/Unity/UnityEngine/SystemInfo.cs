@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get; set; } = "Stand-in Device";
-        public static string deviceName { get; set; } = Environment.MachineName;
-        public static string deviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
         public static string graphicsDeviceName { get; set; } = "Stand-in GPU";
         public static int graphicsMemorySize { get; set; } = 2048;
         public static int graphicsShaderLevel { get; set; } = 50;

@@ -13,11 +13,6 @@ namespace UnityEngine
             m_Capacity = capacity;
         }
 
-        public int characterCount
-        {
-            get { string t = m_Text(); return t == null ? 0 : t.Length + 1; }
-        }
-
         /// <summary>What fits the label: its capacity, or the text's length when the label has no size.</summary>
         public int characterCountVisible
         {

@@ -14,11 +14,6 @@ namespace UnityEngine
         public bool done { get; internal set; }
         public bool wasCanceled { get; internal set; }
 
-        public static bool isSupported
-        {
-            get { return false; }
-        }
-
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
         {
             return new TouchScreenKeyboard(text);
