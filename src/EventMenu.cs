@@ -410,10 +410,7 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
         {
             ChangePopupStateForPhase(m_Event.schedule.state);
         }
-        if (m_Event != null)
-        {
-            UpdateTimer();
-        }
+        UpdateTimer();
 
         OnUpdate();
     }
