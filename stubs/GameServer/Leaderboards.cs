@@ -90,13 +90,7 @@ namespace GameServer
             JArray users = new JArray();
             for (int i = 0; i < players.Count; i++)
             {
-                bool member = m_Guild.Members.Any(m => (int)m["userID"] == players[i].UserID);
-                users.Add(new JObject
-                {
-                    { "index", i }, { "userID", players[i].UserID }, { "username", players[i].Name }, { "avatarID", 0 }, { "level", players[i].Level },
-                    { "guildName", member ? m_Guild.Info["name"] : null }, { "guildFlagID", member ? (int)m_Guild.Info["flag"] : -1 },
-                    { "points", players[i].Points }, { "rank", i + 1 }, { "rankDelta", 0 },
-                });
+                users.Add(UserRow(players[i], i, i + 1));
             }
             int guildPoints = m_Guild.Members.Sum(m => PointsOf(points, (int)m["userID"]));
             JObject reply = Ok();
@@ -225,6 +219,18 @@ namespace GameServer
             return reply;
         }
 
+        // A player's row of a leaderboard, with the player's guild when the player is in the sample guild.
+        private JObject UserRow(Standing standing, int index, int rank)
+        {
+            bool member = m_Guild.Members.Any(m => (int)m["userID"] == standing.UserID);
+            return new JObject
+            {
+                { "index", index }, { "userID", standing.UserID }, { "username", standing.Name }, { "avatarID", 0 }, { "level", standing.Level },
+                { "guildName", member ? m_Guild.Info["name"] : null }, { "guildFlagID", member ? (int)m_Guild.Info["flag"] : -1 },
+                { "points", standing.Points }, { "rank", rank }, { "rankDelta", 0 },
+            };
+        }
+
         // The week's draft dungeon board: every player by battles won; one without wins is listed unranked (rank 0).
         private JObject GetDraftDungeonLeaderboard(User user, JObject message)
         {
@@ -232,13 +238,7 @@ namespace GameServer
             JArray users = new JArray();
             for (int i = 0; i < players.Count; i++)
             {
-                bool member = m_Guild.Members.Any(m => (int)m["userID"] == players[i].UserID);
-                users.Add(new JObject
-                {
-                    { "index", i }, { "userID", players[i].UserID }, { "username", players[i].Name }, { "avatarID", 0 }, { "level", players[i].Level },
-                    { "guildName", member ? m_Guild.Info["name"] : null }, { "guildFlagID", member ? (int)m_Guild.Info["flag"] : -1 },
-                    { "points", players[i].Points }, { "rank", players[i].Points > 0 ? i + 1 : 0 },
-                });
+                users.Add(UserRow(players[i], i, players[i].Points > 0 ? i + 1 : 0));
             }
             JObject reply = Ok();
             reply["users"] = users;
