@@ -193,7 +193,7 @@ public static class Host
             output.AppendLine("call: TYPE METHOD [ARGS...]");
             return;
         }
-        // TYPE@PATH: the component of that type at that path, where several of the type are on screen.
+        // TYPE@PATH: the component of that type at that path, where several of the type are on screen (GameObject@PATH: the object).
         string[] typeAt = words[0].Split(new[] { '@' }, 2);
         System.Type type = FindType(typeAt[0]);
         if (type == null)
@@ -206,7 +206,7 @@ public static class Host
         if (typeAt.Length > 1)
         {
             List<GameObject> found = FindAll(typeAt[1]);
-            target = found.Count > 0 ? found[0].GetComponent(type) : null;
+            target = found.Count == 0 ? null : type == typeof(GameObject) ? found[0] : (Object)found[0].GetComponent(type);
         }
         PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
         if (target == null && instance != null && instance.PropertyType == type)

@@ -106,6 +106,12 @@ public static class VillageScenes
         windows.SetActive(false);
         // A summoner skill's panel, which nothing in the game opens: started by the host's call.
         new GameObject("SummonerSkillBox", typeof(RectTransform), typeof(SummonerSkillBox)).transform.SetParent(root.transform, false);
+        // A slot of the avatar picker, which the game lacks, and the selected-avatar popup over it: hidden until the
+        // host's calls show it and set it up, as the picker would with its copy.
+        new GameObject("AvatarSlot", typeof(RectTransform), typeof(listItem_Avatar)).transform.SetParent(root.transform, false);
+        GameObject avatar = new GameObject("SelectedAvatar", typeof(RectTransform), typeof(listItem_SelectedAvatar));
+        avatar.SetActive(false);
+        avatar.transform.SetParent(root.transform, false);
         // The village buttons that tutorials lock carry the tutorial UI type the code names for them.
         Scenes.ButtonTo(main.gameObject, "ButtonShop", main.Button_OpenShop).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonShop);
         Scenes.ButtonTo(main.gameObject, "ButtonPvp", main.Button_OpenPvp).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonArena);
@@ -122,6 +128,7 @@ public static class VillageScenes
         Scenes.ButtonTo(bottom, "ButtonOptions", village.ButtonOptions).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonOptions);
         village.m_ButtonQuests = Scenes.ButtonTo(bottom, "ButtonQuests", village.ButtonSideQuests).GetComponent<Button>();
         village.m_ButtonQuests.gameObject.AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonQuests);
+        village.m_ButtonDraftDungeon = Scenes.ButtonTo(bottom, "ButtonDraftDungeon", () => village.OpenMenu(VillageManager.MenuType.Menu_DraftDungeon)).GetComponent<Button>();
         Scenes.ButtonTo(bottom, "ButtonGuild", village.ButtonGuild).AddComponent<UITutorialStateHandler>().SetUIType(UITutorialType.Village_ButtonGuild);
 
         // The badges: the manager's two badge prefabs carry the Text that shows the count; the goals
@@ -329,6 +336,7 @@ public static class VillageScenes
             }
             if (component is menu_DraftDungeon draftDungeon)
             {
+                draftDungeon.m_FightButton = Scenes.ButtonTo(go, "m_FightButton", draftDungeon.ButtonFight).GetComponent<Button>();
                 DraftDungeonLeaderboard(go);
             }
             if (component is menu_Pvp pvp)

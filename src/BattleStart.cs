@@ -39,9 +39,9 @@ public static class BattleStart
 
     /// <summary>
     /// A map mission: the server registers the start, then the battle's waves are fought on its
-    /// map. A refused start stays on the picker.
+    /// map, as a draft dungeon's battle when draftDungeon is set. A refused start stays on the picker.
     /// </summary>
-    public static void StartPveBattle(int battleID, List<Character> heroes)
+    public static void StartPveBattle(int battleID, List<Character> heroes, bool draftDungeon = false)
     {
         List<int> unitIDs = heroes.ConvertAll(c => c.unitID);
         BattleStartAuthentication(battleID, unitIDs, delegate
@@ -58,7 +58,8 @@ public static class BattleStart
             BattleInitData.levelName = battle.localizedDisplayName;
             BattleInitData.areaName = DB.BattleDB.s_BattleZones.ContainsKey(battle.zoneID) ? DB.BattleDB.s_BattleZones[battle.zoneID].localizedName : battle.localizedDisplayName;
             BattleInitData.isBattleTest = false;
-            BattleInitData.gameMode = GameMode.Campaign;
+            BattleInitData.gameMode = draftDungeon ? GameMode.DraftDungeon : GameMode.Campaign;
+            BattleInitData.draftDungeon = draftDungeon;
             Singleton<PreBattleClearManager>.Instance.EnterBattle();
         });
     }

@@ -50,6 +50,14 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
     }
 
     /// <summary>
+    /// The battle the run is at.
+    /// </summary>
+    public int GetBattleID()
+    {
+        return m_DungeonInfo.battleIDs[GetBattleIndex() % m_DungeonInfo.battleIDs.Length];
+    }
+
+    /// <summary>
     /// The stored state (hp fraction) of a drafted hero, or null.
     /// </summary>
     public ServerObjects.DungeonUnit GetCharacter(int unitID)

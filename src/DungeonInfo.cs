@@ -7,4 +7,6 @@ public class DungeonInfo
 {
     public int battleIndex;
     public JArray draft;
+    // The run's battles in order; the run fights battleIDs[battleIndex], from the first again after the last.
+    public int[] battleIDs;
 }

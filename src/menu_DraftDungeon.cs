@@ -6,4 +6,18 @@ using UnityEngine.UI;
 public class menu_DraftDungeon : GameMenu
 {
     public Button m_FightButton;
+
+    /// <summary>
+    /// The fight button: the run's battle in the map's hero picker, which lists the drafted heroes; the picker's fight
+    /// starts that battle as a draft dungeon battle with the picked heroes.
+    /// </summary>
+    public void ButtonFight()
+    {
+        int battleID = DraftDungeonManager.Instance.GetBattleID();
+        VillageManager.Instance.OpenMenu<menu_Map>(VillageManager.MenuType.Menu_Map, delegate(menu_Map map)
+        {
+            map.heroPicker.gameObject.SetActive(true);
+            map.heroPicker.SetUpDraftDungeonBattle(GSBattleEnemy.GetBattleEnemies(battleID), () => BattleStart.StartPveBattle(battleID, menu_Map.PickedHeroes(map.heroPicker), true), null, subMenu_HeroPicker.MAX_UNITS);
+        });
+    }
 }

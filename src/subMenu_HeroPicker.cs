@@ -1338,7 +1338,7 @@ public class subMenu_HeroPicker : SubMenu
 
         var validHeroCount = CountValidHeroes();
 
-        if (DiceEvent.currentEvent != null && !m_IsEvent && !m_IsPvp)
+        if (DiceEvent.currentEvent != null && !m_IsEvent && !m_IsPvp && m_DraftCount <= 0)
         {
             // Create and add the white dice to the first spot
             var whiteDice = Instantiate(m_UnitPanelPrefab);

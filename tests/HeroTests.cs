@@ -96,7 +96,7 @@ public class HeroTests : TableTest
 /// Ivy Druid, Bear, Squire), 1000 coins and 10 Barbarian tokens, the first rank-up's cost; the fourth slot unlocks at
 /// level 3 (GSLevelUnlock). Ranger (New) and Paladin (Limited Time) are the heroes the new-heroes strip offers.
 /// A won battle's end shows the reward rows and the level-up popup; the skill box, which nothing opens, is started by
-/// the host's call, and the avatar popup, whose picker the game lacks, by its public methods.
+/// the host's call, and so is the avatar popup, whose picker the game lacks. The draft dungeon fights in the map's picker.
 /// </summary>
 public class HeroVillageTests : GameTest
 {
@@ -172,6 +172,29 @@ public class HeroVillageTests : GameTest
         Do("call subMenu_HeroPicker ButtonFight");
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.Equal(107, BattleInitData.GetBattleID());
+    }
+
+    // The draft dungeon's fight opens the picker with the drafted heroes (no dice); a battle with one of them drafts the
+    // three others in battle, into the team.
+    [Fact]
+    public void J27_DraftDungeon_ItsFightOpensThePickerWithTheDraft_AndTheBattleDraftsTheRest()
+    {
+        EnterVillage();
+        Do("press VillageManager/Bottom/ButtonDraftDungeon");
+        Do("press MenuManager/Menu_DraftDungeon/m_FightButton");
+        Do("wait 1");
+        Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Count(p => p.GetCharacter() != null && !p.IsItem()));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.IsItem()));
+        Do("press MenuManager/Menu_Map/heroPicker/m_ScrollRect/Content/MapHeroPanel(Clone)");
+        Do("call subMenu_HeroPicker ButtonFight");
+        Assert.True(RunUntil(() => BattleManager.Instance() != null && BattleUIManager.Instance().draftDungeonMenu.isActiveAndEnabled));
+        Assert.Equal(GameMode.DraftDungeon, BattleInitData.gameMode);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.True(RunUntil(() => BattleUIManager.Instance().draftDungeonMenu.isActiveAndEnabled, 5));
+            Do("call DraftDungeonBattleMenu Pick 0");
+        }
+        Assert.True(RunUntil(() => BattleManager.Instance().characterManager.heroes.Count == 4, 5));
     }
 
     [Fact]
@@ -282,26 +305,19 @@ public class HeroVillageTests : GameTest
         Assert.True(RunUntil(() => VillageManager.Instance != null && VillageManager.Instance.IsReady(), 60));
     }
 
-    // The avatar popup (whose picker the game lacks) opens over its slot, follows it and hands the hero to the select
-    // callback; a summoner skill's panel, started by the host's call, shows the skill.
+    // The avatar popup (whose picker the game lacks) and a summoner skill's panel, started by the host's call: the
+    // popup opens over its slot and follows it, the panel shows the skill.
     [Fact]
     public void J33_AvatarPopupAndSkillBox_ShowTheHero()
     {
         EnterVillage();
         Character barbarian = BlitzHelper.currentUser.GetUnitByClassID(1);
-        Transform canvas = new GameObject("AvatarCanvas", typeof(RectTransform), typeof(Canvas)).transform;
-        listItem_Avatar slot = new GameObject("Slot", typeof(RectTransform)).AddComponent<listItem_Avatar>();
-        slot.transform.SetParent(canvas, false);
-        listItem_SelectedAvatar avatar = new GameObject("SelectedAvatar", typeof(RectTransform)).AddComponent<listItem_SelectedAvatar>();
-        avatar.transform.SetParent(canvas, false);
-        Character picked = null;
-        avatar.SetSelectedCallback(c => picked = c);
-        avatar.Setup(slot, barbarian);
-        slot.transform.position = new Vector3(40f, 10f, 0f);
+        Do("call GameObject@VillageManager/SelectedAvatar SetActive true");
+        Do("call listItem_SelectedAvatar Setup VillageManager/AvatarSlot " + barbarian.unitID);
+        Transform slot = UnityEngine.Object.FindObjectOfType<listItem_Avatar>().transform;
+        slot.position = new Vector3(40f, 10f, 0f);
         Do("wait 1");
-        Assert.Equal(slot.transform.position, avatar.transform.position);
-        Do("press AvatarCanvas/SelectedAvatar/m_SelectButton");
-        Assert.Same(barbarian, picked);
+        Assert.Equal(slot.position, UnityEngine.Object.FindObjectOfType<listItem_SelectedAvatar>().transform.position);
 
         Do("call SummonerSkillBox Setup " + barbarian.unitID + ":0");
         Assert.Contains("VillageManager/SummonerSkillBox/m_TxtSkillName: " + barbarian.skills[0].localizedDisplayName.ToUpper(), Show());

@@ -243,6 +243,12 @@ namespace GameServer
             JObject eventData = new JObject();
             eventData["events"] = new JObject();
             reply["eventData"] = eventData;
+            // The draft dungeon's run: the user's heroes drafted at full health, through the campaign's battles.
+            JObject dungeon = new JObject();
+            dungeon["battleIndex"] = 0;
+            dungeon["battleIDs"] = new JArray(m_Data.Rows("BattleDBItem").Select(row => (int)row["id"]));
+            dungeon["draft"] = new JArray(Dict(user.Data, "units").Properties().Select(unit => new JObject { { "unitID", int.Parse(unit.Name, CultureInfo.InvariantCulture) }, { "characterID", m_Data.Row("GSCharacter", "classID", unit.Value["classID"])["id"] }, { "hpPct", 1 } }));
+            reply["dungeonInfo"] = dungeon;
             GuildLogin(user, reply);
             return reply;
         }
