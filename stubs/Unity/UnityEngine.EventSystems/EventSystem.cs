@@ -6,7 +6,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         private static EventSystem s_Current;
-        private GameObject m_CurrentSelected;
 
         // The active EventSystem, if the scene has one.
         public static EventSystem current
@@ -20,16 +19,6 @@ namespace UnityEngine.EventSystems
                 return s_Current;
             }
             set { s_Current = value; }
-        }
-
-        public GameObject currentSelectedGameObject
-        {
-            get { return m_CurrentSelected; }
-        }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            m_CurrentSelected = selected;
         }
 
         // Asks every active raycaster, as Unity does; the results are sorted nearest first.

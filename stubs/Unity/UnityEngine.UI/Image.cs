@@ -12,9 +12,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private float m_FillAmount = 1f;
 
-        [SerializeField]
-        private bool m_PreserveAspect;
-
         private Sprite m_OverrideSprite;
 
         public Sprite sprite

@@ -47,13 +47,5 @@ namespace UnityEngine.UI
             }
             return true;
         }
-
-        public virtual void Select()
-        {
-            if (EventSystem.current != null)
-            {
-                EventSystem.current.SetSelectedGameObject(gameObject);
-            }
-        }
     }
 }

@@ -9,18 +9,6 @@ namespace UnityEngine
         private GradientColorKey[] m_ColorKeys = new GradientColorKey[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_AlphaKeys = new GradientAlphaKey[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public GradientColorKey[] colorKeys
-        {
-            get { return m_ColorKeys; }
-            set { m_ColorKeys = value; }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return m_AlphaKeys; }
-            set { m_AlphaKeys = value; }
-        }
-
         public Color Evaluate(float time)
         {
             Color c = EvaluateColor(time);

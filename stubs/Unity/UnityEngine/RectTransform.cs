@@ -99,11 +99,5 @@ namespace UnityEngine
                 rt.m_Pivot = m_Pivot;
             }
         }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
     }
 }
