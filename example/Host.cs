@@ -114,27 +114,15 @@ public static class Host
 
     private static void Press(string path, StringBuilder output)
     {
-        Button button = null;
-        foreach (GameObject go in FindAll(path))
-        {
-            Button b = go.GetComponent<Button>();
-            if (b != null && b.IsActive() && b.IsInteractable())
-            {
-                button = b;
-                break;
-            }
-        }
+        Button button = Active<Button>(path);
         if (button == null)
         {
             // A Toggle flips, as a press on it does.
-            foreach (GameObject go in FindAll(path))
+            Toggle toggle = Active<Toggle>(path);
+            if (toggle != null)
             {
-                Toggle toggle = go.GetComponent<Toggle>();
-                if (toggle != null && toggle.IsActive() && toggle.IsInteractable())
-                {
-                    toggle.isOn = !toggle.isOn;
-                    return;
-                }
+                toggle.isOn = !toggle.isOn;
+                return;
             }
             output.AppendLine("press: no active, interactable Button or Toggle at " + path);
             return;
@@ -144,35 +132,23 @@ public static class Host
 
     private static void Type(string path, string text, StringBuilder output)
     {
-        InputField field = null;
-        foreach (GameObject go in FindAll(path))
-        {
-            InputField f = go.GetComponent<InputField>();
-            if (f != null && f.IsActive() && f.IsInteractable())
-            {
-                field = f;
-                break;
-            }
-        }
+        InputField field = Active<InputField>(path);
         if (field == null)
         {
             // A Dropdown takes the option whose text is TEXT, else the first that contains it, else the option
             // at that index.
-            foreach (GameObject go in FindAll(path))
+            Dropdown dropdown = Active<Dropdown>(path);
+            if (dropdown != null)
             {
-                Dropdown dropdown = go.GetComponent<Dropdown>();
-                if (dropdown != null && dropdown.IsActive() && dropdown.IsInteractable())
+                int index = dropdown.options.FindIndex(o => string.Equals(o.text, text, StringComparison.OrdinalIgnoreCase));
+                index = index >= 0 ? index : dropdown.options.FindIndex(o => o.text != null && o.text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+                if (index < 0 && !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
                 {
-                    int index = dropdown.options.FindIndex(o => string.Equals(o.text, text, StringComparison.OrdinalIgnoreCase));
-                    index = index >= 0 ? index : dropdown.options.FindIndex(o => o.text != null && o.text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
-                    if (index < 0 && !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
-                    {
-                        output.AppendLine("type: no option " + text + " at " + path);
-                        return;
-                    }
-                    dropdown.value = index;
+                    output.AppendLine("type: no option " + text + " at " + path);
                     return;
                 }
+                dropdown.value = index;
+                return;
             }
             output.AppendLine("type: no active InputField or Dropdown at " + path);
             return;
@@ -266,6 +242,20 @@ public static class Host
         }
         found.Sort((a, b) => b.activeInHierarchy.CompareTo(a.activeInHierarchy));
         return found;
+    }
+
+    // The first active, interactable T at the path, else null.
+    private static T Active<T>(string path) where T : Selectable
+    {
+        foreach (GameObject go in FindAll(path))
+        {
+            T t = go.GetComponent<T>();
+            if (t != null && t.IsActive() && t.IsInteractable())
+            {
+                return t;
+            }
+        }
+        return null;
     }
 
     private static void Collect(Transform t, string[] names, int index, List<GameObject> found)

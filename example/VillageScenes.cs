@@ -426,9 +426,7 @@ public static class VillageScenes
         go.transform.SetParent(versus.transform, false);
         SubMenu_PvpTeamSelect teamSelect = go.AddComponent<SubMenu_PvpTeamSelect>();
         versus.teamSelect = teamSelect;
-        GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
-        start.transform.SetParent(go.transform, false);
-        teamSelect.m_StartGameButton = start.GetComponent<Button>();
+        teamSelect.m_StartGameButton = StartButton(go);
         teamSelect.m_UnitPanelPrefab = HeroTile();
         ScaleBounce emptyMarks = go.GetComponent<ScaleBounce>();
         emptyMarks.m_TargetTransforms = new Transform[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
@@ -447,6 +445,14 @@ public static class VillageScenes
             teamSelect.m_EnemyPanels[i] = enemy.AddComponent<MapHeroPanel>();
         }
         teamSelect.m_ScrollRect = HeroList(go);
+    }
+
+    // A team select's start button.
+    private static Button StartButton(GameObject parent)
+    {
+        GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
+        start.transform.SetParent(parent.transform, false);
+        return start.GetComponent<Button>();
     }
 
     // A team select's scrolling hero list, with its content.
@@ -477,9 +483,7 @@ public static class VillageScenes
         go.transform.SetParent(menu.transform, false);
         submenu_sideQuestTeamSelect teamSelect = go.AddComponent<submenu_sideQuestTeamSelect>();
         menu.teamSelectGO = go;
-        GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
-        start.transform.SetParent(go.transform, false);
-        teamSelect.m_StartGameButton = start.GetComponent<Button>();
+        teamSelect.m_StartGameButton = StartButton(go);
         teamSelect.m_UnitPanelPrefab = HeroTile();
         teamSelect.m_PlayerUnits = new MapHeroPanel[submenu_sideQuestTeamSelect.MAX_SELECTABLE_UNITS];
         for (int i = 0; i < teamSelect.m_PlayerUnits.Length; i++)

@@ -51,11 +51,7 @@ namespace DB
             {
                 if (s_BattlesByID == null)
                 {
-                    s_BattlesByID = new Dictionary<int, BattleDBItem>();
-                    foreach (BattleDBItem battle in GSStaticData<BattleDBItem>.data.Values)
-                    {
-                        s_BattlesByID[battle.ID] = battle;
-                    }
+                    s_BattlesByID = IDIndex.Of<BattleDBItem>(battle => battle.ID);
                 }
                 return s_BattlesByID;
             }
@@ -67,11 +63,7 @@ namespace DB
             {
                 if (s_ZonesByID == null)
                 {
-                    s_ZonesByID = new Dictionary<int, BattleZone>();
-                    foreach (BattleZone zone in GSStaticData<BattleZone>.data.Values)
-                    {
-                        s_ZonesByID[zone.ID] = zone;
-                    }
+                    s_ZonesByID = IDIndex.Of<BattleZone>(zone => zone.ID);
                 }
                 return s_ZonesByID;
             }

@@ -29,11 +29,7 @@ namespace DB
         {
             if (s_Items == null)
             {
-                s_Items = new Dictionary<int, GSItem>();
-                foreach (GSItem item in GSStaticData<GSItem>.data.Values)
-                {
-                    s_Items[item.ID] = item;
-                }
+                s_Items = IDIndex.Of<GSItem>(item => item.ID);
             }
             GSItem found;
             return s_Items.TryGetValue(itemID, out found) ? found : null;

@@ -29,11 +29,7 @@ namespace DB
         {
             if (s_StoreItems == null)
             {
-                s_StoreItems = new Dictionary<int, GSStoreItems>();
-                foreach (GSStoreItems item in GSStaticData<GSStoreItems>.data.Values)
-                {
-                    s_StoreItems[item.ID] = item;
-                }
+                s_StoreItems = IDIndex.Of<GSStoreItems>(item => item.ID);
             }
             GSStoreItems found;
             return s_StoreItems.TryGetValue(storeItemID, out found) ? found : null;
