@@ -403,6 +403,7 @@ public class subMenu_HeroPicker : SubMenu
 
         m_IsPvp = true;
         m_IsEvent = false;
+        m_DraftCount = -1;
         // PvP has one wave, stored under key 1.
         SetUp(new Dictionary<int, List<Character>> { { 1, enemies } }, fightPressed, backPressed);
     }
@@ -459,6 +460,7 @@ public class subMenu_HeroPicker : SubMenu
 
         m_IsPvp = false;
         m_IsEvent = false;
+        m_DraftCount = -1;
         SetUp(enemies, fightPressed, backPressed);
     }
 
@@ -471,6 +473,7 @@ public class subMenu_HeroPicker : SubMenu
 
         m_IsPvp = false;
         m_IsEvent = true;
+        m_DraftCount = -1;
         var stamCost = BattleDB.GetBattleStaminaCost(challengeBattle.battleID);
         var enemies = GSBattleEnemy.GetBattleEnemies(challengeBattle.battleID);
 
