@@ -22,22 +22,18 @@ public class Menu_EventArenaChallenge : EventMenu<ArenaChallengeEvent>
             }
             ServerObjects.pvpOppData opponent = response.oppData[0];
             List<Character> enemies = opponent.units.Values.Select(u => Character.FromCharacter(GSCharacter.ByClassID(u.classID), u.exp, u.rank, u.unitID)).ToList();
-            VillageManager.Instance.OpenMenu<menu_Map>(VillageManager.MenuType.Menu_Map, delegate(menu_Map map)
+            menu_Map.OpenHeroPicker(picker => picker.SetUpPvp(enemies, delegate
             {
-                map.heroPicker.gameObject.SetActive(true);
-                map.heroPicker.SetUpPvp(enemies, delegate
+                List<Character> heroes = menu_Map.PickedHeroes(picker);
+                ServerManager.Instance.SendMSG_pvpSetPVPDefender(heroes.ConvertAll(h => h.unitID), heroes.ConvertAll(h => Mathf.RoundToInt(h.displayPower)));
+                ServerManager.Instance.SendMSG_pvpStartMatch(opponent.userID, delegate(ServerObjects.ServerObj_Response match)
                 {
-                    List<Character> heroes = menu_Map.PickedHeroes(map.heroPicker);
-                    ServerManager.Instance.SendMSG_pvpSetPVPDefender(heroes.ConvertAll(h => h.unitID), heroes.ConvertAll(h => Mathf.RoundToInt(h.displayPower)));
-                    ServerManager.Instance.SendMSG_pvpStartMatch(opponent.userID, delegate(ServerObjects.ServerObj_Response match)
+                    if (match.pvpID != 0)
                     {
-                        if (match.pvpID != 0)
-                        {
-                            BattleStart.StartMultBattle(heroes, enemies, match.stealTokenCounts, match.pvpID, opponent);
-                        }
-                    });
-                }, null);
-            });
+                        BattleStart.StartMultBattle(heroes, enemies, match.stealTokenCounts, match.pvpID, opponent);
+                    }
+                });
+            }, null));
         });
     }
 }

@@ -83,11 +83,7 @@ public class Menu_EventChallenge : EventMenu<ChallengeEvent>
         }
         listItem_EventChallengeCheckpoint next = m_Checkpoints.Find(x => !DB.BattleDB.BattleIsBeaten(x.challengeBattle.battleID)) ?? m_Checkpoints[m_Checkpoints.Count - 1];
         GSChallengeEventBattle battle = next.challengeBattle;
-        VillageManager.Instance.OpenMenu<menu_Map>(VillageManager.MenuType.Menu_Map, delegate(menu_Map map)
-        {
-            map.heroPicker.gameObject.SetActive(true);
-            map.heroPicker.SetUpChallengeEventBattle(battle, () => BattleStart.StartPveBattle(battle.battleID, menu_Map.PickedHeroes(map.heroPicker)), null, null);
-        });
+        menu_Map.OpenHeroPicker(picker => picker.SetUpChallengeEventBattle(battle, () => BattleStart.StartPveBattle(battle.battleID, menu_Map.PickedHeroes(picker)), null, null));
     }
 
     /// <summary>

@@ -14,10 +14,6 @@ public class menu_DraftDungeon : GameMenu
     public void ButtonFight()
     {
         int battleID = DraftDungeonManager.Instance.GetBattleID();
-        VillageManager.Instance.OpenMenu<menu_Map>(VillageManager.MenuType.Menu_Map, delegate(menu_Map map)
-        {
-            map.heroPicker.gameObject.SetActive(true);
-            map.heroPicker.SetUpDraftDungeonBattle(GSBattleEnemy.GetBattleEnemies(battleID), () => BattleStart.StartPveBattle(battleID, menu_Map.PickedHeroes(map.heroPicker), true), null, subMenu_HeroPicker.MAX_UNITS);
-        });
+        menu_Map.OpenHeroPicker(picker => picker.SetUpDraftDungeonBattle(GSBattleEnemy.GetBattleEnemies(battleID), () => BattleStart.StartPveBattle(battleID, menu_Map.PickedHeroes(picker), true), null, subMenu_HeroPicker.MAX_UNITS));
     }
 }

@@ -101,6 +101,19 @@ public class menu_Map : GameMenu
     }
 
     /// <summary>
+    /// Opens the map with its hero picker shown, for setup to set up for a battle the map itself does not list (an
+    /// event's or the draft dungeon's).
+    /// </summary>
+    public static void OpenHeroPicker(System.Action<subMenu_HeroPicker> setup)
+    {
+        VillageManager.Instance.OpenMenu<menu_Map>(VillageManager.MenuType.Menu_Map, delegate(menu_Map map)
+        {
+            map.heroPicker.gameObject.SetActive(true);
+            setup(map.heroPicker);
+        });
+    }
+
+    /// <summary>
     /// The heroes in the picker's slots.
     /// </summary>
     public static List<Character> PickedHeroes(subMenu_HeroPicker picker)
