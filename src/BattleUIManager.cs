@@ -182,15 +182,20 @@ public class BattleUIManager : MonoBehaviour
         }
         foreach (BattleCharacter unit in units)
         {
-            if (unit != null && FindCharacterUIHandler(unit) != null)
+            if (unit == null)
             {
-                FindCharacterUIHandler(unit).Show(true);
+                continue;
             }
-            else if (unit != null)
+            DMCharacterUIHandler handler = FindCharacterUIHandler(unit);
+            if (handler != null)
+            {
+                handler.Show(true);
+            }
+            else
             {
                 GameObject panel = new GameObject("Overhead " + unit.name, typeof(RectTransform));
                 panel.transform.SetParent(transform, false);
-                DMCharacterUIHandler handler = panel.AddComponent<DMCharacterUIHandler>();
+                handler = panel.AddComponent<DMCharacterUIHandler>();
                 handler.SetBattleCharacter(unit);
                 m_CharacterUIHandlers.Add(handler);
             }

@@ -47,7 +47,7 @@ namespace GameServer
                 return Error("no hero to roll");
             }
             AddTo(items, dieItemID, -1);
-            string rolled = heroes[new Random().Next(heroes.Count)];
+            string rolled = heroes[m_Random.Next(heroes.Count)];
             Dict(user.Data, "rolledHeroes")[slot.ToString()] = int.Parse(rolled);
             JObject reply = Ok();
             reply["unitID"] = int.Parse(rolled);
