@@ -52,6 +52,7 @@ public static class VillageScenes
     private static readonly List<VillageManager.MenuType> s_DestroyedOnClose = new List<VillageManager.MenuType>
     {
         VillageManager.MenuType.Menu_Guild, VillageManager.MenuType.Menu_GuildMembers, VillageManager.MenuType.Menu_GuildGifts, VillageManager.MenuType.Menu_GuildGods,
+        VillageManager.MenuType.Menu_PvpVersus,
     };
 
     public static void Register()
@@ -234,6 +235,7 @@ public static class VillageScenes
                 map.heroPicker.m_UnitPanelPrefab = HeroTile();
                 map.heroPicker.m_EnemyPanelPrefab = Engine.Prefab("EnemyPanel", typeof(RectTransform), typeof(MapHeroPanel)).GetComponent<MapHeroPanel>();
                 map.heroPicker.m_ScrollRect = HeroList(picker);
+                map.heroPicker.m_StartGameButton = StartButton(picker, map.heroPicker.ButtonFight);
                 // The tile that follows the finger while a hero is dragged to a slot.
                 GameObject dragTile = new GameObject("m_DraggableUnitTile", typeof(RectTransform), typeof(SimpleCharacterPortrait));
                 dragTile.transform.SetParent(picker.transform, false);
@@ -434,7 +436,7 @@ public static class VillageScenes
         go.transform.SetParent(versus.transform, false);
         SubMenu_PvpTeamSelect teamSelect = go.AddComponent<SubMenu_PvpTeamSelect>();
         versus.teamSelect = teamSelect;
-        teamSelect.m_StartGameButton = StartButton(go);
+        teamSelect.m_StartGameButton = StartButton(go, teamSelect.StartBattle);
         teamSelect.m_UnitPanelPrefab = HeroTile();
         ScaleBounce emptyMarks = go.GetComponent<ScaleBounce>();
         emptyMarks.m_TargetTransforms = new Transform[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
@@ -455,11 +457,12 @@ public static class VillageScenes
         teamSelect.m_ScrollRect = HeroList(go);
     }
 
-    // A team select's start button.
-    private static Button StartButton(GameObject parent)
+    // A team select's start button, wired to its handler as the prefab is.
+    private static Button StartButton(GameObject parent, UnityEngine.Events.UnityAction fight)
     {
         GameObject start = new GameObject("m_StartGameButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIDesaturater));
         start.transform.SetParent(parent.transform, false);
+        UnityEventTools.AddPersistentListener(start.GetComponent<Button>().onClick, fight);
         return start.GetComponent<Button>();
     }
 
@@ -491,7 +494,7 @@ public static class VillageScenes
         go.transform.SetParent(menu.transform, false);
         submenu_sideQuestTeamSelect teamSelect = go.AddComponent<submenu_sideQuestTeamSelect>();
         menu.teamSelectGO = go;
-        teamSelect.m_StartGameButton = StartButton(go);
+        teamSelect.m_StartGameButton = StartButton(go, teamSelect.FightButtonClicked);
         teamSelect.m_UnitPanelPrefab = HeroTile();
         teamSelect.m_PlayerUnits = new MapHeroPanel[submenu_sideQuestTeamSelect.MAX_SELECTABLE_UNITS];
         for (int i = 0; i < teamSelect.m_PlayerUnits.Length; i++)

@@ -329,7 +329,8 @@ public class BattleUIManager : MonoBehaviour
 
     /// <summary>
     /// The row of each hero with its gain of the battle's experience (BattleDB's rewards, what the server grants each
-    /// hero that fought); after the rows' gain, the level-up popup of each hero that levelled, each closed before the next.
+    /// hero that fought); after the rows' gain, the level-up popup of each hero that levelled (the player's hero as the
+    /// battleOver reply left it), each closed before the next.
     /// </summary>
     private IEnumerator ShowHeroRewards(List<BattleCharacter> heroes, List<int> expBefore)
     {
@@ -350,7 +351,9 @@ public class BattleUIManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
         foreach (int i in levelled)
         {
-            levelUpPopup.ShowLevelUp(heroes[i].character, heroes[i].battleChar.GetAnimator().gameObject, expBefore[i], expBefore[i] + gain);
+            Character levelledHero;
+            BlitzHelper.currentUser.units.TryGetValue(heroes[i].character.unitID, out levelledHero);
+            levelUpPopup.ShowLevelUp(levelledHero ?? heroes[i].character, heroes[i].battleChar.GetAnimator().gameObject, expBefore[i], expBefore[i] + gain);
             yield return new WaitWhile(() => levelUpPopup.gameObject.activeSelf);
         }
     }

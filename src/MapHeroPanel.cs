@@ -112,7 +112,6 @@ public class MapHeroPanel : AssetBundleHeroIcon
     public void AffinitySetUp(string affinity)
     {
         m_Character = null;
-        m_ClassID = 0;
         m_UnitID = 0;
         m_CharacterPortrait.m_CharacterImage.SetSprite("Ico_Affinity_" + affinity);
     }

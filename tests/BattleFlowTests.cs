@@ -324,7 +324,7 @@ public class BattleFlowTests : GameTest
         VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
         Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Map), 5));
         Do("call menu_Map ButtonMission 0");
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => Battle != null && Now == State.PLAYER_SKILL_SELECTION, 60));
         int battleID = BattleInitData.GetBattleID();
         Do("press BattleUI/BattleOptions/AutoBattle");

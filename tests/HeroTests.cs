@@ -110,6 +110,7 @@ public class HeroVillageTests : GameTest
         string shown = Show();
         Assert.Contains("Menu_Map/heroPicker/m_MissionNameText: The Ambush", shown);
         Assert.Contains("Menu_Map/heroPicker/m_UnitCountText: 0/4", shown);
+        Assert.StartsWith("press: no active", Host.Execute("press MenuManager/Menu_Map/heroPicker/m_StartGameButton"));
         Assert.Contains("MapHeroWindows/m_FourthWindowLockText: TXT_SCRIPTS_HeroPicker_UnlocksAt\\nTXT_UI_Generic_Level 3", shown);
 
         MapHeroPanel[] heroes = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.GetCharacter() != null).ToArray();
@@ -133,7 +134,7 @@ public class HeroVillageTests : GameTest
         Assert.Contains("Menu_Map/heroPicker/m_TeamPowerText: " + power, shown);
         Assert.True(VillageManager.Instance.m_MapHeroWindows.m_FourthWindowLockIcon.activeSelf);
 
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.Equal(heroes.Select(h => h.GetCharacter().unitID).OrderBy(x => x), BattleInitData.heroes.Select(c => c.unitID).OrderBy(x => x));
         Assert.Equal(GSBattleEnemy.GetBattleEnemies(101).Count, BattleInitData.enemies.Count);
@@ -169,7 +170,7 @@ public class HeroVillageTests : GameTest
         int power = Mathf.RoundToInt(GSBattleEnemy.GetBattleEnemies(107).Values.Sum(w => w.Sum(c => Mathf.RoundToInt(c.displayPower))));
         Assert.Contains("Menu_Map/heroPicker/m_EnemyPowerText: " + power, Show());
         UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().First(p => p.GetCharacter() != null).ButtonTapped();
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.Equal(107, BattleInitData.GetBattleID());
     }
@@ -186,7 +187,7 @@ public class HeroVillageTests : GameTest
         Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Count(p => p.GetCharacter() != null && !p.IsItem()));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.IsItem()));
         Do("press MenuManager/Menu_Map/heroPicker/m_ScrollRect/Content/MapHeroPanel(Clone)");
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => BattleManager.Instance() != null && BattleUIManager.Instance().draftDungeonMenu.isActiveAndEnabled));
         Assert.Equal(GameMode.DraftDungeon, BattleInitData.gameMode);
         for (int i = 0; i < 3; i++)
@@ -208,7 +209,7 @@ public class HeroVillageTests : GameTest
         Do("wait 1");
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Where(p => p.IsItem()));
         UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().First(p => p.GetCharacter() != null).ButtonTapped();
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.True(BattleInitData.pvpID > 0);
     }
@@ -284,7 +285,7 @@ public class HeroVillageTests : GameTest
         {
             hero.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => BattleManager.Instance() != null, 60));
         Do("wait 5");
         Do("press BattleUI/BattleOptions/AutoBattle");
@@ -294,6 +295,11 @@ public class HeroVillageTests : GameTest
         const string Row = "BattleUI/BattleOverPanel/HeroRows/listItem_RewardUnit(Clone)/m_TxtLvl: TXT_SCRIPTS_Generic_LV ";
         Assert.Equal(new[] { "1", "1", "2" }, shown.Split('\n').Where(l => l.StartsWith(Row)).Select(l => l.Substring(Row.Length, 1)).OrderBy(x => x));
         Assert.Contains("BattleUI/LevelUpPopup/heroNameText: <b>Barbarian Barbarian</b> (POWER_RANK_NAME 1)", shown);
+        // The popup shows the Barbarian as the battle's reply left it: the row's level and power.
+        int power = Mathf.RoundToInt(BlitzHelper.currentUser.GetUnitByClassID(1).displayPower);
+        Assert.Contains("HeroRows/listItem_RewardUnit(Clone)/m_HeroPower: " + power, shown);
+        Assert.Contains("BattleUI/LevelUpPopup/power/m_NewAmount: " + power, shown);
+        Assert.Contains("BattleUI/LevelUpPopup/heroClassText: <b>HEROES_LEVEL_NAME 2</b>", shown);
 
         Do("press BattleUI/LevelUpPopup/Okay");
         Do("wait 3");

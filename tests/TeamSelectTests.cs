@@ -60,10 +60,11 @@ public class TeamSelectTests : GameTest
         Assert.Contains("TeamSelect/m_NewEnemyCost: 100", Show());
 
         MapHeroPanel[] heroes = ListPanels(teamSelect);
+        Assert.StartsWith("press: no active", Host.Execute("press MenuManager/Menu_PvpVersus(Clone)/TeamSelect/m_StartGameButton"));
         heroes[0].ButtonTapped();
         heroes[2].ButtonTapped();
         Assert.Contains("TeamSelect/m_PlayerPowerTotal: " + Mathf.RoundToInt(heroes[0].GetCharacter().displayPower + heroes[2].GetCharacter().displayPower), Show());
-        Do("call SubMenu_PvpTeamSelect StartBattle");
+        Do("press MenuManager/Menu_PvpVersus(Clone)/TeamSelect/m_StartGameButton");
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.True(BattleInitData.pvpID > 0);
         Assert.Equal(first, BattleInitData.pvpOpponentData.username);
@@ -91,6 +92,8 @@ public class TeamSelectTests : GameTest
         }
         Assert.Equal(coins, CurrencyManager.getCurrency(CurrencyManager.CurrencyType.coins));
         Assert.Equal(offered, BattleInitData.potentialOpponentsData[0].userID);
+        // Each opening is a new versus screen, with one avatar a side.
+        Assert.Equal(2, Object.FindObjectOfType<SubMenu_PvpTeamSelect>().GetComponentsInChildren<PlayerAvatar>().Length);
     }
 
     [Fact]
@@ -108,7 +111,7 @@ public class TeamSelectTests : GameTest
 
         MapHeroPanel[] heroes = ListPanels(teamSelect);
         heroes[1].ButtonTapped();
-        Do("call SubMenu_PvpTeamSelect StartBattle");
+        Do("press MenuManager/Menu_PvpVersus(Clone)/TeamSelect/m_StartGameButton");
         Assert.True(RunUntil(() => GameStateManager.GetGameState() == GameState.Battle && BattleManager.Instance() != null));
         Assert.True(BattleInitData.tournament);
         Assert.Equal("Old Forest", BattleInitData.map.name);
@@ -142,13 +145,20 @@ public class TeamSelectTests : GameTest
         Assert.Contains("TeamSelect/m_PowerText: " + power, Show());
         Assert.Contains("TeamSelect/m_SuccessRateText: 100%", Show());
         Assert.Equal(new[] { barbarian.unitID, druid.unitID }, teamSelect.GetHeroIDsForQuest());
+        // The Druid taken out of the gaea slot (a tap selects it, the next clears it) is back in the list, to be placed again.
+        Do("call submenu_sideQuestTeamSelect ButtonClearSlot 1");
+        Do("call submenu_sideQuestTeamSelect ButtonClearSlot 1");
+        MapHeroPanel druidTile = ListPanels(teamSelect).Single(p => p.GetUnitID() == druid.unitID);
+        Assert.True(druidTile.gameObject.activeSelf);
+        druidTile.ButtonTapped();
+        Assert.Equal(new[] { barbarian.unitID, druid.unitID }, teamSelect.GetHeroIDsForQuest());
         // Start waits for a hero again once the slots are cleared, also after the team was built twice.
         Do("call submenu_sideQuestTeamSelect ButtonAutoTeam");
         Do("call submenu_sideQuestTeamSelect ClearSelectedUnits");
-        Assert.False(teamSelect.m_StartGameButton.enabled);
+        Assert.StartsWith("press: no active", Host.Execute("press MenuManager/Menu_SideQuests/TeamSelect/m_StartGameButton"));
         Do("call submenu_sideQuestTeamSelect ButtonAutoTeam");
 
-        Do("call submenu_sideQuestTeamSelect FightButtonClicked");
+        Do("press MenuManager/Menu_SideQuests/TeamSelect/m_StartGameButton");
         Assert.True(RunUntil(() => menu.currentState == menu_SideQuests.ScreenState.main, 5));
         Assert.Contains("Menu_SideQuests/Frame0/m_QuestNameText: The Lost Caravan", Show());
         UserSideQuest quest = SideQuestManager.Instance.GetCachedUserSideQuests().Single();

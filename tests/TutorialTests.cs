@@ -132,8 +132,9 @@ public class TutorialTests : GameTest, IDisposable
         Do("call VillageManager OpenMenu Menu_Map");
         Do("wait 1");
         Do("call menu_Map ButtonMission 0");
-        Do("call MapHeroPanel ButtonTapped");
-        Do("call subMenu_HeroPicker ButtonFight");
+        Do("press MenuManager/Menu_Map/heroPicker/m_ScrollRect/Content/MapHeroPanel(Clone)");
+        Do("wait 1");
+        Do("press MenuManager/Menu_Map/heroPicker/m_StartGameButton");
         Assert.True(RunUntil(() => BattleManager.Instance() != null, 60));
         Do("wait 10");
         Do("press BattleUI/BattleOptions/Flee");
