@@ -163,6 +163,8 @@ public static class Scenes
             SkillButtonBehaviour button = Child<SkillButtonBehaviour>(skills.gameObject, "Skill" + (i + 1), typeof(Image), typeof(Button));
             button.mRectTransform = button.GetComponent<RectTransform>();
             button.mTurnsUntilUseableText = Child<Text>(button.gameObject, "TurnsUntilUseable");
+            // The icon's mask, where the intro's forced-skill step draws its glow.
+            button.mIconMask = Child<RectTransform>(button.gameObject, "IconMask").gameObject;
             button.GetComponent<Button>().onClick.AddListener(() => button.Press(0f));
             skills.mSkillButtons[i] = button;
         }

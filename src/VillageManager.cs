@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -369,11 +370,21 @@ public class VillageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Forgets a menu that is closing (GameMenu.CloseMenu tells it).
+    /// Forgets a menu that is closing (GameMenu.CloseMenu tells it); the top bar is then as the
+    /// open menu last to set it sets it, or as the home screen has it when none does.
     /// </summary>
     public void MenuClosed(GameMenu menu)
     {
         m_OpenMenus.RemoveAll(open => open.Value == menu);
+        IGameMenu top = m_OpenMenus.Select(open => open.Value as IGameMenu).LastOrDefault(open => open != null);
+        if (top != null)
+        {
+            top.ChangeTopConfig();
+        }
+        else
+        {
+            SetTopVisible(true);
+        }
     }
 
     /// <summary>

@@ -136,10 +136,14 @@ public class EventTests : GameTest
         Do("call TrackingBadgeList BadgeClicked s_bounty");
         Do("wait 1");
         Assert.Contains("MenuManager/Menu_EventLeaderboardRewards(Clone)/m_GuildRankText: 1\n", Show());
+        Assert.Null(Object.FindObjectOfType<menu_VillageTop>());
 
-        // Opened again, the event has no rewards left to show.
+        // Closed, the top bar is as the bounty's menu under it sets it, then as the home screen has it. Opened again, the
+        // event has no rewards left to show.
         Do("call Menu_LeaderboardEventRewards CloseMenu");
+        Assert.False(Field<UnityEngine.GameObject>(Object.FindObjectOfType<menu_VillageTop>(), "usernameSection").activeSelf);
         Do("call Menu_EventBounty CloseMenu");
+        Assert.True(Field<UnityEngine.GameObject>(Object.FindObjectOfType<menu_VillageTop>(), "usernameSection").activeSelf);
         Do("call TrackingBadgeList BadgeClicked s_bounty");
         Do("wait 1");
         Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_EventBounty));

@@ -105,8 +105,6 @@ public abstract class GameTest : IDisposable
     {
         Host.Stop();
         StartSceneManager.RestartGame();
-        // I2's language lives for the process: a new start reads in the first language again.
-        I2.Loc.LocalizationManager.CurrentLanguage = null;
         if (!PlaysIntro)
         {
             Engine.Reset();

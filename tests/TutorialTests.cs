@@ -71,6 +71,8 @@ public class TutorialTests : GameTest, IDisposable
         Assert.True(Overlay.tapToAttack.activeSelf);
         Do("call BattleManager charClicked \"char blob E0.0\"");
         Assert.True(RunUntil(() => Overlay.SelectEnemiesArrows.activeSelf, 30));
+        // The second skill's icon mask glows.
+        Assert.NotNull(BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[1].transform.Find("tutorialGlow").GetComponent<Spine.Unity.SkeletonGraphic>());
         for (int turn = 0; turn < 4 && !BattleManager.IsBattleOver(); turn++)
         {
             Do("call BattleManager charClicked \"char blob E1.0\"");

@@ -248,6 +248,14 @@ public class VillageTests : GameTest
 
         Do("type MenuManager/Menu_Options/LanguagePanel/languageDropdown Deutsch");
         Assert.True(RunUntil(() => Show().Contains(Header + "txtUserLevel: St. 1\n")));
+        // The language is the save's: another device starts in English, the next start with this save in Deutsch.
+        string save = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+        NewDevice();
+        EnterVillage();
+        Assert.True(RunUntil(() => Show().Contains(Header + "txtUserLevel: Lv. 1\n")));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
+        EnterVillage();
+        Assert.True(RunUntil(() => Show().Contains(Header + "txtUserLevel: St. 1\n")));
     }
 
     [Fact]

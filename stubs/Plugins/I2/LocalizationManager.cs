@@ -10,26 +10,29 @@ namespace I2.Loc
         // The game's own addition: set once the main language source from the bundle is loaded.
         public static bool postIntroSourceLoaded;
 
-        private static string s_CurrentLanguage;
+        // The player's prefs key that keeps the language that was set.
+        private const string LanguageKey = "I2 Language";
 
         /// <summary>
-        /// The language the translations are read in. Until one is set it is the first language of
-        /// the loaded sources. It lives for the whole process, so it outlasts a game restart.
+        /// The language the translations are read in. It is kept in the player's prefs, so the next
+        /// start of the game reads in it too; until one is set it is the first language of the loaded
+        /// sources.
         /// </summary>
         public static string CurrentLanguage
         {
             get
             {
-                if (string.IsNullOrEmpty(s_CurrentLanguage) || !HasLanguage(s_CurrentLanguage))
+                string language = UnityEngine.PlayerPrefs.GetString(LanguageKey);
+                if (!HasLanguage(language))
                 {
                     List<string> languages = GetAllLanguages();
-                    return languages.Count > 0 ? languages[0] : s_CurrentLanguage;
+                    return languages.Count > 0 ? languages[0] : language;
                 }
-                return s_CurrentLanguage;
+                return language;
             }
             set
             {
-                s_CurrentLanguage = value;
+                UnityEngine.PlayerPrefs.SetString(LanguageKey, value);
             }
         }
 
