@@ -23,12 +23,8 @@ namespace I2.Loc
             get
             {
                 string language = UnityEngine.PlayerPrefs.GetString(LanguageKey);
-                if (!HasLanguage(language))
-                {
-                    List<string> languages = GetAllLanguages();
-                    return languages.Count > 0 ? languages[0] : language;
-                }
-                return language;
+                List<string> languages = GetAllLanguages();
+                return languages.Count > 0 && !languages.Contains(language) ? languages[0] : language;
             }
             set
             {
@@ -111,11 +107,6 @@ namespace I2.Loc
                 }
             }
             return languages;
-        }
-
-        private static bool HasLanguage(string language)
-        {
-            return GetAllLanguages().Contains(language);
         }
     }
 }
