@@ -44,4 +44,10 @@ public class GSGuildGifts : GSStaticData<GSGuildGifts>
 		
 		return null;
 	}
+
+	protected override void OnClearStaticCache()
+	{
+		base.OnClearStaticCache();
+		s_ByNameId.Clear();
+	}
 }

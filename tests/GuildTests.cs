@@ -266,3 +266,20 @@ public class GuildTests : GameTest
         Assert.Contains("Menu_Guild(Clone)/titanName: TITAN OF THE DEEP\n", Show());
     }
 }
+
+/// <summary>
+/// The guild's static tables, from inline JSON.
+/// </summary>
+public class GuildTableTests : TableTest
+{
+    [Fact]
+    public void GuildGifts_ByNameId_AfterAReload_FindsTheNewRows()
+    {
+        GSGuildGifts.LoadFromText("[{'id':'1','name_id':'gift_a','title':'Old'}]");
+        Assert.Equal("Old", GSGuildGifts.ByNameId("gift_a").title);
+
+        GSGuildGifts.LoadFromText("[{'id':'1','name_id':'gift_a','title':'New'},{'id':'2','name_id':'gift_b','title':'Added'}]");
+        Assert.Equal("New", GSGuildGifts.ByNameId("gift_a").title);
+        Assert.Equal("Added", GSGuildGifts.ByNameId("gift_b").title);
+    }
+}
