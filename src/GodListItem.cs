@@ -154,7 +154,11 @@ public class GodListItem : MonoBehaviour
                 if (resp.success)
                 {
                     // Adding the titan locally at level 1 lets later SelectTitan calls treat it as
-                    // unlocked.
+                    // unlocked; a guild with no titan list yet gets one.
+                    if (BlitzHelper.currentUser.guild.guildInfo.titanList == null)
+                    {
+                        BlitzHelper.currentUser.guild.guildInfo.titanList = new System.Collections.Generic.Dictionary<int, TitanListData>();
+                    }
                     BlitzHelper.currentUser.guild.guildInfo.titanList.Add(titanId, new TitanListData(BlitzHelper.currentUser.guild.guildInfo.guildID, 0, titanId, 0, 1, 0));
                     unlockButton.SetActive(false);
                     lockImage.SetActive(false);
