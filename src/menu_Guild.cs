@@ -356,7 +356,10 @@ public class menu_Guild : GameMenu, IGameMenu
 						// The cached guild is populated first, because LoadTitan and
 						// SetTitanBonusText read it back from BlitzHelper.currentUser.guild.
 						BlitzHelper.currentUser.guild.PopulateFromGuildInfo(resp.guildInfo);
-						BlitzHelper.currentUser.guild.guildInfo.guildMembers = new List<ServerObjects.GuildMemberEntry>(resp.guildMembers);
+						if (resp.guildMembers != null)
+						{
+							BlitzHelper.currentUser.guild.guildInfo.guildMembers = new List<ServerObjects.GuildMemberEntry>(resp.guildMembers);
+						}
 
 						SetGuildHeader(resp.guildInfo.name, resp.guildInfo.flag);
 
@@ -367,8 +370,9 @@ public class menu_Guild : GameMenu, IGameMenu
 						UpdatePointsBar(resp.guildInfo.currentTitanLvl, resp.guildInfo.currentTitanExp,false , true);
 						SetTitanXPBar(resp.guildInfo.currentTitanLvl, resp.guildInfo.currentTitanExp);
 
-                        // currentTitanID starts at 0, so the first response always loads the
-                        // model. Later refreshes reload only when the guild's titan changes.
+                        // currentTitanID is 0 at each opening (OnMenuClose resets it), so the first
+                        // response always loads the model. Later refreshes reload only when the
+                        // guild's titan changes.
                         if (currentTitanID != resp.guildInfo.guildTitanID)
                         {
                             LoadTitan(resp.guildInfo.guildTitanID);
@@ -901,6 +905,7 @@ public class menu_Guild : GameMenu, IGameMenu
             Destroy(currentTitanGO);
         }
         MenuModelLoader.Unload3DModel(currentTitanID);
+        currentTitanID = 0;
         VillageManager.Instance.SetGuildCamera(false);
     }
 
