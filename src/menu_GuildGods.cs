@@ -2,7 +2,7 @@
  * Shows the guild titans as 3D models, each rendered by one of VillageManager's guild god cameras
  * into a RawImage. Setup hides the canvas, starts a coroutine that sizes each camera's render
  * texture to its image rect, and loads one model per titanValues entry. The canvas becomes visible
- * only once every model has loaded. OnMenuClose destroys and unloads the models and turns the
+ * only once every model's load has answered. OnMenuClose destroys and unloads the models and turns the
  * cameras off.
  */
 using System;
@@ -97,14 +97,14 @@ public class menu_GuildGods : GameMenu, IGameMenu
 					Util.SetLayer(go, LayerMask.NameToLayer("character layer"));
 					loadedGods.Add(go);
 					go.transform.localScale = new Vector3(scale, scale, scale);
-					modelLoadCount++;
-					// Only non-null models are counted, so the canvas stays hidden unless every
-					// load succeeds.
-					if (modelLoadCount == titanValues.Length)
-					{
-						canvasGroup.alpha = 1f;
-						Singleton<LoadingManager>.Instance.HideSmallLoad();
-					}
+				}
+				modelLoadCount++;
+				// A failed load (null) is counted too, so the canvas shows once every load has
+				// answered.
+				if (modelLoadCount == titanValues.Length)
+				{
+					canvasGroup.alpha = 1f;
+					Singleton<LoadingManager>.Instance.HideSmallLoad();
 				}
 			});
 		}

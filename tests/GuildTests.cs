@@ -186,6 +186,19 @@ public class GuildTests : GameTest
     }
 
     [Fact]
+    public void J47_GuildTitans_ATitanWhoseModelFailsToLoadLeavesTheListShown()
+    {
+        EnterVillage();
+        OpenGuild();
+        // The marsh titan without its character row: its model loads as null.
+        GSCharacter.data.Remove(GSCharacter.ByClassID(296).id);
+        Village.OpenMenu<menu_GuildHub>(VillageManager.MenuType.Menu_GuildHub, m => m.Setup(menu_GuildHub.GuildHubType.Edit));
+        Do("press MenuManager/Menu_GuildHub/TitanButton");
+        Do("wait 2");
+        Assert.Equal(1f, Village.GetMenu<menu_GuildGods>(VillageManager.MenuType.Menu_GuildGods).canvasGroup.alpha);
+    }
+
+    [Fact]
     public void J44_TitanChest_ADonationFillsTheTitanBarAndItsChestOpensIntoTheTitanRewards()
     {
         EnterVillage();
