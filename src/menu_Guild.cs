@@ -1138,9 +1138,9 @@ public class menu_Guild : GameMenu, IGameMenu
 		{
 			GuildRank demotionRank = guildMemberModify.GetSelectedRank();
 
-			// Only a member whose current rank is below the demoter's can be demoted, whatever
-			// target rank is selected.
-			if (member.MemberRank >= demotingMember.MemberRank)
+			// Only a member whose current rank is below the demoter's can be demoted, and only
+			// to a rank below the current one.
+			if (member.MemberRank >= demotingMember.MemberRank || demotionRank >= member.MemberRank)
 			{
 				PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemote, ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemoteHigherRank);
 				if (button != null)

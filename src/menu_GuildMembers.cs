@@ -600,7 +600,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 
     /// <summary>
     /// Allowed only when the target's current rank is below the demoter's own; the new rank comes
-    /// from the panel's rank selector.
+    /// from the panel's rank selector and must be below the target's current rank.
     /// </summary>
     public void OnDemote()
     {
@@ -613,7 +613,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
         if (member != null && promotingMember != null)
         {
             GuildRank demotionRank = guildMemberModify.GetSelectedRank();
-            if (member.MemberRank >= promotingMember.MemberRank)
+            if (member.MemberRank >= promotingMember.MemberRank || demotionRank >= member.MemberRank)
             {
                 PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemote, ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemoteHigherRank);
 				if (button != null) {

@@ -113,6 +113,39 @@ public class GuildTests : GameTest
         Assert.Contains("MenuManager/Menu_PlayerProfile/m_Username: Brenna\n", Show());
     }
 
+    // The rank the server stand-in gives a member of the sample guild.
+    private static int ServerRank(int userID)
+    {
+        int rank = 0;
+        GuildManager.Instance.GetGuildInfo(1, true, resp => rank = Array.Find(resp.guildMembers, m => m.userID == userID).rank);
+        Do("wait 1");
+        return rank;
+    }
+
+    [Fact]
+    public void J45_Demote_ToARankAboveTheMembersOwn_IsRefusedFromTheChatRowAndFromTheMemberList()
+    {
+        EnterVillage();
+        menu_Guild menu = OpenGuild();
+        // The leader picks vice leader in the demote selector of the officer Brenna: she stays an officer.
+        GuildMemberModify modify = Field<GuildMemberModify>(menu, "guildMemberModify");
+        menu.OnActivityLogClicked(Vector3.zero, 2, "Brenna", true);
+        modify.OnDemoteClicked();
+        modify.OnRankSelected((int)GuildRank.ViceLeader);
+        Do("wait 1");
+        Assert.Equal((int)GuildRank.Officer, ServerRank(2));
+
+        Do("call menu_Guild MembersClick");
+        Do("wait 2");
+        menu_GuildMembers members = Village.GetMenu<menu_GuildMembers>(VillageManager.MenuType.Menu_GuildMembers);
+        modify = Field<GuildMemberModify>(members, "guildMemberModify");
+        Array.Find(members.GetComponentsInChildren<GuildMemberItem>(true), item => item.GetMember().PlayerID == 2).OnClicked();
+        modify.OnDemoteClicked();
+        modify.OnRankSelected((int)GuildRank.ViceLeader);
+        Do("wait 1");
+        Assert.Equal((int)GuildRank.Officer, ServerRank(2));
+    }
+
     // Every row of the open gift screen: its title, and its counter when it stacks gifts.
     private static string[] GiftRows()
     {
