@@ -1067,8 +1067,8 @@ public class menu_Guild : GameMenu, IGameMenu
 
 	public void OnPromote()
 	{
-		// The button is disabled to stop double submits. It is re-enabled on refusal or success.
-		// After a failed server call it stays disabled.
+		// The button is disabled to stop double submits. It is re-enabled on refusal or on the
+		// server's reply.
 		Button button = guildMemberModify.promoteButton.GetComponentInChildren<Button>();
 		if (button != null)
 		{
@@ -1098,12 +1098,12 @@ public class menu_Guild : GameMenu, IGameMenu
 			Singleton<GuildManager>.Instance.AdjustRank(member.PlayerID, (int)promotionRank, 
 				delegate(ServerObjects.ServerObj_Response response)
 				{
+					if (button != null)
+					{
+						button.interactable = true;
+					}
 					if (response.success)
 					{
-						if (button != null)
-						{
-							button.interactable = true;
-						}
 
 						GuildRank oldRank = member.MemberRank;
 						member.MemberRank = promotionRank;
@@ -1155,12 +1155,12 @@ public class menu_Guild : GameMenu, IGameMenu
 			Singleton<GuildManager>.Instance.AdjustRank(member.PlayerID, (int)demotionRank,
 				delegate (ServerObjects.ServerObj_Response response)
 				{
+					if (button != null)
+					{
+						button.interactable = true;
+					}
 					if (response.success)
 					{
-						if (button != null)
-						{
-							button.interactable = true;
-						}
 
 						GuildRank oldRank = member.MemberRank;
 						member.MemberRank = demotionRank;
@@ -1208,6 +1208,10 @@ public class menu_Guild : GameMenu, IGameMenu
 			Singleton<GuildManager>.Instance.KickMember(member.PlayerID,
 				delegate(ServerObjects.ServerObj_Response response)
 				{
+					if (button != null)
+					{
+						button.interactable = true;
+					}
 					if (response.success)
 					{
 						if (button != null)

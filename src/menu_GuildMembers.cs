@@ -415,8 +415,8 @@ public class menu_GuildMembers : GameMenu, IGameMenu
         else//request to join guild
         {
 			// The button is greyed and the flag set before the reply arrives, so further taps show
-			// the pending tooltip. The ID joins the pending list only on success and is persisted
-			// in OnMenuClose.
+			// the pending tooltip; a failed request undoes both. The ID joins the pending list only
+			// on success and is persisted in OnMenuClose.
 			UIDesaturater.SetDesaturated (requestJoinButton, true);
 			waitingForApproval = true;
             Singleton<GuildManager>.Instance.GuildJoinRequest(guild.guildInfo.guildID, delegate (ServerObj_Response response)
@@ -427,6 +427,11 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 					if (!pendingGuildApprovalIds.Contains(guild.guildInfo.guildID)) {
 						pendingGuildApprovalIds.Add (guild.guildInfo.guildID);
 					}
+                }
+                else
+                {
+					UIDesaturater.SetDesaturated (requestJoinButton, false);
+					waitingForApproval = false;
                 }
             });
         }
@@ -553,6 +558,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 			button.interactable = false;
 		}
         GuildMember member = currentSelected.GetMember();
+        GuildMemberItem selected = currentSelected;
 		GuildMember promotingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
         if(member != null && promotingMember != null)
         {
@@ -568,12 +574,12 @@ public class menu_GuildMembers : GameMenu, IGameMenu
             guildMemberModify.CloseRankSelector();
             Singleton<GuildManager>.Instance.AdjustRank(member.PlayerID, (int)promotionRank, delegate (ServerObj_Response response)
             {
+				if (button != null)
+				{
+					button.interactable = true;
+				}
                 if (response.success)
                 {
-					if (button != null)
-					{
-						button.interactable = true;
-					}
                     // On success, the local member takes the new rank, and its row text and the
                     // panel buttons are recomputed without reloading the guild.
                     GuildRank prevRank = member.MemberRank;
@@ -592,7 +598,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
                     guildMemberModify.demoteButton.SetActive(member.MemberRank != GuildRank.Goblin);
 					guildMemberModify.promoteButton.SetActive((int)promotionRank < (int)promotingMember.MemberRank);
 					Singleton<AnalyticsManager>.Instance.GuildManagement(member.PlayerID, (int)prevRank, (int)member.MemberRank);
-                    currentSelected.Initialize(member, m_OverrideEvent);
+                    selected.Initialize(member, m_OverrideEvent);
                 }
             }); 
         }
@@ -609,6 +615,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 			button.interactable = false;
 		}
         GuildMember member = currentSelected.GetMember();
+        GuildMemberItem selected = currentSelected;
         GuildMember promotingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
         if (member != null && promotingMember != null)
         {
@@ -624,12 +631,12 @@ public class menu_GuildMembers : GameMenu, IGameMenu
             guildMemberModify.CloseRankSelector();
             Singleton<GuildManager>.Instance.AdjustRank(member.PlayerID, (int)demotionRank, delegate (ServerObj_Response response)
             {
+				if (button != null)
+				{
+					button.interactable = true;
+				}
                 if (response.success)
                 {
-					if (button != null)
-					{
-						button.interactable = true;
-					}
                     GuildRank prevRank = member.MemberRank;
                     member.MemberRank = demotionRank;
                     GuildMemberItem memberListItem = guildMembers.FirstOrDefault(x => x.GetMember().PlayerID == member.PlayerID);
@@ -641,7 +648,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
                     // Promote hides only when the member is at GuildLeader.
                     guildMemberModify.promoteButton.SetActive(member.MemberRank != GuildRank.GuildLeader);
 					Singleton<AnalyticsManager>.Instance.GuildManagement(member.PlayerID, (int)prevRank, (int)member.MemberRank);
-                    currentSelected.Initialize(member, m_OverrideEvent);
+                    selected.Initialize(member, m_OverrideEvent);
                 }
             });
         }
@@ -663,6 +670,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 		}
         kickInProgress = true;
         GuildMember member = currentSelected.GetMember();
+        GuildMemberItem selected = currentSelected;
         GuildMember kickingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
         if (member != null && kickingMember != null)
         {
@@ -682,12 +690,12 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 			{
                 // Cleared on every reply, success or failure, so later kicks can be sent.
                 kickInProgress = false;
+				if (button != null)
+				{
+					button.interactable = true;
+				}
 				if(response.success)
 				{
-					if (button != null)
-					{
-						button.interactable = true;
-					}
                     GuildRank prevRank = member.MemberRank;
                     member.MemberRank = demotionRank;
                     // Analytics records a kick as a move to rank 0.
@@ -702,7 +710,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
                         BlitzHelper.currentUser.guild.Members.Remove(member);
 						ZoopAnimation.StartZoop (guildMemberModify.gameObject, false);
                     }
-                    currentSelected.Initialize(member, m_OverrideEvent);
+                    selected.Initialize(member, m_OverrideEvent);
                 }
             });
         }
