@@ -466,6 +466,7 @@ public class menu_Guild : GameMenu, IGameMenu
 		if ( VillageManager.Instance.menuGuildCamera.targetTexture != null)
 		{
 			VillageManager.Instance.menuGuildCamera.targetTexture.Release();
+			Destroy(VillageManager.Instance.menuGuildCamera.targetTexture);
 		}
 
 		// The size is truncated to whole pixels and given a 24-bit depth buffer for the 3D titan.
@@ -608,9 +609,11 @@ public class menu_Guild : GameMenu, IGameMenu
 		if (activityLogScrollRect.verticalNormalizedPosition > 0.95f)
 		{
 			topGradient.SetActive(false);
+			bottomGradient.SetActive(true);
 		}
 		else if (activityLogScrollRect.verticalNormalizedPosition < 0.05f)
 		{
+			topGradient.SetActive(true);
 			bottomGradient.SetActive(false);
 		}
 		else
@@ -1375,9 +1378,11 @@ public class menu_Guild : GameMenu, IGameMenu
 		if (activityLogScrollRect.verticalNormalizedPosition > 0.95f)
 		{
 			topGradient.SetActive(false);
+			bottomGradient.SetActive(true);
 		}
 		else if (activityLogScrollRect.verticalNormalizedPosition < 0.05f)
 		{
+			topGradient.SetActive(true);
 			bottomGradient.SetActive(false);
 		}
 		else

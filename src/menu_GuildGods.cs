@@ -62,9 +62,10 @@ public class menu_GuildGods : GameMenu, IGameMenu
 			if (camera.targetTexture != null)
 			{
 				camera.targetTexture.Release();
+				UnityEngine.Object.Destroy(camera.targetTexture);
 			}
 			// A 300x200 rect gives a 300x200 texture with a 24-bit depth buffer; any previous
-			// texture is released first.
+			// texture is released and destroyed first.
 			camera.targetTexture = new RenderTexture((int)rawImageRects[i].rect.width, (int)rawImageRects[i].rect.height, 24);
 			rawImages[i].texture = camera.targetTexture;
 		}
