@@ -119,7 +119,7 @@ public class GSSchedule : GSStaticData<GSSchedule>
 	public static List<T> GetSchedulablesForDateRange<T>(DateTime start, DateTime end, bool includeEarlyHudBadges) where T : class, ISchedulable
 	{
 		var tempList = new List<T>();
-		// Without a current user, level checks use level 1.
+		// Without a current user, level checks use level 1 and no key is held.
 		int userLevel = BlitzHelper.currentUser != null ? BlitzHelper.currentUser.GetLevel() : 1;
 		string abTestGroup = BlitzPlayerPrefs.GetString("abTest", null);
 		
@@ -145,7 +145,7 @@ public class GSSchedule : GSStaticData<GSSchedule>
 			
 			if(schedule.keyRequired > 0)
 			{
-				if(! BlitzHelper.currentUser.HasKey(schedule.keyRequired)) continue;
+				if(BlitzHelper.currentUser == null || ! BlitzHelper.currentUser.HasKey(schedule.keyRequired)) continue;
 			}
 			// A schedule with a test group is hidden from players with no stored group.
 			if(schedule.abTestGroup != null && abTestGroup != schedule.abTestGroup)

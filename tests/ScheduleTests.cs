@@ -54,6 +54,7 @@ public class ScheduleTests : TableTest
     [InlineData(100, "'hudBadgeVisibleLevel':3", true, false)]
     [InlineData(100, "'keyRequired':7", false, true)]
     [InlineData(100, "'keyRequired':8", false, false)]
+    [InlineData(-1, "'keyRequired':7", false, false)]
     [InlineData(100, "'abTestGroup':'A'", false, true)]
     [InlineData(100, "'abTestGroup':'B'", false, false)]
     public void Gates_LevelKeyAndTestGroup(long userExp, string fields, bool trackerBadges, bool listed)
