@@ -653,7 +653,8 @@ public class GSStoreItemsprite : GSStaticData<GSStoreItemsprite>
 	/// <summary>
 	/// Rows are tried in table enumeration order, and the first one that applies is returned. Rows
 	/// of another category are skipped, and a row with a nonzero itemID applies only to the item
-	/// with that ID. Returns null when no row applies.
+	/// with that ID; any other awaken gem row only to its rarity, currency row only to its currency
+	/// type. Returns null when no row applies.
 	/// </summary>
 	public static GSStoreItemsprite GetSprite(GSItem item)
 	{
@@ -676,12 +677,12 @@ public class GSStoreItemsprite : GSStaticData<GSStoreItemsprite>
 				case ItemCategory.awakeGem:
 					if (s.rarity == item.rarity)
 						return s;
-					break;
+					continue;
 					
 				case ItemCategory.GiveCurrency:
 					if (s.currencyType == DB.ItemDB.CurrencyType(item.ID))
 						return s;
-					break;
+					continue;
 				}
 				
 				return s;

@@ -45,6 +45,15 @@ public class StoreTableTests : TableTest
     }
 
     [Fact]
+    public void StoreItemSprite_AnAwakenGemRowServesOnlyItsRarity()
+    {
+        GSStoreItemsprite.LoadFromText("[{'id':'r3','category':5,'rarity':3},{'id':'r4','category':5,'rarity':4}]");
+
+        Assert.Equal("r4", GSStoreItemsprite.GetSprite(new GSItem { category = 5, rarity = 4 }).id);
+        Assert.Null(GSStoreItemsprite.GetSprite(new GSItem { category = 5, rarity = 5 }));
+    }
+
+    [Fact]
     public void SummonKey_YieldsTheCharactersOfItsGroup()
     {
         GSCharacter.LoadFromText("[{'id':'c1'},{'id':'c2'}]");
