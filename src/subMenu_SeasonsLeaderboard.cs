@@ -83,7 +83,7 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
 
     /// <summary>
     /// m_InCollectSequence blocks both buttons from the start of a collect until the reward
-    /// sequence closes.
+    /// sequence closes, or until the claim fails.
     /// </summary>
     private bool m_ChestIsDespawned;
     private bool m_InCollectSequence;
@@ -219,6 +219,7 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
         
         m_RankTitleText.text = LocUtil.Localize(rankKey);
         m_RankValueText.text = ranking.Rank.ToString();
+        m_PointsTitleText.text = LocUtil.Localize(pointsKey);
         m_PointsValueText.text = ranking.Points.ToString();
     }
 
@@ -458,7 +459,7 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
 
     private void OnRewardReceived(ServerObjects.ServerObj_Response response)
     {
-        // A null or failed response stores nothing and opens no sequence.
+        // A null or failed response stores nothing and opens no sequence; it frees the buttons again.
         if (response != null && response.success)
         {
             m_CollectRewardResponse = response;
@@ -466,6 +467,10 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
             {
                 OpenRewardSequence();
             }
+        }
+        else
+        {
+            m_InCollectSequence = false;
         }
     }
 

@@ -87,7 +87,7 @@ public class LeaderboardTests : GameTest
     {
         OpenArenaWithResults();
         string show = Show();
-        Assert.Contains(Results + "m_PointsValueText: 40\n", show);
+        Assert.Contains(Results + "m_PointsTitleText: TXT_UI_ArenaSeason_BrawlRecord\n" + Results + "m_PointsValueText: 40\n", show);
         Assert.Contains(Results + "m_LeaderboardItemParent/listItem_SeasonsLeaderboard(Clone)/m_RankingText: 1\n" + Results + "m_LeaderboardItemParent/listItem_SeasonsLeaderboard(Clone)/m_RankingChangeText: \n"
             + Results + "m_LeaderboardItemParent/listItem_SeasonsLeaderboard(Clone)/m_UsernameText: Brenna\n", show);
 
@@ -113,5 +113,21 @@ public class LeaderboardTests : GameTest
         ServerManager.Instance.SendMSG_claimBigBrawlRewards(resp => again = resp);
         Assert.True(RunUntil(() => again != null, 5));
         Assert.False(again.success);
+    }
+
+    [Fact]
+    public void J52_SeasonResults_ARefusedClaimFreesTheButtons()
+    {
+        OpenArenaWithResults();
+        Collect("9033");
+        ServerObj_Response first = null;
+        ServerManager.Instance.SendMSG_claimBigBrawlRewards(resp => first = resp);
+        Assert.True(RunUntil(() => first != null && first.success, 5));
+
+        Do("call subMenu_SeasonsLeaderboard OnCollectRewardsButtonClicked");
+        Do("wait 2");
+        Do("call subMenu_SeasonsLeaderboard OnViewLeaderboardsButtonClicked");
+        Do("wait 1");
+        Assert.Contains("Menu_PvpLeaderboard/m_LeaderboardItemParent/listItem_SeasonsLeaderboard(Clone)/m_UsernameText: Brenna\n", Show());
     }
 }
