@@ -52,10 +52,14 @@ public class Character : GSCharacter
 		// hp. Zero is kept, so the copy starts dead.
 		copy.hp = currentHp >= 0f ? Mathf.Round(currentHp) : copy.maxHP;
 
-		// These static events hold a reference to the copy. Each handler only marks the pet cache
+		// These static events reach the copy only through a weak reference, so the copy can be
+		// collected and its finalizer unsubscribes them. Each handler only marks the pet cache
 		// stale so activePet searches again.
-		PetManager.OnAnyUpdate += copy.PetsUpdated;
-		PetManager.OnPetActivated += copy.PetActivated;
+		WeakReference<Character> weakCopy = new WeakReference<Character>(copy);
+		copy._onPetsUpdated = (pets, source) => { Character c; if (weakCopy.TryGetTarget(out c)) c.PetsUpdated(pets, source); };
+		copy._onPetActivated = (pet, source) => { Character c; if (weakCopy.TryGetTarget(out c)) c.PetActivated(pet, source); };
+		PetManager.OnAnyUpdate += copy._onPetsUpdated;
+		PetManager.OnPetActivated += copy._onPetActivated;
 
 		return copy;
 	}
@@ -208,9 +212,13 @@ public class Character : GSCharacter
 	~Character()
 	{
 		// clean up stat changes done from pet abilities
-		PetManager.OnAnyUpdate -= PetsUpdated;
-		PetManager.OnPetActivated -= PetActivated;
+		PetManager.OnAnyUpdate -= _onPetsUpdated;
+		PetManager.OnPetActivated -= _onPetActivated;
 	}
+
+	// The handlers that FromCharacter gave to PetManager's events.
+	private PetManager.PetsUpdated _onPetsUpdated;
+	private PetManager.PetActivated _onPetActivated;
 
 	// update tracker to indicate that the display should update
 	private int displayExperience = -1;

@@ -89,6 +89,23 @@ public class HeroTests : TableTest
         Assert.Equal(Mathf.RoundToInt(hero.maxHP).ToString(), Text(popup, "txtStats_curHP"));
         Engine.Reset();
     }
+
+    // A copy is subscribed to the pet events, yet once nothing else holds it, it is collected.
+    [Fact]
+    public void CharacterCopy_IsCollectedOnceDropped()
+    {
+        GSCharacter.LoadFromText("[{'id':'c1'}]");
+        System.WeakReference copy = DroppedCopy();
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
+        Assert.False(copy.IsAlive);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static System.WeakReference DroppedCopy()
+    {
+        return new System.WeakReference(Character.FromCharacter(GSCharacter.ByID("c1"), 0, 1, -1, null, 1f));
+    }
 }
 
 /// <summary>
