@@ -43,8 +43,10 @@ public class EventChallengeTooltip : MonoBehaviour
                 Mathf.Clamp(r.x, 0, Screen.width - r.width),
                 Mathf.Clamp(r.y, 0, Screen.height - r.height)),
             r.size);
-        // Adds the clamped offset (here -220 in x) straight onto the anchored position.
-        rt.anchoredPosition += r2.position - r.position;
+        // Adds the clamped offset (here -220 in x), turned from screen pixels into the parent's
+        // units, onto the anchored position.
+        Vector3 parentScale = rt.parent.lossyScale;
+        rt.anchoredPosition += new Vector2((r2.x - r.x) / parentScale.x, (r2.y - r.y) / parentScale.y);
 
         // Zeroes local depth, since reparenting can leave a non-zero z that anchoredPosition does
         // not touch.

@@ -226,6 +226,12 @@ public class EventTests : GameTest
         Assert.Contains(tooltip + "hero: Barbarian Barbarian\n", show);
         Assert.Contains(tooltip + "rarity: COMMON TXT_SCRIPTS_ITEMDETAILS_TOKEN\n", show);
         Assert.Contains(tooltip + "quantity: x1\n", show);
+        // On a canvas scaled by 2 and tapped again with its checkpoint at the screen's right edge, the tooltip ends at that edge.
+        UnityEngine.RectTransform tip = (UnityEngine.RectTransform)Object.FindObjectOfType<EventChallengeTooltip>().transform;
+        UnityEngine.GameObject.Find("MenuManager").transform.localScale = new UnityEngine.Vector3(2f, 2f, 1f);
+        tip.parent.position = new UnityEngine.Vector3(UnityEngine.Screen.width - 20, tip.parent.position.y, 0f);
+        Do("call Menu_EventChallenge CheckpointTapped 1");
+        Assert.Equal(UnityEngine.Screen.width, Core.Util.ScreenRectForRectTransform(tip).xMax, 1);
         Do("call EventChallengeTooltip Tapped");
         Do("wait 1");
         Assert.DoesNotContain(tooltip, Show());
