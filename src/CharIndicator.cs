@@ -47,7 +47,7 @@ public class CharIndicator : MonoBehaviour
 	public void ShowEnemyUnselected(bool flipped)
 	{
 		ShowReticle(m_EnemyUnselected, flipped);
-		currentReticle = ReticleShown.CharacterUnselected;
+		currentReticle = ReticleShown.EnemyUnselected;
 	}
 
 	public void ShowEnemyTurn(bool flipped)
@@ -65,7 +65,7 @@ public class CharIndicator : MonoBehaviour
 	public void ShowHeroUnselected(bool flipped)
 	{
 		ShowReticle(m_HeroUnselected, flipped);
-		currentReticle = ReticleShown.CharacterUnselected;
+		currentReticle = ReticleShown.HeroUnselected;
 	}
 
 	public void ShowHeroTurn(bool flipped)
@@ -92,12 +92,12 @@ public class CharIndicator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the start rotation, in radians, of the child particle systems that
-	/// GetComponentsInChildren returns.
+	/// Sets the start rotation, in radians, of the child particle systems, inactive ones
+	/// included.
 	/// </summary>
 	public void SetRotation(float radians)
 	{
-		foreach (ParticleSystem particleSystem in GetComponentsInChildren<ParticleSystem>())
+		foreach (ParticleSystem particleSystem in GetComponentsInChildren<ParticleSystem>(true))
 		{
 			particleSystem.startRotation = radians;
 		}

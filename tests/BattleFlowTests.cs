@@ -355,6 +355,7 @@ public class BattleFlowTests : GameTest
         CharIndicator turn = shown.Single(i => i.name == "Turn Indicator");
         Assert.Equal(barbarian.transform.position, turn.transform.position);
         Assert.True(turn.m_HeroTurn.activeSelf);
+        ParticleSystem sparks = turn.m_HeroTurn.AddComponent<ParticleSystem>();
         Assert.Equal(Wave(0).Select(e => "Target Indicator (" + e.name + ")").OrderBy(n => n), shown.Where(i => i != turn).Select(i => i.name).OrderBy(n => n));
 
         BattleCharacter other = Wave(0).First(e => e != Battle.skillManager.m_TargetedCharacter);
@@ -373,6 +374,8 @@ public class BattleFlowTests : GameTest
 
         // A later turn: the unit shown is tapped again and the panel shows its HP and effects now.
         Assert.True(RunUntil(() => Now == State.PLAYER_SKILL_SELECTION, 60));
+        // The hero's turn reticle, hidden through the enemies' turns, is flipped again as it shows.
+        Assert.Equal(Mathf.PI, sparks.startRotation);
         Tap(other);
         Assert.Equal(Mathf.CeilToInt(other.character.hp - Core.Util.LOW_PRECISION_EPSILON).ToString(), team.hpText.text);
         Assert.True(other.character.hp < other.character.maxHP);
