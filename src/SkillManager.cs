@@ -106,7 +106,7 @@ public class SkillManager : MonoBehaviour
             // Don't process the hit if it was evaded.
             if (!actionController.processors[index].WasEvaded())
             {
-                actionController.processors[index].processEverything(battleCharacter, targetBattleCharacters[index], actionControllerPrefab.actionSetup.getHitTrigger == getHitTriggerType.getHit);
+                actionController.processors[index].processEverything(battleCharacter, targetBattleCharacters[index], actionController.actionSetup.getHitTrigger == getHitTriggerType.getHit);
             }
         }
 
