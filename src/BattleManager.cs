@@ -402,12 +402,12 @@ public class BattleManager : MonoBehaviour
         {
             yield return new WaitForSeconds(wait);
         }
-        StartDebugTimer("ResolveCharacterDeaths");
+        EndDebugTimer("ResolveCharacterDeaths");
         StartDebugTimer("updateDraftDungeonBattleSelect");
         // Dead draft heroes are offered a replacement after the death wait, so the menu opens only
         // once the deaths have played out.
         yield return updateDraftDungeonBattleSelect();
-        StartDebugTimer("updateDraftDungeonBattleSelect");
+        EndDebugTimer("updateDraftDungeonBattleSelect");
     }
 
     /// <summary>

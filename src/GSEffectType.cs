@@ -107,6 +107,11 @@ public class GSEffectType : GSStaticData<GSEffectType>
 		{
 			localizedDescription = LocUtil.Localize(description);
 		}
+
+		if (!Core.Str.IsEmpty(applyFloatingText))
+		{
+			localizedApplyFloatingText = LocUtil.Localize(applyFloatingText);
+		}
 	}
 
 	[Serializable]

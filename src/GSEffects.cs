@@ -26,9 +26,8 @@ public class StatChangeEffect : Effect
             if (propertyStatAffected.Contains(statAffected))
             {
                 string property = this.property;
-                // The lambda tests this effect's statAffected, so any second visible effect on the
-                // character switches {1} to the plural word.
-                if (applyTo.character.GetAllEffects(false).Count(x => x.isVisible && propertyStatAffected.Contains(statAffected)) > 1)
+                // A second visible effect on a race or affinity stat switches {1} to the plural word.
+                if (applyTo.character.GetAllEffects(false).Count(x => x.isVisible && propertyStatAffected.Contains(x.statAffected)) > 1)
                 {
                     if (statAffected == StatType.raceBonus || statAffected == StatType.raceDefense)
                     {

@@ -39,6 +39,8 @@ public class GSLevelUnlock : GSStaticData<GSLevelUnlock>
     {
         base.OnClearStaticCache();
         s_ByFeature.Clear();
+        s_ImgByFeature.Clear();
+        s_LocStringByFeature.Clear();
     }
 
     static Dictionary<string, string> s_ImgByFeature = new Dictionary<string, string>();

@@ -59,8 +59,13 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
     {
         this.gameObject.SetActive(true);
         // Reset to -1 so the auto-selection below always differs from it, and the indicator and
-        // tooltip are rebuilt even when the same slot as last time is chosen.
+        // tooltip are rebuilt even when the same slot as last time is chosen. The old indicator
+        // goes, so none is left when no slot is chosen.
         mSeletedIndex = -1;
+        if (mSelectionIndicator != null)
+        {
+            Destroy(mSelectionIndicator.gameObject);
+        }
 
         mSkillData = data;
 
