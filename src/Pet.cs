@@ -68,7 +68,7 @@ public class Pet : GSPet
 		{
 			get
 			{
-				float rarityFraction = powerFractionForPrimary;
+				float rarityFraction = GSProperties.ByIdAsFloat("pet power fraction legendary primary");
 				float totalRarityFraction = GSPet.powerFractionTotalForRarity("legendary");
 				return amountForPower(powerForLevelAndRarity(MAX_PET_LEVEL, "legendary") * rarityFraction / totalRarityFraction);
 			}

@@ -23,7 +23,9 @@ public class HeroTests : TableTest
             "{'id':'pet power fraction common secondary','value':'0.4'},{'id':'hp weight','value':'10'}," +
             "{'id':'pet upgrade common exponent','value':'2'},{'id':'pet upgrade common scale','value':'3540'}," +
             "{'id':'pet upgrade common offset','value':'1'},{'id':'pet sell upgrade total fraction','value':'0.5'}," +
-            "{'id':'pet sell common offset','value':'59'}]");
+            "{'id':'pet sell common offset','value':'59'},{'id':'power graph legendary exponent','value':'1'}," +
+            "{'id':'power graph legendary scale','value':'1000'},{'id':'pet power fraction legendary stat count','value':'1'}," +
+            "{'id':'pet power fraction legendary primary','value':'0.5'}]");
         GSPet.LoadFromText("[{'id':'wolf','itemID':401,'name':'Wolf','race':'beast','rarity':'Common','skill':'p1'}]");
     }
 
@@ -43,6 +45,8 @@ public class HeroTests : TableTest
         Assert.Equal(health, pet.stats[1].amount, 2);
         Assert.Equal(upgradeCost, pet.upgradeCost);
         Assert.Equal(sellPrice, pet.sellPrice);
+        // The most a legendary pet's primary stat reaches: its whole power at level 60.
+        Assert.Equal(1000f, pet.stats[0].maxAmountForLegendaryPrimary, 2);
         Assert.Null(Pet.FromServer(JsonConvert.DeserializeObject<Pet>("{'id':'dragon','level':1}")));
     }
 
