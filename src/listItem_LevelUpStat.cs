@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One stat row of the level-up popup: the old value and the new one, or a gain.
+/// One stat row of the level-up popup: the old value and the new one, then the old one counted up to the new.
 /// </summary>
 public class listItem_LevelUpStat : MonoBehaviour
 {
@@ -17,6 +17,6 @@ public class listItem_LevelUpStat : MonoBehaviour
 
     public void SetStatAmount(float amount)
     {
-        m_NewAmount.text = "+" + Mathf.RoundToInt(amount);
+        m_Amount.text = Mathf.RoundToInt(amount).ToString();
     }
 }

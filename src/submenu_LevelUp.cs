@@ -214,8 +214,8 @@ public class submenu_LevelUp : GameMenu, IGameMenu {
         yield return new WaitForSeconds(itemSlideDuration / 3);
 
         // Now the stats
-        foreach (var stat in new List<listItem_LevelUpStat> {hp, attack, defense, skill, speed, power}) {
-            stat.SetStatAmount(endingTotalExp - startingTotalExp);
+        foreach (var stat in new Dictionary<listItem_LevelUpStat, float> {{hp, character.maxHP}, {attack, character.attackPower}, {defense, character.Defense}, {skill, character.skillPower}, {speed, character.Speed}, {power, character.displayPower}}) {
+            stat.Key.SetStatAmount(stat.Value);
             // Staggers the six stats 0.2 s apart, 1.2 s in all.
             yield return new WaitForSeconds(0.2f);
         }

@@ -276,7 +276,7 @@ public class HeroVillageTests : GameTest
     }
 
     // A won map battle: its end lists a row per hero with its gain (the Barbarian's 60 exp and the battle's 50 reach level
-    // 2), then the Barbarian's level-up popup; its okay counts the gains and shows the top banner; then the village.
+    // 2), then the Barbarian's level-up popup; its okay counts the stats up to the new ones and shows the top banner; then the village.
     [Fact]
     public void J32_J33_WonBattle_ShowsARowPerHeroWithItsGain_ThenTheLevelUpPopup_BeforeTheVillage()
     {
@@ -308,7 +308,7 @@ public class HeroVillageTests : GameTest
         Do("press BattleUI/LevelUpPopup/Okay");
         Do("wait 3");
         shown = Show();
-        Assert.Contains("BattleUI/LevelUpPopup/speed/m_NewAmount: +50", shown);
+        Assert.Contains("BattleUI/LevelUpPopup/power/m_Amount: " + power, shown);
         Assert.Contains("GenericPopupController/m_TopBanner/m_Description: LEVEL_UP_POP_UP_DESC_T_1", shown);
         Do("press BattleUI/LevelUpPopup/Close");
         Do("press BattleUI/BattleOverPanel/Continue");
