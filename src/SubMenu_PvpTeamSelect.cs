@@ -748,7 +748,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
             {
                 Debug.Log("Away in quest!!! " + heroID);
                 
-                ServerObjects.UserSideQuest heroSideQuest = userSideQuests.FirstOrDefault(x => x != null && x.units.Contains(heroID));
+                ServerObjects.UserSideQuest heroSideQuest = userSideQuests.FirstOrDefault(x => x != null && x.units != null && x.units.Contains(heroID));
                 if (heroSideQuest != null)
                 {
                     Debug.Log("Got heroSideQuest");

@@ -131,9 +131,8 @@ public class submenu_sideQuestTeamSelect : SubMenu
 			m_SelectedUnitCount -= 1;
 			m_Init = false;
 
-			// The list panel shown again is matched by the slot widget's class ID, not by the unit
-			// ID.
-			MapHeroPanel mapHeroPanelToDeselect = m_HeroPanels.FirstOrDefault((MapHeroPanel x) => x.m_ClassID == m_PlayerUnits[slotIndex].m_ClassID);
+			// The list panel shown again is the removed hero's own.
+			MapHeroPanel mapHeroPanelToDeselect = m_HeroPanels[selectedMapBoardPanelIndex];
 			if (mapHeroPanelToDeselect)
 			{
 				mapHeroPanelToDeselect.SetSelected(false);
@@ -639,7 +638,7 @@ public class submenu_sideQuestTeamSelect : SubMenu
                 int hero = heroesInSideQuests[checkIndex];
                 // The quest shown as the away reason is the first cached quest whose units contain
                 // this hero.
-                var userSideQuest = currentQuests.FirstOrDefault(x => x != null && x.units.Contains(hero) );
+                var userSideQuest = currentQuests.FirstOrDefault(x => x != null && x.units != null && x.units.Contains(hero) );
                 if(userSideQuest != null)
                 {
                     heroPanel.AwayOnQuest(userSideQuest);
@@ -650,11 +649,11 @@ public class submenu_sideQuestTeamSelect : SubMenu
 			heroPanel.GetComponent<RectTransform>().SetParent(m_ScrollRect.content, false);
 		}
 
-		// For each slot, the first panel whose class ID equals the slot's class ID is tapped in,
-		// which places it in the first free slot that accepts it.
+		// For each slot, the first panel not away on a quest whose class ID equals the slot's class
+		// ID is tapped in, which places it in the first free slot that accepts it.
 		for (int i = 0; i < m_PlayerUnits.Length; ++i)
 		{
-			int unitIndex = System.Array.FindIndex(m_HeroPanels, (x) => x.m_ClassID == m_PlayerUnits[i].m_ClassID);
+			int unitIndex = System.Array.FindIndex(m_HeroPanels, (x) => x.m_ClassID == m_PlayerUnits[i].m_ClassID && !heroesInSideQuests.Contains(x.GetUnitID()));
 
 			if (unitIndex != -1)
 			{
@@ -689,6 +688,7 @@ public class submenu_sideQuestTeamSelect : SubMenu
 		{
 			if (m_SelectedUnits[sIndex] == unitId)
 			{
+				RefreshSlot(sIndex);
 				UnLoadUnit(unitIndex, sIndex, unitId);
 				Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_drop");
 				UpdateUnitScrollRect();
@@ -749,7 +749,7 @@ public class submenu_sideQuestTeamSelect : SubMenu
 
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
-        var slotsToCheck = sideQuest.heroCount - sideQuest.reqs.Count;
+        var slotsToCheck = sideQuest.heroCount - (sideQuest.reqs != null ? sideQuest.reqs.Count : 0);
 
         List<ServerObjects.UserSideQuest> currentQuests = Singleton<SideQuestManager>.Instance.GetCachedUserSideQuests();
 
@@ -759,7 +759,7 @@ public class submenu_sideQuestTeamSelect : SubMenu
 
         List<Character> reqHeroes = new List<Character>();
 
-        foreach(var req in sideQuest.reqs)
+        foreach(var req in sideQuest.reqs ?? new List<DB.SideQuestDB.SideQuestRequirements>())
         {
             Character hero = null;
             switch (req.type)

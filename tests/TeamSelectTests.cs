@@ -166,6 +166,62 @@ public class TeamSelectTests : GameTest
         Assert.Equal(0, quest.complete);
     }
 
+    private submenu_sideQuestTeamSelect OpenQuest1()
+    {
+        Do("press VillageManager/Bottom/ButtonQuests");
+        Do("call menu_SideQuests ShowQuestList");
+        Do("press MenuManager/Menu_SideQuests/questListGO/Quest1/button");
+        return VillageManager.Instance.GetMenu<menu_SideQuests>(VillageManager.MenuType.Menu_SideQuests).teamSelectGO.GetComponent<submenu_sideQuestTeamSelect>();
+    }
+
+    // Heroes away on a quest, cached after a quest without a unit list: the arena marks them away, and the side quest
+    // leaves its required Barbarian slot empty.
+    [Fact]
+    public void TeamSelects_MarkHeroesAwayOnAQuest_AndPlaceNoneInARequiredSlot()
+    {
+        EnterVillage();
+        Dictionary<int, Character> units = BlitzHelper.currentUser.units;
+        int barbarian = units.Values.Single(c => c.classID == 1).unitID;
+        int druid = units.Values.Single(c => c.classID == 3).unitID;
+        Assert.True(Send(cb => SideQuestManager.Instance.StartSideQuest(1, new List<int> { barbarian, druid }, ok => cb(new ServerObj_Response { success = ok }))).success);
+        SideQuestManager.Instance.GetCachedUserSideQuests().Insert(0, new UserSideQuest { sideQuestID = 2 });
+
+        Assert.True(ListPanels(OpenArena()).Single(p => p.GetUnitID() == barbarian).m_AwayOnQuest.activeSelf);
+        Do("call VillageManager CloseMenu Menu_PvpVersus");
+        Do("wait 1");
+        submenu_sideQuestTeamSelect teamSelect = OpenQuest1();
+        Assert.True(ListPanels(teamSelect).Single(p => p.GetUnitID() == barbarian).m_AwayOnQuest.activeSelf);
+        Assert.Equal(submenu_sideQuestTeamSelect.INVALID_ID, teamSelect.m_SelectedUnits[0]);
+    }
+
+    // With two Barbarians owned, a cleared slot gives its own hero back to the list; a quest without requirements is
+    // auto-filled with the strongest hero, which reaches its power (300).
+    [Fact]
+    public void SideQuest_AClearedSlotGivesItsOwnHeroBack_AndAutoTeamFillsAQuestWithoutRequirements()
+    {
+        EnterVillage();
+        Dictionary<int, Character> units = BlitzHelper.currentUser.units;
+        units[9001] = Character.FromCharacter(GSCharacter.ByID("barbarian"), 0, 1, 9001);
+        submenu_sideQuestTeamSelect teamSelect = OpenQuest1();
+        MapHeroPanel[] panels = ListPanels(teamSelect);
+        MapHeroPanel other = panels.Single(p => p.m_ClassID == 1 && p.GetUnitID() != teamSelect.m_SelectedUnits[0]);
+        panels.Single(p => p.m_ClassID == 3).ButtonTapped();
+        other.ButtonTapped();
+        Assert.Equal(other.GetUnitID(), teamSelect.m_SelectedUnits[2]);
+        Do("call submenu_sideQuestTeamSelect ButtonClearSlot 2");
+        Do("call submenu_sideQuestTeamSelect ButtonClearSlot 2");
+        Assert.True(other.gameObject.activeSelf);
+        Assert.False(panels.Single(p => p.GetUnitID() == teamSelect.m_SelectedUnits[0]).gameObject.activeSelf);
+
+        DB.SideQuestDB.SideQuest errand = DB.SideQuestDB.GetSideQuestById(2);
+        List<DB.SideQuestDB.SideQuestRequirements> reqs = errand.reqs;
+        errand.reqs = null;
+        teamSelect.Initialize(new UserSideQuest { sideQuestID = 2 });
+        Do("call submenu_sideQuestTeamSelect ButtonAutoTeam");
+        errand.reqs = reqs;
+        Assert.Equal(units.Values.Max(c => c.displayPower), units[teamSelect.GetHeroIDsForQuest().Single()].displayPower);
+    }
+
     [Fact]
     public void SideQuestRequirements_NeedTheirOwnHeroesNotAwayOnAQuest()
     {
