@@ -312,7 +312,8 @@ public class subMenu_HeroPicker : SubMenu
             }
             else if (Vector3.Distance(Input.mousePosition, m_InitialTouchPosition) > (Screen.width * 0.01f) || !m_MapHeroWindows.m_Windows[m_TouchedWindowIndex].m_Camera.pixelRect.Contains(Input.mousePosition))
             {
-                if (!m_HeroPanels[m_TouchedWindowIndex].isLocked)
+                int touchedPanelIndex = GetHeroPanelIndex(m_SelectedUnits[m_TouchedWindowIndex]);
+                if (touchedPanelIndex == -1 || !m_HeroPanels[touchedPanelIndex].isLocked)
                 {
                     OnWindowDrag(m_TouchedWindowIndex);
                 }
@@ -481,6 +482,7 @@ public class subMenu_HeroPicker : SubMenu
     }
 
     public void SetUpDraftDungeonBattle(Dictionary<int, List<Character>> enemies, Action fightPressed, Action backPressed, int draftCount){
+        m_IsPvp = false;
         m_DraftCount = draftCount;
         SetUp(enemies, fightPressed, backPressed);
     }
@@ -536,7 +538,7 @@ public class subMenu_HeroPicker : SubMenu
         {
             if (gameObject != null)
             {
-                gameObject.SetActive(true);
+                Destroy(gameObject);
             }
         }
         this.m_WindowsLoading = new bool[this.m_MapHeroWindows.m_Windows.Length];
@@ -821,7 +823,7 @@ public class subMenu_HeroPicker : SubMenu
 
         if (tutorialFightLock || (tutorialLock && selectedWindowIndex != 0))
         {
-            return;
+            selectedWindowIndex = -1;
         }
 
         if (selectedWindowIndex >= 0 && !IsSlotRollingEventDie(selectedWindowIndex))
@@ -931,7 +933,8 @@ public class subMenu_HeroPicker : SubMenu
         // its result when it arrives.
         m_LoadingKeys[selectionIndex] = INVALID_ID;
         m_SelectedUnits[selectionIndex] = INVALID_ID;
-        Character unit = BlitzHelper.currentUser.units[unitId];
+        Character unit;
+        BlitzHelper.currentUser.units.TryGetValue(unitId, out unit);
         MenuModelLoader.Unload3DModel(m_LoadedUnits[selectionIndex]);
         // 0 marks the slot as having no loaded model class.
         m_LoadedUnits[selectionIndex] = 0;
@@ -976,6 +979,7 @@ public class subMenu_HeroPicker : SubMenu
         else
         {
             UnLoadUnit(unitIndex, selectionIndex, unitId, true);
+            return;
         }
 
         // While the slot is rolling, the window keeps its roll display. EndRandomHeroAnimation
@@ -1300,7 +1304,7 @@ public class subMenu_HeroPicker : SubMenu
                 var hero = heroesInSideQuests[valueFound];
                 Debug.Log("Found hero ? " + hero == null ? "it's null" : "we found it");
                 // find the side quest that the hero is in
-                var heroSideQuest = userSideQuests.FirstOrDefault(x => x != null && x.units.Contains(hero));
+                var heroSideQuest = userSideQuests.FirstOrDefault(x => x != null && x.units != null && x.units.Contains(hero));
 
                 if (heroSideQuest != null)
                 {

@@ -202,6 +202,54 @@ public class HeroVillageTests : GameTest
         Assert.True(RunUntil(() => BattleManager.Instance().characterManager.heroes.Count == 4, 5));
     }
 
+    // The draft dungeon's picker after the arena challenge's locks the fourth slot again below its level; a drafted hero the
+    // player doesn't own takes no slot and stays listed.
+    [Fact]
+    public void J27_DraftDungeon_AfterTheArenaChallenge_LocksTheFourthSlot_AndLeavesAnUnownedDraftedHeroListed()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_arena");
+        Do("wait 1");
+        Do("press MenuManager/Menu_EventArenaChallenge(Clone)/m_ActionButton");
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Map), 5));
+        Assert.False(VillageManager.Instance.m_MapHeroWindows.m_FourthWindowLockIcon.activeSelf);
+        Do("call VillageManager CloseMenu Menu_Map");
+        Do("wait 1");
+        Field<DungeonInfo>(Singleton<DraftDungeonManager>.Instance, "m_DungeonInfo").draft.Insert(0, new Newtonsoft.Json.Linq.JObject { { "unitID", 9001 }, { "characterID", "ranger" } });
+        Do("press VillageManager/Bottom/ButtonDraftDungeon");
+        Do("press MenuManager/Menu_DraftDungeon/m_FightButton");
+        Do("wait 1");
+        Assert.True(VillageManager.Instance.m_MapHeroWindows.m_FourthWindowLockIcon.activeSelf);
+        MapHeroPanel ranger = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Single(p => p.GetUnitID() == 9001);
+        ranger.ButtonTapped();
+        Assert.Equal(-1, Field<int[]>(UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>(), "m_SelectedUnits")[0]);
+        Assert.True(ranger.gameObject.activeSelf);
+    }
+
+    // While the slot tutorial locks the picker, a hero dropped outside the first slot goes back to the list and the drag ends.
+    [Fact]
+    public void J27_TutorialLock_AHeroDroppedOutsideTheFirstSlotGoesBackToTheList()
+    {
+        EnterVillage();
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
+        Do("wait 1");
+        Do("call menu_Map ButtonMission 0");
+        subMenu_HeroPicker picker = UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>();
+        picker.SetTutorialLock();
+        MapHeroPanel hero = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().First(p => p.GetCharacter() != null);
+        Input.mousePosition = new Vector3(-10f, -10f, 0f);
+        try
+        {
+            hero.ButtonDragStarted();
+        }
+        finally
+        {
+            Input.mousePosition = Vector3.zero;
+        }
+        Assert.True(hero.gameObject.activeSelf);
+        Assert.Equal(-1, Field<int>(picker, "m_DraggingUnitIndex"));
+    }
+
     [Fact]
     public void J27_ArenaChallengeEvent_ItsFightOpensThePickerForTheOpponentOnOffer_AndStartsTheMatch()
     {
