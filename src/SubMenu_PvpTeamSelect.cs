@@ -260,9 +260,9 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
         
         Singleton<BrawlManager>.Instance.GetBrawl((brawl) => 
         {
+            m_NewEnemyButton.interactable = true;
             if (brawl == null) return;
             m_InYourBrawl.SetActive(brawl.users.Any(x => x.userID == m_CachedOppData[0].userID));
-            m_NewEnemyButton.interactable = true;
         });
         
         Singleton<LoadingManager>.Instance.DisableInputBlocker();
@@ -879,8 +879,8 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
     {
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
-        // Guards against a second tap starting two matches. The flag is never cleared here, so
-        // each Initialize needs a fresh instance.
+        // Guards against a second tap starting two matches. The flag is cleared only when the
+        // server starts no match, so each Initialize needs a fresh instance.
         if (m_MatchStarted)
         {
             return;
@@ -942,9 +942,10 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
     private void OnPVPStartMatch(ServerObjects.ServerObj_Response respObj)
     {
-        // A pvpID of 0 means the server did not start a match, and nothing further happens.
+        // A pvpID of 0 means the server did not start a match; the fight can be tapped again.
         if (respObj.pvpID == 0)
         {   
+            m_MatchStarted = false;
             return;
         }
         if (m_EnemyUnits == null || m_EnemyUnits.Count == 0)
@@ -999,6 +1000,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
         if (!Str.IsEmpty(respObj.error) || respObj.errorCode != 0)
         {
             Debug.LogError("menu_PvpMatchFound.OnTournamentStart() Failed to start match " + respObj.error + " " + respObj.errorCode);
+            m_MatchStarted = false;
             return;
         }
 
