@@ -80,12 +80,12 @@ public class RankupCameraController : MonoBehaviour
         {
             componentsInChildren[num].enabled = true;
         }
-        // StartCoroutine runs the body up to its first yield. When the wait loop ends without
-        // yielding (mouse held, or m_WaitForAnimTime <= 0), the stars move before the origin is
-        // read below.
+        // The origin is read before StartCoroutine, which runs the body up to its first yield:
+        // when the wait loop ends without yielding (mouse held, or m_WaitForAnimTime <= 0), the
+        // stars move at once.
+        m_StarParentOrigPos = m_StarParent.transform.localPosition;
         StartCoroutine(AnimateStatsIn());
         StartUIFlash();
-        m_StarParentOrigPos = m_StarParent.transform.localPosition;
         for (int num2 = 0; num2 < m_3DStars.Length; num2++)
         {
             m_3DStars[num2].SetActive(false);

@@ -140,7 +140,10 @@ public class listItem_RewardUnit : MonoBehaviour
 		string strHeroPowerNumberColorName;
 		float heroPower = Character.Power(newLvl, m_Character.rarity, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.rank, m_Character.multiplier, out strHeroPowerNumberColorName);
 		float displayHeroPower = Character.DisplayPower(heroPower, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.activePet);
-		m_HeroPower.text = Mathf.RoundToInt(displayHeroPower).ToString();
+		if (m_HeroPower != null)
+		{
+			m_HeroPower.text = Mathf.RoundToInt(displayHeroPower).ToString();
+		}
 	}
 
 }
