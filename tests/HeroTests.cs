@@ -23,7 +23,9 @@ public class HeroTests : TableTest
             "{'id':'pet power fraction common secondary','value':'0.4'},{'id':'hp weight','value':'10'}," +
             "{'id':'pet upgrade common exponent','value':'2'},{'id':'pet upgrade common scale','value':'3540'}," +
             "{'id':'pet upgrade common offset','value':'1'},{'id':'pet sell upgrade total fraction','value':'0.5'}," +
-            "{'id':'pet sell common offset','value':'59'}]");
+            "{'id':'pet sell common offset','value':'59'},{'id':'power graph legendary exponent','value':'1'}," +
+            "{'id':'power graph legendary scale','value':'1000'},{'id':'pet power fraction legendary stat count','value':'1'}," +
+            "{'id':'pet power fraction legendary primary','value':'0.5'}]");
         GSPet.LoadFromText("[{'id':'wolf','itemID':401,'name':'Wolf','race':'beast','rarity':'Common','skill':'p1'}]");
     }
 
@@ -43,6 +45,8 @@ public class HeroTests : TableTest
         Assert.Equal(health, pet.stats[1].amount, 2);
         Assert.Equal(upgradeCost, pet.upgradeCost);
         Assert.Equal(sellPrice, pet.sellPrice);
+        // The most a legendary pet's primary stat reaches: its whole power at level 60.
+        Assert.Equal(1000f, pet.stats[0].maxAmountForLegendaryPrimary, 2);
         Assert.Null(Pet.FromServer(JsonConvert.DeserializeObject<Pet>("{'id':'dragon','level':1}")));
     }
 
@@ -215,6 +219,54 @@ public class HeroVillageTests : GameTest
         Assert.True(RunUntil(() => BattleManager.Instance().characterManager.heroes.Count == 4, 5));
     }
 
+    // The draft dungeon's picker after the arena challenge's locks the fourth slot again below its level; a drafted hero the
+    // player doesn't own takes no slot and stays listed.
+    [Fact]
+    public void J27_DraftDungeon_AfterTheArenaChallenge_LocksTheFourthSlot_AndLeavesAnUnownedDraftedHeroListed()
+    {
+        EnterVillage();
+        Do("call TrackingBadgeList BadgeClicked s_arena");
+        Do("wait 1");
+        Do("press MenuManager/Menu_EventArenaChallenge(Clone)/m_ActionButton");
+        Assert.True(RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Map), 5));
+        Assert.False(VillageManager.Instance.m_MapHeroWindows.m_FourthWindowLockIcon.activeSelf);
+        Do("call VillageManager CloseMenu Menu_Map");
+        Do("wait 1");
+        Field<DungeonInfo>(Singleton<DraftDungeonManager>.Instance, "m_DungeonInfo").draft.Insert(0, new Newtonsoft.Json.Linq.JObject { { "unitID", 9001 }, { "characterID", "ranger" } });
+        Do("press VillageManager/Bottom/ButtonDraftDungeon");
+        Do("press MenuManager/Menu_DraftDungeon/m_FightButton");
+        Do("wait 1");
+        Assert.True(VillageManager.Instance.m_MapHeroWindows.m_FourthWindowLockIcon.activeSelf);
+        MapHeroPanel ranger = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().Single(p => p.GetUnitID() == 9001);
+        ranger.ButtonTapped();
+        Assert.Equal(-1, Field<int[]>(UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>(), "m_SelectedUnits")[0]);
+        Assert.True(ranger.gameObject.activeSelf);
+    }
+
+    // While the slot tutorial locks the picker, a hero dropped outside the first slot goes back to the list and the drag ends.
+    [Fact]
+    public void J27_TutorialLock_AHeroDroppedOutsideTheFirstSlotGoesBackToTheList()
+    {
+        EnterVillage();
+        VillageManager.Instance.OpenMenu(VillageManager.MenuType.Menu_Map);
+        Do("wait 1");
+        Do("call menu_Map ButtonMission 0");
+        subMenu_HeroPicker picker = UnityEngine.Object.FindObjectOfType<subMenu_HeroPicker>();
+        picker.SetTutorialLock();
+        MapHeroPanel hero = UnityEngine.Object.FindObjectsOfType<MapHeroPanel>().First(p => p.GetCharacter() != null);
+        Input.mousePosition = new Vector3(-10f, -10f, 0f);
+        try
+        {
+            hero.ButtonDragStarted();
+        }
+        finally
+        {
+            Input.mousePosition = Vector3.zero;
+        }
+        Assert.True(hero.gameObject.activeSelf);
+        Assert.Equal(-1, Field<int>(picker, "m_DraggingUnitIndex"));
+    }
+
     [Fact]
     public void J27_ArenaChallengeEvent_ItsFightOpensThePickerForTheOpponentOnOffer_AndStartsTheMatch()
     {
@@ -289,7 +341,7 @@ public class HeroVillageTests : GameTest
     }
 
     // A won map battle: its end lists a row per hero with its gain (the Barbarian's 60 exp and the battle's 50 reach level
-    // 2), then the Barbarian's level-up popup; its okay counts the gains and shows the top banner; then the village.
+    // 2), then the Barbarian's level-up popup; its okay counts the stats up to the new ones and shows the top banner; then the village.
     [Fact]
     public void J32_J33_WonBattle_ShowsARowPerHeroWithItsGain_ThenTheLevelUpPopup_BeforeTheVillage()
     {
@@ -321,7 +373,7 @@ public class HeroVillageTests : GameTest
         Do("press BattleUI/LevelUpPopup/Okay");
         Do("wait 3");
         shown = Show();
-        Assert.Contains("BattleUI/LevelUpPopup/speed/m_NewAmount: +50", shown);
+        Assert.Contains("BattleUI/LevelUpPopup/power/m_Amount: " + power, shown);
         Assert.Contains("GenericPopupController/m_TopBanner/m_Description: LEVEL_UP_POP_UP_DESC_T_1", shown);
         Do("press BattleUI/LevelUpPopup/Close");
         Do("press BattleUI/BattleOverPanel/Continue");
