@@ -141,10 +141,16 @@ public class LoginManager : MonoBehaviour
 
     /// <summary>
     /// Credentials must be written before StartLoginProcess, because it reads userID and userPass
-    /// back from prefs and does nothing without userID.
+    /// back from prefs and does nothing without userID. A failed request (null) goes to the login
+    /// handler, whose connection popup restarts the game.
     /// </summary>
     void Response_CreateNewUser(string text)
     {
+        if (text == null)
+        {
+            Response_Login(null);
+            return;
+        }
         newUserLoginObj newU = JsonConvert.DeserializeObject<newUserLoginObj>(text);
          
             BlitzPlayerPrefs.SetInt("userID", newU.userID);

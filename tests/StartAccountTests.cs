@@ -274,6 +274,18 @@ public class StartAccountTests : GameTest
     }
 
     [Fact]
+    public void Error_ServerStoppedBeforeANewPlayersAccountIsMade_GivesTheErrorPopup()
+    {
+        StartOwnServer();
+        Start();
+        Assert.True(RunUntil(() => GSStaticData<GSCharacter>.IsLoaded));
+        StopOwnServer();
+        Assert.True(RunUntil(() => Show().Contains(ErrorPopup)));
+        Assert.Equal("LoginScene", Scene);
+        Assert.Equal(0, BlitzPlayerPrefs.GetInt("userID", 0));
+    }
+
+    [Fact]
     public void Error_AccountConflict_LocalUserDeclinesTheLinkedAccountAndUnlinksIt()
     {
         string serverState = StartOwnServer();
