@@ -16,8 +16,8 @@ public class menu_UserLevelPopup : GameMenu, IGameMenu {
     private LevelUpSequence m_LevelUpSequence;
 
     /// <summary>
-    /// Set when a level-up request is sent. ButtonOkAnim refreshes it from the sequence, and while
-    /// it is set StartNextLevelUpSequence sends nothing.
+    /// Set when a level-up request is sent and cleared by its reply. ButtonOkAnim refreshes it from
+    /// the sequence, and while it is set StartNextLevelUpSequence sends nothing.
     /// </summary>
     private bool m_IsAnimating;
 
@@ -97,6 +97,7 @@ public class menu_UserLevelPopup : GameMenu, IGameMenu {
 
     void OnLevelUpResponse(ServerObj_Response respObj)
 	{
+        m_IsAnimating = false;
 		if (respObj != null && respObj.success)
 		{
             m_LevelUpSequence.Reset();
@@ -199,7 +200,7 @@ public class menu_UserLevelPopup : GameMenu, IGameMenu {
         for (int i = 1; i <= BlitzHelper.currentUser.GetLevel(); ++i)
 		{
 			AccountLevelObj levelData = DB.AccountLevelDB.GetAccountLevelData(i);
-			if (levelData != null && !BlitzHelper.currentUser.keys.ContainsKey(levelData.keyID))
+			if (levelData != null && levelData.keyID > 0 && !BlitzHelper.currentUser.keys.ContainsKey(levelData.keyID))
 			{
                 // During the tutorial, missing level rewards are claimed straight away with no
                 // popup and no callback.

@@ -182,6 +182,34 @@ public class VillageTests : GameTest
     }
 
     [Fact]
+    public void J38_LevelUpPopup_ThePlainOkAfterTheFirstLevel_PlaysTheNextLevel()
+    {
+        EnterVillage(true, 260);
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => Show().Contains("m_LevelUpPrefab(Clone)/m_LevelText: 2\n"), 3));
+        Do("call menu_UserLevelPopup ButtonOk");
+        Assert.True(RunUntil(() => Show().Contains("m_LevelUpPrefab(Clone)/m_LevelText: 3\n"), 3));
+    }
+
+    [Fact]
+    public void J38_LevelUpPopup_ALevelWithoutAKey_QueuesNoPopup()
+    {
+        EnterVillage(true);
+        AccountLevelObj level = DB.AccountLevelDB.GetAccountLevelData(1);
+        int key = level.keyID;
+        try
+        {
+            level.keyID = 0;
+            MenuManager.GetMenu<menu_UserLevelPopup>(VillageManager.MenuType.Menu_UserLevelPopup).OnEnterVillage();
+            Assert.True(VillageManager.MenuQueue.IsEmpty());
+        }
+        finally
+        {
+            level.keyID = key;
+        }
+    }
+
+    [Fact]
     public void J12_OutOfMenus_ShowTheCrownCost_BuyTheShortfall_AndTheHeaderShowsTheNewBalances()
     {
         EnterVillage();
