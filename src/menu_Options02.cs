@@ -120,12 +120,13 @@ public class menu_Options02 : GameMenu, IGameMenu
         };
 
         // The menu always reopens on the Options tab, whatever tab was open when it closed.
-        SetState(OptionsMenuState.Options);
+        Button_Options();
 
         // Both achievement buttons are hidden on every setup, whatever the platform.
         gameCenterButton.SetActive(false);
         googlePlayButton.SetActive(false);
 
+        languageDropdown.onValueChanged.RemoveListener(Button_ChangeLanguage);
         languageDropdown.onValueChanged.AddListener(Button_ChangeLanguage);
 
         Singleton<LoadingManager>.Instance.HideSmallLoad();
@@ -415,9 +416,13 @@ public class menu_Options02 : GameMenu, IGameMenu
         languageDropdown.transform.parent.gameObject.SetActive(true);
         m_ConflictPopup.SetActive(false);
         // The stored userID and the in-memory ID switch to the existing account, then a restart
-        // loads that account.
+        // loads that account. A failed reply changes nothing.
         ServerManager.Instance.SendMSG_OverrideFB(AccessToken.CurrentAccessToken.UserId, delegate(ServerObjects.ServerObj_Response response)
         {
+            if (response == null || !response.success || response.existingUser == null)
+            {
+                return;
+            }
             BlitzPlayerPrefs.SetInt("userID", response.existingUser.id);
             BlitzHelper.currentUser.ID = response.existingUser.id;
             StartSceneManager.RestartGame();
@@ -431,6 +436,10 @@ public class menu_Options02 : GameMenu, IGameMenu
         // Keeps the current session and shows the success popup instead of restarting.
         ServerManager.Instance.SendMSG_OverrideFB(AccessToken.CurrentAccessToken.UserId, delegate(ServerObjects.ServerObj_Response response)
         {
+            if (response == null || !response.success)
+            {
+                return;
+            }
             m_SuccessPopup.SetActive(true);
             languageDropdown.transform.parent.gameObject.SetActive(false);
         });

@@ -287,6 +287,32 @@ public class VillageTests : GameTest
     }
 
     [Fact]
+    public void J9_Options_ReopenedAfterTheAboutTab_TheAboutButtonWorks_ALanguageChangeRestartsOnce()
+    {
+        base.EnterVillage();
+        Do("press VillageManager/Bottom/ButtonOptions");
+        Do("call menu_Options02 Button_About");
+        Do("call VillageManager CloseMenu Menu_Options");
+        Do("press VillageManager/Bottom/ButtonOptions");
+        menu_Options02 options = Village.GetMenu<menu_Options02>(VillageManager.MenuType.Menu_Options);
+        Assert.True(options.optionsTab.activeSelf);
+        Assert.True(options.aboutButton.interactable);
+
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter output = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Do("type MenuManager/Menu_Options/LanguagePanel/languageDropdown Deutsch");
+        }
+        finally
+        {
+            Console.SetOut(output);
+        }
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(log.ToString(), "RESETTING THE GAME"));
+    }
+
+    [Fact]
     public void J9_Options_FacebookLink_AConflictAsksYesOrCancel_CancelKeepsThePlayer_YesMovesToTheLinkedAccount()
     {
         string facebook = Environment.GetEnvironmentVariable(Facebook.Unity.FB.UserIdSetting);
