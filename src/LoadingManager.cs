@@ -66,6 +66,8 @@ public class LoadingManager : Singleton<LoadingManager> {
 
   private bool showingSmallLoad = false;
   private bool showingBigLoad = false;
+  // Set by ShowBigLoad at once (showingBigLoad only at full black), so a HideBigLoad during the fade-in isn't lost.
+  private bool bigLoadRequested = false;
   private bool showingFirstLoad = false;
 
   public bool isFirstLoad = true;
@@ -180,7 +182,7 @@ public class LoadingManager : Singleton<LoadingManager> {
       approachPercent = approachPercent + 1f; // f(x) = 1 - (1 / (x + 1)^2)
       float progressLevel = approachProgressStart + (distance * (1f - (1f / Mathf.Pow(approachPercent, 2f))));
 
-      this.progress = progressLevel;
+      this.progress = (progressLevel - partialProgress) / (1f - partialProgress);
     }
   }
 
@@ -259,10 +261,11 @@ public class LoadingManager : Singleton<LoadingManager> {
     ABMs.SetBackgroundDownloadingAllowed(false);
 
     bigLoadStart = Time.realtimeSinceStartup;
+    bigLoadRequested = true;
     // Partial progress is reset before progress is set, so a startingProgress of -1 maps to -1 and
     // shows no percent.
     partialProgress = 0f;
-    approachProgressEnd = 0;
+    approachProgressEnd = -1;
 
     if (showingSmallLoad) {
       HideSmallLoad();
@@ -275,7 +278,7 @@ public class LoadingManager : Singleton<LoadingManager> {
       // will turn back on when this scene unloads, the 100% certainty comes from HideBigLoad
       Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-      bytesText.gameObject.SetActive(false);
+      SetBytesTextActive(false);
 
       firstLoadLoadingText.transform.ApplyRecursively(t => t.GetComponent<CanvasRenderer>().SetAlpha(1));
     } else {
@@ -394,9 +397,10 @@ public class LoadingManager : Singleton<LoadingManager> {
   /// The overlay itself is torn down at full black.
   /// </summary>
   public void HideBigLoad(bool keepFirstLoad = false) {
-    if (!showingBigLoad) {
+    if (!bigLoadRequested) {
       return;
     }
+    bigLoadRequested = false;
 
     DisableInputBlocker();
 
@@ -555,7 +559,7 @@ public class LoadingManager : Singleton<LoadingManager> {
     if (inputBlocker != null && inputBlockerEnabled) {
       
       inputBlocker.SetActive(loadingActive);
-      loadingText.gameObject.SetActive(loadingActive);
+      loadingText.gameObject.SetActive(loadingActive && showingSmallLoad);
     }
     if (bigLoad != null && showingBigLoad) {
       if (loadingActive) {

@@ -216,6 +216,12 @@ public class StartAccountTests : GameTest
         Assert.True(loading.inputBlocker.activeInHierarchy && loading.IsLoading());
         loading.DisableInputBlocker();
         Assert.False(loading.inputBlocker.activeInHierarchy || loading.IsLoading());
+
+        // A big load hidden during its fade-in is hidden.
+        loading.ShowBigLoad();
+        loading.HideBigLoad();
+        Do("wait 1");
+        Assert.False(loading.bigLoad.activeInHierarchy || loading.IsLoading());
     }
 
     [Fact]
