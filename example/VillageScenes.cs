@@ -205,6 +205,12 @@ public static class VillageScenes
                 success.transform.SetParent(go.transform, false);
                 Field(options, "m_SuccessPopup").SetValue(options, success);
             }
+            if (component is menu_AccountName account)
+            {
+                GameObject nameMenu = new GameObject("m_SubMenu", typeof(RectTransform));
+                nameMenu.transform.SetParent(go.transform, false);
+                account.m_SubMenu = nameMenu.AddComponent<subMenu_AccountName>();
+            }
             if (component is menu_ShopPackPreview preview)
             {
                 Scenes.ButtonTo(go, "ButtonBuy", preview.ButtonBuy);

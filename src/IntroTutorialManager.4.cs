@@ -93,7 +93,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					subMenu_AccountName nameMenu = null;
 					bool nameSelected = false;
 					// The top bar and bottom bar are hidden while the name menu is open. They are
-					// restored only once a name is selected.
+					// restored only once a name is selected and the menu has closed.
 					VillageManager.Instance.SetTopVisible(false, true, true, true, true, true, true, false, false, false);
 					VillageManager.Instance.SetBottomVisible(false);
 					VillageManager.Instance.OpenMenu<menu_AccountName>(VillageManager.MenuType.Menu_AccountName, (menu) =>
@@ -107,6 +107,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					});
 					while (true)
 					{
+						nameSelected = !VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_AccountName);
 						if (nameSelected)
 						{
 							VillageManager.Instance.SetTopVisible(true, true, true, true, true, true, true, false, false, false);
@@ -160,12 +161,12 @@ public partial class IntroTutorialManager : MonoBehaviour
 						yield return overlay.FadeOverlay(0.0f, queuedFadeInDuration);
 					}
 
-					float stepStartTime = Time.realtimeSinceStartup;
+					float stepStartTime = Time.time;
 					m_wasStepSkipped = false;
 					// Both the full and the unskippable durations are scaled by the global
 					// tutorial timescale. For example, duration 4 at timescale 0.5 waits 2 s.
 					yield return this.SkippableWait(step.duration * TutorialData.Instance.timescale, step.nonSkipableDuration * TutorialData.Instance.timescale);
-					if (Time.time - stepStartTime < step.duration)
+					if (Time.time - stepStartTime < step.duration * TutorialData.Instance.timescale)
 					{
 						m_wasStepSkipped = true;
 					}

@@ -165,6 +165,31 @@ public class TutorialTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void SelectUserNameStep_EndsOnceTheNameMenuCloses_AndShowsTheBarsAgain()
+    {
+        Start();
+        Assert.True(RunUntil(() => VillageBuilt));
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
+        GameObject bottom = GameObject.Find("ButtonGuild").transform.parent.gameObject;
+        bool done = false;
+        System.Collections.IEnumerator Step()
+        {
+            yield return typeof(IntroTutorialManager).GetMethod("DoTutorialStep", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(IntroTutorialManager.Instance, new object[] { new TutorialStepData { type = "selectUserName" } });
+            done = true;
+        }
+        IntroTutorialManager.Instance.StartCoroutine(Step());
+        Do("wait 1");
+        Assert.True(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_AccountName));
+        Assert.False(bottom.activeSelf);
+
+        Do("call VillageManager CloseMenu Menu_AccountName");
+        Assert.True(RunUntil(() => done, 2));
+        Assert.True(bottom.activeSelf);
+    }
+
+    [Fact]
     public void J43_TutorialGatedButton_IsLockedWhileTheTutorialStateIsOn_ThenEnabledAndSeen()
     {
         Start();
