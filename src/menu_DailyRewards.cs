@@ -54,7 +54,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
     /// <summary>
     /// Absolute timestamp of the calendar reset, computed as startTs plus totalLimitSecs.
     /// </summary>
-    private float endTime;
+    private int endTime;
     private int lastClaimedDay = 0;
     /// <summary>
     /// False while the claim animation and reward sequence play, so ButtonClose is ignored during

@@ -114,7 +114,7 @@ public class menu_OutOfPVEStamina : GameMenu, IGameMenu
                 m_RefillButtonDesaturator.SetGreyscaled(true);
                 ServerManager.Instance.SendMSG_villageCraft(m_StoreObj.craftingID, "OutOfStaminaMenu", -10, delegate(ServerObj_Response resp)
                 {
-                    if (resp.success)
+                    if (resp != null && resp.success)
                     {
                         Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_character_rankup_shine");
                         m_BuyAnimation.gameObject.SetActive(true);
@@ -123,6 +123,11 @@ public class menu_OutOfPVEStamina : GameMenu, IGameMenu
                         UpdateDisplay(true);
                         SpriteFlyer.CreateStaminaFlyingSprite(SpriteFlyer.FlyerAnimType.BurstAndFlyToPoint, m_StamFlySpawn, m_RtransFlyTarget);
                         StartCoroutine(StartClose());
+                    }
+                    else
+                    {
+                        m_RefillButton.interactable = true;
+                        m_RefillButtonDesaturator.SetGreyscaled(false);
                     }
                 });
             }
