@@ -265,7 +265,7 @@ public class LoadingManager : Singleton<LoadingManager> {
     // Partial progress is reset before progress is set, so a startingProgress of -1 maps to -1 and
     // shows no percent.
     partialProgress = 0f;
-    approachProgressEnd = -1;
+    approachProgressEnd = 0;
 
     if (showingSmallLoad) {
       HideSmallLoad();
