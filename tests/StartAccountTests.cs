@@ -216,6 +216,12 @@ public class StartAccountTests : GameTest
         Assert.True(loading.inputBlocker.activeInHierarchy && loading.IsLoading());
         loading.DisableInputBlocker();
         Assert.False(loading.inputBlocker.activeInHierarchy || loading.IsLoading());
+
+        // A big load hidden during its fade-in is hidden.
+        loading.ShowBigLoad();
+        loading.HideBigLoad();
+        Do("wait 1");
+        Assert.False(loading.bigLoad.activeInHierarchy || loading.IsLoading());
     }
 
     [Fact]
@@ -271,6 +277,18 @@ public class StartAccountTests : GameTest
         Scenes.Clear();
         Do("press PopupManager/Popup/Button1");
         Assert.True(RunUntil(() => Scenes.Contains("real_start_scene") && Scene == "StartScene" && Show().Contains(ErrorPopup)));
+    }
+
+    [Fact]
+    public void Error_ServerStoppedBeforeANewPlayersAccountIsMade_GivesTheErrorPopup()
+    {
+        StartOwnServer();
+        Start();
+        Assert.True(RunUntil(() => GSStaticData<GSCharacter>.IsLoaded));
+        StopOwnServer();
+        Assert.True(RunUntil(() => Show().Contains(ErrorPopup)));
+        Assert.Equal("LoginScene", Scene);
+        Assert.Equal(0, BlitzPlayerPrefs.GetInt("userID", 0));
     }
 
     [Fact]

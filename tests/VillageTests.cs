@@ -182,6 +182,34 @@ public class VillageTests : GameTest
     }
 
     [Fact]
+    public void J38_LevelUpPopup_ThePlainOkAfterTheFirstLevel_PlaysTheNextLevel()
+    {
+        EnterVillage(true, 260);
+        CloseDailyRewards();
+        Assert.True(RunUntil(() => Show().Contains("m_LevelUpPrefab(Clone)/m_LevelText: 2\n"), 3));
+        Do("call menu_UserLevelPopup ButtonOk");
+        Assert.True(RunUntil(() => Show().Contains("m_LevelUpPrefab(Clone)/m_LevelText: 3\n"), 3));
+    }
+
+    [Fact]
+    public void J38_LevelUpPopup_ALevelWithoutAKey_QueuesNoPopup()
+    {
+        EnterVillage(true);
+        AccountLevelObj level = DB.AccountLevelDB.GetAccountLevelData(1);
+        int key = level.keyID;
+        try
+        {
+            level.keyID = 0;
+            MenuManager.GetMenu<menu_UserLevelPopup>(VillageManager.MenuType.Menu_UserLevelPopup).OnEnterVillage();
+            Assert.True(VillageManager.MenuQueue.IsEmpty());
+        }
+        finally
+        {
+            level.keyID = key;
+        }
+    }
+
+    [Fact]
     public void J12_OutOfMenus_ShowTheCrownCost_BuyTheShortfall_AndTheHeaderShowsTheNewBalances()
     {
         EnterVillage();
@@ -256,6 +284,32 @@ public class VillageTests : GameTest
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
         EnterVillage();
         Assert.True(RunUntil(() => Show().Contains(Header + "txtUserLevel: St. 1\n")));
+    }
+
+    [Fact]
+    public void J9_Options_ReopenedAfterTheAboutTab_TheAboutButtonWorks_ALanguageChangeRestartsOnce()
+    {
+        base.EnterVillage();
+        Do("press VillageManager/Bottom/ButtonOptions");
+        Do("call menu_Options02 Button_About");
+        Do("call VillageManager CloseMenu Menu_Options");
+        Do("press VillageManager/Bottom/ButtonOptions");
+        menu_Options02 options = Village.GetMenu<menu_Options02>(VillageManager.MenuType.Menu_Options);
+        Assert.True(options.optionsTab.activeSelf);
+        Assert.True(options.aboutButton.interactable);
+
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter output = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Do("type MenuManager/Menu_Options/LanguagePanel/languageDropdown Deutsch");
+        }
+        finally
+        {
+            Console.SetOut(output);
+        }
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(log.ToString(), "RESETTING THE GAME"));
     }
 
     [Fact]
