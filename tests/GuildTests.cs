@@ -27,13 +27,13 @@ public class GuildTests : GameTest
         return Village.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
     }
 
-    // The member ids the server stand-in gives: the sample guild's members.
-    private static int[] ServerMemberIDs()
+    // The sample guild's members as the server stand-in gives them.
+    private static ServerObjects.GuildMemberEntry[] ServerMembers()
     {
-        int[] ids = null;
-        GuildManager.Instance.GetGuildInfo(1, true, resp => ids = Array.ConvertAll(resp.guildMembers, m => m.userID));
+        ServerObjects.GuildMemberEntry[] members = null;
+        GuildManager.Instance.GetGuildInfo(1, true, resp => members = resp.guildMembers);
         Do("wait 1");
-        return ids;
+        return members;
     }
 
     [Fact]
@@ -68,7 +68,7 @@ public class GuildTests : GameTest
         menu.OnActivityLogClicked(Vector3.zero, 3, "Corwin", true);
         modify.OnKickClicked();
         Do("wait 1");
-        Assert.DoesNotContain(3, ServerMemberIDs());
+        Assert.DoesNotContain(ServerMembers(), m => m.userID == 3);
     }
 
     [Fact]
@@ -113,15 +113,6 @@ public class GuildTests : GameTest
         Assert.Contains("MenuManager/Menu_PlayerProfile/m_Username: Brenna\n", Show());
     }
 
-    // The rank the server stand-in gives a member of the sample guild.
-    private static int ServerRank(int userID)
-    {
-        int rank = 0;
-        GuildManager.Instance.GetGuildInfo(1, true, resp => rank = Array.Find(resp.guildMembers, m => m.userID == userID).rank);
-        Do("wait 1");
-        return rank;
-    }
-
     [Fact]
     public void J45_Demote_ToARankAboveTheMembersOwn_IsRefusedFromTheChatRowAndFromTheMemberList()
     {
@@ -133,7 +124,7 @@ public class GuildTests : GameTest
         modify.OnDemoteClicked();
         modify.OnRankSelected((int)GuildRank.ViceLeader);
         Do("wait 1");
-        Assert.Equal((int)GuildRank.Officer, ServerRank(2));
+        Assert.Equal((int)GuildRank.Officer, Array.Find(ServerMembers(), m => m.userID == 2).rank);
 
         Do("call menu_Guild MembersClick");
         Do("wait 2");
@@ -143,7 +134,7 @@ public class GuildTests : GameTest
         modify.OnDemoteClicked();
         modify.OnRankSelected((int)GuildRank.ViceLeader);
         Do("wait 1");
-        Assert.Equal((int)GuildRank.Officer, ServerRank(2));
+        Assert.Equal((int)GuildRank.Officer, Array.Find(ServerMembers(), m => m.userID == 2).rank);
     }
 
     // Every row of the open gift screen: its title, and its counter when it stacks gifts.

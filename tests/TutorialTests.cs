@@ -148,13 +148,19 @@ public class TutorialTests : GameTest, IDisposable
         Assert.True(BlitzHelper.currentUser.keys.ContainsKey(168));
     }
 
-    [Fact]
-    public void ArenaStartTutorials_PastTheirPlacementMatches_EachLocksItselfWithItsOwnKey()
+    // A returning player's village, once its daily rewards closed and no tutorial runs.
+    private void EnterVillageAfterItsTutorials()
     {
         Start();
         Assert.True(RunUntil(() => VillageBuilt));
         CloseDailyRewards();
         Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
+    }
+
+    [Fact]
+    public void ArenaStartTutorials_PastTheirPlacementMatches_EachLocksItselfWithItsOwnKey()
+    {
+        EnterVillageAfterItsTutorials();
         BlitzHelper.currentUser.keys[DB.PvpDB.s_PlacementMatchkeys[0]] = 1;
         BlitzHelper.currentUser.keys[DB.PvpDB.s_PlacementMatchkeys[1]] = 1;
 
@@ -167,10 +173,7 @@ public class TutorialTests : GameTest, IDisposable
     [Fact]
     public void SelectUserNameStep_EndsOnceTheNameMenuCloses_AndShowsTheBarsAgain()
     {
-        Start();
-        Assert.True(RunUntil(() => VillageBuilt));
-        CloseDailyRewards();
-        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
+        EnterVillageAfterItsTutorials();
         GameObject bottom = GameObject.Find("ButtonGuild").transform.parent.gameObject;
         bool done = false;
         System.Collections.IEnumerator Step()
@@ -192,10 +195,7 @@ public class TutorialTests : GameTest, IDisposable
     [Fact]
     public void J43_TutorialGatedButton_IsLockedWhileTheTutorialStateIsOn_ThenEnabledAndSeen()
     {
-        Start();
-        Assert.True(RunUntil(() => VillageBuilt));
-        CloseDailyRewards();
-        Assert.True(RunUntil(() => VillageReady && IntroTutorialManager.IsInitialized() && !IntroTutorialManager.isTutorial, 60));
+        EnterVillageAfterItsTutorials();
         Assert.True(Enabled());
 
         Do("call IntroTutorialManager DEVUIStateHelper_SetAllTutorialEndState");
