@@ -52,9 +52,9 @@ public class RankupCameraController : MonoBehaviour
 
     private Vector3 m_StarParentAnimPos = new Vector3(2.26f, 3.03f, -5.35f);
 
-    private float m_UIShakeVar1;
+    private float m_UIShakeTimeLeft;
 
-    private float m_UIShakeVar2;
+    private float m_UIShakeElapsed;
 
     [SerializeField]
     private RectTransform m_UIShakeUIElement;
@@ -117,9 +117,9 @@ public class RankupCameraController : MonoBehaviour
     private void StartUIShake()
     {
         Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_character_rankup_rumble", false);
-        // The shake lasts 0.5 s. m_UIShakeVar2 counts elapsed time.
-        m_UIShakeVar1 = 0.5f;
-        m_UIShakeVar2 = 0f;
+        // The shake lasts 0.5 s.
+        m_UIShakeTimeLeft = 0.5f;
+        m_UIShakeElapsed = 0f;
     }
 
     /// <summary>
@@ -194,18 +194,18 @@ public class RankupCameraController : MonoBehaviour
 
     private void Update()
     {
-        if (m_UIShakeVar1 > 0f)
+        if (m_UIShakeTimeLeft > 0f)
         {
-            m_UIShakeVar2 += Time.deltaTime;
-            m_UIShakeVar1 -= Time.deltaTime;
+            m_UIShakeElapsed += Time.deltaTime;
+            m_UIShakeTimeLeft -= Time.deltaTime;
             // After 0.15 s each frame jitters from the original position. Before that, offsets
             // pile up. Random.Range(int, int) excludes its upper bound, giving -10..9.
-            if (m_UIShakeVar2 > 0.15f)
+            if (m_UIShakeElapsed > 0.15f)
             {
                 m_UIShakeUIElement.anchoredPosition = m_UIShakeUIOrigAnchoredPosition;
             }
             m_UIShakeUIElement.anchoredPosition = new Vector2(m_UIShakeUIElement.anchoredPosition.x, m_UIShakeUIElement.anchoredPosition.y + (float)UnityEngine.Random.Range(-10, 10));
-            if (m_UIShakeVar1 <= 0f)
+            if (m_UIShakeTimeLeft <= 0f)
             {
                 m_UIShakeUIElement.anchoredPosition = m_UIShakeUIOrigAnchoredPosition;
             }
