@@ -75,10 +75,10 @@ public class RankupCameraController : MonoBehaviour
         m_Go.transform.localPosition = Vector3.zero;
         m_Go.transform.localScale = new Vector3(1f, 1f, 1f);
         m_Go.transform.localEulerAngles = new Vector3(0f, 301f, 0f);
-        SkinnedMeshRenderer[] componentsInChildren = m_Go.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-        for (int num = 0; num < componentsInChildren.Length; num++)
+        SkinnedMeshRenderer[] skinnedMeshRenderers = m_Go.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+        for (int i = 0; i < skinnedMeshRenderers.Length; i++)
         {
-            componentsInChildren[num].enabled = true;
+            skinnedMeshRenderers[i].enabled = true;
         }
         // The origin is read before StartCoroutine, which runs the body up to its first yield:
         // when the wait loop ends without yielding (mouse held, or m_WaitForAnimTime <= 0), the
@@ -86,15 +86,14 @@ public class RankupCameraController : MonoBehaviour
         m_StarParentOrigPos = m_StarParent.transform.localPosition;
         StartCoroutine(AnimateStatsIn());
         StartUIFlash();
-        for (int num2 = 0; num2 < m_3DStars.Length; num2++)
+        for (int i = 0; i < m_3DStars.Length; i++)
         {
-            m_3DStars[num2].SetActive(false);
+            m_3DStars[i].SetActive(false);
         }
         // The effect spawns only when VillageEffects exists in the scene.
         if (UnityEngine.Object.FindObjectOfType<VillageEffects>() != null)
         {
-            Vector3 position = m_Go.transform.position;
-            VillageEffects.Get().InstantiateEffect(VillageEffects.EffectType.FX_Magic_RankUp, new Vector3(position.x, position.y, position.z), Vector3.zero, 18f);
+            VillageEffects.Get().InstantiateEffect(VillageEffects.EffectType.FX_Magic_RankUp, m_Go.transform.position, Vector3.zero, 18f);
         }
         m_Stars.SetStars(c.rank + 1, 6);
     }
@@ -143,10 +142,10 @@ public class RankupCameraController : MonoBehaviour
             }
             yield return null;
         }
-        Animator componentInChildren = m_Go.GetComponentInChildren<Animator>();
-        if (componentInChildren != null)
+        Animator animator = m_Go.GetComponentInChildren<Animator>();
+        if (animator != null)
         {
-            componentInChildren.SetBool(BattleChar.ANIMATOR_TRIGGER_GETBUFF, true);
+            animator.SetBool(BattleChar.ANIMATOR_TRIGGER_GETBUFF, true);
         }
         m_RankupPopup.Setup(m_Char);
         m_StarParent.transform.localPosition = m_StarParentAnimPos;
@@ -204,7 +203,7 @@ public class RankupCameraController : MonoBehaviour
             {
                 m_UIShakeUIElement.anchoredPosition = m_UIShakeUIOrigAnchoredPosition;
             }
-            m_UIShakeUIElement.anchoredPosition = new Vector2(m_UIShakeUIElement.anchoredPosition.x, m_UIShakeUIElement.anchoredPosition.y + (float)UnityEngine.Random.Range(-10, 10));
+            m_UIShakeUIElement.anchoredPosition = new Vector2(m_UIShakeUIElement.anchoredPosition.x, m_UIShakeUIElement.anchoredPosition.y + UnityEngine.Random.Range(-10, 10));
             if (m_UIShakeTimeLeft <= 0f)
             {
                 m_UIShakeUIElement.anchoredPosition = m_UIShakeUIOrigAnchoredPosition;
