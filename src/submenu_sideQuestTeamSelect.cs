@@ -105,9 +105,9 @@ public class submenu_sideQuestTeamSelect : SubMenu
 			return;
 		}
 
-		int selectedMapBoardPanelIndex = System.Array.FindIndex(m_HeroPanels, (x) => x.GetUnitID() == m_SelectedUnits[slotIndex]);
+		int mapHeroPanelIndex = System.Array.FindIndex(m_HeroPanels, (x) => x.GetUnitID() == m_SelectedUnits[slotIndex]);
 
-		if (selectedMapBoardPanelIndex == INVALID_ID)
+		if (mapHeroPanelIndex == INVALID_ID)
 		{
 			Debug.LogError(string.Format("MapHeroPicker.ButtonClearSlot: Trying to clear slot filled by a unit with an ID({0}) which does not exist in the list of owned units.", m_SelectedUnits[slotIndex]));
 			return;
@@ -132,7 +132,7 @@ public class submenu_sideQuestTeamSelect : SubMenu
 			m_Init = false;
 
 			// The list panel shown again is the removed hero's own.
-			MapHeroPanel mapHeroPanelToDeselect = m_HeroPanels[selectedMapBoardPanelIndex];
+			MapHeroPanel mapHeroPanelToDeselect = m_HeroPanels[mapHeroPanelIndex];
 			if (mapHeroPanelToDeselect)
 			{
 				mapHeroPanelToDeselect.SetSelected(false);
@@ -222,9 +222,9 @@ public class submenu_sideQuestTeamSelect : SubMenu
 			return;
 		}
 
-		int selectedMapBoardPanelIndex = System.Array.FindIndex(m_HeroPanels, (x) => x.GetUnitID() == m_SelectedUnits[slotIndex]);
+		int mapHeroPanelIndex = System.Array.FindIndex(m_HeroPanels, (x) => x.GetUnitID() == m_SelectedUnits[slotIndex]);
 
-		if (selectedMapBoardPanelIndex == INVALID_ID)
+		if (mapHeroPanelIndex == INVALID_ID)
 		{
 			Debug.LogError(string.Format("MapHeroPicker.OnWindowDrag: Trying to clear slot filled by a unit with an ID({0}) which does not exist in the list of owned units.", m_SelectedUnits[slotIndex]));
 			return;
@@ -237,10 +237,10 @@ public class submenu_sideQuestTeamSelect : SubMenu
         m_PlayerUnits[slotIndex].InvalidateCharacter();
 		ButtonClearSlot(slotIndex);
 
-		UnLoadUnit(selectedMapBoardPanelIndex, slotIndex, selectedHeroId);
+		UnLoadUnit(mapHeroPanelIndex, slotIndex, selectedHeroId);
 		Character character = BlitzHelper.currentUser.units[selectedHeroId];
 
-		UnitDragStartEvent(character, selectedMapBoardPanelIndex);
+		UnitDragStartEvent(character, mapHeroPanelIndex);
 	}
 
 	/// <summary>
@@ -428,15 +428,15 @@ public class submenu_sideQuestTeamSelect : SubMenu
 			if (m_SelectedUnits[slotIndex] != INVALID_ID)
 			{
 
-				int selectedMapBoardPanelIndex = System.Array.FindIndex(m_HeroPanels, (x) => m_SelectedUnits[slotIndex] == x.GetUnitID());
+				int mapHeroPanelIndex = System.Array.FindIndex(m_HeroPanels, (x) => m_SelectedUnits[slotIndex] == x.GetUnitID());
 
-				if (selectedMapBoardPanelIndex == INVALID_ID)
+				if (mapHeroPanelIndex == INVALID_ID)
 				{
 					Debug.LogError(string.Format("MapHeroPicker.UnitDroppedEvent: Cannot find index of map hero panel with id {0}.", m_SelectedUnits[slotIndex]));
 					return;
 				}
 
-				UnLoadUnit(selectedMapBoardPanelIndex, slotIndex, m_SelectedUnits[slotIndex]);
+				UnLoadUnit(mapHeroPanelIndex, slotIndex, m_SelectedUnits[slotIndex]);
 			}
 
 			LoadUnit(m_DraggingUnitIndex, slotIndex, m_HeroPanels[m_DraggingUnitIndex].GetUnitID());
