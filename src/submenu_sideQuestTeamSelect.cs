@@ -154,13 +154,13 @@ public class submenu_sideQuestTeamSelect : SubMenu
                 }
             }
             m_PowerText.text = totalPower.ToString();
-            float power1 = DB.SideQuestDB.GetSideQuestById(currentQuest.sideQuestID).power;
+            float questPower = DB.SideQuestDB.GetSideQuestById(currentQuest.sideQuestID).power;
             // Percent is total over quest power, capped at 100 and truncated: 2035 over 2500 gives
             // 81.4, shown as 81%. The colour is taken from the uncapped ratio.
-            float percent = Mathf.Min(100, (totalPower / power1) * 100);
+            float percent = Mathf.Min(100, (totalPower / questPower) * 100);
             int floor = (int)percent;
             m_SuccessRateText.text = floor.ToString() + "%";
-            m_SuccessRateText.color = successGradient.Evaluate( (totalPower / power1) );
+            m_SuccessRateText.color = successGradient.Evaluate( (totalPower / questPower) );
 		}
 	}
 
@@ -503,11 +503,11 @@ public class submenu_sideQuestTeamSelect : SubMenu
 
         m_PowerText.text = totalPower.ToString();
 
-		float power1 = DB.SideQuestDB.GetSideQuestById(currentQuest.sideQuestID).power;
-		float percent = Mathf.Min(100, (totalPower/power1) * 100);
+		float questPower = DB.SideQuestDB.GetSideQuestById(currentQuest.sideQuestID).power;
+		float percent = Mathf.Min(100, (totalPower/questPower) * 100);
         int floor = (int) percent;
         m_SuccessRateText.text = floor.ToString() + "%";
-        m_SuccessRateText.color = successGradient.Evaluate( (totalPower / power1) );
+        m_SuccessRateText.color = successGradient.Evaluate( (totalPower / questPower) );
 
         m_HeroPanels[unitIndex].SetSelected(true);
 		m_HeroPanels[unitIndex].gameObject.SetActive(false);
