@@ -489,7 +489,7 @@ public class subMenu_HeroPicker : SubMenu
 
     public Dictionary<int, float> SetupOpponentProperties()
     {
-        Dictionary<int, float> dictionary = new Dictionary<int, float>();
+        Dictionary<int, float> enemyPowerByClassID = new Dictionary<int, float>();
         // All affinity icons start desaturated, and each affinity present among the enemies has
         // its material cleared.
         foreach (Image image in this.m_OpponentProperties)
@@ -503,15 +503,15 @@ public class subMenu_HeroPicker : SubMenu
             {
                 // One enemy panel per class, showing the power of the first enemy of that class in
                 // any wave.
-                if (!dictionary.ContainsKey(character.classID))
+                if (!enemyPowerByClassID.ContainsKey(character.classID))
                 {
-                    dictionary.Add(character.classID, character.displayPower);
+                    enemyPowerByClassID.Add(character.classID, character.displayPower);
                 }
                 int index = subMenu_HeroPicker.PROPERTY_INDICES[character.affinity.ToLower()];
                 this.m_OpponentProperties[index].material = null;
             }
         }
-        return dictionary;
+        return enemyPowerByClassID;
     }
 
     public void SetUp(Dictionary<int, List<Character>> enemies, Action fightPressed, Action backPressed, string useOnlyProperty = null)
@@ -526,11 +526,11 @@ public class subMenu_HeroPicker : SubMenu
         this.m_EnemyScrollBox.Clear();
         this.fightPressed = fightPressed;
         this.backPressed = backPressed;
-        Dictionary<int, float> dictionary = SetupOpponentProperties();
-        foreach (int classID in dictionary.Keys)
+        Dictionary<int, float> enemyPowerByClassID = SetupOpponentProperties();
+        foreach (int classID in enemyPowerByClassID.Keys)
         {
             MapHeroPanel item = UnityEngine.Object.Instantiate<MapHeroPanel>(this.m_EnemyPanelPrefab);
-            item.SimpleSetUp(classID, dictionary[classID]);
+            item.SimpleSetUp(classID, enemyPowerByClassID[classID]);
             this.m_EnemyScrollBox.AddItem(item.GetComponent<RectTransform>());
         }
 
