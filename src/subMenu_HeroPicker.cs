@@ -534,11 +534,11 @@ public class subMenu_HeroPicker : SubMenu
             this.m_EnemyScrollBox.AddItem(item.GetComponent<RectTransform>());
         }
 
-        foreach (GameObject gameObject in this.m_HeroObjects)
+        foreach (GameObject heroObject in this.m_HeroObjects)
         {
-            if (gameObject != null)
+            if (heroObject != null)
             {
-                Destroy(gameObject);
+                Destroy(heroObject);
             }
         }
         this.m_WindowsLoading = new bool[this.m_MapHeroWindows.m_Windows.Length];
@@ -548,17 +548,17 @@ public class subMenu_HeroPicker : SubMenu
         {
             this.m_WindowsLoading[i] = false;
             this.m_LoadStartTimes[i] = 0f;
-            this.m_SelectedUnits[i] = -1;
+            this.m_SelectedUnits[i] = INVALID_ID;
             this.UpdateUnitWindowState(i);
         }
         // The multiplier is looked up per wave count. A missing property reads as 0 and is treated
         // as 1.
-        float num = GSProperties.ByIdAsFloat("enemy team power multiplier waves " + enemies.Count);
-        num = ((num == 0f) ? 1f : num);
+        float powerMultiplier = GSProperties.ByIdAsFloat("enemy team power multiplier waves " + enemies.Count);
+        powerMultiplier = ((powerMultiplier == 0f) ? 1f : powerMultiplier);
         // Each enemy's power is rounded before summing, and the total is scaled and rounded again.
         // For example, two waves of 100.4 and 200.6 give 100 + 201 = 301, and with a 1.1
         // multiplier 331.1 is shown as 331.
-        this.m_EnemyPowerText.text = Mathf.RoundToInt((float)enemies.Values.Sum((List<Character> wave) => wave.Sum((Character c) => Mathf.RoundToInt(c.displayPower))) * num).ToString();
+        this.m_EnemyPowerText.text = Mathf.RoundToInt(enemies.Values.Sum((List<Character> wave) => wave.Sum((Character c) => Mathf.RoundToInt(c.displayPower))) * powerMultiplier).ToString();
         this.InitHeroes(useOnlyProperty);
         this.TryEventFX();
     }
@@ -1261,7 +1261,7 @@ public class subMenu_HeroPicker : SubMenu
                                                                                         ? x.units
                                                                                         : new int[0]).ToList() : new List<int>();
 
-        var displayCharacters = (List<Character>)null;
+        List<Character> displayCharacters = null;
 
         if (m_DraftCount > 0)
         {
