@@ -936,8 +936,8 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
         // The chosen team is sent as the player's defender before the match request.
         ServerManager.Instance.SendMSG_pvpSetPVPDefender(selectedHeroIds, selectedHeroPowers);
 
-        var options = m_CachedOppData[0];
-        ServerManager.Instance.SendMSG_pvpStartMatch(options.userID, OnPVPStartMatch);
+        var opponent = m_CachedOppData[0];
+        ServerManager.Instance.SendMSG_pvpStartMatch(opponent.userID, OnPVPStartMatch);
     }
 
     private void OnPVPStartMatch(ServerObjects.ServerObj_Response respObj)
@@ -964,9 +964,9 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
                 actualHeroIDs.Add(unit.unitID);
             }
         }
-        var options = m_CachedOppData[0];
-        Singleton<AnalyticsManager>.Instance.DoBattleStart(respObj, null, "pvp", options.userID, actualHeroIDs);
-        BattleStart.StartMultBattle(selectedUnitsArray, m_EnemyUnits, respObj.stealTokenCounts, respObj.pvpID, options);
+        var opponent = m_CachedOppData[0];
+        Singleton<AnalyticsManager>.Instance.DoBattleStart(respObj, null, "pvp", opponent.userID, actualHeroIDs);
+        BattleStart.StartMultBattle(selectedUnitsArray, m_EnemyUnits, respObj.stealTokenCounts, respObj.pvpID, opponent);
     }
 
     private void StartTournament()
@@ -987,8 +987,8 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
             }
         }
 
-        var options = m_CachedOppData[0];
-        ServerManager.Instance.SendMSG_tournamentStartMatch(options.userID, defenderIds, (ServerObjects.ServerObj_Response resp) =>
+        var opponent = m_CachedOppData[0];
+        ServerManager.Instance.SendMSG_tournamentStartMatch(opponent.userID, defenderIds, (ServerObjects.ServerObj_Response resp) =>
         {
             OnTournamentStart(resp, defenderIds);
         });
@@ -1013,9 +1013,9 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
             }
         }
 
-        var options = m_CachedOppData[0];
-        Singleton<AnalyticsManager>.Instance.DoBattleStart(respObj, null, "tournament", options.userID, actualHeroIDs);
-        BattleStart.StartTournamentBattle(selectedUnitsArray, m_EnemyUnits, respObj.stealTokenCounts, options, m_Tournament.mapID);
+        var opponent = m_CachedOppData[0];
+        Singleton<AnalyticsManager>.Instance.DoBattleStart(respObj, null, "tournament", opponent.userID, actualHeroIDs);
+        BattleStart.StartTournamentBattle(selectedUnitsArray, m_EnemyUnits, respObj.stealTokenCounts, opponent, m_Tournament.mapID);
     }
 
     private string GetPlayerGuildText()
