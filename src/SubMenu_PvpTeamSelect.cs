@@ -122,7 +122,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
     /// <summary>
     /// Both hit tests compare the current pointer with each panel's rectangle in screen space.
     /// </summary>
-    private static Predicate<MapHeroPanel> DRAG_SLOT_0_PREDICATE = delegate(MapHeroPanel x)
+    private static Predicate<MapHeroPanel> DRAG_SLOT_PREDICATE = delegate(MapHeroPanel x)
     {
         return Util.ScreenRectForRectTransform(x.transform as RectTransform).Contains(Input.mousePosition);
     };
@@ -256,7 +256,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
             return;
         }
         
-        SetOpponenent(response);
+        SetOpponent(response);
         
         Singleton<BrawlManager>.Instance.GetBrawl((brawl) => 
         {
@@ -455,7 +455,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
     void UnitDroppedEvent()
     {
-        int dragSlotIndex = Array.FindIndex(m_SelectedPanels, DRAG_SLOT_0_PREDICATE);        
+        int dragSlotIndex = Array.FindIndex(m_SelectedPanels, DRAG_SLOT_PREDICATE);        
         int indexEnemy = Array.FindIndex(m_EnemyPanels, DRAG_SLOT_ENEMY_PREDICATE);
 
         //If we are dropping the unit into a slot, load the dragged unit into it
@@ -531,7 +531,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
         }
 
         // Set-up the game screen
-        SetOpponenent(opponentData);
+        SetOpponent(opponentData);
         m_NewEnemyButtonFrame.SetActive(m_Tournament == null && !inFakePhase);
         m_DraggableUnitTile.gameObject.SetActive(false);
         
@@ -657,7 +657,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
         }
     }
     
-    private void SetOpponenent(ServerObjects.ServerObj_Response opponentData)
+    private void SetOpponent(ServerObjects.ServerObj_Response opponentData)
     {
         foreach (var opponent in opponentData.oppData)
         {
@@ -979,10 +979,10 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
             {
                 // Tournament picks are translated copies, so each one is mapped back by classID to
                 // the owned hero; picks with no owned match are left out of defenderIds.
-                Character translatedUnit = BlitzHelper.currentUser.GetUnitByClassID(unit.classID);
-                if (translatedUnit != null)
+                Character ownedUnit = BlitzHelper.currentUser.GetUnitByClassID(unit.classID);
+                if (ownedUnit != null)
                 {
-                    defenderIds.Add(translatedUnit.unitID);
+                    defenderIds.Add(ownedUnit.unitID);
                 }
             }
         }
