@@ -576,7 +576,7 @@ public class Character : GSCharacter
 					if (InPreview()) {
 						// preview mode won't take effect;
 						maxHealthPreview = maxHp;
-						SetHeathPreview(newHp);
+						SetHealthPreview(newHp);
 					} else {
 						// record new stats
 						_maxHP = maxHp;
@@ -1218,7 +1218,7 @@ public class Character : GSCharacter
 		return healthPreview;
 	}
 
-	public void SetHeathPreview(float amount)
+	public void SetHealthPreview(float amount)
 	{
 		healthPreview = amount;
 	}
