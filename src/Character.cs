@@ -1340,7 +1340,7 @@ public class Character : GSCharacter
 	}
 
 	/********************************************************
-	 *               Preview battle functions (Head off)    *
+	 *               Preview battle functions (End)         *
 	 ********************************************************/
 
 	/// <summary>
