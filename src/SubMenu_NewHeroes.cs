@@ -65,7 +65,7 @@ public class SubMenu_NewHeroes : MonoBehaviour
                         && !GSCharacterStatus.HasPlayerSeenThisStatus(status))
                 {
                     //setup the heroes here
-                    SetupWithNewHeores(status);
+                    SetupWithNewHeroes(status);
                     menuShouldOpen = true;
                 }
 
@@ -97,7 +97,7 @@ public class SubMenu_NewHeroes : MonoBehaviour
         return menuShouldOpen;
     }
 
-    public void SetupWithNewHeores(GSCharacterStatus status)
+    public void SetupWithNewHeroes(GSCharacterStatus status)
     {
         // The state check is repeated because this method is public and can be called directly.
         if (status.characterState == HeroState.LimitedTime || status.characterState == HeroState.New)
