@@ -32,7 +32,7 @@ public class listItem_RewardUnit : MonoBehaviour
 
 	public static listItem_RewardUnit Instantiate(Character c, int currXP, int newXP, float xpMultiplier = 0)
 	{
-		listItem_RewardUnit item = (listItem_RewardUnit)Instantiate(Resources.Load<listItem_RewardUnit>("UI/ListItems/listItem_RewardUnit"));
+		listItem_RewardUnit item = Instantiate(Resources.Load<listItem_RewardUnit>("UI/ListItems/listItem_RewardUnit"));
 		item.Setup(c, currXP, newXP, xpMultiplier);
 		return item;
 	}
