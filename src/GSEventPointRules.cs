@@ -200,9 +200,9 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 		switch(m_Rule)
 		{
 			case RuleType.HasHero:
-				GSCharacter temp = GSCharacter.ByClassID(m_IntVariable);
-				string classID = Core.Str.Build(temp.localizedDisplayName, " ", temp.localizedName);
-				return string.Format("{0} x{1}", classID, m_Value);
+				GSCharacter hero = GSCharacter.ByClassID(m_IntVariable);
+				string heroName = Core.Str.Build(hero.localizedDisplayName, " ", hero.localizedName);
+				return string.Format("{0} x{1}", heroName, m_Value);
 
 			case RuleType.HasAffinity:
 				string affinity = LocUtil.LocalizeEnum(m_StringVariable);
