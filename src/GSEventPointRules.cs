@@ -368,8 +368,8 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
         {
 			try
 			{
-				Operator ruleType = (Operator)value;
-				writer.WriteValue(ruleType.ToString());
+				Operator operation = (Operator)value;
+				writer.WriteValue(operation.ToString());
 			}
 			catch
 			{
