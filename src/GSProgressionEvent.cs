@@ -74,34 +74,34 @@ public class GSProgressionEvent : GSEvent<GSProgressionEvent>
 	/// <summary>
 	/// Instance field, so each event keeps its own index of its goals.
 	/// </summary>
-	[JsonIgnore] private Dictionary<string, GSProgressionEventGoal> s_GoalsByID = new Dictionary<string, GSProgressionEventGoal>();
+	[JsonIgnore] private Dictionary<string, GSProgressionEventGoal> m_GoalsByID = new Dictionary<string, GSProgressionEventGoal>();
 
 	public GSProgressionEventGoal GetGoalDataByID(string goalID)
 	{
 		// Built lazily. An event with no goals rebuilds on every call, and an unknown id returns
 		// null.
-		if (s_GoalsByID.Count <= 0)
+		if (m_GoalsByID.Count <= 0)
 		{
 			CreateGoalDictionary();
 		}
 		GSProgressionEventGoal result = null;
-		s_GoalsByID.TryGetValue(goalID, out result);
+		m_GoalsByID.TryGetValue(goalID, out result);
 		return result;
 	}
 
 	private void CreateGoalDictionary()
 	{
-		s_GoalsByID = new Dictionary<string, GSProgressionEventGoal>();
+		m_GoalsByID = new Dictionary<string, GSProgressionEventGoal>();
 		foreach (GSProgressionEventGoal goal in goals)
 		{
 			// Add throws on a duplicate goal id, so goal ids must be unique within an event.
-			s_GoalsByID.Add(goal.id, goal);
+			m_GoalsByID.Add(goal.id, goal);
 		}
 	}
 	protected override void OnClearStaticCache()
 	{
 		base.OnClearStaticCache();
-		s_GoalsByID.Clear();
+		m_GoalsByID.Clear();
 	}
 	#endregion
 }
