@@ -43,21 +43,21 @@ public class ExpEvent : GSExpEvent, ISchedulable
     /// </summary>
     public static ExpEvent FromStatic(string id, GSSchedule schedule)
 	{
-        var data = GSExpEvent.ByID(id);
-		var obj = new ExpEvent();
-		obj.id = data.id;
-		obj.BattleXP = data.BattleXP;
-		obj.PotionXP = data.PotionXP;
-		obj.QuestXP = data.QuestXP;
-		obj.title = data.title;
-		obj.desc = data.desc;
-		obj.mainBackgroundImage = data.mainBackgroundImage;
-		obj.infoTooltipID = data.infoTooltipID;
-		obj.schedule = schedule;
-		obj.periodID = data.periodID;
-		obj.timePeriods = GSExpEventPeriod.GetAllOfPeriodID(obj.periodID);
+        var template = GSExpEvent.ByID(id);
+		var expEvent = new ExpEvent();
+		expEvent.id = template.id;
+		expEvent.BattleXP = template.BattleXP;
+		expEvent.PotionXP = template.PotionXP;
+		expEvent.QuestXP = template.QuestXP;
+		expEvent.title = template.title;
+		expEvent.desc = template.desc;
+		expEvent.mainBackgroundImage = template.mainBackgroundImage;
+		expEvent.infoTooltipID = template.infoTooltipID;
+		expEvent.schedule = schedule;
+		expEvent.periodID = template.periodID;
+		expEvent.timePeriods = GSExpEventPeriod.GetAllOfPeriodID(expEvent.periodID);
 
-		return obj;
+		return expEvent;
 	}
 	
 	/// <summary>
