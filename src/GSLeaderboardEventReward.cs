@@ -26,18 +26,18 @@ public class GSLeaderboardEventReward : GSStaticData<GSLeaderboardEventReward>
                 s_ByEventIdAndType.Clear();
                 s_CachedRewardType = rewardType;
 
-                foreach (var currEvent in data.Values)
+                foreach (var eventReward in data.Values)
                 {
-                    if (!string.Equals(rewardType, currEvent.type)) continue;
+                    if (!string.Equals(rewardType, eventReward.type)) continue;
 
-                    if (s_ByEventIdAndType.ContainsKey(currEvent.leaderboardEventID))
+                    if (s_ByEventIdAndType.ContainsKey(eventReward.leaderboardEventID))
                     {
-                        s_ByEventIdAndType[currEvent.leaderboardEventID].Add(currEvent);
+                        s_ByEventIdAndType[eventReward.leaderboardEventID].Add(eventReward);
                     }
                     else
                     {
-                        s_ByEventIdAndType.Add(currEvent.leaderboardEventID, new List<GSLeaderboardEventReward>());
-                        s_ByEventIdAndType[currEvent.leaderboardEventID].Add(currEvent);
+                        s_ByEventIdAndType.Add(eventReward.leaderboardEventID, new List<GSLeaderboardEventReward>());
+                        s_ByEventIdAndType[eventReward.leaderboardEventID].Add(eventReward);
                     }
                 }
             }
