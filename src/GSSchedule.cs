@@ -338,14 +338,14 @@ public class GSSchedule : GSStaticData<GSSchedule>
 		string typeStr = schedulable.event_type.ToString();
 		// A name without an assembly is searched for only in the calling assembly and mscorlib,
 		// with no namespace.
-		Type i = System.Type.GetType(typeStr);
-		if(i == null)
+		Type eventType = System.Type.GetType(typeStr);
+		if(eventType == null)
 		{
 			Debug.LogError("GSSchedule.GetSchedulable() " + schedulable.id + " has invalid type " + typeStr);
 			return null;
 		}
 		
-		return GetSchedulable(schedulable, i);
+		return GetSchedulable(schedulable, eventType);
 	}
 	
 	public static ISchedulable GetSchedulableByItem(string scheduleID)
