@@ -461,8 +461,6 @@ public class GSSchedule : GSStaticData<GSSchedule>
 		get {
 			DateTime now = DBTimeHelper.GetCurrentDBDateTime();
 			DateTime preStart = start.AddHours(-prePhaseHours);
-			DateTime start_time = start;
-			DateTime end_time = end; 
 			DateTime postEnd = end.AddHours(postPhaseHours);
 			
 			if(now < preStart)
@@ -470,12 +468,12 @@ public class GSSchedule : GSStaticData<GSSchedule>
 				return ScheduleState.Future;
 				
 			} 
-			else if(now < start_time)
+			else if(now < start)
 			{
 				return ScheduleState.PrePhase;
 				
 			} 
-			else if(now < end_time)
+			else if(now < end)
 			{
 				return ScheduleState.MainPhase;
 				
