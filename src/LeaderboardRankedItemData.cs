@@ -169,18 +169,18 @@ public class listItem_EventLeaderboard : MonoBehaviour, ScrollBox2ListItem<Event
 
 		//### Setup the currency type for this leaderboard
 		//-----------------
-		var _LeaderBoardEvent = GSStaticData<GSLeaderboardEvent>.ByID(data.eventID);
+		var leaderboardEvent = GSStaticData<GSLeaderboardEvent>.ByID(data.eventID);
 
 		// An event ID that finds no event leaves the trophy image and tooltip as they were.
-		if(m_TrophyImage != null && _LeaderBoardEvent != null)
+		if(m_TrophyImage != null && leaderboardEvent != null)
 		{
 			//Update the trophy image
-			m_TrophyImage.SetSprite(_LeaderBoardEvent.pointsImage);
+			m_TrophyImage.SetSprite(leaderboardEvent.pointsImage);
 		}
-		if(m_TrophyTooltip != null && _LeaderBoardEvent != null)
+		if(m_TrophyTooltip != null && leaderboardEvent != null)
 		{
 			//Update the trophy image tooltip text
-			m_TrophyTooltip.SetTooltip(_LeaderBoardEvent.pointsTooltip);
+			m_TrophyTooltip.SetTooltip(leaderboardEvent.pointsTooltip);
 		}
 
 		// The trophy change indicator is always hidden on these rows.
