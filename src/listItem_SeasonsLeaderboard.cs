@@ -99,7 +99,7 @@ public class listItem_SeasonsLeaderboard : MonoBehaviour, ScrollBox2ListItem<Sea
 		}
 		else
 		{
-			m_PlayerAvatar.SetupForRemoteUser(m_User.avatarId, m_User.level, 86, ButtonShowPlayerProfile);
+			m_PlayerAvatar.SetupForRemoteUser(m_User.avatarId, m_User.level, (int)PlayerAvatar.AvatarSize.SmlRdd, ButtonShowPlayerProfile);
 		}
 
 		// Set up guild name and banner
