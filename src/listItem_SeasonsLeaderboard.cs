@@ -154,9 +154,9 @@ public class listItem_SeasonsLeaderboard : MonoBehaviour, ScrollBox2ListItem<Sea
 	{
 		// Destroy is deferred to the end of the frame, so childCount and the indices stay stable
 		// during this loop.
-		for (int rr = 0; rr < m_RewardList.childCount; rr++)
+		for (int i = 0; i < m_RewardList.childCount; i++)
 		{
-			Destroy(m_RewardList.GetChild(rr).gameObject);
+			Destroy(m_RewardList.GetChild(i).gameObject);
 		}
 
 		GSBigTournamentWeekReward.SeasonRewards rewardData = GSBigTournamentWeekReward.GetRewardsForSeason(seasonID);
