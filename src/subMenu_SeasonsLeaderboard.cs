@@ -280,12 +280,12 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
     {
         // Destroy takes effect at the end of the frame, so the children can be walked while they
         // are being destroyed. The prefab is skipped in case it sits under the same parent.
-        foreach (Transform c in m_LeaderboardItemParent)
+        foreach (Transform child in m_LeaderboardItemParent)
         {
-            GameObject g = c.gameObject;
-            if (g != m_LeaderboardItemPrefab)
+            GameObject childObject = child.gameObject;
+            if (childObject != m_LeaderboardItemPrefab)
             {
-                Destroy(c.gameObject);
+                Destroy(child.gameObject);
             }
         }
     }
