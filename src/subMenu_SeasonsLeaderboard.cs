@@ -239,12 +239,12 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
             m_BrawlLeaderboardResponse.endedBrawl.users.Sort((BrawlUser x, BrawlUser y) => { return x.rank.CompareTo(y.rank); });
             for (int i = 0, itemsToLoad = Mathf.Min(m_MaxLeaderboardItems, m_BrawlLeaderboardResponse.endedBrawl.users.Count); i < itemsToLoad; i++)
             {
-                GameObject obj = Instantiate(m_LeaderboardItemPrefab);
+                GameObject row = Instantiate(m_LeaderboardItemPrefab);
                 // With worldPositionStays false the row takes its layout from the parent instead
                 // of keeping the prefab's world placement.
-                obj.transform.SetParent(m_LeaderboardItemParent, false);
+                row.transform.SetParent(m_LeaderboardItemParent, false);
 
-                var item = obj.GetComponent<listItem_SeasonsLeaderboard>();
+                var item = row.GetComponent<listItem_SeasonsLeaderboard>();
                 SeasonRankedItemData data = new SeasonRankedItemData();
                 data.user = m_BrawlLeaderboardResponse.endedBrawl.users[i];
                 item.Setup(data);
@@ -265,10 +265,10 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
             m_WorldLeaderboardResponse.leaderboardUsers.Sort((LeaderboardUserDataFull x, LeaderboardUserDataFull y) => { return x.user.rank.CompareTo(y.user.rank); });
             for (int i = 0, itemsToLoad = Mathf.Min(m_MaxLeaderboardItems, m_WorldLeaderboardResponse.leaderboardUsers.Count); i < itemsToLoad; i++)
             {
-                GameObject obj = Instantiate(m_LeaderboardItemPrefab);
-                obj.transform.SetParent(m_LeaderboardItemParent, false);
+                GameObject row = Instantiate(m_LeaderboardItemPrefab);
+                row.transform.SetParent(m_LeaderboardItemParent, false);
 
-                var item = obj.GetComponent<listItem_SeasonsLeaderboard>();
+                var item = row.GetComponent<listItem_SeasonsLeaderboard>();
                 SeasonRankedItemData data = new SeasonRankedItemData();
                 data.user = m_WorldLeaderboardResponse.leaderboardUsers[i].user;
                 item.Setup(data);
