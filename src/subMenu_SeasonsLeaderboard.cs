@@ -358,9 +358,9 @@ public class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
             m_BrawlRewards = new ServerObjects.ServerObj_Response();
 
             List<int> worldRewards = new List<int>();
-            foreach (GSBigTournamentWeekReward r in rewards.rewards)
+            foreach (GSBigTournamentWeekReward reward in rewards.rewards)
             {
-                worldRewards.Add(r.itemID);
+                worldRewards.Add(reward.itemID);
             }
 
             m_WorldRewards.itemsAdded = new ServerObjects.itemsAddedObj[worldRewards.Count];
