@@ -60,14 +60,14 @@ public class Menu_TieredGacha : GameMenu, IGameMenu
             // A prize with quantity 3 yields three identical cards; quantity 0 yields none.
             for (int j = 0; j < items[i].quantity; j++)
             {
-                GameObject obj = Instantiate(m_CardObject);
-                obj.transform.SetParent(m_Container.transform);
-                obj.transform.localScale = Vector3.one;
-                obj.transform.localPosition = Vector3.zero;
-                listItem_Card itm = obj.GetComponent<listItem_Card>();
-                itm.Init(items[i], this);
+                GameObject cardObject = Instantiate(m_CardObject);
+                cardObject.transform.SetParent(m_Container.transform);
+                cardObject.transform.localScale = Vector3.one;
+                cardObject.transform.localPosition = Vector3.zero;
+                listItem_Card card = cardObject.GetComponent<listItem_Card>();
+                card.Init(items[i], this);
                 
-                m_Entries.Add(itm);
+                m_Entries.Add(card);
             }
         }
 
@@ -138,12 +138,12 @@ public class Menu_TieredGacha : GameMenu, IGameMenu
                 {
                     if (entryI >= m_Entries.Count)
                     {
-                        GameObject obj = Instantiate(m_CardObject);
-                        obj.transform.SetParent(m_Container.transform);
-                        obj.transform.localScale = Vector3.one;
-                        obj.transform.localPosition = Vector3.zero;
-                        listItem_Card itm = obj.GetComponent<listItem_Card>();
-                        m_Entries.Add(itm);
+                        GameObject cardObject = Instantiate(m_CardObject);
+                        cardObject.transform.SetParent(m_Container.transform);
+                        cardObject.transform.localScale = Vector3.one;
+                        cardObject.transform.localPosition = Vector3.zero;
+                        listItem_Card card = cardObject.GetComponent<listItem_Card>();
+                        m_Entries.Add(card);
                     }
                     m_Entries[entryI].Init(items[i], this);
                     entryI++;
