@@ -72,11 +72,11 @@ public class Menu_TieredGacha : GameMenu, IGameMenu
         }
 
         //Randomize the outputs
-        int curIndex = BlitzHelper.currentUser.m_TieredGachaProgress.ContainsKey(eventID) ? BlitzHelper.currentUser.m_TieredGachaProgress[eventID].num_completed : 0;
+        int completedRounds = BlitzHelper.currentUser.m_TieredGachaProgress.ContainsKey(eventID) ? BlitzHelper.currentUser.m_TieredGachaProgress[eventID].num_completed : 0;
         // The seed is the user ID plus the number of completed rounds, so the layout stays the
         // same until a round completes. For example, user 1000 with 2 rounds done always seeds
         // 1002, which keeps stored positions pointing at the same cards each time the menu opens.
-        System.Random rng = new System.Random(BlitzHelper.currentUser.ID+curIndex);
+        System.Random rng = new System.Random(BlitzHelper.currentUser.ID+completedRounds);
         for (int i = 0; i < m_Entries.Count; i++)
         {
             // Next() is never negative, so r falls in 0..Count-1, and an empty list skips the loop
@@ -151,8 +151,8 @@ public class Menu_TieredGacha : GameMenu, IGameMenu
             }
 
             //Randomize the outputs
-            int curIndex = BlitzHelper.currentUser.m_TieredGachaProgress.ContainsKey(eventID) ? BlitzHelper.currentUser.m_TieredGachaProgress[eventID].num_completed : 0;
-            System.Random rng = new System.Random(BlitzHelper.currentUser.ID + curIndex);
+            int completedRounds = BlitzHelper.currentUser.m_TieredGachaProgress.ContainsKey(eventID) ? BlitzHelper.currentUser.m_TieredGachaProgress[eventID].num_completed : 0;
+            System.Random rng = new System.Random(BlitzHelper.currentUser.ID + completedRounds);
             for (int i = 0; i < m_Entries.Count; i++)
             {
                 var r = rng.Next() % m_Entries.Count;
