@@ -131,12 +131,12 @@ public class Menu_TieredGacha : GameMenu, IGameMenu
         // count gives a new layout.
         if (reset)
         {
-            int entryI = 0;
+            int entryIndex = 0;
             for (int i = 0; i < items.Count; i++)
             {
                 for (int j = 0; j < items[i].quantity; j++)
                 {
-                    if (entryI >= m_Entries.Count)
+                    if (entryIndex >= m_Entries.Count)
                     {
                         GameObject cardObject = Instantiate(m_CardObject);
                         cardObject.transform.SetParent(m_Container.transform);
@@ -145,8 +145,8 @@ public class Menu_TieredGacha : GameMenu, IGameMenu
                         listItem_Card card = cardObject.GetComponent<listItem_Card>();
                         m_Entries.Add(card);
                     }
-                    m_Entries[entryI].Init(items[i], this);
-                    entryI++;
+                    m_Entries[entryIndex].Init(items[i], this);
+                    entryIndex++;
                 }
             }
 
