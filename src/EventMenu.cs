@@ -369,8 +369,8 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
             {
                 GameObject bonusCharacterGameObject = Instantiate(m_EventRulesPrefab);
                 bonusCharacterGameObject.transform.SetParent(m_CharacterRulesParent, false);
-                BonusCharacterButton bonusCaharcterButton = bonusCharacterGameObject.GetComponent<BonusCharacterButton>();
-                m_BonusCharacterList.Add(bonusCaharcterButton);
+                BonusCharacterButton bonusCharacterButton = bonusCharacterGameObject.GetComponent<BonusCharacterButton>();
+                m_BonusCharacterList.Add(bonusCharacterButton);
             }
         }
     }
