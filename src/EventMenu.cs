@@ -160,8 +160,8 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
             GameObject prefab = DMBundleUtil.LoadAsset<GameObject>(m_Event.MainBackgroundImage);
             if (prefab != null)
             {
-                GameObject bgTemp = Instantiate(prefab);
-                bgTemp.transform.SetParent(m_BackgroundLocator, false);
+                GameObject background = Instantiate(prefab);
+                background.transform.SetParent(m_BackgroundLocator, false);
             }
             else
             {
