@@ -146,9 +146,9 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
         List<ISchedulable> linkArray = GSSchedule.ByLinkID(m_Event.schedule.linkingId);
         for (int i = 0; i < linkArray.Count; i++)
         {
-            ISchedulable l = linkArray[i];
-            if (!m_LinkedEvents.ContainsKey(l.schedule.event_type)) m_LinkedEvents.Add(l.schedule.event_type, new List<ISchedulable>());
-            m_LinkedEvents[l.schedule.event_type].Add(l);
+            ISchedulable linkedEvent = linkArray[i];
+            if (!m_LinkedEvents.ContainsKey(linkedEvent.schedule.event_type)) m_LinkedEvents.Add(linkedEvent.schedule.event_type, new List<ISchedulable>());
+            m_LinkedEvents[linkedEvent.schedule.event_type].Add(linkedEvent);
         }
 
         m_Event.MarkSeen();
@@ -264,12 +264,12 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
         {
             // Each linked event is given to every link widget whose eventType equals its runtime
             // type, so several widgets can share one event.
-            ISchedulable l = linkArray[i];
+            ISchedulable linkedEvent = linkArray[i];
             for (int j = 0; j < m_EventLinks.Length; j++)
             {
-                if (m_EventLinks[j].eventType == l.GetType())
+                if (m_EventLinks[j].eventType == linkedEvent.GetType())
                 {
-                    m_EventLinks[j].SetupLinkObject(l);
+                    m_EventLinks[j].SetupLinkObject(linkedEvent);
                 }
             }
         }
