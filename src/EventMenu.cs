@@ -143,10 +143,10 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
         // Recorded before FinishSetup, which applies the layout for this same state.
         m_LastState = schedulable.schedule.state;
 
-        List<ISchedulable> linkArray = GSSchedule.ByLinkID(m_Event.schedule.linkingId);
-        for (int i = 0; i < linkArray.Count; i++)
+        List<ISchedulable> linkedEvents = GSSchedule.ByLinkID(m_Event.schedule.linkingId);
+        for (int i = 0; i < linkedEvents.Count; i++)
         {
-            ISchedulable linkedEvent = linkArray[i];
+            ISchedulable linkedEvent = linkedEvents[i];
             if (!m_LinkedEvents.ContainsKey(linkedEvent.schedule.event_type)) m_LinkedEvents.Add(linkedEvent.schedule.event_type, new List<ISchedulable>());
             m_LinkedEvents[linkedEvent.schedule.event_type].Add(linkedEvent);
         }
@@ -260,11 +260,11 @@ public class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedulable
         OnSetUp();
 
         // Setup link event states.
-        for (int i = 0; i < linkArray.Count; i++)
+        for (int i = 0; i < linkedEvents.Count; i++)
         {
             // Each linked event is given to every link widget whose eventType equals its runtime
             // type, so several widgets can share one event.
-            ISchedulable linkedEvent = linkArray[i];
+            ISchedulable linkedEvent = linkedEvents[i];
             for (int j = 0; j < m_EventLinks.Length; j++)
             {
                 if (m_EventLinks[j].eventType == linkedEvent.GetType())
