@@ -90,18 +90,18 @@ public class EventChallengeTooltip : MonoBehaviour
                 break;
         }
 
-        // c is true only when the battle is beaten and its reward is not yet collected; in that
+        // canCollect is true only when the battle is beaten and its reward is not yet collected; in that
         // case the collect title replaces the battle-reward title.
-        bool c = checkpoint.beaten && !checkpoint.collected;
-        if (!c)
+        bool canCollect = checkpoint.beaten && !checkpoint.collected;
+        if (!canCollect)
         {
             LocUtil.AssignText(title, I2.Loc.ScriptLocalization.TXT_SCRIPTS_Generic_Battle.ToUpper() + " " + checkpoint.challengeBattle.battleIndex + " " + I2.Loc.ScriptLocalization.TXT_SCRIPTS_Generic_Reward.ToUpper());
             // behindCollectDark is only ever switched off here, so in the collect case it keeps
             // whatever state it already had.
             behindCollectDark.SetActive(false);
         }
-        title.gameObject.SetActive(!c);
-        collectTitle.gameObject.SetActive(c);
+        title.gameObject.SetActive(!canCollect);
+        collectTitle.gameObject.SetActive(canCollect);
 
         hero.text = checkpoint.staticCharacter.localizedDisplayName + " " + checkpoint.staticCharacter.localizedName;
         rarity.color = checkpoint.staticCharacter.rarityColor;
