@@ -24,16 +24,16 @@ public class GSEventCharacterBonuses : GSStaticData<GSEventCharacterBonuses>
 			// every call.
 			if(s_ByEventID.Count <= 0)
 			{
-				foreach(GSEventCharacterBonuses sig in data.Values)
+				foreach(GSEventCharacterBonuses bonus in data.Values)
 				{
-					if(s_ByEventID.ContainsKey(sig.event_id))
+					if(s_ByEventID.ContainsKey(bonus.event_id))
 					{
-						s_ByEventID[sig.event_id].Add(sig);
+						s_ByEventID[bonus.event_id].Add(bonus);
 					}
 					else
 					{
-						s_ByEventID.Add(sig.event_id, new List<GSEventCharacterBonuses>());
-						s_ByEventID[sig.event_id].Add(sig);
+						s_ByEventID.Add(bonus.event_id, new List<GSEventCharacterBonuses>());
+						s_ByEventID[bonus.event_id].Add(bonus);
 					}
 				}
 			}
