@@ -790,7 +790,7 @@ public class GSSummonGroup : GSStaticData<GSSummonGroup>
 	/// <summary>
 	/// Every row that lists the character, across all groups; an empty list when there are none.
 	/// </summary>
-	public static List<GSSummonGroup> GetSummonGroupsForCharaterID(string characterID)
+	public static List<GSSummonGroup> GetSummonGroupsForCharacterID(string characterID)
 	{
 		var retval = new  List<GSSummonGroup>();
 		foreach (GSSummonGroup summon in GSSummonGroup.data.Values)
@@ -856,7 +856,7 @@ public class GSSummonKey : GSStaticData<GSSummonKey>
 	public static List<GSSummonKey> KeysThatSummonHero(string characterID)
 	{
 		List<GSSummonKey> ret = new List<GSSummonKey>();
-		List<GSSummonGroup> groups = GSSummonGroup.GetSummonGroupsForCharaterID(characterID);
+		List<GSSummonGroup> groups = GSSummonGroup.GetSummonGroupsForCharacterID(characterID);
 		foreach (GSSummonGroup g in groups)
 		{
 			foreach (GSSummonKey k in GSSummonKey.data.Values)
