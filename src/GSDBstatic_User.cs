@@ -733,14 +733,14 @@ public class GSSummonGroup : GSStaticData<GSSummonGroup>
 	/// </summary>
 	public static List<GSCharacter> CharactersForItemID(int itemID)
 	{
-		var item = GSSummonKey.ByItemID(itemID);
-		if (item == null)
+		var summonKey = GSSummonKey.ByItemID(itemID);
+		if (summonKey == null)
 		{
 			Debug.LogError("itemID " + itemID + " is not a SummonKey");
 			return null;
 		}
 		
-		string summonGroupID = item.summonGroupID;
+		string summonGroupID = summonKey.summonGroupID;
 		var chars = new List<GSCharacter>();
 		foreach(GSSummonGroup summon in GSSummonGroup.data.Values)
 		{
