@@ -60,10 +60,10 @@ public class GSSkillUpgrade : GSStaticData<GSSkillUpgrade>
 	private static void Init()
 	{
 		s_IdsBySignature = new Dictionary<Signature, string>();
-		foreach(GSSkillUpgrade i in data.Values)
+		foreach(GSSkillUpgrade upgrade in data.Values)
 		{
-			var sig = new Signature(i.overrideCharacterID,i.affinity,i.rarity,i.awakeLvl);
-			s_IdsBySignature[sig] = i.id;
+			var sig = new Signature(upgrade.overrideCharacterID,upgrade.affinity,upgrade.rarity,upgrade.awakeLvl);
+			s_IdsBySignature[sig] = upgrade.id;
 		}
 	}
 	
