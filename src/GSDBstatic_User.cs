@@ -328,10 +328,10 @@ public class GSStoreHeroRarityDayLimit : GSStaticData<GSStoreHeroRarityDayLimit>
 		{
 			if (s_ByRarity.Count <= 0)
 			{
-				foreach (GSStoreHeroRarityDayLimit i in data.Values)
+				foreach (GSStoreHeroRarityDayLimit dayLimit in data.Values)
 				{
-					if (!s_ByRarity.ContainsKey(i.rarityID))
-						s_ByRarity.Add(i.rarityID, i);
+					if (!s_ByRarity.ContainsKey(dayLimit.rarityID))
+						s_ByRarity.Add(dayLimit.rarityID, dayLimit);
 				}
 			}
 			
