@@ -835,9 +835,9 @@ public class GSSummonKey : GSStaticData<GSSummonKey>
 				return null;
 			
 			s_ByItemID = new Dictionary<int, GSSummonKey>(data.Count);
-			foreach (GSSummonKey i in data.Values)
+			foreach (GSSummonKey summonKey in data.Values)
 			{
-				s_ByItemID[i.itemID] = i;
+				s_ByItemID[summonKey.itemID] = summonKey;
 			}
 		}
 		
