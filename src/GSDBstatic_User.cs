@@ -857,14 +857,14 @@ public class GSSummonKey : GSStaticData<GSSummonKey>
 	{
 		List<GSSummonKey> ret = new List<GSSummonKey>();
 		List<GSSummonGroup> groups = GSSummonGroup.GetSummonGroupsForCharacterID(characterID);
-		foreach (GSSummonGroup g in groups)
+		foreach (GSSummonGroup group in groups)
 		{
-			foreach (GSSummonKey k in GSSummonKey.data.Values)
+			foreach (GSSummonKey key in GSSummonKey.data.Values)
 			{
-				if (Core.Str.Equals(k.summonGroupID, g.summonGroupID))
+				if (Core.Str.Equals(key.summonGroupID, group.summonGroupID))
 				{
-					if (!ret.Contains(k))
-						ret.Add (k);
+					if (!ret.Contains(key))
+						ret.Add (key);
 				}
 			}
 		}
