@@ -660,8 +660,8 @@ public class StartSceneManager : MonoBehaviour
 
         SocialManager.Instance.Reset();
 
-        List<GameObject> noDeleteGos = new List<GameObject>();
-        List<GameObject> toDeleteGos = new List<GameObject>();
+        List<GameObject> nonSingletonGos = new List<GameObject>();
+        List<GameObject> singletonGos = new List<GameObject>();
 
         GameObject[] gameObjects = GameObject.FindObjectsOfType<GameObject>();
         foreach (GameObject go in gameObjects)
@@ -693,20 +693,20 @@ public class StartSceneManager : MonoBehaviour
             // Objects with a Singleton component are queued for destruction after all others.
             if (go.GetComponent<Singleton>())
             {
-                toDeleteGos.Add(go);
+                singletonGos.Add(go);
             }
             else
             {
-                noDeleteGos.Add(go);
+                nonSingletonGos.Add(go);
             }
         }
 
-        foreach (GameObject go in noDeleteGos)
+        foreach (GameObject go in nonSingletonGos)
         {
             Destroy(go);
         }
 
-        foreach (GameObject go in toDeleteGos)
+        foreach (GameObject go in singletonGos)
         {
             Destroy(go);
         }
