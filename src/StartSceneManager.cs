@@ -168,7 +168,7 @@ public class StartSceneManager : MonoBehaviour
 	            if( preExistingLoadingManager == null )
 	            {
 		            // Only instantiate one once, since SceneManager will destroy it if it needs to.
-		            GameObject go = GameObject.Instantiate( loadingManager) as GameObject;
+		            GameObject go = GameObject.Instantiate( loadingManager);
 		            DontDestroyOnLoad(go);
 	            }
 
@@ -479,7 +479,7 @@ public class StartSceneManager : MonoBehaviour
             return;
         }
 
-        GameObject audioManagerGameObject = GameObject.Instantiate(asset) as GameObject;
+        GameObject audioManagerGameObject = GameObject.Instantiate(asset);
         GameObject.DontDestroyOnLoad(audioManagerGameObject);
 
         Debug.Log("Successfully loaded " + asset.name);
