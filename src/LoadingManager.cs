@@ -283,16 +283,16 @@ public class LoadingManager : Singleton<LoadingManager> {
       firstLoadLoadingText.transform.ApplyRecursively(t => t.GetComponent<CanvasRenderer>().SetAlpha(1));
     } else {
 
-      GameObject preActive = null;
+      GameObject loadingScreenPrefab = null;
 
       if (BattleInitData.draftDungeon) {
-        preActive = Resources.Load<GameObject>("UI/DraftDungeon_Loading");
+        loadingScreenPrefab = Resources.Load<GameObject>("UI/DraftDungeon_Loading");
       } else {
-        preActive = Resources.Load<GameObject>("UI/SC_00_Loading");
+        loadingScreenPrefab = Resources.Load<GameObject>("UI/SC_00_Loading");
       }
 
       // The instantiated screen goes under spineParent, which HideBigLoad empties and unloads.
-      GameObject loadingScreen = (GameObject)Instantiate(preActive);
+      GameObject loadingScreen = Instantiate(loadingScreenPrefab);
 
       loadingScreen.transform.SetParent(spineParent, false);
 
