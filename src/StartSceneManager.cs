@@ -536,7 +536,7 @@ public class StartSceneManager : MonoBehaviour
         }
         else
         {
-            Destroy(debugCanvas.gameObject.gameObject);
+            Destroy(debugCanvas.gameObject);
         }
 
         DB.BattleDB.init();
