@@ -10,10 +10,6 @@ using DG.Tweening;
 
 public class StartSceneManager : MonoBehaviour
 {
-    /// <summary>
-    /// Any environment string other than "release", "stable" or "rc", including null, leaves the
-    /// mode at Dev.
-    /// </summary>
     public static int m_buildNum = 429;
 
     private bool loadSettingsScene = false;
@@ -65,6 +61,8 @@ public class StartSceneManager : MonoBehaviour
         Debug.Log(Settings.enviroment);
         Debug.Log("::::::::::::::::::::::::::::::::::::::::::::::::::::::::::");
 
+        // Any environment string other than "release", "stable" or "rc", including null, leaves the
+        // mode at Dev.
         BlitzPlayerPrefs.GameMode mode = BlitzPlayerPrefs.GameMode.Dev;
         switch (Settings.enviroment)
         {
