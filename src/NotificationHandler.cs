@@ -54,20 +54,20 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     public static void SetAssociatedID(GameObject gameObject, InGameNotificationManager.NotificationCategory category, int associatedID)
     {
-        NotificationHandler[] componentsInChildren = gameObject.GetComponentsInChildren<NotificationHandler>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        NotificationHandler[] handlers = gameObject.GetComponentsInChildren<NotificationHandler>(true);
+        for (int i = 0; i < handlers.Length; i++)
         {
-            NotificationHandler notificationHandler = componentsInChildren[i];
+            NotificationHandler notificationHandler = handlers[i];
             if (!notificationHandler.m_IDBasedHandler)
             {
                 continue;
             }
-            bool flag = false;
+            bool listsCategory = false;
             for (int j = 0; j < notificationHandler.m_AssociatedCategories.Length; j++)
             {
-                flag = (flag || notificationHandler.m_AssociatedCategories[j] == category);
+                listsCategory = (listsCategory || notificationHandler.m_AssociatedCategories[j] == category);
             }
-            if (!flag)
+            if (!listsCategory)
             {
                 continue;
             }
@@ -89,10 +89,10 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     public static void SetAssociatedCategory(GameObject gameObject, InGameNotificationManager.NotificationCategory[] category)
     {
-        NotificationHandler[] componentsInChildren = gameObject.GetComponentsInChildren<NotificationHandler>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        NotificationHandler[] handlers = gameObject.GetComponentsInChildren<NotificationHandler>(true);
+        for (int i = 0; i < handlers.Length; i++)
         {
-            NotificationHandler notificationHandler = componentsInChildren[i];
+            NotificationHandler notificationHandler = handlers[i];
             notificationHandler.m_AssociatedCategories = category;
             if (InGameNotificationManager.Get() != null)
             {
@@ -111,10 +111,10 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     public static void SetAssociatedID(GameObject gameObject, int associatedID)
     {
-        NotificationHandler[] componentsInChildren = gameObject.GetComponentsInChildren<NotificationHandler>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        NotificationHandler[] handlers = gameObject.GetComponentsInChildren<NotificationHandler>(true);
+        for (int i = 0; i < handlers.Length; i++)
         {
-            NotificationHandler notificationHandler = componentsInChildren[i];
+            NotificationHandler notificationHandler = handlers[i];
             if (!notificationHandler.m_IDBasedHandler)
             {
                 continue;
