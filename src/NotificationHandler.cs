@@ -192,15 +192,15 @@ public class NotificationHandler : MonoBehaviour
                 return;
             }
         }
-        int num = 0;
+        int count = 0;
         foreach (InGameNotificationManager.Notification activeNotification in activeNotifications)
         {
             if (!m_IDBasedHandler || m_AssociatedID == activeNotification.m_AssociatedID)
             {
-                num += activeNotification.m_Quantity;
+                count += activeNotification.m_Quantity;
             }
         }
-        m_NotificationCounts[notificationTypeIndex, notificationCategoryIndex] = num;
+        m_NotificationCounts[notificationTypeIndex, notificationCategoryIndex] = count;
         DisplayNotifications();
     }
 
@@ -209,37 +209,37 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     private int GetNotificationCount(int typeIndex)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < m_NotificationCounts.GetLength(1); i++)
         {
-            num += m_NotificationCounts[typeIndex, i];
+            count += m_NotificationCounts[typeIndex, i];
         }
-        return num;
+        return count;
     }
 
     private void DisplayNotifications()
     {
         // Type index 1 feeds the New badge and index 2 the action-available badge, so these must
         // match the enum's values.
-        int notificationCount = GetNotificationCount(1);
-        int notificationCount2 = GetNotificationCount(2);
+        int newCount = GetNotificationCount(1);
+        int actionAvailableCount = GetNotificationCount(2);
         if (m_NewNotification != null)
         {
-            m_NewNotification.SetActive(notificationCount > 0);
+            m_NewNotification.SetActive(newCount > 0);
             // Only prefab-made badges get a number. Their prefab must contain a Text, or this
             // throws.
             if (m_CustomNewNotification == null)
             {
-                m_NewNotification.GetComponentInChildren<Text>(true).text = notificationCount.ToString();
+                m_NewNotification.GetComponentInChildren<Text>(true).text = newCount.ToString();
             }
         }
         if (m_ActionAvailableNotification != null)
         {
             // New takes priority: with New 2 and action-available 3, only the New badge shows.
-            m_ActionAvailableNotification.SetActive(notificationCount2 > 0 && (notificationCount <= 0 || m_NewNotification == null));
+            m_ActionAvailableNotification.SetActive(actionAvailableCount > 0 && (newCount <= 0 || m_NewNotification == null));
             if (m_CustomActionAvailableNotification == null)
             {
-                m_ActionAvailableNotification.GetComponentInChildren<Text>(true).text = notificationCount2.ToString();
+                m_ActionAvailableNotification.GetComponentInChildren<Text>(true).text = actionAvailableCount.ToString();
             }
         }
     }
