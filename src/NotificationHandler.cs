@@ -219,10 +219,9 @@ public class NotificationHandler : MonoBehaviour
 
     private void DisplayNotifications()
     {
-        // Type index 1 feeds the New badge and index 2 the action-available badge, so these must
-        // match the enum's values.
-        int newCount = GetNotificationCount(1);
-        int actionAvailableCount = GetNotificationCount(2);
+        // The New type feeds the New badge and the ActionAvailable type the action-available badge.
+        int newCount = GetNotificationCount((int)InGameNotificationManager.NotificationType.New);
+        int actionAvailableCount = GetNotificationCount((int)InGameNotificationManager.NotificationType.ActionAvailable);
         if (m_NewNotification != null)
         {
             m_NewNotification.SetActive(newCount > 0);
