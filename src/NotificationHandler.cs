@@ -258,14 +258,14 @@ public class NotificationHandler : MonoBehaviour
 
     private void Start()
     {
-        int length = Enum.GetValues(typeof(InGameNotificationManager.NotificationType)).Length;
-        int length2 = Enum.GetValues(typeof(InGameNotificationManager.NotificationCategory)).Length;
+        int typeCount = Enum.GetValues(typeof(InGameNotificationManager.NotificationType)).Length;
+        int categoryCount = Enum.GetValues(typeof(InGameNotificationManager.NotificationCategory)).Length;
         // Enum values are used directly as indexes, so each enum must run 0..Length-1 without
         // gaps.
-        m_NotificationCounts = new int[length, length2];
-        for (int i = 0; i < length; i++)
+        m_NotificationCounts = new int[typeCount, categoryCount];
+        for (int i = 0; i < typeCount; i++)
         {
-            for (int j = 0; j < length2; j++)
+            for (int j = 0; j < categoryCount; j++)
             {
                 m_NotificationCounts[i, j] = 0;
             }
@@ -274,15 +274,15 @@ public class NotificationHandler : MonoBehaviour
         // is set, the other stays null and never shows.
         if (m_CustomNewNotification == null && m_CustomActionAvailableNotification == null)
         {
-            RectTransform component = (m_NewNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_NewNotificationPrefab)).GetComponent<RectTransform>();
+            RectTransform badgeRect = (m_NewNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_NewNotificationPrefab)).GetComponent<RectTransform>();
             // Passing false keeps the prefab's local layout, so the offset is added to the
             // prefab's own anchored position.
             m_NewNotification.transform.SetParent(base.transform, false);
-            component.anchoredPosition += m_NewNotificationOffset;
+            badgeRect.anchoredPosition += m_NewNotificationOffset;
             m_NewNotification.SetActive(false);
-            component = (m_ActionAvailableNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_ActionAvailableNotificationPrefab)).GetComponent<RectTransform>();
+            badgeRect = (m_ActionAvailableNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_ActionAvailableNotificationPrefab)).GetComponent<RectTransform>();
             m_ActionAvailableNotification.transform.SetParent(base.transform, false);
-            component.anchoredPosition += m_ActionAvailableNotificationOffset;
+            badgeRect.anchoredPosition += m_ActionAvailableNotificationOffset;
             m_ActionAvailableNotification.SetActive(false);
         }
         else
