@@ -45,7 +45,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
     private GameObject[] m_MissedDayExMarks;
 
     /// <summary>
-    /// Points at rewardListStandard or rewardListFirstTime once DeserializeyRewardJson has picked
+    /// Points at rewardListStandard or rewardListFirstTime once DeserializeRewardJson has picked
     /// the layout.
     /// </summary>
     private ScrollBox rewardList;
@@ -87,7 +87,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
 
     public void Setup(ServerObj_Response dailyRewardsResponse)
     {
-        // Both layouts start hidden; DeserializeyRewardJson turns on the one that applies.
+        // Both layouts start hidden; DeserializeRewardJson turns on the one that applies.
         panelStandard.SetActive(false);
         panelFirstTime.SetActive(false);
         StartCoroutine(SetupSequence(dailyRewardsResponse));
@@ -113,7 +113,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
 
         // Must come first, because it sets rewardList, lastClaimedDay and firstTime and fills the
         // list that the animation below reads.
-        var DPResponse = DeserializeyRewardJson(dailyRewardsResponse);
+        var DPResponse = DeserializeRewardJson(dailyRewardsResponse);
 
         // Missed days turn on exclamation marks from the start of the array, e.g. realDay 5 and
         // dayClaimed 3 give 2 missed days, so marks 0 and 1 show; with no missed days the test i
@@ -234,11 +234,11 @@ public class menu_DailyRewards : GameMenu, IGameMenu
         VillageManager.Instance.m_DailyRewardsHeroWindow.m_ProgressBar.fillAmount = progress;
     }
 
-    private ResetTimerManager.DailyRewardJsonObject DeserializeyRewardJson(ServerObj_Response resp)
+    private ResetTimerManager.DailyRewardJsonObject DeserializeRewardJson(ServerObj_Response resp)
     {
         // For example, totalDays 7 gives the first-time layout and 8 gives the standard one.
         firstTime = resp.totalDays <= FIRST_TIME_DAY_COUNT;
-        Debug.Log("menu_DailyRewards.DeserializeyRewardJson: Total days: " + resp.totalDays + ", first time calendar: " + firstTime + ".");
+        Debug.Log("menu_DailyRewards.DeserializeRewardJson: Total days: " + resp.totalDays + ", first time calendar: " + firstTime + ".");
         var dailyRewardInfo = JsonConvert.DeserializeObject<ResetTimerManager.DailyRewardJsonObject>(resp.dailyRewardJson);
 
         endTime = dailyRewardInfo.startTs + resp.totalLimitSecs;
