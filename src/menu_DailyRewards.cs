@@ -113,19 +113,19 @@ public class menu_DailyRewards : GameMenu, IGameMenu
 
         // Must come first, because it sets rewardList, lastClaimedDay and firstTime and fills the
         // list that the animation below reads.
-        var DPResponse = DeserializeRewardJson(dailyRewardsResponse);
+        var dailyRewardInfo = DeserializeRewardJson(dailyRewardsResponse);
 
         // Missed days turn on exclamation marks from the start of the array, e.g. realDay 5 and
         // dayClaimed 3 give 2 missed days, so marks 0 and 1 show; with no missed days the test i
         // <= -1 hides them all.
-        int missedDays = DPResponse.realDay - DPResponse.dayClaimed;
+        int missedDays = dailyRewardInfo.realDay - dailyRewardInfo.dayClaimed;
         for (int i = 0; i < m_MissedDayExMarks.Length; i++)
         {
             m_MissedDayExMarks[i].SetActive(i <= (missedDays - 1));
         }
 
         // The featured hero is found through the summon key's summon group.
-        GSSummonKey summonKey = GSSummonKey.ByID(DPResponse.GSSummonKeyID);
+        GSSummonKey summonKey = GSSummonKey.ByID(dailyRewardInfo.GSSummonKeyID);
         GSSummonGroup summonGroup = GSSummonGroup.BySummonGroupID(summonKey.summonGroupID);
         characterReward = GSCharacter.ByID(summonGroup.characterID);
 
