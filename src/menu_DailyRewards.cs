@@ -216,8 +216,8 @@ public class menu_DailyRewards : GameMenu, IGameMenu
             // The amount shown is the number of times the item appears in its flattened crafting
             // breakdown, or 1 when it does not appear there.
             int numItems = itemCounts.ContainsKey(item.ID) ? itemCounts[item.ID] : 1;
-            var go = listItem_DailyRewards.Instantiate(item, numItems, list[i].day, first, claimed, list[i].isBonus == 1);
-            rewardList.AddItem(go.gameObject.GetComponent<RectTransform>());
+            var rewardItem = listItem_DailyRewards.Instantiate(item, numItems, list[i].day, first, claimed, list[i].isBonus == 1);
+            rewardList.AddItem(rewardItem.gameObject.GetComponent<RectTransform>());
 
             if (first)
             {
