@@ -185,7 +185,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
         {
             // Each frame endTime is turned back into seconds remaining and shown after the
             // localized resets-in label.
-            VillageManager.Instance.m_DailyRewardsHeroWindow.m_ResetTimeText.text = ScriptLocalization.TXT_UI_Map_RESETSIN + " <color=#e66767>" + TimeStringConverter.SecToString((int)DBTimeHelper.SecondsUntilTimestamp((int)endTime), TimeStringConverter.timeFormat.dayHourMinSec_Letters) + "</color>";
+            VillageManager.Instance.m_DailyRewardsHeroWindow.m_ResetTimeText.text = ScriptLocalization.TXT_UI_Map_RESETSIN + " <color=#e66767>" + TimeStringConverter.SecToString((int)DBTimeHelper.SecondsUntilTimestamp(endTime), TimeStringConverter.timeFormat.dayHourMinSec_Letters) + "</color>";
         }
     }
 
