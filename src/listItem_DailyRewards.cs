@@ -27,9 +27,9 @@ public class listItem_DailyRewards : MonoBehaviour {
 	/// Loads the prefab from Resources on every call; the day label set here is overwritten with
 	/// the today text when isToday is true.
 	/// </summary>
-	public static listItem_DailyRewards Instantiate(GSItem anItem, int q, int day, bool isToday, bool isCollected, bool isBonus) {
+	public static listItem_DailyRewards Instantiate(GSItem anItem, int quantity, int day, bool isToday, bool isCollected, bool isBonus) {
 		listItem_DailyRewards li = Instantiate(Resources.Load<listItem_DailyRewards>(ResourcePaths.LISTITEM_DAILYREWARDS_RESOURCES_PATH));
-		li.txtQ.text = "x" + q;
+		li.txtQ.text = "x" + quantity;
 		LocUtil.AssignText(li.txtDay, ScriptLocalization.TXT_SCRIPTS_Rewards_Day.ToUpper() + " " + day);
 		li.itemAvatar.SetSprite(DB.ItemDB.LoadSpriteImageName(anItem.ID, bigImage: true));
 		li.tooltip.SetCustomTooltipWithImage(anItem.localizedDisplayName, anItem.localizedDisplayDescription, anItem.img, null);
