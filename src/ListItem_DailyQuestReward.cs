@@ -141,11 +141,11 @@ public class listItem_DailyQuestReward : MonoBehaviour
 
 	private void SetupAsXP() {
 		List<GSItemAttributes> attributes = DB.ItemDB.GetItemAttributes(m_FlattenedItem.item.ID);
-		int stamina = 0;
+		int xp = 0;
 		foreach (GSItemAttributes attribute in attributes) {
-			stamina += attribute.val1;
+			xp += attribute.val1;
 		}
-		m_RewardCountText.text = string.Format("x{0}", stamina);
+		m_RewardCountText.text = string.Format("x{0}", xp);
 		// Same sum as the stamina case, but a fixed sprite replaces the item's own icon.
 		m_RewardIcon.SetSprite("UI_Eco_KitsuneToken");
 	}
