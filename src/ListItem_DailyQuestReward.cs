@@ -103,12 +103,12 @@ public class listItem_DailyQuestReward : MonoBehaviour
 	}
 
 	private void SetupAsCurrency() {
-		GSItem i = m_FlattenedItem.item;
-		m_Tooltip.SetCustomTooltipWithImage(i.localizedDisplayName, i.localizedDisplayDescription, DB.ItemDB.CurrencySpritePath(i.ID),null );
-		m_RewardIcon.SetSprite(DB.ItemDB.CurrencySpritePath(i.ID));
+		GSItem item = m_FlattenedItem.item;
+		m_Tooltip.SetCustomTooltipWithImage(item.localizedDisplayName, item.localizedDisplayDescription, DB.ItemDB.CurrencySpritePath(item.ID),null );
+		m_RewardIcon.SetSprite(DB.ItemDB.CurrencySpritePath(item.ID));
 		// The displayed count comes from CurrencyAmount, not from the flattened min and max
 		// quantity.
-		m_RewardCountText.text = string.Format("x{0}", DB.ItemDB.CurrencyAmount(i.ID).ToString());
+		m_RewardCountText.text = string.Format("x{0}", DB.ItemDB.CurrencyAmount(item.ID).ToString());
 	}
 
 	private void SetupAsUnit() {
