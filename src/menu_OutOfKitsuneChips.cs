@@ -44,7 +44,7 @@ public class menu_OutOfKitsuneChips : GameMenu, IGameMenu
 
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
         Singleton<LoadingManager>.Instance.ShowSmallLoad(0.6f);
-        ServerManager.Instance.SendMSG_buyKitsuneChips(m_MissingKitsuneChips, OnKistuneChipsPurchased);
+        ServerManager.Instance.SendMSG_buyKitsuneChips(m_MissingKitsuneChips, OnKitsuneChipsPurchased);
     }
 
     public void ButtonShop()
@@ -53,7 +53,7 @@ public class menu_OutOfKitsuneChips : GameMenu, IGameMenu
         CloseMenu();
     }
 
-    void OnKistuneChipsPurchased(ServerObj_Response response)
+    void OnKitsuneChipsPurchased(ServerObj_Response response)
     {
         if (response != null && response.success)
         {
