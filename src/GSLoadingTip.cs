@@ -39,17 +39,16 @@ public class GSLoadingTip : GSStaticData<GSLoadingTip>
 
         float totalFrequency = tips.Sum(x => x.frequency);
         float rand = UnityEngine.Random.Range(0f, totalFrequency);
-        float tmp = rand;
 
         foreach (var tip in tips)
         {
-            tmp -= tip.frequency;
-            if (tmp <= 0f)
+            rand -= tip.frequency;
+            if (rand <= 0f)
             {
                 return tip.localizedText;
             }
         }
-        // Reached only when float rounding leaves tmp slightly above zero after the last tip.
+        // Reached only when float rounding leaves rand slightly above zero after the last tip.
         return tips.Last().localizedText;
     }
 
