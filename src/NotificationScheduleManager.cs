@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class NotificationScheduleManager
 {
-    #region Leave App Prefrences
+    #region Leave App Preferences
 
     // This is for the Notify when the player has summon keys and closes the app.
     const string leaveAppWithKeysRepeatLimitPrefKey = "leaveAppWithKeysRepeatLimit";
@@ -163,8 +163,8 @@ public static class NotificationScheduleManager
 
             // A goal counts as unclaimed at progress >= 1. The counter resets only after the limit
             // is reached and no goal is left unclaimed.
-            int curRepeates = PlayerPrefs.GetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, 0);
-            if (curRepeates < leaveAppWithUnclaimedGoalsRepeatLimit)
+            int curRepeats = PlayerPrefs.GetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, 0);
+            if (curRepeats < leaveAppWithUnclaimedGoalsRepeatLimit)
             {
                 if (hasUnclaimedGoals)
                 {
@@ -172,7 +172,7 @@ public static class NotificationScheduleManager
                                                                    GSNotifications.ByTypeAndSubtypeIndex(GSNotificationType.LeaveAppWithUnclaimedGoals, 0).delaySeconds,
                                                                    true, 0, 99);
 
-                    PlayerPrefs.SetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, ++curRepeates);
+                    PlayerPrefs.SetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, ++curRepeats);
                 }
             }
             else if (!hasUnclaimedGoals)
