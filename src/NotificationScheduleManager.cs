@@ -76,13 +76,13 @@ public static class NotificationScheduleManager
 
             // Picks the first nonzero battle id in the table whose win key the player lacks. If
             // none qualifies, key 0 selects Inactive01.
-            foreach (int mbid in INACTIVE_NOTIFICATIONS.Keys)
+            foreach (int battleID in INACTIVE_NOTIFICATIONS.Keys)
             {
-                if(mbid != 0 && 
-                    BattleDB.s_Battles.ContainsKey(mbid) && 
-                    !BlitzHelper.currentUser.keys.ContainsKey(BattleDB.s_Battles[mbid].winKey))
+                if(battleID != 0 && 
+                    BattleDB.s_Battles.ContainsKey(battleID) && 
+                    !BlitzHelper.currentUser.keys.ContainsKey(BattleDB.s_Battles[battleID].winKey))
                 {
-                    lastBattlePlayed = mbid;
+                    lastBattlePlayed = battleID;
                     break;
                 }
             }
