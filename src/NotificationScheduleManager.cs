@@ -261,11 +261,11 @@ public static class NotificationScheduleManager
             {
                 // Only the side quest ending first is considered, and only if its end is still
                 // ahead.
-                var notSomeTime = SideQuestManager.Instance.userSideQuests.OrderBy(x => x.endTS).FirstOrDefault();
+                var firstEndingQuest = SideQuestManager.Instance.userSideQuests.OrderBy(x => x.endTS).FirstOrDefault();
 
-                if (notSomeTime != null)
+                if (firstEndingQuest != null)
                 {
-                    var secondsUntilEnd = notSomeTime.endTS - DBTimeHelper.GetCurrentDBTimestamp();
+                    var secondsUntilEnd = firstEndingQuest.endTS - DBTimeHelper.GetCurrentDBTimestamp();
 
                     if (secondsUntilEnd > 0)
                     {
