@@ -112,8 +112,6 @@ public class ResetTimerManager
     public static int GetSecsTillNextDailyReward() {
 
         if (BlitzPlayerPrefs.HasKey(dailyRewardPrefKey)) {
-            string jsonObject = BlitzPlayerPrefs.GetString(dailyRewardPrefKey);
-
             DailyRewardJsonObject drjo = JsonConvert.DeserializeObject<DailyRewardJsonObject>(BlitzPlayerPrefs.GetString(dailyRewardPrefKey));
 
             // The next reward is due dayClaimed days after startTs, so dayClaimed 3 gives startTs
