@@ -112,11 +112,11 @@ public class ResetTimerManager
     public static int GetSecsTillNextDailyReward() {
 
         if (BlitzPlayerPrefs.HasKey(dailyRewardPrefKey)) {
-            DailyRewardJsonObject drjo = JsonConvert.DeserializeObject<DailyRewardJsonObject>(BlitzPlayerPrefs.GetString(dailyRewardPrefKey));
+            DailyRewardJsonObject dailyReward = JsonConvert.DeserializeObject<DailyRewardJsonObject>(BlitzPlayerPrefs.GetString(dailyRewardPrefKey));
 
             // The next reward is due dayClaimed days after startTs, so dayClaimed 3 gives startTs
             // + 259200. The result is negative once it is past.
-            return (int)DBTimeHelper.SecondsUntilTimestamp((drjo.startTs + (drjo.dayClaimed * 24 * 60 * 60)));
+            return (int)DBTimeHelper.SecondsUntilTimestamp((dailyReward.startTs + (dailyReward.dayClaimed * 24 * 60 * 60)));
         }
 
         return -10;
