@@ -151,18 +151,18 @@ public class LoginManager : MonoBehaviour
             Response_Login(null);
             return;
         }
-        newUserLoginObj newU = JsonConvert.DeserializeObject<newUserLoginObj>(text);
+        newUserLoginObj newUser = JsonConvert.DeserializeObject<newUserLoginObj>(text);
          
-            BlitzPlayerPrefs.SetInt("userID", newU.userID);
+            BlitzPlayerPrefs.SetInt("userID", newUser.userID);
 
-            ELog.setUserID(newU.userID);
-            BlitzPlayerPrefs.SetString("userPass", newU.pass);
+            ELog.setUserID(newUser.userID);
+            BlitzPlayerPrefs.SetString("userPass", newUser.pass);
       
         
-        BlitzPlayerPrefs.SetString("flarePlatformUserID", newU.flarePlatformUserID);
-        BlitzPlayerPrefs.SetString("flarePass", newU.flarePass);
+        BlitzPlayerPrefs.SetString("flarePlatformUserID", newUser.flarePlatformUserID);
+        BlitzPlayerPrefs.SetString("flarePass", newUser.flarePass);
 
-        BlitzPlayerPrefs.SetString("abTest", newU.abTest);
+        BlitzPlayerPrefs.SetString("abTest", newUser.abTest);
 
         newInstall = true;
         
