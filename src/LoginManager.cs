@@ -196,11 +196,10 @@ public class LoginManager : MonoBehaviour
         // Progress bar value, not a percentage.
         m_ProgressBar.SetCurrentFill(0.8f); //not actually a percentage
        
-        string str = text;
        Debug.Log("login response received");
         
         //replace '[]' with null. [] = array. null = single object
-        str = str.Replace("[]", "null");
+        text = text.Replace("[]", "null");
 
         //NullValueHandling = NullValueHandling.Ignore - this lets us not set properties that have no matching value in the serialized string
         JsonSerializerSettings jsonSettings = new JsonSerializerSettings();
@@ -212,7 +211,7 @@ public class LoginManager : MonoBehaviour
         // An empty array has been rewritten to null, and with nulls ignored the field keeps its
         // default. For example, "units": [] becomes "units": null, so userData.units stays null
         // and the empty dictionary below is used.
-        LoginObj logObj = JsonConvert.DeserializeObject<LoginObj>(str, jsonSettings);
+        LoginObj logObj = JsonConvert.DeserializeObject<LoginObj>(text, jsonSettings);
 
         // Defaults to "0" when the response has no flare block. It is always written, replacing
         // any earlier session ID.
