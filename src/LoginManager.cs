@@ -270,7 +270,7 @@ public class LoginManager : MonoBehaviour
                     foreach (KeyValuePair<int, Unit> KVP in logObj.userData.units)
                     {
                         Unit u = KVP.Value;
-                        var KEY = KVP.Key;
+                        var unitID = KVP.Key;
                         // A classID unknown to GSCharacter is logged and skipped, so the local
                         // roster can hold fewer units than the server sent.
                         GSCharacter gsChar = GSCharacter.ByClassID(u.classID);
@@ -281,9 +281,9 @@ public class LoginManager : MonoBehaviour
                             continue;
                         }
 
-                        var c = Character.FromCharacter(gsChar, u.exp, u.rank, KEY, u.unitKeys);
+                        var c = Character.FromCharacter(gsChar, u.exp, u.rank, unitID, u.unitKeys);
 
-                        units[KEY] = c;
+                        units[unitID] = c;
 
                     }
 
