@@ -151,18 +151,18 @@ public class LoginManager : MonoBehaviour
             Response_Login(null);
             return;
         }
-        newUserLoginObj newU = JsonConvert.DeserializeObject<newUserLoginObj>(text);
+        newUserLoginObj newUser = JsonConvert.DeserializeObject<newUserLoginObj>(text);
          
-            BlitzPlayerPrefs.SetInt("userID", newU.userID);
+            BlitzPlayerPrefs.SetInt("userID", newUser.userID);
 
-            ELog.setUserID(newU.userID);
-            BlitzPlayerPrefs.SetString("userPass", newU.pass);
+            ELog.setUserID(newUser.userID);
+            BlitzPlayerPrefs.SetString("userPass", newUser.pass);
       
         
-        BlitzPlayerPrefs.SetString("flarePlatformUserID", newU.flarePlatformUserID);
-        BlitzPlayerPrefs.SetString("flarePass", newU.flarePass);
+        BlitzPlayerPrefs.SetString("flarePlatformUserID", newUser.flarePlatformUserID);
+        BlitzPlayerPrefs.SetString("flarePass", newUser.flarePass);
 
-        BlitzPlayerPrefs.SetString("abTest", newU.abTest);
+        BlitzPlayerPrefs.SetString("abTest", newUser.abTest);
 
         newInstall = true;
         
@@ -196,11 +196,10 @@ public class LoginManager : MonoBehaviour
         // Progress bar value, not a percentage.
         m_ProgressBar.SetCurrentFill(0.8f); //not actually a percentage
        
-        string str = text;
        Debug.Log("login response received");
         
         //replace '[]' with null. [] = array. null = single object
-        str = str.Replace("[]", "null");
+        text = text.Replace("[]", "null");
 
         //NullValueHandling = NullValueHandling.Ignore - this lets us not set properties that have no matching value in the serialized string
         JsonSerializerSettings jsonSettings = new JsonSerializerSettings();
@@ -212,7 +211,7 @@ public class LoginManager : MonoBehaviour
         // An empty array has been rewritten to null, and with nulls ignored the field keeps its
         // default. For example, "units": [] becomes "units": null, so userData.units stays null
         // and the empty dictionary below is used.
-        LoginObj logObj = JsonConvert.DeserializeObject<LoginObj>(str, jsonSettings);
+        LoginObj logObj = JsonConvert.DeserializeObject<LoginObj>(text, jsonSettings);
 
         // Defaults to "0" when the response has no flare block. It is always written, replacing
         // any earlier session ID.
@@ -271,7 +270,7 @@ public class LoginManager : MonoBehaviour
                     foreach (KeyValuePair<int, Unit> KVP in logObj.userData.units)
                     {
                         Unit u = KVP.Value;
-                        var KEY = KVP.Key;
+                        var unitID = KVP.Key;
                         // A classID unknown to GSCharacter is logged and skipped, so the local
                         // roster can hold fewer units than the server sent.
                         GSCharacter gsChar = GSCharacter.ByClassID(u.classID);
@@ -282,9 +281,9 @@ public class LoginManager : MonoBehaviour
                             continue;
                         }
 
-                        var c = Character.FromCharacter(gsChar, u.exp, u.rank, KEY, u.unitKeys);
+                        var c = Character.FromCharacter(gsChar, u.exp, u.rank, unitID, u.unitKeys);
 
-                        units[KEY] = c;
+                        units[unitID] = c;
 
                     }
 

@@ -54,20 +54,20 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     public static void SetAssociatedID(GameObject gameObject, InGameNotificationManager.NotificationCategory category, int associatedID)
     {
-        NotificationHandler[] componentsInChildren = gameObject.GetComponentsInChildren<NotificationHandler>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        NotificationHandler[] handlers = gameObject.GetComponentsInChildren<NotificationHandler>(true);
+        for (int i = 0; i < handlers.Length; i++)
         {
-            NotificationHandler notificationHandler = componentsInChildren[i];
+            NotificationHandler notificationHandler = handlers[i];
             if (!notificationHandler.m_IDBasedHandler)
             {
                 continue;
             }
-            bool flag = false;
+            bool listsCategory = false;
             for (int j = 0; j < notificationHandler.m_AssociatedCategories.Length; j++)
             {
-                flag = (flag || notificationHandler.m_AssociatedCategories[j] == category);
+                listsCategory = (listsCategory || notificationHandler.m_AssociatedCategories[j] == category);
             }
-            if (!flag)
+            if (!listsCategory)
             {
                 continue;
             }
@@ -89,10 +89,10 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     public static void SetAssociatedCategory(GameObject gameObject, InGameNotificationManager.NotificationCategory[] category)
     {
-        NotificationHandler[] componentsInChildren = gameObject.GetComponentsInChildren<NotificationHandler>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        NotificationHandler[] handlers = gameObject.GetComponentsInChildren<NotificationHandler>(true);
+        for (int i = 0; i < handlers.Length; i++)
         {
-            NotificationHandler notificationHandler = componentsInChildren[i];
+            NotificationHandler notificationHandler = handlers[i];
             notificationHandler.m_AssociatedCategories = category;
             if (InGameNotificationManager.Get() != null)
             {
@@ -111,10 +111,10 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     public static void SetAssociatedID(GameObject gameObject, int associatedID)
     {
-        NotificationHandler[] componentsInChildren = gameObject.GetComponentsInChildren<NotificationHandler>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        NotificationHandler[] handlers = gameObject.GetComponentsInChildren<NotificationHandler>(true);
+        for (int i = 0; i < handlers.Length; i++)
         {
-            NotificationHandler notificationHandler = componentsInChildren[i];
+            NotificationHandler notificationHandler = handlers[i];
             if (!notificationHandler.m_IDBasedHandler)
             {
                 continue;
@@ -192,15 +192,15 @@ public class NotificationHandler : MonoBehaviour
                 return;
             }
         }
-        int num = 0;
+        int count = 0;
         foreach (InGameNotificationManager.Notification activeNotification in activeNotifications)
         {
             if (!m_IDBasedHandler || m_AssociatedID == activeNotification.m_AssociatedID)
             {
-                num += activeNotification.m_Quantity;
+                count += activeNotification.m_Quantity;
             }
         }
-        m_NotificationCounts[notificationTypeIndex, notificationCategoryIndex] = num;
+        m_NotificationCounts[notificationTypeIndex, notificationCategoryIndex] = count;
         DisplayNotifications();
     }
 
@@ -209,37 +209,36 @@ public class NotificationHandler : MonoBehaviour
     /// </summary>
     private int GetNotificationCount(int typeIndex)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < m_NotificationCounts.GetLength(1); i++)
         {
-            num += m_NotificationCounts[typeIndex, i];
+            count += m_NotificationCounts[typeIndex, i];
         }
-        return num;
+        return count;
     }
 
     private void DisplayNotifications()
     {
-        // Type index 1 feeds the New badge and index 2 the action-available badge, so these must
-        // match the enum's values.
-        int notificationCount = GetNotificationCount(1);
-        int notificationCount2 = GetNotificationCount(2);
+        // The New type feeds the New badge and the ActionAvailable type the action-available badge.
+        int newCount = GetNotificationCount((int)InGameNotificationManager.NotificationType.New);
+        int actionAvailableCount = GetNotificationCount((int)InGameNotificationManager.NotificationType.ActionAvailable);
         if (m_NewNotification != null)
         {
-            m_NewNotification.SetActive(notificationCount > 0);
+            m_NewNotification.SetActive(newCount > 0);
             // Only prefab-made badges get a number. Their prefab must contain a Text, or this
             // throws.
             if (m_CustomNewNotification == null)
             {
-                m_NewNotification.GetComponentInChildren<Text>(true).text = notificationCount.ToString();
+                m_NewNotification.GetComponentInChildren<Text>(true).text = newCount.ToString();
             }
         }
         if (m_ActionAvailableNotification != null)
         {
             // New takes priority: with New 2 and action-available 3, only the New badge shows.
-            m_ActionAvailableNotification.SetActive(notificationCount2 > 0 && (notificationCount <= 0 || m_NewNotification == null));
+            m_ActionAvailableNotification.SetActive(actionAvailableCount > 0 && (newCount <= 0 || m_NewNotification == null));
             if (m_CustomActionAvailableNotification == null)
             {
-                m_ActionAvailableNotification.GetComponentInChildren<Text>(true).text = notificationCount2.ToString();
+                m_ActionAvailableNotification.GetComponentInChildren<Text>(true).text = actionAvailableCount.ToString();
             }
         }
     }
@@ -259,14 +258,14 @@ public class NotificationHandler : MonoBehaviour
 
     private void Start()
     {
-        int length = Enum.GetValues(typeof(InGameNotificationManager.NotificationType)).Length;
-        int length2 = Enum.GetValues(typeof(InGameNotificationManager.NotificationCategory)).Length;
+        int typeCount = Enum.GetValues(typeof(InGameNotificationManager.NotificationType)).Length;
+        int categoryCount = Enum.GetValues(typeof(InGameNotificationManager.NotificationCategory)).Length;
         // Enum values are used directly as indexes, so each enum must run 0..Length-1 without
         // gaps.
-        m_NotificationCounts = new int[length, length2];
-        for (int i = 0; i < length; i++)
+        m_NotificationCounts = new int[typeCount, categoryCount];
+        for (int i = 0; i < typeCount; i++)
         {
-            for (int j = 0; j < length2; j++)
+            for (int j = 0; j < categoryCount; j++)
             {
                 m_NotificationCounts[i, j] = 0;
             }
@@ -275,15 +274,15 @@ public class NotificationHandler : MonoBehaviour
         // is set, the other stays null and never shows.
         if (m_CustomNewNotification == null && m_CustomActionAvailableNotification == null)
         {
-            RectTransform component = (m_NewNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_NewNotificationPrefab)).GetComponent<RectTransform>();
+            RectTransform badgeRect = (m_NewNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_NewNotificationPrefab)).GetComponent<RectTransform>();
             // Passing false keeps the prefab's local layout, so the offset is added to the
             // prefab's own anchored position.
             m_NewNotification.transform.SetParent(base.transform, false);
-            component.anchoredPosition += m_NewNotificationOffset;
+            badgeRect.anchoredPosition += m_NewNotificationOffset;
             m_NewNotification.SetActive(false);
-            component = (m_ActionAvailableNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_ActionAvailableNotificationPrefab)).GetComponent<RectTransform>();
+            badgeRect = (m_ActionAvailableNotification = UnityEngine.Object.Instantiate(InGameNotificationManager.Get().m_ActionAvailableNotificationPrefab)).GetComponent<RectTransform>();
             m_ActionAvailableNotification.transform.SetParent(base.transform, false);
-            component.anchoredPosition += m_ActionAvailableNotificationOffset;
+            badgeRect.anchoredPosition += m_ActionAvailableNotificationOffset;
             m_ActionAvailableNotification.SetActive(false);
         }
         else

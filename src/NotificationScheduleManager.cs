@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class NotificationScheduleManager
 {
-    #region Leave App Prefrences
+    #region Leave App Preferences
 
     // This is for the Notify when the player has summon keys and closes the app.
     const string leaveAppWithKeysRepeatLimitPrefKey = "leaveAppWithKeysRepeatLimit";
@@ -76,13 +76,13 @@ public static class NotificationScheduleManager
 
             // Picks the first nonzero battle id in the table whose win key the player lacks. If
             // none qualifies, key 0 selects Inactive01.
-            foreach (int mbid in INACTIVE_NOTIFICATIONS.Keys)
+            foreach (int battleID in INACTIVE_NOTIFICATIONS.Keys)
             {
-                if(mbid != 0 && 
-                    BattleDB.s_Battles.ContainsKey(mbid) && 
-                    !BlitzHelper.currentUser.keys.ContainsKey(BattleDB.s_Battles[mbid].winKey))
+                if(battleID != 0 && 
+                    BattleDB.s_Battles.ContainsKey(battleID) && 
+                    !BlitzHelper.currentUser.keys.ContainsKey(BattleDB.s_Battles[battleID].winKey))
                 {
-                    lastBattlePlayed = mbid;
+                    lastBattlePlayed = battleID;
                     break;
                 }
             }
@@ -163,8 +163,8 @@ public static class NotificationScheduleManager
 
             // A goal counts as unclaimed at progress >= 1. The counter resets only after the limit
             // is reached and no goal is left unclaimed.
-            int curRepeates = PlayerPrefs.GetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, 0);
-            if (curRepeates < leaveAppWithUnclaimedGoalsRepeatLimit)
+            int curRepeats = PlayerPrefs.GetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, 0);
+            if (curRepeats < leaveAppWithUnclaimedGoalsRepeatLimit)
             {
                 if (hasUnclaimedGoals)
                 {
@@ -172,7 +172,7 @@ public static class NotificationScheduleManager
                                                                    GSNotifications.ByTypeAndSubtypeIndex(GSNotificationType.LeaveAppWithUnclaimedGoals, 0).delaySeconds,
                                                                    true, 0, 99);
 
-                    PlayerPrefs.SetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, ++curRepeates);
+                    PlayerPrefs.SetInt(leaveAppWithUnclaimedGoalsRepeatLimitPrefKey, ++curRepeats);
                 }
             }
             else if (!hasUnclaimedGoals)
@@ -261,11 +261,11 @@ public static class NotificationScheduleManager
             {
                 // Only the side quest ending first is considered, and only if its end is still
                 // ahead.
-                var notSomeTime = SideQuestManager.Instance.userSideQuests.OrderBy(x => x.endTS).FirstOrDefault();
+                var firstEndingQuest = SideQuestManager.Instance.userSideQuests.OrderBy(x => x.endTS).FirstOrDefault();
 
-                if (notSomeTime != null)
+                if (firstEndingQuest != null)
                 {
-                    var secondsUntilEnd = notSomeTime.endTS - DBTimeHelper.GetCurrentDBTimestamp();
+                    var secondsUntilEnd = firstEndingQuest.endTS - DBTimeHelper.GetCurrentDBTimestamp();
 
                     if (secondsUntilEnd > 0)
                     {

@@ -10,10 +10,6 @@ using DG.Tweening;
 
 public class StartSceneManager : MonoBehaviour
 {
-    /// <summary>
-    /// Any environment string other than "release", "stable" or "rc", including null, leaves the
-    /// mode at Dev.
-    /// </summary>
     public static int m_buildNum = 429;
 
     private bool loadSettingsScene = false;
@@ -65,6 +61,8 @@ public class StartSceneManager : MonoBehaviour
         Debug.Log(Settings.enviroment);
         Debug.Log("::::::::::::::::::::::::::::::::::::::::::::::::::::::::::");
 
+        // Any environment string other than "release", "stable" or "rc", including null, leaves the
+        // mode at Dev.
         BlitzPlayerPrefs.GameMode mode = BlitzPlayerPrefs.GameMode.Dev;
         switch (Settings.enviroment)
         {
@@ -168,7 +166,7 @@ public class StartSceneManager : MonoBehaviour
 	            if( preExistingLoadingManager == null )
 	            {
 		            // Only instantiate one once, since SceneManager will destroy it if it needs to.
-		            GameObject go = GameObject.Instantiate( loadingManager) as GameObject;
+		            GameObject go = GameObject.Instantiate( loadingManager);
 		            DontDestroyOnLoad(go);
 	            }
 
@@ -479,7 +477,7 @@ public class StartSceneManager : MonoBehaviour
             return;
         }
 
-        GameObject audioManagerGameObject = GameObject.Instantiate(asset) as GameObject;
+        GameObject audioManagerGameObject = GameObject.Instantiate(asset);
         GameObject.DontDestroyOnLoad(audioManagerGameObject);
 
         Debug.Log("Successfully loaded " + asset.name);
@@ -536,7 +534,7 @@ public class StartSceneManager : MonoBehaviour
         }
         else
         {
-            Destroy(debugCanvas.gameObject.gameObject);
+            Destroy(debugCanvas.gameObject);
         }
 
         DB.BattleDB.init();
@@ -660,8 +658,8 @@ public class StartSceneManager : MonoBehaviour
 
         SocialManager.Instance.Reset();
 
-        List<GameObject> noDeleteGos = new List<GameObject>();
-        List<GameObject> toDeleteGos = new List<GameObject>();
+        List<GameObject> nonSingletonGos = new List<GameObject>();
+        List<GameObject> singletonGos = new List<GameObject>();
 
         GameObject[] gameObjects = GameObject.FindObjectsOfType<GameObject>();
         foreach (GameObject go in gameObjects)
@@ -693,20 +691,20 @@ public class StartSceneManager : MonoBehaviour
             // Objects with a Singleton component are queued for destruction after all others.
             if (go.GetComponent<Singleton>())
             {
-                toDeleteGos.Add(go);
+                singletonGos.Add(go);
             }
             else
             {
-                noDeleteGos.Add(go);
+                nonSingletonGos.Add(go);
             }
         }
 
-        foreach (GameObject go in noDeleteGos)
+        foreach (GameObject go in nonSingletonGos)
         {
             Destroy(go);
         }
 
-        foreach (GameObject go in toDeleteGos)
+        foreach (GameObject go in singletonGos)
         {
             Destroy(go);
         }

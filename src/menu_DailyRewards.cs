@@ -45,7 +45,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
     private GameObject[] m_MissedDayExMarks;
 
     /// <summary>
-    /// Points at rewardListStandard or rewardListFirstTime once DeserializeyRewardJson has picked
+    /// Points at rewardListStandard or rewardListFirstTime once DeserializeRewardJson has picked
     /// the layout.
     /// </summary>
     private ScrollBox rewardList;
@@ -87,7 +87,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
 
     public void Setup(ServerObj_Response dailyRewardsResponse)
     {
-        // Both layouts start hidden; DeserializeyRewardJson turns on the one that applies.
+        // Both layouts start hidden; DeserializeRewardJson turns on the one that applies.
         panelStandard.SetActive(false);
         panelFirstTime.SetActive(false);
         StartCoroutine(SetupSequence(dailyRewardsResponse));
@@ -113,19 +113,19 @@ public class menu_DailyRewards : GameMenu, IGameMenu
 
         // Must come first, because it sets rewardList, lastClaimedDay and firstTime and fills the
         // list that the animation below reads.
-        var DPResponse = DeserializeyRewardJson(dailyRewardsResponse);
+        var dailyRewardInfo = DeserializeRewardJson(dailyRewardsResponse);
 
         // Missed days turn on exclamation marks from the start of the array, e.g. realDay 5 and
         // dayClaimed 3 give 2 missed days, so marks 0 and 1 show; with no missed days the test i
         // <= -1 hides them all.
-        int missedDays = DPResponse.realDay - DPResponse.dayClaimed;
+        int missedDays = dailyRewardInfo.realDay - dailyRewardInfo.dayClaimed;
         for (int i = 0; i < m_MissedDayExMarks.Length; i++)
         {
             m_MissedDayExMarks[i].SetActive(i <= (missedDays - 1));
         }
 
         // The featured hero is found through the summon key's summon group.
-        GSSummonKey summonKey = GSSummonKey.ByID(DPResponse.GSSummonKeyID);
+        GSSummonKey summonKey = GSSummonKey.ByID(dailyRewardInfo.GSSummonKeyID);
         GSSummonGroup summonGroup = GSSummonGroup.BySummonGroupID(summonKey.summonGroupID);
         characterReward = GSCharacter.ByID(summonGroup.characterID);
 
@@ -185,7 +185,7 @@ public class menu_DailyRewards : GameMenu, IGameMenu
         {
             // Each frame endTime is turned back into seconds remaining and shown after the
             // localized resets-in label.
-            VillageManager.Instance.m_DailyRewardsHeroWindow.m_ResetTimeText.text = ScriptLocalization.TXT_UI_Map_RESETSIN + " <color=#e66767>" + TimeStringConverter.SecToString((int)DBTimeHelper.SecondsUntilTimestamp((int)endTime), TimeStringConverter.timeFormat.dayHourMinSec_Letters) + "</color>";
+            VillageManager.Instance.m_DailyRewardsHeroWindow.m_ResetTimeText.text = ScriptLocalization.TXT_UI_Map_RESETSIN + " <color=#e66767>" + TimeStringConverter.SecToString((int)DBTimeHelper.SecondsUntilTimestamp(endTime), TimeStringConverter.timeFormat.dayHourMinSec_Letters) + "</color>";
         }
     }
 
@@ -216,8 +216,8 @@ public class menu_DailyRewards : GameMenu, IGameMenu
             // The amount shown is the number of times the item appears in its flattened crafting
             // breakdown, or 1 when it does not appear there.
             int numItems = itemCounts.ContainsKey(item.ID) ? itemCounts[item.ID] : 1;
-            var go = listItem_DailyRewards.Instantiate(item, numItems, list[i].day, first, claimed, list[i].isBonus == 1);
-            rewardList.AddItem(go.gameObject.GetComponent<RectTransform>());
+            var rewardItem = listItem_DailyRewards.Instantiate(item, numItems, list[i].day, first, claimed, list[i].isBonus == 1);
+            rewardList.AddItem(rewardItem.gameObject.GetComponent<RectTransform>());
 
             if (first)
             {
@@ -234,11 +234,11 @@ public class menu_DailyRewards : GameMenu, IGameMenu
         VillageManager.Instance.m_DailyRewardsHeroWindow.m_ProgressBar.fillAmount = progress;
     }
 
-    private ResetTimerManager.DailyRewardJsonObject DeserializeyRewardJson(ServerObj_Response resp)
+    private ResetTimerManager.DailyRewardJsonObject DeserializeRewardJson(ServerObj_Response resp)
     {
         // For example, totalDays 7 gives the first-time layout and 8 gives the standard one.
         firstTime = resp.totalDays <= FIRST_TIME_DAY_COUNT;
-        Debug.Log("menu_DailyRewards.DeserializeyRewardJson: Total days: " + resp.totalDays + ", first time calendar: " + firstTime + ".");
+        Debug.Log("menu_DailyRewards.DeserializeRewardJson: Total days: " + resp.totalDays + ", first time calendar: " + firstTime + ".");
         var dailyRewardInfo = JsonConvert.DeserializeObject<ResetTimerManager.DailyRewardJsonObject>(resp.dailyRewardJson);
 
         endTime = dailyRewardInfo.startTs + resp.totalLimitSecs;
