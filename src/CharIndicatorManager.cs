@@ -29,11 +29,11 @@ public class CharIndicatorManager : MonoBehaviour
 
 		turnIndicator = null;
 
-		foreach (GameObject gameObject in targetIndicators)
+		foreach (GameObject indicator in targetIndicators)
 		{
-			if (gameObject != null)
+			if (indicator != null)
 			{
-				Destroy(gameObject);
+				Destroy(indicator);
 			}
 		}
 
@@ -142,7 +142,7 @@ public class CharIndicatorManager : MonoBehaviour
 
 	private void instantiateTargetIndicator()
 	{
-		GameObject justInstantiated = (GameObject)Instantiate(indicatorPrefab);
+		GameObject justInstantiated = Instantiate(indicatorPrefab);
 		justInstantiated.name = "Test Target Indicator";
 		// New pool entries stay hidden until a target uses them.
 		justInstantiated.SetActive(false);
@@ -157,7 +157,7 @@ public class CharIndicatorManager : MonoBehaviour
 			return;
 		}
 
-		turnIndicator = (GameObject)Instantiate(indicatorPrefab);
+		turnIndicator = Instantiate(indicatorPrefab);
 		turnIndicator.name = "Turn Indicator";
 		turnIndicator.GetComponent<CharIndicator>().ShowHeroTurn(false);
 	}
