@@ -522,24 +522,24 @@ public class BattleCharacter : MonoBehaviour, IComparable<BattleCharacter>
 			return new List<BattleCharacter>();
 		}
 
-		List<BattleCharacter> heros = BattleManager.Instance().characterManager.heroes.Values.ToList();
-		foreach (BattleCharacter hero in heros)
+		List<BattleCharacter> heroes = BattleManager.Instance().characterManager.heroes.Values.ToList();
+		foreach (BattleCharacter hero in heroes)
 		{
 			if (this == hero)
 			{
-				return heros;
+				return heroes;
 			}
 		}
 
-		foreach (Dictionary<int, BattleCharacter> enemies in BattleManager.Instance().characterManager.enemies.Values)
+		foreach (Dictionary<int, BattleCharacter> enemyGroup in BattleManager.Instance().characterManager.enemies.Values)
 		{
-			List<BattleCharacter> enemy = enemies.Values.ToList();
+			List<BattleCharacter> groupEnemies = enemyGroup.Values.ToList();
 
-			foreach (BattleCharacter e in enemy)
+			foreach (BattleCharacter e in groupEnemies)
 			{
 				if (this == e)
 				{
-					return enemy;
+					return groupEnemies;
 				}
 			}
 		}
