@@ -617,10 +617,9 @@ public class BattleCharacter : MonoBehaviour, IComparable<BattleCharacter>
 				continue;
 			}
 			//grabbing skills & initing cooldowns
-			Skill newSkill = skill;
-			newSkill.CacheStaticEffects();
-			newSkill.currentCooldown = 0;
-			activeSkills.Add(newSkill);
+			skill.CacheStaticEffects();
+			skill.currentCooldown = 0;
+			activeSkills.Add(skill);
 		}
 
 		if (activeSkills.Count > 0)
