@@ -429,7 +429,6 @@ public class BattleCharacter : MonoBehaviour, IComparable<BattleCharacter>
 			}
 		}
 
-		List<Effect> toCleanUp = character.GetAllEffects().Where(x => x.ShouldBeRemoved()).ToList();
 		character.RemoveEndingEffects();
 	}
 
