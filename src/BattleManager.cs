@@ -818,7 +818,7 @@ public class BattleManager : MonoBehaviour
         }
 
         float moveTime = 0.0f;
-        float enemyInstantiaionDelay = 0.0f;
+        float enemyInstantiationDelay = 0.0f;
         //Move the heroes to the next spot.
 
         battleUIManager.hideAllOverheadPanels();
@@ -837,9 +837,9 @@ public class BattleManager : MonoBehaviour
         characterManager.removeEnemies(waveNumber - 1);
 
         float waveIndicatorDuration = 1.5f;
-        float moveWaitTime = moveTime - enemyInstantiaionDelay;
+        float moveWaitTime = moveTime - enemyInstantiationDelay;
         // Only the part of the movement that outlasts the 1.5 s wave indicator is waited here. A
-        // move of 4 s waits 2.5 s, and a move of 1 s waits nothing. enemyInstantiaionDelay is
+        // move of 4 s waits 2.5 s, and a move of 1 s waits nothing. enemyInstantiationDelay is
         // always 0 at this point, so moveWaitTime equals moveTime.
         if (moveWaitTime - waveIndicatorDuration > Util.SUPER_LOW_PRECISION_EPSILON)
         {
