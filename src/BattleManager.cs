@@ -1000,7 +1000,7 @@ public class BattleManager : MonoBehaviour
             return 0.0f;
         }
 
-        string temp = "PAT EXAMPLE DEBUG - Resolved deaths: ";
+        string deathLog = "PAT EXAMPLE DEBUG - Resolved deaths: ";
         float wait = 0.0f;
         // The index goes up and back down, so it stays at 0. Each pass handles the head of the
         // list and removes it, and the loop ends only when the list is empty. Entries appended
@@ -1008,12 +1008,12 @@ public class BattleManager : MonoBehaviour
         // not the sum: waits of 0.8 and 1.2 give 1.2.
         for (int i = 0; i < charactersKilledThisTurn.Count; ++i, --i)
         {
-            temp += "\n" + charactersKilledThisTurn[i].character.id;
+            deathLog += "\n" + charactersKilledThisTurn[i].character.id;
             BattleCharacter dead = charactersKilledThisTurn[i];
             wait = Mathf.Max(dead.Killed(), wait);
             charactersKilledThisTurn.RemoveAt(i);
         }
-        Debug.Log(temp);
+        Debug.Log(deathLog);
         return wait;
     }
 
