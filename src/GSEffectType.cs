@@ -65,9 +65,9 @@ public class GSEffectType : GSStaticData<GSEffectType>
 		List<GSEffectType> all = new List<GSEffectType>();
 		for(int i = 0; i < idsByEffectType[type].Count; i++)
 		{
-			GSEffectType temp = ByID(idsByEffectType[type][i]);
-			if(temp != null)
-				all.Add(temp);
+			GSEffectType effectType = ByID(idsByEffectType[type][i]);
+			if(effectType != null)
+				all.Add(effectType);
 		}
 
 		return all;
