@@ -114,8 +114,8 @@ public class GSSkill : GSStaticData<GSSkill>
 	{
 		// Only null skips a slot. An empty effect id is still looked up. List order follows slots
 		// 1 to 3.
-		var num = (effect1 != null ? 1 : 0) + (effect2 != null ? 1 : 0) + (effect3 != null ? 1 : 0);
-		_staticEffects = new List<GSEffect>(num);
+		var effectCount = (effect1 != null ? 1 : 0) + (effect2 != null ? 1 : 0) + (effect3 != null ? 1 : 0);
+		_staticEffects = new List<GSEffect>(effectCount);
 		
 		if (effect1 != null)
 		{
