@@ -84,7 +84,7 @@ public class GSSkill : GSStaticData<GSSkill>
 	/// Returns null for an unknown skillID and a list otherwise. A null skillID makes the
 	/// ContainsKey call throw.
 	/// </summary>
-	public static List<GSSkill> BySkillID(string skillID, bool overriden)
+	public static List<GSSkill> BySkillID(string skillID, bool overridden)
 	{
 		if (idsBySkillID == null)
 		{
