@@ -231,8 +231,8 @@ public class Skill : GSSkill
             _infoTooltip.localizedHeaderText = localizedDisplayName.ToUpper();
             _infoTooltip.localizedInfoText = localizedDescription;
 
-            var stealTokenEffect = staticEffectsWithSequences.Any(effect => effect.type == EffectType.StealToken);
-            if(stealTokenEffect)
+            var hasStealTokenEffect = staticEffectsWithSequences.Any(effect => effect.type == EffectType.StealToken);
+            if(hasStealTokenEffect)
 				_infoTooltip.localizedInfoText = StealTokenEffect.AlterSkillDescription(this, localizedDescription);
 
             if (cooldown > 0)
