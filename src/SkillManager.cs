@@ -305,7 +305,7 @@ public class SkillManager : MonoBehaviour
         GameObject skillmanagerObj = new GameObject("Skill Manager");
 
         // add our skillmanager component
-        return skillmanagerObj.AddComponent<SkillManager>() as SkillManager;
+        return skillmanagerObj.AddComponent<SkillManager>();
     }
 
     /// <summary>
