@@ -278,11 +278,11 @@ public class SkillManager : MonoBehaviour
         }
 
         // Pick multiple targets, starting with the chosen target and adding random ones.
-        List<BattleCharacter> allUniqueTargets = new List<BattleCharacter>();
+        List<BattleCharacter> hitTargets = new List<BattleCharacter>();
         int randomTargetsPickCount = skill.numTargets;
         if (allTargets.Contains(target))
         {
-            allUniqueTargets.Add(target);
+            hitTargets.Add(target);
             randomTargetsPickCount--;
         }
 
@@ -290,10 +290,10 @@ public class SkillManager : MonoBehaviour
         // SetupActionController merges the repeats.
         for (int index = 0; index < randomTargetsPickCount; index++)
         {
-            allUniqueTargets.Add(allTargets[Random.Range(0, allTargets.Count)]);
+            hitTargets.Add(allTargets[Random.Range(0, allTargets.Count)]);
         }
         
-        return allUniqueTargets;
+        return hitTargets;
     }
 
     /// <summary>
