@@ -203,20 +203,20 @@ public class SkillManager : MonoBehaviour
 
         actionController.processors = new List<EffectProcessor>(allHitTargets.Count);
 
-        List<BattleCharacter> battleCharactersRaw = new List<BattleCharacter>();
-        List<GameObject> gameObjectsRaw = new List<GameObject>(allHitTargets.Count);
+        List<BattleCharacter> distinctTargets = new List<BattleCharacter>();
+        List<GameObject> distinctTargetObjects = new List<GameObject>(allHitTargets.Count);
 
         // A bit of pre-processing first before doing the main loop
         for (int index = 0; index < allHitTargets.Count; index++)
         {
-            if (gameObjectsRaw.Contains(allHitTargets[index].gameObject))
+            if (distinctTargetObjects.Contains(allHitTargets[index].gameObject))
             {
                 continue;
             }
 
-            int targetIndex = gameObjectsRaw.Count;
-            gameObjectsRaw.Add(allHitTargets[index].gameObject);
-            battleCharactersRaw.Add(allHitTargets[index]);
+            int targetIndex = distinctTargetObjects.Count;
+            distinctTargetObjects.Add(allHitTargets[index].gameObject);
+            distinctTargets.Add(allHitTargets[index]);
 
             actionController.processors.Add(new EffectProcessor(new List<Effect>(), skill.isPassive));
 
@@ -243,10 +243,10 @@ public class SkillManager : MonoBehaviour
             }
         }
 
-        actionController.targetChars = gameObjectsRaw;
+        actionController.targetChars = distinctTargetObjects;
         actionController.character = battleCharacter.gameObject;
 
-        return battleCharactersRaw;
+        return distinctTargets;
     }
 
     /// <summary>
