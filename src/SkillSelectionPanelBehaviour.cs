@@ -25,7 +25,7 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
     public Vector3 mPressedScale = Vector3.one;
 
     private List<Skill> mSkillData = null;
-    private int mSeletedIndex = 0;
+    private int mSelectedIndex = 0;
 
     public SelectedSkillBehaviour mSelectionIndicator = null;
 
@@ -61,7 +61,7 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
         // Reset to -1 so the auto-selection below always differs from it, and the indicator and
         // tooltip are rebuilt even when the same slot as last time is chosen. The old indicator
         // goes, so none is left when no slot is chosen.
-        mSeletedIndex = -1;
+        mSelectedIndex = -1;
         if (mSelectionIndicator != null)
         {
             Destroy(mSelectionIndicator.gameObject);
@@ -166,9 +166,9 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
     {
         // Re-picking the current slot does not rebuild the indicator or reopen the tooltip. A user
         // pick still sets the tutorial flag.
-        if (mSeletedIndex != skillID)
+        if (mSelectedIndex != skillID)
         {
-            mSeletedIndex = skillID;
+            mSelectedIndex = skillID;
             setSkillSelected(userInitiated);
         }
 
@@ -185,16 +185,16 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
             Destroy(mSelectionIndicator.gameObject);
         }
 
-        if (mSelectionIndicatorPrefab != null && mSeletedIndex < mSkillButtons.Length)
+        if (mSelectionIndicatorPrefab != null && mSelectedIndex < mSkillButtons.Length)
         {
             mSelectionIndicator = GameObject.Instantiate(mSelectionIndicatorPrefab).GetComponent<SelectedSkillBehaviour>();
-            mSelectionIndicator.mRectTransform.SetParent(mSkillButtons[mSeletedIndex].mRectTransform, false);
+            mSelectionIndicator.mRectTransform.SetParent(mSkillButtons[mSelectedIndex].mRectTransform, false);
             // Index 0 draws the indicator behind the button's other children.
             mSelectionIndicator.mRectTransform.SetSiblingIndex(0);
 
             if (!IntroTutorialManager.hideAutoSkillDescription)
             {
-                showTooltip(mSeletedIndex);
+                showTooltip(mSelectedIndex);
             }
         }
     }
