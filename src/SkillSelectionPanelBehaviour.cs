@@ -162,13 +162,13 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
         }
     }
 
-    private void selectSkill(int skillID, bool userInitiated)
+    private void selectSkill(int skillIndex, bool userInitiated)
     {
         // Re-picking the current slot does not rebuild the indicator or reopen the tooltip. A user
         // pick still sets the tutorial flag.
-        if (mSelectedIndex != skillID)
+        if (mSelectedIndex != skillIndex)
         {
-            mSelectedIndex = skillID;
+            mSelectedIndex = skillIndex;
             setSkillSelected(userInitiated);
         }
 
@@ -203,17 +203,17 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
     /// The unusable reason follows the same priority as the icons. For a usable skill it is closed,
     /// so a reason left from another skill does not linger. The info tooltip always opens.
     /// </summary>
-    private void showTooltip(int skillID)
+    private void showTooltip(int skillIndex)
     {
-        if (mSkillData[skillID].silenceDurationRemaining > 0)
+        if (mSkillData[skillIndex].silenceDurationRemaining > 0)
         {
             mUnuseableSkillTooltip.OpenTooltip(mSilenceTooltipID, mTooltipDisplayDuration);
         }
-        else if (mSkillData[skillID].lockDurationRemaining > 0)
+        else if (mSkillData[skillIndex].lockDurationRemaining > 0)
         {
             mUnuseableSkillTooltip.OpenTooltip(mSkillLockTooltipID, mTooltipDisplayDuration);
         }
-        else if (mSkillData[skillID].currentCooldown > 0)
+        else if (mSkillData[skillIndex].currentCooldown > 0)
         {
             mUnuseableSkillTooltip.OpenTooltip(mCooldownTooltipID, mTooltipDisplayDuration);
         }
@@ -222,7 +222,7 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
             mUnuseableSkillTooltip.CloseTooltip();
         }
 
-        mSkillInfoTooltip.OpenTooltip(mSkillData[skillID].GenerateTooltip(), mTooltipDisplayDuration);
+        mSkillInfoTooltip.OpenTooltip(mSkillData[skillIndex].GenerateTooltip(), mTooltipDisplayDuration);
     }
 
     public void dismissTooltip()
