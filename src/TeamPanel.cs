@@ -233,7 +233,7 @@ public class TeamPanel : MonoBehaviour
         // Create a skill entry for each of the character's skills
         for (var skillIndex = 0; skillIndex < battleCharacter.character.skills.Count; skillIndex++)
         {
-            GameObject child = GameObject.Instantiate(skillPrefab) as GameObject;
+            GameObject child = GameObject.Instantiate(skillPrefab);
 
             Skill skill = battleCharacter.character.skills[skillIndex];
 
