@@ -485,11 +485,11 @@ public class ThresholdEffect : Effect
     {
         get
         {
-            Effect thresholdEffect = FromStaticEffect(meetsThresholdSequenceEffectStatic, sourceSkill, caster, target, 1.0f);
+            Effect metEffect = FromStaticEffect(meetsThresholdSequenceEffectStatic, sourceSkill, caster, target, 1.0f);
             // Carries previousAmount through, so result-based amounts in the met branch scale from
             // it.
-            thresholdEffect.previousAmount = previousAmount;
-            return thresholdEffect;
+            metEffect.previousAmount = previousAmount;
+            return metEffect;
         }
     }
 
