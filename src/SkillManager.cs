@@ -203,20 +203,20 @@ public class SkillManager : MonoBehaviour
 
         actionController.processors = new List<EffectProcessor>(allHitTargets.Count);
 
-        List<BattleCharacter> battleCharactersRaw = new List<BattleCharacter>();
-        List<GameObject> gameObjectsRaw = new List<GameObject>(allHitTargets.Count);
+        List<BattleCharacter> distinctTargets = new List<BattleCharacter>();
+        List<GameObject> distinctTargetObjects = new List<GameObject>(allHitTargets.Count);
 
         // A bit of pre-processing first before doing the main loop
         for (int index = 0; index < allHitTargets.Count; index++)
         {
-            if (gameObjectsRaw.Contains(allHitTargets[index].gameObject))
+            if (distinctTargetObjects.Contains(allHitTargets[index].gameObject))
             {
                 continue;
             }
 
-            int targetIndex = gameObjectsRaw.Count;
-            gameObjectsRaw.Add(allHitTargets[index].gameObject);
-            battleCharactersRaw.Add(allHitTargets[index]);
+            int targetIndex = distinctTargetObjects.Count;
+            distinctTargetObjects.Add(allHitTargets[index].gameObject);
+            distinctTargets.Add(allHitTargets[index]);
 
             actionController.processors.Add(new EffectProcessor(new List<Effect>(), skill.isPassive));
 
@@ -243,10 +243,10 @@ public class SkillManager : MonoBehaviour
             }
         }
 
-        actionController.targetChars = gameObjectsRaw;
+        actionController.targetChars = distinctTargetObjects;
         actionController.character = battleCharacter.gameObject;
 
-        return battleCharactersRaw;
+        return distinctTargets;
     }
 
     /// <summary>
@@ -278,11 +278,11 @@ public class SkillManager : MonoBehaviour
         }
 
         // Pick multiple targets, starting with the chosen target and adding random ones.
-        List<BattleCharacter> allUniqueTargets = new List<BattleCharacter>();
+        List<BattleCharacter> hitTargets = new List<BattleCharacter>();
         int randomTargetsPickCount = skill.numTargets;
         if (allTargets.Contains(target))
         {
-            allUniqueTargets.Add(target);
+            hitTargets.Add(target);
             randomTargetsPickCount--;
         }
 
@@ -290,10 +290,10 @@ public class SkillManager : MonoBehaviour
         // SetupActionController merges the repeats.
         for (int index = 0; index < randomTargetsPickCount; index++)
         {
-            allUniqueTargets.Add(allTargets[Random.Range(0, allTargets.Count)]);
+            hitTargets.Add(allTargets[Random.Range(0, allTargets.Count)]);
         }
         
-        return allUniqueTargets;
+        return hitTargets;
     }
 
     /// <summary>
@@ -305,7 +305,7 @@ public class SkillManager : MonoBehaviour
         GameObject skillmanagerObj = new GameObject("Skill Manager");
 
         // add our skillmanager component
-        return skillmanagerObj.AddComponent<SkillManager>() as SkillManager;
+        return skillmanagerObj.AddComponent<SkillManager>();
     }
 
     /// <summary>

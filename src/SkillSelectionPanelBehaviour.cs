@@ -25,7 +25,7 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
     public Vector3 mPressedScale = Vector3.one;
 
     private List<Skill> mSkillData = null;
-    private int mSeletedIndex = 0;
+    private int mSelectedIndex = 0;
 
     public SelectedSkillBehaviour mSelectionIndicator = null;
 
@@ -61,7 +61,7 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
         // Reset to -1 so the auto-selection below always differs from it, and the indicator and
         // tooltip are rebuilt even when the same slot as last time is chosen. The old indicator
         // goes, so none is left when no slot is chosen.
-        mSeletedIndex = -1;
+        mSelectedIndex = -1;
         if (mSelectionIndicator != null)
         {
             Destroy(mSelectionIndicator.gameObject);
@@ -162,13 +162,13 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
         }
     }
 
-    private void selectSkill(int skillID, bool userInitiated)
+    private void selectSkill(int skillIndex, bool userInitiated)
     {
         // Re-picking the current slot does not rebuild the indicator or reopen the tooltip. A user
         // pick still sets the tutorial flag.
-        if (mSeletedIndex != skillID)
+        if (mSelectedIndex != skillIndex)
         {
-            mSeletedIndex = skillID;
+            mSelectedIndex = skillIndex;
             setSkillSelected(userInitiated);
         }
 
@@ -185,16 +185,16 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
             Destroy(mSelectionIndicator.gameObject);
         }
 
-        if (mSelectionIndicatorPrefab != null && mSeletedIndex < mSkillButtons.Length)
+        if (mSelectionIndicatorPrefab != null && mSelectedIndex < mSkillButtons.Length)
         {
             mSelectionIndicator = GameObject.Instantiate(mSelectionIndicatorPrefab).GetComponent<SelectedSkillBehaviour>();
-            mSelectionIndicator.mRectTransform.SetParent(mSkillButtons[mSeletedIndex].mRectTransform, false);
+            mSelectionIndicator.mRectTransform.SetParent(mSkillButtons[mSelectedIndex].mRectTransform, false);
             // Index 0 draws the indicator behind the button's other children.
             mSelectionIndicator.mRectTransform.SetSiblingIndex(0);
 
             if (!IntroTutorialManager.hideAutoSkillDescription)
             {
-                showTooltip(mSeletedIndex);
+                showTooltip(mSelectedIndex);
             }
         }
     }
@@ -203,17 +203,17 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
     /// The unusable reason follows the same priority as the icons. For a usable skill it is closed,
     /// so a reason left from another skill does not linger. The info tooltip always opens.
     /// </summary>
-    private void showTooltip(int skillID)
+    private void showTooltip(int skillIndex)
     {
-        if (mSkillData[skillID].silenceDurationRemaining > 0)
+        if (mSkillData[skillIndex].silenceDurationRemaining > 0)
         {
             mUnuseableSkillTooltip.OpenTooltip(mSilenceTooltipID, mTooltipDisplayDuration);
         }
-        else if (mSkillData[skillID].lockDurationRemaining > 0)
+        else if (mSkillData[skillIndex].lockDurationRemaining > 0)
         {
             mUnuseableSkillTooltip.OpenTooltip(mSkillLockTooltipID, mTooltipDisplayDuration);
         }
-        else if (mSkillData[skillID].currentCooldown > 0)
+        else if (mSkillData[skillIndex].currentCooldown > 0)
         {
             mUnuseableSkillTooltip.OpenTooltip(mCooldownTooltipID, mTooltipDisplayDuration);
         }
@@ -222,7 +222,7 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
             mUnuseableSkillTooltip.CloseTooltip();
         }
 
-        mSkillInfoTooltip.OpenTooltip(mSkillData[skillID].GenerateTooltip(), mTooltipDisplayDuration);
+        mSkillInfoTooltip.OpenTooltip(mSkillData[skillIndex].GenerateTooltip(), mTooltipDisplayDuration);
     }
 
     public void dismissTooltip()
