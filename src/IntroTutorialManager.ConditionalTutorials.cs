@@ -910,8 +910,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 	private static bool UserHasConditionalCompletionKey(ConditionalTutType tutType)
 	{
 		// Done means the mapped user key exists with a value above 0. A type with no entry in
-		// conditonalTutDoneKeys is never done.
-		if (conditonalTutDoneKeys.ContainsKey(tutType) && BlitzHelper.currentUser.keys.ContainsKey(conditonalTutDoneKeys[tutType]) && BlitzHelper.currentUser.keys[conditonalTutDoneKeys[tutType]] > 0)
+		// conditionalTutDoneKeys is never done.
+		if (conditionalTutDoneKeys.ContainsKey(tutType) && BlitzHelper.currentUser.keys.ContainsKey(conditionalTutDoneKeys[tutType]) && BlitzHelper.currentUser.keys[conditionalTutDoneKeys[tutType]] > 0)
 		{
 			return true;
 		}

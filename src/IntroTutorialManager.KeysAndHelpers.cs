@@ -46,7 +46,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	/// <summary>
 	/// Only types listed here can be recorded as done; AddTutorialKey ignores any other type.
 	/// </summary>
-	private static readonly Dictionary<IntroTutorialManager.ConditionalTutType, int> conditonalTutDoneKeys = new Dictionary<IntroTutorialManager.ConditionalTutType, int>
+	private static readonly Dictionary<IntroTutorialManager.ConditionalTutType, int> conditionalTutDoneKeys = new Dictionary<IntroTutorialManager.ConditionalTutType, int>
 	{
 		{ IntroTutorialManager.ConditionalTutType.RANKUP, 167 },
 		{ IntroTutorialManager.ConditionalTutType.FIRST_DEFEAT, 168 },
@@ -106,7 +106,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	/// </summary>
 	public static void AddTutorialKey(IntroTutorialManager.ConditionalTutType tutType)
 	{
-		if (!IntroTutorialManager.conditonalTutDoneKeys.ContainsKey(tutType))
+		if (!IntroTutorialManager.conditionalTutDoneKeys.ContainsKey(tutType))
 		{
 			return;
 		}
@@ -114,8 +114,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			return;
 		}
-		ServerManager.Instance.SendMSG_addKey(IntroTutorialManager.conditonalTutDoneKeys[tutType], false);
-		BlitzHelper.currentUser.keys.Add(IntroTutorialManager.conditonalTutDoneKeys[tutType], 1);
+		ServerManager.Instance.SendMSG_addKey(IntroTutorialManager.conditionalTutDoneKeys[tutType], false);
+		BlitzHelper.currentUser.keys.Add(IntroTutorialManager.conditionalTutDoneKeys[tutType], 1);
 	}
 
 	private void PointText(string text, Vector2 textBoxPosition)
