@@ -237,14 +237,14 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	public void DEVUIStateHelper_SetAllTutorialEndState()
 	{
-		base.StartCoroutine(destest());
+		base.StartCoroutine(DevShowTutorialStartThenEndState());
 	}
 
 	/// <summary>
 	/// Dev path: it shows the full tutorial lockdown for 4 seconds, then restores everything,
 	/// keeping isTutorial true in between.
 	/// </summary>
-	IEnumerator destest() {
+	IEnumerator DevShowTutorialStartThenEndState() {
 		isTutorial = true;
 		UIStateHelper_SetAllTutorialStartState();
 		yield return new WaitForSeconds(4f);
