@@ -305,12 +305,12 @@ public partial class IntroTutorialManager : MonoBehaviour
 						yield return new WaitForSeconds(0.5f);
 
 						overlay.SelectEnemiesArrows.SetActive(true);
-						bool nmyTap = false;
+						bool enemyTapped = false;
 						// characterTapped is reassigned here. The first delegate was already
 						// removed after the first tap, so only this one is left to remove below.
 						characterTapped = delegate(BattleCharacter target)
 						{
-							nmyTap = !target.isHeroTeam;
+							enemyTapped = !target.isHeroTeam;
 						};
 						BattleManager.onCharacterTapped += characterTapped;
 						// Skill 0 is disabled so the player has to use skill 1. It is switched
@@ -341,7 +341,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 								BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[0].interactable = false;
 								// An enemy tap counts as having picked the tutorial skill, which
 								// ends the wait.
-								if (nmyTap)
+								if (enemyTapped)
 								{
 									BattleUIManager.Instance().skillSelectionPanel.tutorialSkillSelected = true;
 								}
