@@ -154,8 +154,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 		this.overlay.arrowGeneral.gameObject.SetActive(false);
 		if (targetGo != null)
 		{
-			RectTransform component = targetGo.GetComponent<RectTransform>();
-			if (showGlow && component != null)
+			RectTransform targetRect = targetGo.GetComponent<RectTransform>();
+			if (showGlow && targetRect != null)
 			{
 				// By default the glow becomes a sibling of the target, and SetAsFirstSibling makes
 				// it draw before the other children of that parent, which places it behind them.
@@ -168,14 +168,14 @@ public partial class IntroTutorialManager : MonoBehaviour
 				{
 					this.glowTest.transform.SetParent(parent, false);
 				}
-				RectTransform component2 = this.glowTest.GetComponent<RectTransform>();
+				RectTransform glowRect = this.glowTest.GetComponent<RectTransform>();
 				this.glowTest.transform.SetAsFirstSibling();
 				this.glowTest.name = "tutorialGlow";
-				component2.anchorMin = glowAnchorMin;
-				component2.anchorMax = glowAnchorMax;
-				component2.pivot = glowAnchorPivot;
-				component2.anchoredPosition = glowAnchorPos;
-				component2.localScale = glowLocalScale;
+				glowRect.anchorMin = glowAnchorMin;
+				glowRect.anchorMax = glowAnchorMax;
+				glowRect.pivot = glowAnchorPivot;
+				glowRect.anchoredPosition = glowAnchorPos;
+				glowRect.localScale = glowLocalScale;
 				this.glowTest.SetActive(true);
 			}
 		}
