@@ -41,17 +41,15 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			case "preventSleepTimeout":
 				{
-					// -1 is Unity's SleepTimeout.NeverSleep, which keeps the screen on during the
-					// intro.
-					Screen.sleepTimeout = -1;
+					// Keeps the screen on during the intro.
+					Screen.sleepTimeout = SleepTimeout.NeverSleep;
 					Debug.Log("Sleep Timeout Disabled");
 					break;
 				}
 			case "reenableSleepTimeout":
 				{
-					// -2 is Unity's SleepTimeout.SystemSetting, which hands the screen timeout
-					// back to the device setting.
-					Screen.sleepTimeout = -2;
+					// Hands the screen timeout back to the device setting.
+					Screen.sleepTimeout = SleepTimeout.SystemSetting;
 					Debug.Log("Sleep Timeout Re-enabled");
 					break;
 				}
