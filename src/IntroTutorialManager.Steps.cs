@@ -768,7 +768,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					}
 
 					// Auto battle is stored as off so the player drives the tutorial battle.
-					PlayerPrefs.SetInt("BattleOptions_AutoBattle", 0);
+					PlayerPrefs.SetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0);
 					// EnterBattle is called only when not already in battle. In both cases the
 					// wait below runs until the pre-battle clear is done.
 					if (GameStateManager.GetGameState() != GameState.Battle)

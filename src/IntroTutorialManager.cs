@@ -341,7 +341,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 		BattleInitData.enemies = enemies;
 		isIntroBattle = true;
 		// Auto battle is forced off for the intro battle.
-		PlayerPrefs.SetInt("BattleOptions_AutoBattle", 0);
+		PlayerPrefs.SetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0);
 		Singleton<LoadingManager>.Instance.MarkPartialProgress(0.6f);
 		Singleton<PreBattleClearManager>.Instance.EnterBattle();
 		while (!Singleton<PreBattleClearManager>.Instance.IsDone())
