@@ -438,10 +438,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				{
 					overlay.specialActionKey.SetActive(true);
 
-					// The drag guidance runs only if the user holds at least one item of category
-					// 4. Otherwise only the key overlay is shown.
-					bool hasStartedDrag1 = BlitzHelper.currentUser.GetItemCategoryCount(4) > 0;
-					if (hasStartedDrag1)
+					// The drag guidance runs only if the user holds at least one summon key.
+					// Otherwise only the key overlay is shown.
+					bool hasSummonKey = BlitzHelper.currentUser.GetItemCategoryCount(GSItem.Item_Type.SummonKeys) > 0;
+					if (hasSummonKey)
 					{
 						menu_HeroSummoner summoner = null;
 						while (summoner == null)
