@@ -189,39 +189,39 @@ public partial class IntroTutorialManager : MonoBehaviour
 		}
 		overlay.SetOverlayBlack();
 		yield return new WaitForEndOfFrame();
-		foreach (string item in TutorialData.Instance.introSequence)
+		foreach (string stepId in TutorialData.Instance.introSequence)
 		{
-			if (!TutorialData.Instance.steps.ContainsKey(item))
+			if (!TutorialData.Instance.steps.ContainsKey(stepId))
 			{
-				Debug.LogError("IntroTutorialManager.Start: Invalid step id \"" + item + "\".");
+				Debug.LogError("IntroTutorialManager.Start: Invalid step id \"" + stepId + "\".");
 				continue;
 			}
-			TutorialStepData value = TutorialData.Instance.steps[item];
+			TutorialStepData step = TutorialData.Instance.steps[stepId];
 			// Cleared per step, so only UI states gathered during this step are turned off after
 			// it.
 			stepUIStatesToDisable.Clear();
-			Debug.LogWarning(Str.Build("[tutorial manager STEP: ] ", item, " progress: ", savedIntroProgress.ToString(), " vs checkCleared: ", checkpointsCleared.ToString()));
+			Debug.LogWarning(Str.Build("[tutorial manager STEP: ] ", stepId, " progress: ", savedIntroProgress.ToString(), " vs checkCleared: ", checkpointsCleared.ToString()));
 			// Steps before the saved checkpoint are only replayed for their side effects and are
 			// not shown. enterCheckpoint steps are never skipped here, and no step is skipped
 			// while inCheckpoint is set.
-			if (checkpointsCleared < savedIntroProgress && value.type != "enterCheckpoint" && !inCheckpoint)
+			if (checkpointsCleared < savedIntroProgress && step.type != "enterCheckpoint" && !inCheckpoint)
 			{
-				if (value.type == "summon")
+				if (step.type == "summon")
 				{
-					availableClasses.Add(value.character.classID);
+					availableClasses.Add(step.character.classID);
 				}
-				else if (value.type == "battle" || value.type == "introBattle")
+				else if (step.type == "battle" || step.type == "introBattle")
 				{
 					Singleton<UITutorialStateManager>.Instance.SetEnabled(UITutorialType.Combat_DefeatScreen, true, false);
 					// The intro battle is not replayed. Other unbeaten battles are reported to the
 					// server as won, using the first four units in the dictionary's enumeration
 					// order.
-					if (value.type != "introBattle")
+					if (step.type != "introBattle")
 					{
 						bool battleDone = false;
-						if (!DB.BattleDB.BattleIsBeaten(value.battleID))
+						if (!DB.BattleDB.BattleIsBeaten(step.battleID))
 						{
-							BattleStart.BattleStartAuthentication(value.battleID, BlitzHelper.currentUser.units.Keys.Take(4).ToList(), delegate
+							BattleStart.BattleStartAuthentication(step.battleID, BlitzHelper.currentUser.units.Keys.Take(4).ToList(), delegate
 							{
 								// Reports wave 0 when no BattleManager exists.
 								int currentWave = (!(BattleManager.Instance() == null)) ? BattleManager.Instance().currentWave : 0;
@@ -235,7 +235,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 									battleDone = true;
 								});
 							});
-							DB.BattleDB.BattleRewardObj battleRewards = DB.BattleDB.GetBattleRewards(value.battleID);
+							DB.BattleDB.BattleRewardObj battleRewards = DB.BattleDB.GetBattleRewards(step.battleID);
 							if (battleRewards != null)
 							{
 								ServerManager.Instance.SendMSG_giveUserExp(battleRewards.userExp);
@@ -254,13 +254,13 @@ public partial class IntroTutorialManager : MonoBehaviour
 				continue;
 			}
 			// The HUD is hidden only for the step's duration and restored right after it.
-			if (!value.showVillageHud && VillageManager.Instance != null)
+			if (!step.showVillageHud && VillageManager.Instance != null)
 			{
 				VillageManager.Instance.SetTopVisible(false);
 				VillageManager.Instance.SetBottomVisible(false);
 			}
-			yield return DoTutorialStep(value);
-			if (!value.showVillageHud && VillageManager.Instance != null)
+			yield return DoTutorialStep(step);
+			if (!step.showVillageHud && VillageManager.Instance != null)
 			{
 				VillageManager.Instance.SetTopVisible(true);
 				VillageManager.Instance.SetBottomVisible(true);
@@ -270,7 +270,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				Singleton<UITutorialStateManager>.Instance.SetEnabled(stepUIStatesToDisable[j], false, false);
 			}
 			overlay.ClearUITutorialRequiredTarget();
-			TutorialProgressManager.tutorialStepCompleted(item, value.type);
+			TutorialProgressManager.tutorialStepCompleted(stepId, step.type);
 		}
 		// Completion waits until the village is loaded and ready.
 		while (GameStateManager.GetGameState() != GameState.Village || VillageManager.Instance == null || !VillageManager.Instance.IsReady())
