@@ -427,11 +427,11 @@ public partial class IntroTutorialManager : MonoBehaviour
 		if (forceSelectClassID > 0)
 		{
 			BattleCharacter battleCharacter = null;
-			foreach (BattleCharacter value in BattleManager.Instance().characterManager.heroes.Values)
+			foreach (BattleCharacter hero in BattleManager.Instance().characterManager.heroes.Values)
 			{
-				if (value.character.classID == forceSelectClassID)
+				if (hero.character.classID == forceSelectClassID)
 				{
-					battleCharacter = value;
+					battleCharacter = hero;
 					break;
 				}
 			}
@@ -442,11 +442,11 @@ public partial class IntroTutorialManager : MonoBehaviour
 				foreach (Dictionary<int, BattleCharacter> enemyGroup in BattleManager.Instance().characterManager.enemies.Values)
 				{
 					List<BattleCharacter> list = enemyGroup.Values.ToList();
-					foreach (BattleCharacter item in list)
+					foreach (BattleCharacter enemy in list)
 					{
-						if (item.character.classID == forceSelectClassID)
+						if (enemy.character.classID == forceSelectClassID)
 						{
-							battleCharacter = item;
+							battleCharacter = enemy;
 							break;
 						}
 					}
