@@ -441,8 +441,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 			{
 				foreach (Dictionary<int, BattleCharacter> enemyGroup in BattleManager.Instance().characterManager.enemies.Values)
 				{
-					List<BattleCharacter> list = enemyGroup.Values.ToList();
-					foreach (BattleCharacter enemy in list)
+					foreach (BattleCharacter enemy in enemyGroup.Values)
 					{
 						if (enemy.character.classID == forceSelectClassID)
 						{
