@@ -423,7 +423,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 			overlay.ShowSpecialActionPropertyDialog(usePropertyPopupStrong, usePropertyPopupWeak);
 			ZoopAnimation.StartZoop(overlay.specialActionPropertyDialog.gameObject, true, null);
 		}
-		bool firstTap = false;
+		bool lockedClassTapped = false;
 		if (forceSelectClassID > 0)
 		{
 			BattleCharacter battleCharacter = null;
@@ -473,13 +473,13 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			if (target.character.classID == lockSelectionClassID)
 			{
-				firstTap = true;
+				lockedClassTapped = true;
 			}
 		};
 		BattleManager.onCharacterTapped += tapCallback;
 		blockCharacterSelection = false;
 		yield return new WaitForEndOfFrame();
-		while (!firstTap)
+		while (!lockedClassTapped)
 		{
 			// A mouse release hides the dialog and focus but does not end the wait.
 			if (Input.GetMouseButtonUp(0))
