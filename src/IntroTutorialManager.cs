@@ -47,8 +47,6 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	private bool m_wasStepSkipped;
 
-	private static Dictionary<string, int> eye;
-
 	public string debugMostRecentStep = Str.EMPTY;
 
 	private List<UITutorialType> stepUIStatesToDisable = new List<UITutorialType>();
