@@ -227,10 +227,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			VillageManager.Instance.SetTopVisible(false, false, false, false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted);
 		}
-		foreach (object obj in Enum.GetValues(typeof(UITutorialType)))
+		foreach (UITutorialType stateType in Enum.GetValues(typeof(UITutorialType)))
 		{
-			// The unboxing cast only works while UITutorialType's underlying type is int.
-			UITutorialType stateType = (UITutorialType)((int)obj);
 			Singleton<UITutorialStateManager>.Instance.SetEnabled(stateType, false, true);
 		}
 	}
@@ -255,9 +253,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	private void UIStateHelper_SetAllTutorialEndState()
 	{
-		foreach (object obj in Enum.GetValues(typeof(UITutorialType)))
+		foreach (UITutorialType stateType in Enum.GetValues(typeof(UITutorialType)))
 		{
-			UITutorialType stateType = (UITutorialType)((int)obj);
 			Singleton<UITutorialStateManager>.Instance.SetEnabled(stateType, true, true);
 		}
 		if (VillageManager.Instance != null)
