@@ -159,7 +159,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 			{
 				// By default the glow becomes a sibling of the target, and SetAsFirstSibling makes
 				// it draw before the other children of that parent, which places it behind them.
-				Transform parent = (!parentToParent) ? targetGo.transform : targetGo.transform.parent;
+				Transform parent = parentToParent ? targetGo.transform.parent : targetGo.transform;
 				if (this.glowTest == null)
 				{
 					this.glowTest = UnityEngine.Object.Instantiate<GameObject>(this.buttonGlowPrefab2, parent, false);
@@ -195,7 +195,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				LocUtil.LocalizeAndAssignText(this.overlay.arrowGeneralText, arrowData.arrowText);
 				// An unset (default) text position falls back to 63 units above the arrow's
 				// origin.
-				this.overlay.arrowGeneralTextBox.anchoredPosition = ((!(arrowData.arrowTextAnchoredPos == default(Vector2))) ? arrowData.arrowTextAnchoredPos : new Vector2(0f, 63f));
+				this.overlay.arrowGeneralTextBox.anchoredPosition = (arrowData.arrowTextAnchoredPos != default(Vector2)) ? arrowData.arrowTextAnchoredPos : new Vector2(0f, 63f);
 				this.overlay.arrowGeneralTextBox.gameObject.SetActive(true);
 			}
 			else

@@ -56,7 +56,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	public static bool IsInitialized()
 	{
 		// False until Start has run every step.
-		return Instance != null ? Instance.initialized : false;
+		return Instance != null && Instance.initialized;
 	}
 
 	/// <summary>
@@ -222,7 +222,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 							BattleStart.BattleStartAuthentication(step.battleID, BlitzHelper.currentUser.units.Keys.Take(4).ToList(), delegate
 							{
 								// Reports wave 0 when no BattleManager exists.
-								int currentWave = (!(BattleManager.Instance() == null)) ? BattleManager.Instance().currentWave : 0;
+								int currentWave = (BattleManager.Instance() != null) ? BattleManager.Instance().currentWave : 0;
 								ServerManager.Instance.SendMSG_battleOver(true, new ServerObjects.FriendshipObj[0], null, null, currentWave, delegate(ServerObjects.ServerObj_Response resp2)
 								{
 									BattleOverData.AddItemsFromResponse(resp2);
