@@ -70,9 +70,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 				{
 					inCheckpoint = false;
 
-					if (background != null && background.gameObject.activeInHierarchy)
+					if (background != null && background.activeInHierarchy)
 					{
-						background.gameObject.SetActive(false);
+						background.SetActive(false);
 					}
 
 					// Only when resuming past the first checkpoint, at the exact saved one, is a
@@ -207,7 +207,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					sceneCam.enabled = false;
 					sceneCam.enabled = true;
 					tutorialPrefabScreen.gameObject.SetActive(false);
-					background.gameObject.SetActive(false);
+					background.SetActive(false);
 					// Fades out over half the step duration, scaled by the tutorial timescale.
 					yield return overlay.FadeOverlay(0.0f, step.duration * 0.5f * TutorialData.Instance.timescale);
 					overlay.blackCover.gameObject.SetActive(false);
@@ -370,7 +370,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					yield return overlay.FadeOverlay(1f, step.duration * 0.5f * TutorialData.Instance.timescale);
 
 					tutorialPrefabScreen.gameObject.SetActive(true);
-					background.gameObject.SetActive(true);
+					background.SetActive(true);
 					overlay.skipButton.transform.ApplyRecursively(delegate(Transform t)
 					{
 						t.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
@@ -580,7 +580,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 						if (focus != null)
 						{
 							overlay.arrowGeneralTextBox.gameObject.SetActive(false);
-							CreateGlowAndArrowHighlight(true, focus.gameObject, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2.2f, -1.5f), new Vector2(0, -3), new Vector3(1.38f, 1.26f, 1), null, true);
+							CreateGlowAndArrowHighlight(true, focus, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2.2f, -1.5f), new Vector2(0, -3), new Vector3(1.38f, 1.26f, 1), null, true);
 							// glowTest is the highlight made by the call just above. The cases
 							// below adjust or hide it per target.
 							RectTransform rectGlowTest = this.glowTest.GetComponent<RectTransform>();
@@ -715,7 +715,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 					tutorialPrefabScreen.gameObject.SetActive(false);
 					PopupManager.Instance().CloseStoryPopup();
-					background.gameObject.SetActive(false);
+					background.SetActive(false);
 					BattleInitData.map = MapDB.getMap(step.mapID);
 					BattleInitData.SetBattleID(step.battleID);
 					DB.BattleDB.BattleDBItem battle = DB.BattleDB.GetAllBattles()[step.battleID];

@@ -506,7 +506,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 		overlay.zoopUseAoeTextHead.text = txtHead;
 		overlay.zoopUseAoeTextBody.text = txtBody;
 		GameObject targetGo = BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[(skillIndex != 1) ? 0 : 1].mIconMask.gameObject;
-		CreateGlowAndArrowHighlight(true, targetGo.gameObject, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(1.5f, -3f), new Vector3(1.03f, 0.98f, 1f), null, true);
+		CreateGlowAndArrowHighlight(true, targetGo, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(1.5f, -3f), new Vector3(1.03f, 0.98f, 1f), null, true);
 		while (!BattleUIManager.Instance().skillSelectionPanel.tutorialSkillSelected)
 		{
 			if (BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[(skillIndex != 1) ? 1 : 0] != null)
