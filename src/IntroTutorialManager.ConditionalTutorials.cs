@@ -548,8 +548,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				// Float division avoids integer truncation: 30 tokens against 20 needed gives 1.5,
 				// which is met; 10 against 20 gives 0.5, which is not. A tokenQuantity of 0 gives
 				// infinity, which counts as met, or NaN when the user holds 0, which does not.
-				float hasReqQuantity = ((float)BlitzHelper.currentUser.items[character.tokenItemID] / (float)rankUpCosts.tokenQuantity);
-				if (hasReqQuantity >= 1.0f)
+				float tokenRatio = ((float)BlitzHelper.currentUser.items[character.tokenItemID] / (float)rankUpCosts.tokenQuantity);
+				if (tokenRatio >= 1.0f)
 				{
 					rankupAvailable = true;
 				}
