@@ -752,11 +752,11 @@ public partial class IntroTutorialManager : MonoBehaviour
 					foreach (Character hero in BattleInitData.heroes)
 					{
 						bool unitFound = false;
-						foreach (var character in BlitzHelper.currentUser.units)
+						foreach (var ownedUnit in BlitzHelper.currentUser.units)
 						{
-							if (hero.classID == character.Value.classID)
+							if (hero.classID == ownedUnit.Value.classID)
 							{
-								hero.unitID = character.Key;
+								hero.unitID = ownedUnit.Key;
 								unitFound = true;
 								continue;
 							}
