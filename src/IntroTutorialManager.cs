@@ -47,8 +47,6 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	private bool m_wasStepSkipped;
 
-	private static Dictionary<string, int> eye;
-
 	public string debugMostRecentStep = Str.EMPTY;
 
 	private List<UITutorialType> stepUIStatesToDisable = new List<UITutorialType>();
@@ -58,7 +56,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	public static bool IsInitialized()
 	{
 		// False until Start has run every step.
-		return Instance != null ? Instance.initialized : false;
+		return Instance != null && Instance.initialized;
 	}
 
 	/// <summary>
@@ -189,42 +187,42 @@ public partial class IntroTutorialManager : MonoBehaviour
 		}
 		overlay.SetOverlayBlack();
 		yield return new WaitForEndOfFrame();
-		foreach (string item in TutorialData.Instance.introSequence)
+		foreach (string stepId in TutorialData.Instance.introSequence)
 		{
-			if (!TutorialData.Instance.steps.ContainsKey(item))
+			if (!TutorialData.Instance.steps.ContainsKey(stepId))
 			{
-				Debug.LogError("IntroTutorialManager.Start: Invalid step id \"" + item + "\".");
+				Debug.LogError("IntroTutorialManager.Start: Invalid step id \"" + stepId + "\".");
 				continue;
 			}
-			TutorialStepData value = TutorialData.Instance.steps[item];
+			TutorialStepData step = TutorialData.Instance.steps[stepId];
 			// Cleared per step, so only UI states gathered during this step are turned off after
 			// it.
 			stepUIStatesToDisable.Clear();
-			Debug.LogWarning(Str.Build("[tutorial manager STEP: ] ", item, " progress: ", savedIntroProgress.ToString(), " vs checkCleared: ", checkpointsCleared.ToString()));
+			Debug.LogWarning(Str.Build("[tutorial manager STEP: ] ", stepId, " progress: ", savedIntroProgress.ToString(), " vs checkCleared: ", checkpointsCleared.ToString()));
 			// Steps before the saved checkpoint are only replayed for their side effects and are
 			// not shown. enterCheckpoint steps are never skipped here, and no step is skipped
 			// while inCheckpoint is set.
-			if (checkpointsCleared < savedIntroProgress && value.type != "enterCheckpoint" && !inCheckpoint)
+			if (checkpointsCleared < savedIntroProgress && step.type != "enterCheckpoint" && !inCheckpoint)
 			{
-				if (value.type == "summon")
+				if (step.type == "summon")
 				{
-					availableClasses.Add(value.character.classID);
+					availableClasses.Add(step.character.classID);
 				}
-				else if (value.type == "battle" || value.type == "introBattle")
+				else if (step.type == "battle" || step.type == "introBattle")
 				{
 					Singleton<UITutorialStateManager>.Instance.SetEnabled(UITutorialType.Combat_DefeatScreen, true, false);
 					// The intro battle is not replayed. Other unbeaten battles are reported to the
 					// server as won, using the first four units in the dictionary's enumeration
 					// order.
-					if (value.type != "introBattle")
+					if (step.type != "introBattle")
 					{
 						bool battleDone = false;
-						if (!DB.BattleDB.BattleIsBeaten(value.battleID))
+						if (!DB.BattleDB.BattleIsBeaten(step.battleID))
 						{
-							BattleStart.BattleStartAuthentication(value.battleID, BlitzHelper.currentUser.units.Keys.Take(4).ToList(), delegate
+							BattleStart.BattleStartAuthentication(step.battleID, BlitzHelper.currentUser.units.Keys.Take(4).ToList(), delegate
 							{
 								// Reports wave 0 when no BattleManager exists.
-								int currentWave = (!(BattleManager.Instance() == null)) ? BattleManager.Instance().currentWave : 0;
+								int currentWave = (BattleManager.Instance() != null) ? BattleManager.Instance().currentWave : 0;
 								ServerManager.Instance.SendMSG_battleOver(true, new ServerObjects.FriendshipObj[0], null, null, currentWave, delegate(ServerObjects.ServerObj_Response resp2)
 								{
 									BattleOverData.AddItemsFromResponse(resp2);
@@ -235,7 +233,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 									battleDone = true;
 								});
 							});
-							DB.BattleDB.BattleRewardObj battleRewards = DB.BattleDB.GetBattleRewards(value.battleID);
+							DB.BattleDB.BattleRewardObj battleRewards = DB.BattleDB.GetBattleRewards(step.battleID);
 							if (battleRewards != null)
 							{
 								ServerManager.Instance.SendMSG_giveUserExp(battleRewards.userExp);
@@ -254,13 +252,13 @@ public partial class IntroTutorialManager : MonoBehaviour
 				continue;
 			}
 			// The HUD is hidden only for the step's duration and restored right after it.
-			if (!value.showVillageHud && VillageManager.Instance != null)
+			if (!step.showVillageHud && VillageManager.Instance != null)
 			{
 				VillageManager.Instance.SetTopVisible(false);
 				VillageManager.Instance.SetBottomVisible(false);
 			}
-			yield return DoTutorialStep(value);
-			if (!value.showVillageHud && VillageManager.Instance != null)
+			yield return DoTutorialStep(step);
+			if (!step.showVillageHud && VillageManager.Instance != null)
 			{
 				VillageManager.Instance.SetTopVisible(true);
 				VillageManager.Instance.SetBottomVisible(true);
@@ -270,7 +268,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				Singleton<UITutorialStateManager>.Instance.SetEnabled(stepUIStatesToDisable[j], false, false);
 			}
 			overlay.ClearUITutorialRequiredTarget();
-			TutorialProgressManager.tutorialStepCompleted(item, value.type);
+			TutorialProgressManager.tutorialStepCompleted(stepId, step.type);
 		}
 		// Completion waits until the village is loaded and ready.
 		while (GameStateManager.GetGameState() != GameState.Village || VillageManager.Instance == null || !VillageManager.Instance.IsReady())
@@ -341,7 +339,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 		BattleInitData.enemies = enemies;
 		isIntroBattle = true;
 		// Auto battle is forced off for the intro battle.
-		PlayerPrefs.SetInt("BattleOptions_AutoBattle", 0);
+		PlayerPrefs.SetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0);
 		Singleton<LoadingManager>.Instance.MarkPartialProgress(0.6f);
 		Singleton<PreBattleClearManager>.Instance.EnterBattle();
 		while (!Singleton<PreBattleClearManager>.Instance.IsDone())
@@ -423,15 +421,15 @@ public partial class IntroTutorialManager : MonoBehaviour
 			overlay.ShowSpecialActionPropertyDialog(usePropertyPopupStrong, usePropertyPopupWeak);
 			ZoopAnimation.StartZoop(overlay.specialActionPropertyDialog.gameObject, true, null);
 		}
-		bool firstTap = false;
+		bool lockedClassTapped = false;
 		if (forceSelectClassID > 0)
 		{
 			BattleCharacter battleCharacter = null;
-			foreach (BattleCharacter value in BattleManager.Instance().characterManager.heroes.Values)
+			foreach (BattleCharacter hero in BattleManager.Instance().characterManager.heroes.Values)
 			{
-				if (value.character.classID == forceSelectClassID)
+				if (hero.character.classID == forceSelectClassID)
 				{
-					battleCharacter = value;
+					battleCharacter = hero;
 					break;
 				}
 			}
@@ -441,12 +439,11 @@ public partial class IntroTutorialManager : MonoBehaviour
 			{
 				foreach (Dictionary<int, BattleCharacter> enemyGroup in BattleManager.Instance().characterManager.enemies.Values)
 				{
-					List<BattleCharacter> list = enemyGroup.Values.ToList();
-					foreach (BattleCharacter item in list)
+					foreach (BattleCharacter enemy in enemyGroup.Values)
 					{
-						if (item.character.classID == forceSelectClassID)
+						if (enemy.character.classID == forceSelectClassID)
 						{
-							battleCharacter = item;
+							battleCharacter = enemy;
 							break;
 						}
 					}
@@ -474,13 +471,13 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			if (target.character.classID == lockSelectionClassID)
 			{
-				firstTap = true;
+				lockedClassTapped = true;
 			}
 		};
 		BattleManager.onCharacterTapped += tapCallback;
 		blockCharacterSelection = false;
 		yield return new WaitForEndOfFrame();
-		while (!firstTap)
+		while (!lockedClassTapped)
 		{
 			// A mouse release hides the dialog and focus but does not end the wait.
 			if (Input.GetMouseButtonUp(0))
@@ -509,7 +506,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 		overlay.zoopUseAoeTextHead.text = txtHead;
 		overlay.zoopUseAoeTextBody.text = txtBody;
 		GameObject targetGo = BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[(skillIndex != 1) ? 0 : 1].mIconMask.gameObject;
-		CreateGlowAndArrowHighlight(true, targetGo.gameObject, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(1.5f, -3f), new Vector3(1.03f, 0.98f, 1f), null, true);
+		CreateGlowAndArrowHighlight(true, targetGo, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(1.5f, -3f), new Vector3(1.03f, 0.98f, 1f), null, true);
 		while (!BattleUIManager.Instance().skillSelectionPanel.tutorialSkillSelected)
 		{
 			if (BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[(skillIndex != 1) ? 1 : 0] != null)

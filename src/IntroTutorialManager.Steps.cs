@@ -41,17 +41,15 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			case "preventSleepTimeout":
 				{
-					// -1 is Unity's SleepTimeout.NeverSleep, which keeps the screen on during the
-					// intro.
-					Screen.sleepTimeout = -1;
+					// Keeps the screen on during the intro.
+					Screen.sleepTimeout = SleepTimeout.NeverSleep;
 					Debug.Log("Sleep Timeout Disabled");
 					break;
 				}
 			case "reenableSleepTimeout":
 				{
-					// -2 is Unity's SleepTimeout.SystemSetting, which hands the screen timeout
-					// back to the device setting.
-					Screen.sleepTimeout = -2;
+					// Hands the screen timeout back to the device setting.
+					Screen.sleepTimeout = SleepTimeout.SystemSetting;
 					Debug.Log("Sleep Timeout Re-enabled");
 					break;
 				}
@@ -72,9 +70,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 				{
 					inCheckpoint = false;
 
-					if (background != null && background.gameObject.activeInHierarchy)
+					if (background != null && background.activeInHierarchy)
 					{
-						background.gameObject.SetActive(false);
+						background.SetActive(false);
 					}
 
 					// Only when resuming past the first checkpoint, at the exact saved one, is a
@@ -209,7 +207,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					sceneCam.enabled = false;
 					sceneCam.enabled = true;
 					tutorialPrefabScreen.gameObject.SetActive(false);
-					background.gameObject.SetActive(false);
+					background.SetActive(false);
 					// Fades out over half the step duration, scaled by the tutorial timescale.
 					yield return overlay.FadeOverlay(0.0f, step.duration * 0.5f * TutorialData.Instance.timescale);
 					overlay.blackCover.gameObject.SetActive(false);
@@ -305,12 +303,12 @@ public partial class IntroTutorialManager : MonoBehaviour
 						yield return new WaitForSeconds(0.5f);
 
 						overlay.SelectEnemiesArrows.SetActive(true);
-						bool nmyTap = false;
+						bool enemyTapped = false;
 						// characterTapped is reassigned here. The first delegate was already
 						// removed after the first tap, so only this one is left to remove below.
 						characterTapped = delegate(BattleCharacter target)
 						{
-							nmyTap = !target.isHeroTeam;
+							enemyTapped = !target.isHeroTeam;
 						};
 						BattleManager.onCharacterTapped += characterTapped;
 						// Skill 0 is disabled so the player has to use skill 1. It is switched
@@ -341,7 +339,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 								BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[0].interactable = false;
 								// An enemy tap counts as having picked the tutorial skill, which
 								// ends the wait.
-								if (nmyTap)
+								if (enemyTapped)
 								{
 									BattleUIManager.Instance().skillSelectionPanel.tutorialSkillSelected = true;
 								}
@@ -372,7 +370,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					yield return overlay.FadeOverlay(1f, step.duration * 0.5f * TutorialData.Instance.timescale);
 
 					tutorialPrefabScreen.gameObject.SetActive(true);
-					background.gameObject.SetActive(true);
+					background.SetActive(true);
 					overlay.skipButton.transform.ApplyRecursively(delegate(Transform t)
 					{
 						t.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
@@ -440,10 +438,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				{
 					overlay.specialActionKey.SetActive(true);
 
-					// The drag guidance runs only if the user holds at least one item of category
-					// 4. Otherwise only the key overlay is shown.
-					bool hasStartedDrag1 = BlitzHelper.currentUser.GetItemCategoryCount(4) > 0;
-					if (hasStartedDrag1)
+					// The drag guidance runs only if the user holds at least one summon key.
+					// Otherwise only the key overlay is shown.
+					bool hasSummonKey = BlitzHelper.currentUser.GetItemCategoryCount(GSItem.Item_Type.SummonKeys) > 0;
+					if (hasSummonKey)
 					{
 						menu_HeroSummoner summoner = null;
 						while (summoner == null)
@@ -582,7 +580,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 						if (focus != null)
 						{
 							overlay.arrowGeneralTextBox.gameObject.SetActive(false);
-							CreateGlowAndArrowHighlight(true, focus.gameObject, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2.2f, -1.5f), new Vector2(0, -3), new Vector3(1.38f, 1.26f, 1), null, true);
+							CreateGlowAndArrowHighlight(true, focus, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2.2f, -1.5f), new Vector2(0, -3), new Vector3(1.38f, 1.26f, 1), null, true);
 							// glowTest is the highlight made by the call just above. The cases
 							// below adjust or hide it per target.
 							RectTransform rectGlowTest = this.glowTest.GetComponent<RectTransform>();
@@ -717,7 +715,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 					tutorialPrefabScreen.gameObject.SetActive(false);
 					PopupManager.Instance().CloseStoryPopup();
-					background.gameObject.SetActive(false);
+					background.SetActive(false);
 					BattleInitData.map = MapDB.getMap(step.mapID);
 					BattleInitData.SetBattleID(step.battleID);
 					DB.BattleDB.BattleDBItem battle = DB.BattleDB.GetAllBattles()[step.battleID];
@@ -754,11 +752,11 @@ public partial class IntroTutorialManager : MonoBehaviour
 					foreach (Character hero in BattleInitData.heroes)
 					{
 						bool unitFound = false;
-						foreach (var character in BlitzHelper.currentUser.units)
+						foreach (var ownedUnit in BlitzHelper.currentUser.units)
 						{
-							if (hero.classID == character.Value.classID)
+							if (hero.classID == ownedUnit.Value.classID)
 							{
-								hero.unitID = character.Key;
+								hero.unitID = ownedUnit.Key;
 								unitFound = true;
 								continue;
 							}
@@ -770,7 +768,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					}
 
 					// Auto battle is stored as off so the player drives the tutorial battle.
-					PlayerPrefs.SetInt("BattleOptions_AutoBattle", 0);
+					PlayerPrefs.SetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0);
 					// EnterBattle is called only when not already in battle. In both cases the
 					// wait below runs until the pre-battle clear is done.
 					if (GameStateManager.GetGameState() != GameState.Battle)

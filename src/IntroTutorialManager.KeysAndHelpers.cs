@@ -46,7 +46,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	/// <summary>
 	/// Only types listed here can be recorded as done; AddTutorialKey ignores any other type.
 	/// </summary>
-	private static readonly Dictionary<IntroTutorialManager.ConditionalTutType, int> conditonalTutDoneKeys = new Dictionary<IntroTutorialManager.ConditionalTutType, int>
+	private static readonly Dictionary<IntroTutorialManager.ConditionalTutType, int> conditionalTutDoneKeys = new Dictionary<IntroTutorialManager.ConditionalTutType, int>
 	{
 		{ IntroTutorialManager.ConditionalTutType.RANKUP, 167 },
 		{ IntroTutorialManager.ConditionalTutType.FIRST_DEFEAT, 168 },
@@ -106,7 +106,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	/// </summary>
 	public static void AddTutorialKey(IntroTutorialManager.ConditionalTutType tutType)
 	{
-		if (!IntroTutorialManager.conditonalTutDoneKeys.ContainsKey(tutType))
+		if (!IntroTutorialManager.conditionalTutDoneKeys.ContainsKey(tutType))
 		{
 			return;
 		}
@@ -114,8 +114,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			return;
 		}
-		ServerManager.Instance.SendMSG_addKey(IntroTutorialManager.conditonalTutDoneKeys[tutType], false);
-		BlitzHelper.currentUser.keys.Add(IntroTutorialManager.conditonalTutDoneKeys[tutType], 1);
+		ServerManager.Instance.SendMSG_addKey(IntroTutorialManager.conditionalTutDoneKeys[tutType], false);
+		BlitzHelper.currentUser.keys.Add(IntroTutorialManager.conditionalTutDoneKeys[tutType], 1);
 	}
 
 	private void PointText(string text, Vector2 textBoxPosition)
@@ -154,12 +154,12 @@ public partial class IntroTutorialManager : MonoBehaviour
 		this.overlay.arrowGeneral.gameObject.SetActive(false);
 		if (targetGo != null)
 		{
-			RectTransform component = targetGo.GetComponent<RectTransform>();
-			if (showGlow && component != null)
+			RectTransform targetRect = targetGo.GetComponent<RectTransform>();
+			if (showGlow && targetRect != null)
 			{
 				// By default the glow becomes a sibling of the target, and SetAsFirstSibling makes
 				// it draw before the other children of that parent, which places it behind them.
-				Transform parent = (!parentToParent) ? targetGo.transform : targetGo.transform.parent;
+				Transform parent = parentToParent ? targetGo.transform.parent : targetGo.transform;
 				if (this.glowTest == null)
 				{
 					this.glowTest = UnityEngine.Object.Instantiate<GameObject>(this.buttonGlowPrefab2, parent, false);
@@ -168,14 +168,14 @@ public partial class IntroTutorialManager : MonoBehaviour
 				{
 					this.glowTest.transform.SetParent(parent, false);
 				}
-				RectTransform component2 = this.glowTest.GetComponent<RectTransform>();
+				RectTransform glowRect = this.glowTest.GetComponent<RectTransform>();
 				this.glowTest.transform.SetAsFirstSibling();
 				this.glowTest.name = "tutorialGlow";
-				component2.anchorMin = glowAnchorMin;
-				component2.anchorMax = glowAnchorMax;
-				component2.pivot = glowAnchorPivot;
-				component2.anchoredPosition = glowAnchorPos;
-				component2.localScale = glowLocalScale;
+				glowRect.anchorMin = glowAnchorMin;
+				glowRect.anchorMax = glowAnchorMax;
+				glowRect.pivot = glowAnchorPivot;
+				glowRect.anchoredPosition = glowAnchorPos;
+				glowRect.localScale = glowLocalScale;
 				this.glowTest.SetActive(true);
 			}
 		}
@@ -195,7 +195,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				LocUtil.LocalizeAndAssignText(this.overlay.arrowGeneralText, arrowData.arrowText);
 				// An unset (default) text position falls back to 63 units above the arrow's
 				// origin.
-				this.overlay.arrowGeneralTextBox.anchoredPosition = ((!(arrowData.arrowTextAnchoredPos == default(Vector2))) ? arrowData.arrowTextAnchoredPos : new Vector2(0f, 63f));
+				this.overlay.arrowGeneralTextBox.anchoredPosition = (arrowData.arrowTextAnchoredPos != default(Vector2)) ? arrowData.arrowTextAnchoredPos : new Vector2(0f, 63f);
 				this.overlay.arrowGeneralTextBox.gameObject.SetActive(true);
 			}
 			else
@@ -227,24 +227,22 @@ public partial class IntroTutorialManager : MonoBehaviour
 		{
 			VillageManager.Instance.SetTopVisible(false, false, false, false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted);
 		}
-		foreach (object obj in Enum.GetValues(typeof(UITutorialType)))
+		foreach (UITutorialType stateType in Enum.GetValues(typeof(UITutorialType)))
 		{
-			// The unboxing cast only works while UITutorialType's underlying type is int.
-			UITutorialType stateType = (UITutorialType)((int)obj);
 			Singleton<UITutorialStateManager>.Instance.SetEnabled(stateType, false, true);
 		}
 	}
 
 	public void DEVUIStateHelper_SetAllTutorialEndState()
 	{
-		base.StartCoroutine(destest());
+		base.StartCoroutine(DevShowTutorialStartThenEndState());
 	}
 
 	/// <summary>
 	/// Dev path: it shows the full tutorial lockdown for 4 seconds, then restores everything,
 	/// keeping isTutorial true in between.
 	/// </summary>
-	IEnumerator destest() {
+	IEnumerator DevShowTutorialStartThenEndState() {
 		isTutorial = true;
 		UIStateHelper_SetAllTutorialStartState();
 		yield return new WaitForSeconds(4f);
@@ -255,9 +253,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	private void UIStateHelper_SetAllTutorialEndState()
 	{
-		foreach (object obj in Enum.GetValues(typeof(UITutorialType)))
+		foreach (UITutorialType stateType in Enum.GetValues(typeof(UITutorialType)))
 		{
-			UITutorialType stateType = (UITutorialType)((int)obj);
 			Singleton<UITutorialStateManager>.Instance.SetEnabled(stateType, true, true);
 		}
 		if (VillageManager.Instance != null)
