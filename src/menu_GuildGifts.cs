@@ -28,52 +28,52 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 	public void Init()
 	{
 		InGameNotificationManager.Unnotify(19, InGameNotificationManager.NotificationType.ActionAvailable, InGameNotificationManager.NotificationCategory.GuildGifts);
-		// num is the index of the next earlier item to reuse; -1 means there is none, so every
+		// reuseIndex is the index of the next earlier item to reuse; -1 means there is none, so every
 		// gift takes the instantiate path.
-		int num = -1;
+		int reuseIndex = -1;
 		stackedEntries.Clear();
 		activeObjects = 0;
 		if (m_Entrys.Count > 0)
 		{
-			num = 0;
+			reuseIndex = 0;
 		}
 		for (int i = 0; i < BlitzHelper.currentUser.GuildGifts.Count; i++)
 		{
 			GuildGift guildGift = BlitzHelper.currentUser.GuildGifts[i];
-			GSGuildGifts gSGuildGifts = GSGuildGifts.ByNameId(guildGift.giftId);
-			if (gSGuildGifts == null)
+			GSGuildGifts giftData = GSGuildGifts.ByNameId(guildGift.giftId);
+			if (giftData == null)
 			{
 				continue;
 			}
 			// Giver-hidden gifts are keyed by giftId: the first gets a list item, and later ones
 			// with that id only increment its counter, so three such gifts give one item and two
 			// increments.
-			if (!gSGuildGifts.show_giver)
+			if (!giftData.show_giver)
 			{
 				if (stackedEntries.ContainsKey(guildGift.giftId))
 				{
 					m_Entrys[stackedEntries[guildGift.giftId]].IncrementCounter();
 					continue;
 				}
-				stackedEntries.Add(guildGift.giftId, (m_Entrys.Count > num && num >= 0) ? num : m_Entrys.Count);
+				stackedEntries.Add(guildGift.giftId, (m_Entrys.Count > reuseIndex && reuseIndex >= 0) ? reuseIndex : m_Entrys.Count);
 			}
-			if (m_Entrys.Count > num && num >= 0)
+			if (m_Entrys.Count > reuseIndex && reuseIndex >= 0)
 			{
-				m_Entrys[num].Init(guildGift, this, gSGuildGifts);
-				m_Entrys[num].gameObject.SetActive(true);
-				num++;
+				m_Entrys[reuseIndex].Init(guildGift, this, giftData);
+				m_Entrys[reuseIndex].gameObject.SetActive(true);
+				reuseIndex++;
 				activeObjects++;
 				continue;
 			}
 			// No earlier item is left to reuse, so a new one is created under the container, with
 			// position and scale reset after SetParent.
-			GameObject gameObject = Object.Instantiate(m_GiftPrefab);
-			gameObject.transform.SetParent(m_Container.transform);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			listItem_GuildGifts component = gameObject.GetComponent<listItem_GuildGifts>();
-			component.Init(guildGift, this, gSGuildGifts);
-			m_Entrys.Add(component);
+			GameObject entryObject = Object.Instantiate(m_GiftPrefab);
+			entryObject.transform.SetParent(m_Container.transform);
+			entryObject.transform.localPosition = Vector3.zero;
+			entryObject.transform.localScale = Vector3.one;
+			listItem_GuildGifts entry = entryObject.GetComponent<listItem_GuildGifts>();
+			entry.Init(guildGift, this, giftData);
+			m_Entrys.Add(entry);
 			activeObjects++;
 		}
 		m_NoGifts.SetActive(activeObjects <= 0);
@@ -81,10 +81,10 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 
 	public override void CloseMenu()
 	{
-		int num = BlitzHelper.currentUser.GuildGiftsCount();
-		if (num > 0)
+		int giftCount = BlitzHelper.currentUser.GuildGiftsCount();
+		if (giftCount > 0)
 		{
-			InGameNotificationManager.Notify(19, num, InGameNotificationManager.NotificationType.ActionAvailable, InGameNotificationManager.NotificationCategory.GuildGifts);
+			InGameNotificationManager.Notify(19, giftCount, InGameNotificationManager.NotificationType.ActionAvailable, InGameNotificationManager.NotificationCategory.GuildGifts);
 		}
 		base.CloseMenu();
 	}
