@@ -19,7 +19,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 	[SerializeField]
 	private GameObject m_NoGifts;
 
-	private List<listItem_GuildGifts> m_Entrys = new List<listItem_GuildGifts>();
+	private List<listItem_GuildGifts> m_Entries = new List<listItem_GuildGifts>();
 
 	private int activeObjects;
 
@@ -33,7 +33,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 		int reuseIndex = -1;
 		stackedEntries.Clear();
 		activeObjects = 0;
-		if (m_Entrys.Count > 0)
+		if (m_Entries.Count > 0)
 		{
 			reuseIndex = 0;
 		}
@@ -52,15 +52,15 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 			{
 				if (stackedEntries.ContainsKey(guildGift.giftId))
 				{
-					m_Entrys[stackedEntries[guildGift.giftId]].IncrementCounter();
+					m_Entries[stackedEntries[guildGift.giftId]].IncrementCounter();
 					continue;
 				}
-				stackedEntries.Add(guildGift.giftId, (m_Entrys.Count > reuseIndex && reuseIndex >= 0) ? reuseIndex : m_Entrys.Count);
+				stackedEntries.Add(guildGift.giftId, (m_Entries.Count > reuseIndex && reuseIndex >= 0) ? reuseIndex : m_Entries.Count);
 			}
-			if (m_Entrys.Count > reuseIndex && reuseIndex >= 0)
+			if (m_Entries.Count > reuseIndex && reuseIndex >= 0)
 			{
-				m_Entrys[reuseIndex].Init(guildGift, this, giftData);
-				m_Entrys[reuseIndex].gameObject.SetActive(true);
+				m_Entries[reuseIndex].Init(guildGift, this, giftData);
+				m_Entries[reuseIndex].gameObject.SetActive(true);
 				reuseIndex++;
 				activeObjects++;
 				continue;
@@ -73,7 +73,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 			entryObject.transform.localScale = Vector3.one;
 			listItem_GuildGifts entry = entryObject.GetComponent<listItem_GuildGifts>();
 			entry.Init(guildGift, this, giftData);
-			m_Entrys.Add(entry);
+			m_Entries.Add(entry);
 			activeObjects++;
 		}
 		m_NoGifts.SetActive(activeObjects <= 0);
