@@ -506,7 +506,7 @@ public class menu_Guild : GameMenu, IGameMenu
                 // titanLoaded is set even when no GameObject comes back, so the canvas can still
                 // be revealed in Update.
                 titanLoaded = true;
-                if ((bool)go)
+                if (go)
                 {
                     Core.Util.SetLayer(go, LayerMask.NameToLayer("character layer"), true);
                     currentTitanGO = go;

@@ -93,7 +93,7 @@ public class menu_GuildGods : GameMenu, IGameMenu
 			}
 			MenuModelLoader.Load3DModel(positionData.id, null, positionData.pos, Quaternion.Euler(positionData.rot), 1f, VillageManager.Instance.guildGodCameras[i], base.gameObject, delegate(GameObject go)
 			{
-				if ((bool)go)
+				if (go)
 				{
 					Util.SetLayer(go, LayerMask.NameToLayer("character layer"));
 					loadedGods.Add(go);
