@@ -695,7 +695,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				// Activity type 5 is the donation entry, the same type the OnlyDonations filter
 				// checks below.
-				if (logList[i].activityType == 5)
+				if (logList[i].activityType == ServerObjects.GuildActivityLog.TYPE_DONATION)
 				{
 					donationCount++;
 
@@ -712,7 +712,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				// Under OnlyChat every activity log row is created hidden. Under OnlyDonations
 				// only type 5 rows are visible.
-				if (filterState == LogFilterState.ShowAll || (filterState == LogFilterState.OnlyDonations && logList[i].activityType == 5))
+				if (filterState == LogFilterState.ShowAll || (filterState == LogFilterState.OnlyDonations && logList[i].activityType == ServerObjects.GuildActivityLog.TYPE_DONATION))
 				{
 					item.gameObject.SetActive(true);
 				}
@@ -736,7 +736,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				// Type 8 is the titan level-up entry. val1 holds the titan id and val2 the new
 				// level, both as strings.
-				if(logList[i].activityType == 8)
+				if(logList[i].activityType == ServerObjects.GuildActivityLog.TYPE_TITAN_LEVEL_UP)
 				{
 					Debug.Log("TITAN_LEVELUP");
 					int lev = 0;
