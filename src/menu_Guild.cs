@@ -1286,7 +1286,7 @@ public class menu_Guild : GameMenu, IGameMenu
 		float donationXPCeiling = GetDonationXPCeiling(currentPoints);
 		float donationXPFloor = GetDonationXPFloor(currentPoints);
 
-		float newFillAmount = (float)(currentPoints - donationXPFloor)/ (float)(donationXPCeiling - donationXPFloor);
+		float newFillAmount = (currentPoints - donationXPFloor)/ (donationXPCeiling - donationXPFloor);
 
 		progressBar.fillAmount = newFillAmount;
 		progressText.text = (currentPoints - donationXPFloor) + "/" + (donationXPCeiling - donationXPFloor);
@@ -1413,7 +1413,7 @@ public class menu_Guild : GameMenu, IGameMenu
                 Debug.Log("titan currentXP = " + currentXP);
                 // Example with level 2 at 1000 exp, level 3 at 3000 and 2000 XP: 1000 / 2000 =
                 // 0.5, so the fill is 0.5 × 0.91 + 0.047 = 0.502.
-                float percent = currentXP / ((float)nextTitan.exp_required - (float)currentTitan.exp_required);
+                float percent = currentXP / ((float)nextTitan.exp_required - currentTitan.exp_required);
                 percent = percent * (endPoint - startPoint);
                 percent += startPoint;
                 Debug.Log("percent = " + percent);
