@@ -616,11 +616,11 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 		}
         GuildMember member = currentSelected.GetMember();
         GuildMemberItem selected = currentSelected;
-        GuildMember promotingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
-        if (member != null && promotingMember != null)
+        GuildMember demotingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
+        if (member != null && demotingMember != null)
         {
             GuildRank demotionRank = guildMemberModify.GetSelectedRank();
-            if (member.MemberRank >= promotingMember.MemberRank || demotionRank >= member.MemberRank)
+            if (member.MemberRank >= demotingMember.MemberRank || demotionRank >= member.MemberRank)
             {
                 PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemote, ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemoteHigherRank);
 				if (button != null) {
