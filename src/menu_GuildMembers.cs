@@ -502,14 +502,14 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 			EventSystem.current.RaycastAll(pointer, raycastResultList);
 			if (raycastResultList.Count > 0)
 			{
-				foreach(var go in raycastResultList)
+				foreach(var raycastResult in raycastResultList)
 				{
-					if (go.gameObject.name == "GuildMemberItem")
+					if (raycastResult.gameObject.name == "GuildMemberItem")
 					{
 						//Tapping on an actual GuildMemberItem is allowed
 						return;
 					}
-					if (go.gameObject.name.Contains("Rank"))
+					if (raycastResult.gameObject.name.Contains("Rank"))
 					{
 						//Tapping on the rank row is allowed (to create the bubble)
 						return;
@@ -796,10 +796,10 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 	{
 		for (int i = 0; i < users.Count; i++)
 		{
-			GuildMemberItem member = guildMembers.Find(delegate (GuildMemberItem member2) { return member2.GetUserID() == users[i].userID; });
-			if (member != null)
+			GuildMemberItem memberItem = guildMembers.Find(delegate (GuildMemberItem candidate) { return candidate.GetUserID() == users[i].userID; });
+			if (memberItem != null)
 			{
-				member.UpdatePointsText(users[i].points);
+				memberItem.UpdatePointsText(users[i].points);
 			}
 		}
 	}
