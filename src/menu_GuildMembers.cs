@@ -314,7 +314,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 
         foreach (GuildMember member in memberList)
         {
-            GameObject entryGO = Instantiate(guildMemberPrefab) as GameObject;
+            GameObject entryGO = Instantiate(guildMemberPrefab);
 			entryGO.name = member.Username;
 			entryGO.transform.SetParent(guildMemberTransform, false);
 			entryGO.transform.localScale = Vector3.one;
@@ -596,7 +596,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
                     }
                     // Demote hides once the member is at Goblin.
                     guildMemberModify.demoteButton.SetActive(member.MemberRank != GuildRank.Goblin);
-					guildMemberModify.promoteButton.SetActive((int)promotionRank < (int)promotingMember.MemberRank);
+					guildMemberModify.promoteButton.SetActive(promotionRank < promotingMember.MemberRank);
 					Singleton<AnalyticsManager>.Instance.GuildManagement(member.PlayerID, (int)prevRank, (int)member.MemberRank);
                     selected.Initialize(member, m_OverrideEvent);
                 }
