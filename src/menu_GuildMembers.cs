@@ -34,7 +34,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 	/// </summary>
 	bool isLeader = false;
 	/// <summary>
-	/// True when the current user's own rank, cast to int, is above 800 in this guild; SetButtons
+	/// True when the current user's own rank is above Officer in this guild; SetButtons
 	/// needs it to show the edit button.
 	/// </summary>
 	bool hasEditPrivilege = false;
@@ -327,9 +327,8 @@ public class menu_GuildMembers : GameMenu, IGameMenu
             {
                 isLeader = member.PlayerID == BlitzHelper.currentUser.ID;
             }
-            // The edit privilege compares the rank's int value against 800 rather than a named
-            // rank.
-            if (BlitzHelper.currentUser.ID == member.PlayerID && (int)member.MemberRank > 800)
+            // The edit privilege needs a rank above Officer.
+            if (BlitzHelper.currentUser.ID == member.PlayerID && member.MemberRank > GuildRank.Officer)
             {
                 hasEditPrivilege = true;
             }
