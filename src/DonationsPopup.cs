@@ -259,10 +259,10 @@ public class DonationsPopup : MonoBehaviour
     private bool DataIsValidForAffinity(ScrollBox2DataSource dataSource, string affinity)
     {
         // Entries that are not DonationItemData never pass an affinity filter.
-        DonationItemData eliteData = dataSource as DonationItemData;
-        if (eliteData != null)
+        DonationItemData donationData = dataSource as DonationItemData;
+        if (donationData != null)
         {
-            return eliteData.StaticCharacter.affinity == affinity;
+            return donationData.StaticCharacter.affinity == affinity;
         }
 
         return false;
