@@ -370,8 +370,8 @@ public class DonationsPopup : MonoBehaviour
 
         GSGuildDonation coinReward = GSGuildDonation.ByRarity(item.StaticCharacter.rarity);
         // The bonus hero doubles the coin reward, e.g. a coinReward of 100 becomes 200.
-        int isFavourite = (m_DonationBonus != null && item.StaticCharacter.tokenItemID == m_DonationBonus.itemID) ? 2 : 1;
-        float totalCoinReward = coinReward.coinReward * isFavourite;
+        int favouriteMultiplier = (m_DonationBonus != null && item.StaticCharacter.tokenItemID == m_DonationBonus.itemID) ? 2 : 1;
+        float totalCoinReward = coinReward.coinReward * favouriteMultiplier;
 
         m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(totalCoinReward));
         if (m_DonationCoinRewardText.gameObject.activeSelf)
