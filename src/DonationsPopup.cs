@@ -368,10 +368,10 @@ public class DonationsPopup : MonoBehaviour
             }
         }
 
-        GSGuildDonation coinReward = GSGuildDonation.ByRarity(item.StaticCharacter.rarity);
+        GSGuildDonation donation = GSGuildDonation.ByRarity(item.StaticCharacter.rarity);
         // The bonus hero doubles the coin reward, e.g. a coinReward of 100 becomes 200.
         int favouriteMultiplier = (m_DonationBonus != null && item.StaticCharacter.tokenItemID == m_DonationBonus.itemID) ? 2 : 1;
-        float totalCoinReward = coinReward.coinReward * favouriteMultiplier;
+        float totalCoinReward = donation.coinReward * favouriteMultiplier;
 
         m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(totalCoinReward));
         if (m_DonationCoinRewardText.gameObject.activeSelf)
