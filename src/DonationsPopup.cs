@@ -113,10 +113,10 @@ public class DonationsPopup : MonoBehaviour
         // The titan level-up explosion is held back until the popup or panel closes.
         if (titanLevelledUp)
         {
-            menu_Guild guild = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
-            if (guild != null)
+            menu_Guild guildMenu = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
+            if (guildMenu != null)
             {
-                guild.PlayLevelUpExplosion();
+                guildMenu.PlayLevelUpExplosion();
             }
             titanLevelledUp = false;
         }
@@ -466,10 +466,10 @@ public class DonationsPopup : MonoBehaviour
 
         if (titanLevelledUp)
         {
-            menu_Guild guild = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
-            if (guild != null)
+            menu_Guild guildMenu = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
+            if (guildMenu != null)
             {
-                guild.PlayLevelUpExplosion();
+                guildMenu.PlayLevelUpExplosion();
             }
             titanLevelledUp = false;
         }
