@@ -321,7 +321,7 @@ public class DonationsPopup : MonoBehaviour
         {
             if (BlitzHelper.currentUser.items[item.Character.tokenItemID] > 0)
             {
-                haveTokens = (float)BlitzHelper.currentUser.items[item.Character.tokenItemID];
+                haveTokens = BlitzHelper.currentUser.items[item.Character.tokenItemID];
             }
         }
 
@@ -393,7 +393,7 @@ public class DonationsPopup : MonoBehaviour
 
         // The reward is split evenly across the coins, e.g. 200 over 5 coins queues five shares of
         // 40.
-        totalCoinReward = totalCoinReward / (float)numCoins;
+        totalCoinReward = totalCoinReward / numCoins;
         for (int i=0; i<numCoins; i++)
         {
             m_CoinCollections.Add(totalCoinReward);
@@ -417,8 +417,8 @@ public class DonationsPopup : MonoBehaviour
                 // Tokens left equal the tokens held minus this batch, which the server has not yet
                 // been told about. The bar fills toward the next rank's cost.
                 tokenCount = (float)BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID] - m_CurrentDonations;
-                fill = Mathf.Clamp(tokenCount / (float)rankCost.tokenQuantity, 0f, 1f);
-                tokenCount = Mathf.Min((float)BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID], tokenCount);
+                fill = Mathf.Clamp(tokenCount / rankCost.tokenQuantity, 0f, 1f);
+                tokenCount = Mathf.Min(BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID], tokenCount);
             }
         }
 
@@ -431,7 +431,7 @@ public class DonationsPopup : MonoBehaviour
         }
         else
         {
-            m_TokenProgress.fillAmount = tokenCount > 0 ? (float)1 : 0f;
+            m_TokenProgress.fillAmount = tokenCount > 0 ? 1f : 0f;
             m_TokenCount.text = string.Format("<color=#fff985>{0} </color>", tokenCount);
         }
         UIDesaturater.SetDesaturated(m_DonateButton.image.gameObject, tokenCount <= 0);
