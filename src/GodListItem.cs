@@ -32,7 +32,7 @@ public class GodListItem : MonoBehaviour
 
     public int titanId;
     private GSGuildTitan titanCost;
-    private bool titanLocked;
+    private bool unlockUnaffordable;
     private int currentCost;
     private int currentSelected;
 
@@ -84,10 +84,9 @@ public class GodListItem : MonoBehaviour
                 {
                     currentCost = (int)titanCost.unlock_cost_coins;
                     costText.text = currentCost.ToString();
-                    // titanLocked means the user cannot currently afford the unlock. It is
-                    // re-evaluated on every currency change.
-                    titanLocked = !BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.coins, currentCost);
-                    UIDesaturater.SetDesaturated(unlockButton, titanLocked);
+                    // Re-evaluated on every currency change.
+                    unlockUnaffordable = !BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.coins, currentCost);
+                    UIDesaturater.SetDesaturated(unlockButton, unlockUnaffordable);
                     unlockButton.SetActive(true);
                 }
             }
@@ -140,7 +139,7 @@ public class GodListItem : MonoBehaviour
     public void UnlockTitan()
     {
         // When the titan is unaffordable, no unlock request is sent.
-        if (titanLocked)
+        if (unlockUnaffordable)
         {
             BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.coins, currentCost, true);
         }
@@ -191,8 +190,8 @@ public class GodListItem : MonoBehaviour
         {
             currentCost = (int)titanCost.unlock_cost_coins;
             costText.text = currentCost.ToString();
-            titanLocked = !BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.coins, currentCost);
-            UIDesaturater.SetDesaturated(unlockButton, titanLocked);
+            unlockUnaffordable = !BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.coins, currentCost);
+            UIDesaturater.SetDesaturated(unlockButton, unlockUnaffordable);
             unlockButton.SetActive(true);
         }
     }
