@@ -10,7 +10,7 @@ public class GSGuildTitanPassiveBonus : GSStaticData<GSGuildTitanPassiveBonus>
 	public int level;
 	public string skillID;
 
-	static Dictionary<string, GSGuildTitanPassiveBonus> s_ByTitanID = new Dictionary<string, GSGuildTitanPassiveBonus>();
+	static Dictionary<string, GSGuildTitanPassiveBonus> s_ByID = new Dictionary<string, GSGuildTitanPassiveBonus>();
 
 	/// <summary>
 	/// A missing bonus for this titan and level is normal and returns null. A missing skill id logs
@@ -45,22 +45,22 @@ public class GSGuildTitanPassiveBonus : GSStaticData<GSGuildTitanPassiveBonus>
 	{
 		if(data != null)
 		{
-			if(s_ByTitanID.Count <= 0)
+			if(s_ByID.Count <= 0)
 			{
 				foreach(GSGuildTitanPassiveBonus sig in data.Values)
 				{
-					s_ByTitanID.Add(sig.id, sig);
+					s_ByID.Add(sig.id, sig);
 				}
 			}
 		}
 		// If several rows share titan and level, the first in enumeration order wins.
-		return s_ByTitanID.Values.Where(x => (x.titanID == id && x.level == level)).FirstOrDefault();
+		return s_ByID.Values.Where(x => (x.titanID == id && x.level == level)).FirstOrDefault();
 	}
 
 	protected override void OnClearStaticCache()
 	{
 		base.OnClearStaticCache();
 		
-		s_ByTitanID.Clear();
+		s_ByID.Clear();
 	}
 }
