@@ -209,9 +209,9 @@ public class menu_Guild : GameMenu, IGameMenu
 	{
 		public int id;
 
-		public global::UnityEngine.Vector3 pos;
+		public Vector3 pos;
 
-		public global::UnityEngine.Vector3 rot;
+		public Vector3 rot;
 
 		public float size;
 	}
@@ -350,7 +350,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				if (resp.success)
 				{
-					global::UnityEngine.Debug.Log("Received guild info response.\n" + resp.ToString());
+					Debug.Log("Received guild info response.\n" + resp.ToString());
 					if (resp.guildInfo != null)
 					{
 						// The cached guild is populated first, because LoadTitan and
@@ -365,7 +365,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 						SetMemberAndPointText(resp.guildInfo.numMembers, GSProperties.ByIdAsInt("guild max members"), resp.guildInfo.currentTitanExp);
 
-						global::UnityEngine.Debug.Log("Titan Level       : " + resp.guildInfo.currentTitanLvl);
+						Debug.Log("Titan Level       : " + resp.guildInfo.currentTitanLvl);
 						titanLevelText.text = "Lv " + resp.guildInfo.currentTitanLvl;
 						UpdatePointsBar(resp.guildInfo.currentTitanLvl, resp.guildInfo.currentTitanExp,false , true);
 						SetTitanXPBar(resp.guildInfo.currentTitanLvl, resp.guildInfo.currentTitanExp);
@@ -450,7 +450,7 @@ public class menu_Guild : GameMenu, IGameMenu
 				}
 				else
 				{
-					global::UnityEngine.Debug.LogError("GetGuildInfo failed response false");
+					Debug.LogError("GetGuildInfo failed response false");
 				}
 			}
 		});
@@ -516,7 +516,7 @@ public class menu_Guild : GameMenu, IGameMenu
         }
         else
 		{
-			global::UnityEngine.Debug.LogError("LoadTitan position data not found!");
+			Debug.LogError("LoadTitan position data not found!");
 		}
 
 		if (BlitzHelper.currentUser.guild != null && BlitzHelper.currentUser.guild.Titan != null)
@@ -939,7 +939,7 @@ public class menu_Guild : GameMenu, IGameMenu
 				}
 				else
 				{
-					global::UnityEngine.Debug.LogError("No Chest Items!");
+					Debug.LogError("No Chest Items!");
 				}
 				donationArea.SetActive(true);
 				Singleton<LoadingManager>.Instance.DisableInputBlocker();
@@ -1196,7 +1196,7 @@ public class menu_Guild : GameMenu, IGameMenu
 		{
 			// The kicked member's cached rank is lowered one step locally, while analytics records
 			// the new rank as 0.
-			GuildRank demotionRank = global::Guild.GetNextLowerRank(member.MemberRank);
+			GuildRank demotionRank = Guild.GetNextLowerRank(member.MemberRank);
 
 			if (member.MemberRank >= demotingMember.MemberRank)
 			{
@@ -1432,14 +1432,14 @@ public class menu_Guild : GameMenu, IGameMenu
         GSGuildTitanPassiveBonus itemToUse = GSGuildTitanPassiveBonus.ByTitanIDLevel(titanID, level);
         if (itemToUse == null)
         {
-            global::UnityEngine.Debug.LogError("Missing Passive Bonus for TitanID: " + titanID + " level:" + level);
+            Debug.LogError("Missing Passive Bonus for TitanID: " + titanID + " level:" + level);
             return;
         }
 
         List<GSSkill> skillToUse = GSSkill.BySkillID(itemToUse.skillID, false);
         if (skillToUse == null)
         {
-            global::UnityEngine.Debug.LogError("Missing skillID: " + itemToUse.skillID + " for TitanID: " + titanID + " level:" + level);
+            Debug.LogError("Missing skillID: " + itemToUse.skillID + " for TitanID: " + titanID + " level:" + level);
             return;
         }
 
@@ -1452,12 +1452,12 @@ public class menu_Guild : GameMenu, IGameMenu
             }
             else
             {
-                global::UnityEngine.Debug.LogError("SkillToUse is null!!");
+                Debug.LogError("SkillToUse is null!!");
             }
         }
         else
         {
-            global::UnityEngine.Debug.LogError("no skill found for level "+level);
+            Debug.LogError("no skill found for level "+level);
         }
     }
 
