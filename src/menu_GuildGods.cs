@@ -133,7 +133,7 @@ public class menu_GuildGods : GameMenu, IGameMenu
 
 	public void ChangeTopConfig()
 	{
-		if (!(VillageManager.Instance != null))
+		if (VillageManager.Instance == null)
 		{
 		}
 	}
