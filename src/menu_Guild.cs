@@ -1401,19 +1401,19 @@ public class menu_Guild : GameMenu, IGameMenu
         // do nothing if the titan is already at max level
         if (titanLevel < maxTitanLevel)
         {
-            GSGuildTitanLevels currentTitan = GSGuildTitanLevels.ByLevel(titanLevel);
-            GSGuildTitanLevels nextTitan = GSGuildTitanLevels.ByLevel(titanLevel + 1);
+            GSGuildTitanLevels currentLevelData = GSGuildTitanLevels.ByLevel(titanLevel);
+            GSGuildTitanLevels nextLevelData = GSGuildTitanLevels.ByLevel(titanLevel + 1);
 
-            if (currentTitan != null)
+            if (currentLevelData != null)
             {
                 // At level 1 the raw XP is used as progress. Above level 1, the current level's
                 // requirement is subtracted first.
                 if (titanLevel != 1)
-                    currentXP = currentXP - currentTitan.exp_required;
+                    currentXP = currentXP - currentLevelData.exp_required;
                 Debug.Log("titan currentXP = " + currentXP);
                 // Example with level 2 at 1000 exp, level 3 at 3000 and 2000 XP: 1000 / 2000 =
                 // 0.5, so the fill is 0.5 × 0.91 + 0.047 = 0.502.
-                float percent = currentXP / ((float)nextTitan.exp_required - currentTitan.exp_required);
+                float percent = currentXP / ((float)nextLevelData.exp_required - currentLevelData.exp_required);
                 percent = percent * (endPoint - startPoint);
                 percent += startPoint;
                 Debug.Log("percent = " + percent);
