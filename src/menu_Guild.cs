@@ -1429,23 +1429,23 @@ public class menu_Guild : GameMenu, IGameMenu
 
     public static void SetTitanBonusText(Text bonusText, int titanID, int level)
     {
-        GSGuildTitanPassiveBonus itemToUse = GSGuildTitanPassiveBonus.ByTitanIDLevel(titanID, level);
-        if (itemToUse == null)
+        GSGuildTitanPassiveBonus passiveBonus = GSGuildTitanPassiveBonus.ByTitanIDLevel(titanID, level);
+        if (passiveBonus == null)
         {
             Debug.LogError("Missing Passive Bonus for TitanID: " + titanID + " level:" + level);
             return;
         }
 
-        List<GSSkill> skillToUse = GSSkill.BySkillID(itemToUse.skillID, false);
-        if (skillToUse == null)
+        List<GSSkill> skills = GSSkill.BySkillID(passiveBonus.skillID, false);
+        if (skills == null)
         {
-            Debug.LogError("Missing skillID: " + itemToUse.skillID + " for TitanID: " + titanID + " level:" + level);
+            Debug.LogError("Missing skillID: " + passiveBonus.skillID + " for TitanID: " + titanID + " level:" + level);
             return;
         }
 
-        if (skillToUse.Count > 0)
+        if (skills.Count > 0)
         {
-            GSSkill skill = skillToUse[0];
+            GSSkill skill = skills[0];
             if (skill != null)
             {
                 bonusText.text = skill.localizedDescription;
