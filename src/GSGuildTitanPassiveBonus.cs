@@ -41,7 +41,7 @@ public class GSGuildTitanPassiveBonus : GSStaticData<GSGuildTitanPassiveBonus>
 	/// The cache is keyed by record id, so every lookup scans all bonuses linearly. With unloaded
 	/// data and an empty cache this returns null.
 	/// </summary>
-	public static GSGuildTitanPassiveBonus ByTitanIDLevel(int id, int level)
+	public static GSGuildTitanPassiveBonus ByTitanIDLevel(int titanID, int level)
 	{
 		if(data != null)
 		{
@@ -54,7 +54,7 @@ public class GSGuildTitanPassiveBonus : GSStaticData<GSGuildTitanPassiveBonus>
 			}
 		}
 		// If several rows share titan and level, the first in enumeration order wins.
-		return s_ByID.Values.Where(x => (x.titanID == id && x.level == level)).FirstOrDefault();
+		return s_ByID.Values.Where(x => (x.titanID == titanID && x.level == level)).FirstOrDefault();
 	}
 
 	protected override void OnClearStaticCache()
