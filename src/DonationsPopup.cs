@@ -160,7 +160,7 @@ public class DonationsPopup : MonoBehaviour
     /// </summary>
     public List<CharacterCount> GetUnits()
     {
-        Dictionary<int, CharacterCount> loadout = new Dictionary<int, CharacterCount>();
+        Dictionary<int, CharacterCount> countsByTokenID = new Dictionary<int, CharacterCount>();
         CharacterCount favourite = null;
         foreach (GSCharacter data in GSStaticData<GSCharacter>.data.Values)
         {
@@ -172,14 +172,14 @@ public class DonationsPopup : MonoBehaviour
             if (BlitzHelper.currentUser.items.ContainsKey(data.tokenItemID))
             {
                 int count = BlitzHelper.currentUser.items[data.tokenItemID];
-                // The bonus hero is kept out of loadout so the sort can't move it.
+                // The bonus hero is kept out of countsByTokenID so the sort can't move it.
                 if (m_DonationBonus != null && data.tokenItemID == m_DonationBonus.itemID)
                 {
                     favourite = new CharacterCount(data, count);
                 }
-                else if (!loadout.ContainsKey(data.tokenItemID))
+                else if (!countsByTokenID.ContainsKey(data.tokenItemID))
                 {
-                    loadout.Add(data.tokenItemID, new CharacterCount(data, count));
+                    countsByTokenID.Add(data.tokenItemID, new CharacterCount(data, count));
                 }
             }
         }
@@ -195,21 +195,21 @@ public class DonationsPopup : MonoBehaviour
 
             // The ContainsKey check stops a duplicate-key exception when two owned units share a
             // tokenItemID.
-            if (!BlitzHelper.currentUser.items.ContainsKey(charInstance.tokenItemID) && !loadout.ContainsKey(charInstance.tokenItemID))
+            if (!BlitzHelper.currentUser.items.ContainsKey(charInstance.tokenItemID) && !countsByTokenID.ContainsKey(charInstance.tokenItemID))
             {
-                loadout.Add(charInstance.tokenItemID, new CharacterCount(charInstance, 0));
+                countsByTokenID.Add(charInstance.tokenItemID, new CharacterCount(charInstance, 0));
             }
 
             // Attaches the owned instance to the entry whether it was made in either loop. Heroes
             // that are not owned keep a null characterInstance.
             CharacterCount chara = null;
-            if (loadout.TryGetValue(charInstance.tokenItemID, out chara))
+            if (countsByTokenID.TryGetValue(charInstance.tokenItemID, out chara))
             {
                 chara.characterInstance = charInstance;
             }
         }
 
-        List<CharacterCount> characters = new List<CharacterCount>(loadout.Values);
+        List<CharacterCount> characters = new List<CharacterCount>(countsByTokenID.Values);
         // List.Sort is not stable, so heroes with equal counts may appear in any order.
         characters.Sort((x, y) => y.count.CompareTo(x.count));
 
