@@ -1487,8 +1487,8 @@ public class menu_Guild : GameMenu, IGameMenu
 	{
 		// Chests are matched by titanExp alone, so a second chest with the same exp is dropped
 		// even if its titanID differs.
-		ServerObjects.GuildUnopenedChest chestCheck = chests.Where(x => x.titanExp == exp).FirstOrDefault();
-		if(chestCheck == null)
+		ServerObjects.GuildUnopenedChest existingChest = chests.Where(x => x.titanExp == exp).FirstOrDefault();
+		if(existingChest == null)
 		{
 			ServerObjects.GuildUnopenedChest newChest = new ServerObjects.GuildUnopenedChest();
 			newChest.titanExp = exp;
