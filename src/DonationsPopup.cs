@@ -113,10 +113,10 @@ public class DonationsPopup : MonoBehaviour
         // The titan level-up explosion is held back until the popup or panel closes.
         if (titanLevelledUp)
         {
-            menu_Guild guild = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
-            if (guild != null)
+            menu_Guild guildMenu = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
+            if (guildMenu != null)
             {
-                guild.PlayLevelUpExplosion();
+                guildMenu.PlayLevelUpExplosion();
             }
             titanLevelledUp = false;
         }
@@ -160,7 +160,7 @@ public class DonationsPopup : MonoBehaviour
     /// </summary>
     public List<CharacterCount> GetUnits()
     {
-        Dictionary<int, CharacterCount> loadout = new Dictionary<int, CharacterCount>();
+        Dictionary<int, CharacterCount> countsByTokenID = new Dictionary<int, CharacterCount>();
         CharacterCount favourite = null;
         foreach (GSCharacter data in GSStaticData<GSCharacter>.data.Values)
         {
@@ -172,14 +172,14 @@ public class DonationsPopup : MonoBehaviour
             if (BlitzHelper.currentUser.items.ContainsKey(data.tokenItemID))
             {
                 int count = BlitzHelper.currentUser.items[data.tokenItemID];
-                // The bonus hero is kept out of loadout so the sort can't move it.
+                // The bonus hero is kept out of countsByTokenID so the sort can't move it.
                 if (m_DonationBonus != null && data.tokenItemID == m_DonationBonus.itemID)
                 {
                     favourite = new CharacterCount(data, count);
                 }
-                else if (!loadout.ContainsKey(data.tokenItemID))
+                else if (!countsByTokenID.ContainsKey(data.tokenItemID))
                 {
-                    loadout.Add(data.tokenItemID, new CharacterCount(data, count));
+                    countsByTokenID.Add(data.tokenItemID, new CharacterCount(data, count));
                 }
             }
         }
@@ -195,21 +195,21 @@ public class DonationsPopup : MonoBehaviour
 
             // The ContainsKey check stops a duplicate-key exception when two owned units share a
             // tokenItemID.
-            if (!BlitzHelper.currentUser.items.ContainsKey(charInstance.tokenItemID) && !loadout.ContainsKey(charInstance.tokenItemID))
+            if (!BlitzHelper.currentUser.items.ContainsKey(charInstance.tokenItemID) && !countsByTokenID.ContainsKey(charInstance.tokenItemID))
             {
-                loadout.Add(charInstance.tokenItemID, new CharacterCount(charInstance, 0));
+                countsByTokenID.Add(charInstance.tokenItemID, new CharacterCount(charInstance, 0));
             }
 
             // Attaches the owned instance to the entry whether it was made in either loop. Heroes
             // that are not owned keep a null characterInstance.
             CharacterCount chara = null;
-            if (loadout.TryGetValue(charInstance.tokenItemID, out chara))
+            if (countsByTokenID.TryGetValue(charInstance.tokenItemID, out chara))
             {
                 chara.characterInstance = charInstance;
             }
         }
 
-        List<CharacterCount> characters = new List<CharacterCount>(loadout.Values);
+        List<CharacterCount> characters = new List<CharacterCount>(countsByTokenID.Values);
         // List.Sort is not stable, so heroes with equal counts may appear in any order.
         characters.Sort((x, y) => y.count.CompareTo(x.count));
 
@@ -259,10 +259,10 @@ public class DonationsPopup : MonoBehaviour
     private bool DataIsValidForAffinity(ScrollBox2DataSource dataSource, string affinity)
     {
         // Entries that are not DonationItemData never pass an affinity filter.
-        DonationItemData eliteData = dataSource as DonationItemData;
-        if (eliteData != null)
+        DonationItemData donationData = dataSource as DonationItemData;
+        if (donationData != null)
         {
-            return eliteData.StaticCharacter.affinity == affinity;
+            return donationData.StaticCharacter.affinity == affinity;
         }
 
         return false;
@@ -321,7 +321,7 @@ public class DonationsPopup : MonoBehaviour
         {
             if (BlitzHelper.currentUser.items[item.Character.tokenItemID] > 0)
             {
-                haveTokens = (float)BlitzHelper.currentUser.items[item.Character.tokenItemID];
+                haveTokens = BlitzHelper.currentUser.items[item.Character.tokenItemID];
             }
         }
 
@@ -368,10 +368,10 @@ public class DonationsPopup : MonoBehaviour
             }
         }
 
-        GSGuildDonation coinReward = GSGuildDonation.ByRarity(item.StaticCharacter.rarity);
+        GSGuildDonation donation = GSGuildDonation.ByRarity(item.StaticCharacter.rarity);
         // The bonus hero doubles the coin reward, e.g. a coinReward of 100 becomes 200.
-        int isFavourite = (m_DonationBonus != null && item.StaticCharacter.tokenItemID == m_DonationBonus.itemID) ? 2 : 1;
-        float totalCoinReward = coinReward.coinReward * isFavourite;
+        int favouriteMultiplier = (m_DonationBonus != null && item.StaticCharacter.tokenItemID == m_DonationBonus.itemID) ? 2 : 1;
+        float totalCoinReward = donation.coinReward * favouriteMultiplier;
 
         m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(totalCoinReward));
         if (m_DonationCoinRewardText.gameObject.activeSelf)
@@ -393,7 +393,7 @@ public class DonationsPopup : MonoBehaviour
 
         // The reward is split evenly across the coins, e.g. 200 over 5 coins queues five shares of
         // 40.
-        totalCoinReward = totalCoinReward / (float)numCoins;
+        totalCoinReward = totalCoinReward / numCoins;
         for (int i=0; i<numCoins; i++)
         {
             m_CoinCollections.Add(totalCoinReward);
@@ -417,8 +417,8 @@ public class DonationsPopup : MonoBehaviour
                 // Tokens left equal the tokens held minus this batch, which the server has not yet
                 // been told about. The bar fills toward the next rank's cost.
                 tokenCount = (float)BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID] - m_CurrentDonations;
-                fill = Mathf.Clamp(tokenCount / (float)rankCost.tokenQuantity, 0f, 1f);
-                tokenCount = Mathf.Min((float)BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID], tokenCount);
+                fill = Mathf.Clamp(tokenCount / rankCost.tokenQuantity, 0f, 1f);
+                tokenCount = Mathf.Min(BlitzHelper.currentUser.items[item.StaticCharacter.tokenItemID], tokenCount);
             }
         }
 
@@ -431,7 +431,7 @@ public class DonationsPopup : MonoBehaviour
         }
         else
         {
-            m_TokenProgress.fillAmount = tokenCount > 0 ? (float)1 : 0f;
+            m_TokenProgress.fillAmount = tokenCount > 0 ? 1f : 0f;
             m_TokenCount.text = string.Format("<color=#fff985>{0} </color>", tokenCount);
         }
         UIDesaturater.SetDesaturated(m_DonateButton.image.gameObject, tokenCount <= 0);
@@ -466,10 +466,10 @@ public class DonationsPopup : MonoBehaviour
 
         if (titanLevelledUp)
         {
-            menu_Guild guild = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
-            if (guild != null)
+            menu_Guild guildMenu = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
+            if (guildMenu != null)
             {
-                guild.PlayLevelUpExplosion();
+                guildMenu.PlayLevelUpExplosion();
             }
             titanLevelledUp = false;
         }

@@ -209,9 +209,9 @@ public class menu_Guild : GameMenu, IGameMenu
 	{
 		public int id;
 
-		public global::UnityEngine.Vector3 pos;
+		public Vector3 pos;
 
-		public global::UnityEngine.Vector3 rot;
+		public Vector3 rot;
 
 		public float size;
 	}
@@ -350,7 +350,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				if (resp.success)
 				{
-					global::UnityEngine.Debug.Log("Received guild info response.\n" + resp.ToString());
+					Debug.Log("Received guild info response.\n" + resp.ToString());
 					if (resp.guildInfo != null)
 					{
 						// The cached guild is populated first, because LoadTitan and
@@ -365,7 +365,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 						SetMemberAndPointText(resp.guildInfo.numMembers, GSProperties.ByIdAsInt("guild max members"), resp.guildInfo.currentTitanExp);
 
-						global::UnityEngine.Debug.Log("Titan Level       : " + resp.guildInfo.currentTitanLvl);
+						Debug.Log("Titan Level       : " + resp.guildInfo.currentTitanLvl);
 						titanLevelText.text = "Lv " + resp.guildInfo.currentTitanLvl;
 						UpdatePointsBar(resp.guildInfo.currentTitanLvl, resp.guildInfo.currentTitanExp,false , true);
 						SetTitanXPBar(resp.guildInfo.currentTitanLvl, resp.guildInfo.currentTitanExp);
@@ -450,7 +450,7 @@ public class menu_Guild : GameMenu, IGameMenu
 				}
 				else
 				{
-					global::UnityEngine.Debug.LogError("GetGuildInfo failed response false");
+					Debug.LogError("GetGuildInfo failed response false");
 				}
 			}
 		});
@@ -506,7 +506,7 @@ public class menu_Guild : GameMenu, IGameMenu
                 // titanLoaded is set even when no GameObject comes back, so the canvas can still
                 // be revealed in Update.
                 titanLoaded = true;
-                if ((bool)go)
+                if (go)
                 {
                     Core.Util.SetLayer(go, LayerMask.NameToLayer("character layer"), true);
                     currentTitanGO = go;
@@ -516,7 +516,7 @@ public class menu_Guild : GameMenu, IGameMenu
         }
         else
 		{
-			global::UnityEngine.Debug.LogError("LoadTitan position data not found!");
+			Debug.LogError("LoadTitan position data not found!");
 		}
 
 		if (BlitzHelper.currentUser.guild != null && BlitzHelper.currentUser.guild.Titan != null)
@@ -695,7 +695,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				// Activity type 5 is the donation entry, the same type the OnlyDonations filter
 				// checks below.
-				if (logList[i].activityType == 5)
+				if (logList[i].activityType == ServerObjects.GuildActivityLog.TYPE_DONATION)
 				{
 					donationCount++;
 
@@ -712,7 +712,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				// Under OnlyChat every activity log row is created hidden. Under OnlyDonations
 				// only type 5 rows are visible.
-				if (filterState == LogFilterState.ShowAll || (filterState == LogFilterState.OnlyDonations && logList[i].activityType == 5))
+				if (filterState == LogFilterState.ShowAll || (filterState == LogFilterState.OnlyDonations && logList[i].activityType == ServerObjects.GuildActivityLog.TYPE_DONATION))
 				{
 					item.gameObject.SetActive(true);
 				}
@@ -736,7 +736,7 @@ public class menu_Guild : GameMenu, IGameMenu
 
 				// Type 8 is the titan level-up entry. val1 holds the titan id and val2 the new
 				// level, both as strings.
-				if(logList[i].activityType == 8)
+				if(logList[i].activityType == ServerObjects.GuildActivityLog.TYPE_TITAN_LEVEL_UP)
 				{
 					Debug.Log("TITAN_LEVELUP");
 					int lev = 0;
@@ -939,7 +939,7 @@ public class menu_Guild : GameMenu, IGameMenu
 				}
 				else
 				{
-					global::UnityEngine.Debug.LogError("No Chest Items!");
+					Debug.LogError("No Chest Items!");
 				}
 				donationArea.SetActive(true);
 				Singleton<LoadingManager>.Instance.DisableInputBlocker();
@@ -1196,7 +1196,7 @@ public class menu_Guild : GameMenu, IGameMenu
 		{
 			// The kicked member's cached rank is lowered one step locally, while analytics records
 			// the new rank as 0.
-			GuildRank demotionRank = global::Guild.GetNextLowerRank(member.MemberRank);
+			GuildRank demotionRank = Guild.GetNextLowerRank(member.MemberRank);
 
 			if (member.MemberRank >= demotingMember.MemberRank)
 			{
@@ -1286,7 +1286,7 @@ public class menu_Guild : GameMenu, IGameMenu
 		float donationXPCeiling = GetDonationXPCeiling(currentPoints);
 		float donationXPFloor = GetDonationXPFloor(currentPoints);
 
-		float newFillAmount = (float)(currentPoints - donationXPFloor)/ (float)(donationXPCeiling - donationXPFloor);
+		float newFillAmount = (currentPoints - donationXPFloor)/ (donationXPCeiling - donationXPFloor);
 
 		progressBar.fillAmount = newFillAmount;
 		progressText.text = (currentPoints - donationXPFloor) + "/" + (donationXPCeiling - donationXPFloor);
@@ -1401,19 +1401,19 @@ public class menu_Guild : GameMenu, IGameMenu
         // do nothing if the titan is already at max level
         if (titanLevel < maxTitanLevel)
         {
-            GSGuildTitanLevels currentTitan = GSGuildTitanLevels.ByLevel(titanLevel);
-            GSGuildTitanLevels nextTitan = GSGuildTitanLevels.ByLevel(titanLevel + 1);
+            GSGuildTitanLevels currentLevelData = GSGuildTitanLevels.ByLevel(titanLevel);
+            GSGuildTitanLevels nextLevelData = GSGuildTitanLevels.ByLevel(titanLevel + 1);
 
-            if (currentTitan != null)
+            if (currentLevelData != null)
             {
                 // At level 1 the raw XP is used as progress. Above level 1, the current level's
                 // requirement is subtracted first.
                 if (titanLevel != 1)
-                    currentXP = currentXP - currentTitan.exp_required;
+                    currentXP = currentXP - currentLevelData.exp_required;
                 Debug.Log("titan currentXP = " + currentXP);
                 // Example with level 2 at 1000 exp, level 3 at 3000 and 2000 XP: 1000 / 2000 =
                 // 0.5, so the fill is 0.5 × 0.91 + 0.047 = 0.502.
-                float percent = currentXP / ((float)nextTitan.exp_required - (float)currentTitan.exp_required);
+                float percent = currentXP / ((float)nextLevelData.exp_required - currentLevelData.exp_required);
                 percent = percent * (endPoint - startPoint);
                 percent += startPoint;
                 Debug.Log("percent = " + percent);
@@ -1429,35 +1429,35 @@ public class menu_Guild : GameMenu, IGameMenu
 
     public static void SetTitanBonusText(Text bonusText, int titanID, int level)
     {
-        GSGuildTitanPassiveBonus itemToUse = GSGuildTitanPassiveBonus.ByTitanIDLevel(titanID, level);
-        if (itemToUse == null)
+        GSGuildTitanPassiveBonus passiveBonus = GSGuildTitanPassiveBonus.ByTitanIDLevel(titanID, level);
+        if (passiveBonus == null)
         {
-            global::UnityEngine.Debug.LogError("Missing Passive Bonus for TitanID: " + titanID + " level:" + level);
+            Debug.LogError("Missing Passive Bonus for TitanID: " + titanID + " level:" + level);
             return;
         }
 
-        List<GSSkill> skillToUse = GSSkill.BySkillID(itemToUse.skillID, false);
-        if (skillToUse == null)
+        List<GSSkill> skills = GSSkill.BySkillID(passiveBonus.skillID, false);
+        if (skills == null)
         {
-            global::UnityEngine.Debug.LogError("Missing skillID: " + itemToUse.skillID + " for TitanID: " + titanID + " level:" + level);
+            Debug.LogError("Missing skillID: " + passiveBonus.skillID + " for TitanID: " + titanID + " level:" + level);
             return;
         }
 
-        if (skillToUse.Count > 0)
+        if (skills.Count > 0)
         {
-            GSSkill skill = skillToUse[0];
+            GSSkill skill = skills[0];
             if (skill != null)
             {
                 bonusText.text = skill.localizedDescription;
             }
             else
             {
-                global::UnityEngine.Debug.LogError("SkillToUse is null!!");
+                Debug.LogError("SkillToUse is null!!");
             }
         }
         else
         {
-            global::UnityEngine.Debug.LogError("no skill found for level "+level);
+            Debug.LogError("no skill found for level "+level);
         }
     }
 
@@ -1487,8 +1487,8 @@ public class menu_Guild : GameMenu, IGameMenu
 	{
 		// Chests are matched by titanExp alone, so a second chest with the same exp is dropped
 		// even if its titanID differs.
-		ServerObjects.GuildUnopenedChest chestCheck = chests.Where(x => x.titanExp == exp).FirstOrDefault();
-		if(chestCheck == null)
+		ServerObjects.GuildUnopenedChest existingChest = chests.Where(x => x.titanExp == exp).FirstOrDefault();
+		if(existingChest == null)
 		{
 			ServerObjects.GuildUnopenedChest newChest = new ServerObjects.GuildUnopenedChest();
 			newChest.titanExp = exp;

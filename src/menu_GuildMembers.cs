@@ -34,7 +34,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 	/// </summary>
 	bool isLeader = false;
 	/// <summary>
-	/// True when the current user's own rank, cast to int, is above 800 in this guild; SetButtons
+	/// True when the current user's own rank is above Officer in this guild; SetButtons
 	/// needs it to show the edit button.
 	/// </summary>
 	bool hasEditPrivilege = false;
@@ -314,7 +314,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 
         foreach (GuildMember member in memberList)
         {
-            GameObject entryGO = Instantiate(guildMemberPrefab) as GameObject;
+            GameObject entryGO = Instantiate(guildMemberPrefab);
 			entryGO.name = member.Username;
 			entryGO.transform.SetParent(guildMemberTransform, false);
 			entryGO.transform.localScale = Vector3.one;
@@ -327,9 +327,8 @@ public class menu_GuildMembers : GameMenu, IGameMenu
             {
                 isLeader = member.PlayerID == BlitzHelper.currentUser.ID;
             }
-            // The edit privilege compares the rank's int value against 800 rather than a named
-            // rank.
-            if (BlitzHelper.currentUser.ID == member.PlayerID && (int)member.MemberRank > 800)
+            // The edit privilege needs a rank above Officer.
+            if (BlitzHelper.currentUser.ID == member.PlayerID && member.MemberRank > GuildRank.Officer)
             {
                 hasEditPrivilege = true;
             }
@@ -502,14 +501,14 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 			EventSystem.current.RaycastAll(pointer, raycastResultList);
 			if (raycastResultList.Count > 0)
 			{
-				foreach(var go in raycastResultList)
+				foreach(var raycastResult in raycastResultList)
 				{
-					if (go.gameObject.name == "GuildMemberItem")
+					if (raycastResult.gameObject.name == "GuildMemberItem")
 					{
 						//Tapping on an actual GuildMemberItem is allowed
 						return;
 					}
-					if (go.gameObject.name.Contains("Rank"))
+					if (raycastResult.gameObject.name.Contains("Rank"))
 					{
 						//Tapping on the rank row is allowed (to create the bubble)
 						return;
@@ -596,7 +595,7 @@ public class menu_GuildMembers : GameMenu, IGameMenu
                     }
                     // Demote hides once the member is at Goblin.
                     guildMemberModify.demoteButton.SetActive(member.MemberRank != GuildRank.Goblin);
-					guildMemberModify.promoteButton.SetActive((int)promotionRank < (int)promotingMember.MemberRank);
+					guildMemberModify.promoteButton.SetActive(promotionRank < promotingMember.MemberRank);
 					Singleton<AnalyticsManager>.Instance.GuildManagement(member.PlayerID, (int)prevRank, (int)member.MemberRank);
                     selected.Initialize(member, m_OverrideEvent);
                 }
@@ -616,11 +615,11 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 		}
         GuildMember member = currentSelected.GetMember();
         GuildMemberItem selected = currentSelected;
-        GuildMember promotingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
-        if (member != null && promotingMember != null)
+        GuildMember demotingMember = guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
+        if (member != null && demotingMember != null)
         {
             GuildRank demotionRank = guildMemberModify.GetSelectedRank();
-            if (member.MemberRank >= promotingMember.MemberRank || demotionRank >= member.MemberRank)
+            if (member.MemberRank >= demotingMember.MemberRank || demotionRank >= member.MemberRank)
             {
                 PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemote, ScriptLocalization.TXT_SCRIPTS_GuildMembers_CannotDemoteHigherRank);
 				if (button != null) {
@@ -796,10 +795,10 @@ public class menu_GuildMembers : GameMenu, IGameMenu
 	{
 		for (int i = 0; i < users.Count; i++)
 		{
-			GuildMemberItem member = guildMembers.Find(delegate (GuildMemberItem member2) { return member2.GetUserID() == users[i].userID; });
-			if (member != null)
+			GuildMemberItem memberItem = guildMembers.Find(delegate (GuildMemberItem candidate) { return candidate.GetUserID() == users[i].userID; });
+			if (memberItem != null)
 			{
-				member.UpdatePointsText(users[i].points);
+				memberItem.UpdatePointsText(users[i].points);
 			}
 		}
 	}
