@@ -214,8 +214,8 @@ public class submenu_LevelUp : GameMenu, IGameMenu {
         yield return new WaitForSeconds(itemSlideDuration / 3);
 
         // Now the stats
-        foreach (var stat in new Dictionary<listItem_LevelUpStat, float> {{hp, character.maxHP}, {attack, character.attackPower}, {defense, character.Defense}, {skill, character.skillPower}, {speed, character.Speed}, {power, character.displayPower}}) {
-            stat.Key.SetStatAmount(stat.Value);
+        foreach (var (stat, amount) in new[] {(hp, character.maxHP), (attack, character.attackPower), (defense, character.Defense), (skill, character.skillPower), (speed, character.Speed), (power, character.displayPower)}) {
+            stat.SetStatAmount(amount);
             // Staggers the six stats 0.2 s apart, 1.2 s in all.
             yield return new WaitForSeconds(0.2f);
         }
